@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace ObneRia.Nop.Services.Catalog.DTO
+{
+	/// <summary>
+	/// The selected manufacturer ids start as an empty list.
+	/// </summary>
+	public class ManufacturerFilterModelDTO
+	{
+		public ManufacturerFilterModelDTO()
+		{
+			this.SelectedFilterIds = new List<int>();
+		}
+		public int Priority { get; set; }
+		public IList<int> SelectedFilterIds { get; set; }
+	}
+}

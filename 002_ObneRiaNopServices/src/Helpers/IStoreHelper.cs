@@ -1,0 +1,15 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Nop.Core.Domain.Catalog;
+
+namespace ObneRia.Nop.Services.Helpers
+{
+	public interface IStoreHelper
+	{
+		/// <summary>
+		/// Takes and returns a query, so further filters and joins can still be composed before it
+		/// runs.
+		/// </summary>
+		Task<IQueryable<Product>> GetProductsForCurrentStoreAsync(IQueryable<Product> productsQuery);
+	}
+}

@@ -1,0 +1,11 @@
+using Nop.Web.Framework.Models;
+
+namespace ObneRia.Nop.Mappings.Areas.Admin.Models.WidgetMappings
+{
+    /// <summary>
+    /// Paged list of widget mapping rows. The paging fields come from BasePagedListModel.
+    /// </summary>
+    public class WidgetMappingListModel : BasePagedListModel<WidgetMappingGridModel>
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Nop.Web.Areas.Admin.Models.Settings;
+
+namespace ObneRia.Nop.Plugins.Core.Areas.Admin.Models
+{
+    public class DefaultSettingsGridModel
+    {
+		#region Properties
+
+		public DefaultSettingsGridModel()
+		{
+            AvailableStores = new List<SelectListItem>();
+        }
+
+		public string PluginFolderName { get; set; }
+
+		public IList<SelectListItem> AvailableStores { get; set; }
+
+		#endregion
+	}
+}

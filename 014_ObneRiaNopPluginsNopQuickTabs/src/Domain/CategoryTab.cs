@@ -1,0 +1,24 @@
+using Nop.Core;
+
+namespace ObneRia.Nop.Plugins.NopQuickTabs.Domain
+{
+	public class CategoryTab : BaseEntity
+	{
+		#region [Properties]
+
+		public virtual int CategoryId { get; set; }
+
+		public virtual int TabId { get; set; }
+
+		public virtual int DisplayOrder { get; set; }
+		public virtual Tab Tab { get; set; }
+
+		#endregion
+
+		#region [Ctor]
+		public CategoryTab()
+		{
+		}
+		#endregion
+	}
+}

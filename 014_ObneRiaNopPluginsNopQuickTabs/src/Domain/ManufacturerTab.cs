@@ -1,0 +1,26 @@
+using Nop.Core;
+
+namespace ObneRia.Nop.Plugins.NopQuickTabs.Domain
+{
+	public class ManufacturerTab : BaseEntity
+	{
+		#region [Properties]
+
+		public virtual int ManufacturerId { get; set; }
+
+		public virtual int TabId { get; set; }
+
+		public virtual int DisplayOrder { get; set; }
+		public virtual Tab Tab { get; set; }
+
+		#endregion
+
+		#region [Ctor]
+
+		public ManufacturerTab()
+		{
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,8 @@
+namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
+{
+    public class DiscountCodeModel
+    {
+        public int DiscountId { get; set; }
+        public string DiscountCouponCode { get; set; }
+    }
+}
