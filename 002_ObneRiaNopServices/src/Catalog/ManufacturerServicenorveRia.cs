@@ -163,7 +163,7 @@ namespace ObneRia.Nop.Services.Catalog
                 {
                     // The child ids depend on showHiddenProducts too, which is why that flag is
                     // part of the cache key.
-                    subCategoryIds = await this.CategoryServicenorveRia.GetChildCategoryIdsAsync(categoryId, showHidden: showHiddenProducts);
+                    subCategoryIds = await this.CategoryServicenorveRia.GetCategoryIdsByParentCategoryAsync(categoryId, showHidden: showHiddenProducts);
                 }
 
                 //include featured products in the normal lists

@@ -59,6 +59,7 @@ namespace ObneRia.Nop.Services.Catalog
 		/// service and the category repository are stored but not read in this class.
 		/// </summary>
 		public VendorServicenorveRia(
+			IRepository<Product> productRepository,
 			IRepository<Category> categoryRepository,
 			IRepository<Vendor> vendorRepository,
 			IRepository<ProductCategory> productCategoryRepository,
@@ -71,6 +72,7 @@ namespace ObneRia.Nop.Services.Catalog
 			IAclHelper aclHelper)
 		{
 			this._storeHelper = storeHelper;
+			this.ProductRepository = productRepository;
 			this.CategoryRepository = categoryRepository;
 			this.VendorRepository = vendorRepository;
 			this.CategoryServicenorveRia = categoryServicenorveRia;
@@ -155,7 +157,7 @@ namespace ObneRia.Nop.Services.Catalog
 					{
 						query =
 							from p in query
-							where !p.IsFeaturedProduct
+							where !this.ProductManufacturerRepository.Table.Any(pm => pm.ProductId == p.Id && pm.ManufacturerId == manufacturerId && pm.IsFeaturedProduct)
 							select p;
 					}
 
@@ -175,7 +177,7 @@ namespace ObneRia.Nop.Services.Catalog
 					// Store filtering comes first and ACL filtering second. Each one wraps the
 					// query and hands it back for the vendor join.
 					query = await this._storeHelper.GetProductsForCurrentStoreAsync(query);
-					query = await this._aclHelper.GetProductsForCurrentCustomerAsync(query);
+					query = await this._aclHelper.BuildAcl(query);
 				}
 				else
 				{
@@ -259,7 +261,7 @@ namespace ObneRia.Nop.Services.Catalog
 					{
 						query =
 							from p in query
-							where !p.IsFeaturedProduct
+							where !this.ProductCategoryRepository.Table.Any(pc => pc.ProductId == p.Id && pc.CategoryId == categoryId && pc.IsFeaturedProduct)
 							select p;
 					}
 
@@ -276,7 +278,7 @@ namespace ObneRia.Nop.Services.Catalog
 						select p;
 
 					query = await this._storeHelper.GetProductsForCurrentStoreAsync(query);
-					query = await this._aclHelper.GetProductsForCurrentCustomerAsync(query);
+					query = await this._aclHelper.BuildAcl(query);
 				}
 				else
 				{
@@ -299,6 +301,7 @@ namespace ObneRia.Nop.Services.Catalog
 		#endregion
 
 		#region Properties
+		private IRepository<Product> ProductRepository { get; set; }
 		private IRepository<Category> CategoryRepository { get; set; }
 		private IRepository<Vendor> VendorRepository { get; set; }
 		private ICategoryServicenorveRia CategoryServicenorveRia { get; set; }

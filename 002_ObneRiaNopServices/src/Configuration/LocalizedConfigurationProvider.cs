@@ -21,6 +21,8 @@ namespace ObneRia.Nop.Services.Configuration
 
         private bool SettingsInitialized { get; set; }
 
+        private int SettingsLanguageId { get; set; }
+
         public TSettings Settings { get; protected set; }
 
         #endregion
@@ -55,9 +57,8 @@ namespace ObneRia.Nop.Services.Configuration
 
         private TSettings GetSettingsInternal(int languageId)
         {
-            // Once loaded, this instance is returned for every later call, whatever languageId is
-            // passed.
-            if (this.SettingsInitialized)
+            // Once loaded, this instance is returned for later calls with the same languageId.
+            if (this.SettingsInitialized && this.SettingsLanguageId == languageId)
             {
                 return this.Settings;
             }
@@ -72,7 +73,7 @@ namespace ObneRia.Nop.Services.Configuration
             // converter accepts strings are filled in. Values are parsed with the invariant
             // culture, so "1.5" reads the same under any locale.
             foreach (var prop in typeof(TSettings).GetProperties().Where(prop => prop.CanWrite && prop.CanRead)
-                .Select(prop => new { prop, setting = this.LocalizedSettingsService.GetSettingByKey<string>(typeof(TSettings).Name + "." + prop.Name, language) })
+                .Select(prop => new { prop, setting = this.LocalizedSettingsService.GetSettingByKeyAsync<string>(typeof(TSettings).Name + "." + prop.Name, language).Result })
                 .Where(c => c.setting != null)
                 .Where(c => TypeDescriptor.GetConverter(c.prop.PropertyType).CanConvertFrom(typeof(string)))
                 .Select(c => new { c, value = TypeDescriptor.GetConverter(c.prop.PropertyType).ConvertFromInvariantString(c.setting) })
@@ -82,6 +83,7 @@ namespace ObneRia.Nop.Services.Configuration
             }
 
             this.SettingsInitialized = true;
+            this.SettingsLanguageId = languageId;
             return this.Settings;
         }
 
@@ -98,18 +100,20 @@ namespace ObneRia.Nop.Services.Configuration
 
                 if (value != null)
                 {
-                    this.LocalizedSettingsService.SetSetting(key, value, language);
+                    this.LocalizedSettingsService.SetSettingAsync(key, value, language).Wait();
                 }
                 else
                 {
                     // A null value is stored as an empty string so the key still exists for this
                     // language.
-                    this.LocalizedSettingsService.SetSetting(key, string.Empty, language);
+                    this.LocalizedSettingsService.SetSettingAsync(key, string.Empty, language).Wait();
                 }
             }
 
-            // This replaces the cached instance, but it does not mark the settings as loaded.
+            // The saved instance becomes the cached one for this language.
             this.Settings = settings;
+            this.SettingsInitialized = true;
+            this.SettingsLanguageId = languageId;
         }
 
         #endregion

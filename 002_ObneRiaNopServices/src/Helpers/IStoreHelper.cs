@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Threading.Tasks;
+using Nop.Core;
 using Nop.Core.Domain.Catalog;
+using Nop.Core.Domain.Stores;
 
 namespace ObneRia.Nop.Services.Helpers
 {
@@ -11,5 +13,7 @@ namespace ObneRia.Nop.Services.Helpers
 		/// runs.
 		/// </summary>
 		Task<IQueryable<Product>> GetProductsForCurrentStoreAsync(IQueryable<Product> productsQuery);
+
+		Task<IQueryable<T>> BuildStoreMapping<T>(IQueryable<T> query) where T : BaseEntity, IStoreMappingSupported;
 	}
 }

@@ -58,6 +58,24 @@ namespace ObneRia.Nop.Services.Helpers
                    select product;
         }
 
+        public async Task<IQueryable<T>> BuildStoreMapping<T>(IQueryable<T> query) where T : BaseEntity, IStoreMappingSupported
+        {
+            if (_catalogSettings.IgnoreStoreLimitations)
+            {
+                return query;
+            }
+
+            var storeId = (await _storeContext.GetCurrentStoreAsync()).Id;
+            var entityName = typeof(T).Name;
+
+            return from entity in query
+                   where !entity.LimitedToStores ||
+                         _storeMappingRepository.Table.Any(sm => sm.EntityName == entityName &&
+                                                                 sm.EntityId == entity.Id &&
+                                                                 sm.StoreId == storeId)
+                   select entity;
+        }
+
         #endregion
     }
 }

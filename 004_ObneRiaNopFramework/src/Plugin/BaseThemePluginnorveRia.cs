@@ -16,7 +16,6 @@ using Nop.Services.Seo;
 using Nop.Services.Topics;
 using ObneRia.Nop.Framework.Areas.Admin.Models;
 using ObneRia.Nop.Framework.Domain;
-using ObneRia.Nop.Framework.MvcExtensions;
 
 namespace ObneRia.Nop.Framework.Plugin
 {
