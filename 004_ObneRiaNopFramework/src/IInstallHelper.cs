@@ -10,5 +10,27 @@ namespace ObneRia.Nop.Framework
         /// file is missing.
         /// </summary>
         Task<IEnumerable<string>> GetSupportedWidgetZonesAsync(string pluginFolderName);
+
+        /// <summary>
+        /// Adds the resources of ~/Plugins/{plugin}/Resources/{set}.{culture}.xml (en-us when a
+        /// language has no file of its own) that a language does not have yet.
+        /// </summary>
+        Task InstallLocaleResourcesAsync(string pluginSystemName, string resourceSetName);
+
+        /// <summary>
+        /// Deletes every resource named in the plugin's resource files.
+        /// </summary>
+        Task UninstallLocaleResourcesAsync(string pluginSystemName);
+
+        /// <summary>
+        /// Saves the settings of ~/Plugins/{folder}/Settings.xml for all stores; existing values are
+        /// kept unless overwritten.
+        /// </summary>
+        Task InstallDefaultPluginSettingsAsync(string pluginFolderName, bool overwrite);
+
+        /// <summary>
+        /// Deletes the settings named in the plugin's Settings.xml, for every store.
+        /// </summary>
+        Task UninstallDefaultPluginSettingsAsync(string pluginFolderName);
     }
 }

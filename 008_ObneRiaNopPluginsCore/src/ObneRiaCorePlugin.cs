@@ -7,7 +7,6 @@ using Nop.Services.Localization;
 using Nop.Services.Plugins;
 using ObneRia.Nop.Framework;
 using ObneRia.Nop.Framework.Plugin;
-using ObneRia.Nop.Services.Plugin;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -69,7 +69,7 @@ namespace ObneRia.Tests
             var otherStore = Manufacturer("Other store only");
             var p1 = _host.InsertProduct("p1", p => p.VendorId = vendor.Id);
             var p2 = _host.InsertProduct("p2", p => { p.VendorId = vendor.Id; p.LimitedToStores = true; });
-            _host.Insert(new StoreMapping { EntityName = nameof(Product), EntityId = p2.Id, StoreId = _host.Store.Id + 1 });
+            _host.Insert(new StoreMapping { EntityName = nameof(Product), EntityId = p2.Id, StoreId = _host.OtherStore.Id });
             _host.Insert(new ProductManufacturer { ProductId = p1.Id, ManufacturerId = shown.Id });
             _host.Insert(new ProductManufacturer { ProductId = p2.Id, ManufacturerId = otherStore.Id });
             var service = _host.Resolve<IManufacturerServicenorveRia>();
@@ -124,7 +124,7 @@ namespace ObneRia.Tests
         [Fact]
         public async Task Per_language_settings_are_stored_and_read_back_for_two_languages()
         {
-            var german = _host.Insert(new Language { Name = "Deutsch", LanguageCulture = "de-DE", Published = true });
+            var german = _host.Insert(new Language { Name = "Deutsch", LanguageCulture = "de-DE", Published = true, DisplayOrder = 2 });
             var settings = _host.Resolve<ILocalizedSettingService>();
             await settings.SetSettingAsync("test.greeting", "Hello", _host.Language);
             await settings.SetSettingAsync("test.greeting", "Hallo", german);

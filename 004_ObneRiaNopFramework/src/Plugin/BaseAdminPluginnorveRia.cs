@@ -4,7 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Nop.Core;
+using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Security;
 using Nop.Core.Infrastructure;
+using Nop.Data;
+using Nop.Services.Customers;
 using Nop.Services.Localization;
 using Nop.Web.Framework.Menu;
 using ObneRia.Nop.Framework.Areas.Admin.Models;
@@ -73,6 +77,43 @@ namespace ObneRia.Nop.Framework.Plugin
             }
 
             parentNode.ChildNodes.Add(pluginNode);
+        }
+
+        public static string GetManagePluginPermissionSystemName(string pluginSystemName)
+        {
+            return "ObneRia.ManagePlugin." + pluginSystemName;
+        }
+
+        /// <summary>
+        /// Makes sure the permission to manage this plugin exists and is granted to the
+        /// administrators.
+        /// </summary>
+        public async Task SetupPermissionRecordsAsync()
+        {
+            var permissionRepository = EngineContext.Current.Resolve<IRepository<PermissionRecord>>();
+            var systemName = GetManagePluginPermissionSystemName(PluginSystemName);
+
+            if (permissionRepository.Table.Any(p => p.SystemName == systemName))
+            {
+                return;
+            }
+
+            var permission = new PermissionRecord
+            {
+                Name = "Admin area. Manage " + PluginSystemName,
+                SystemName = systemName,
+                Category = "Plugin"
+            };
+            await permissionRepository.InsertAsync(permission);
+
+            var administrators = EngineContext.Current.Resolve<IRepository<CustomerRole>>().Table
+                .FirstOrDefault(r => r.SystemName == NopCustomerDefaults.AdministratorsRoleName);
+
+            if (administrators != null)
+            {
+                await EngineContext.Current.Resolve<IRepository<PermissionRecordCustomerRoleMapping>>()
+                    .InsertAsync(new PermissionRecordCustomerRoleMapping { PermissionRecordId = permission.Id, CustomerRoleId = administrators.Id });
+            }
         }
 
         public virtual Task<WarningsModel> WarningsAsync()

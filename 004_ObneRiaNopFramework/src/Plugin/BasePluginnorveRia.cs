@@ -1,11 +1,12 @@
 using System.Threading.Tasks;
+using Nop.Core.Infrastructure;
 using Nop.Services.Plugins;
 
 namespace ObneRia.Nop.Framework.Plugin
 {
     /// <summary>
-    /// Base of every plugin of the suite: install and uninstall run the plugin's own additional
-    /// steps.
+    /// Base of every plugin of the suite: install adds the plugin's resources and default settings,
+    /// then runs its own steps; uninstall removes them again.
     /// </summary>
     public abstract class BasePluginnorveRia : BasePlugin
     {
@@ -18,6 +19,9 @@ namespace ObneRia.Nop.Framework.Plugin
 
         public override async Task InstallAsync()
         {
+            var installHelper = EngineContext.Current.Resolve<IInstallHelper>();
+            await installHelper.InstallLocaleResourcesAsync(PluginSystemName, "Resources");
+            await installHelper.InstallDefaultPluginSettingsAsync(PluginSystemName, false);
             await InstallAdditionalSettingsAsync();
             await base.InstallAsync();
         }
@@ -25,6 +29,9 @@ namespace ObneRia.Nop.Framework.Plugin
         public override async Task UninstallAsync()
         {
             await UninstallAdditionalSettingsAsync();
+            var installHelper = EngineContext.Current.Resolve<IInstallHelper>();
+            await installHelper.UninstallLocaleResourcesAsync(PluginSystemName);
+            await installHelper.UninstallDefaultPluginSettingsAsync(PluginSystemName);
             await base.UninstallAsync();
         }
 

@@ -17,6 +17,7 @@ using Nop.Services.Messages;
 using ObneRia.Nop.Services.Products;
 using ObneRia.Nop.Services.Catalog;
 using ObneRia.Nop.Framework.DependancyRegistrar;
+using ObneRia.Nop.Core;
 
 namespace ObneRia.Nop.Plugins.Core.Infrastructure
 {
@@ -26,11 +27,14 @@ namespace ObneRia.Nop.Plugins.Core.Infrastructure
         {
             services.AddSingleton<IViewLocationsManager, ViewLocationsManager>();
             services.AddTransient<ILocalizedSettingService, LocalizedSettingService>();
+            services.AddTransient(typeof(ILocalizedConfigurationProvider<>), typeof(LocalizedConfigurationProvider<>));
             services.AddTransient<IInstallHelper, InstallHelper>();
             services.AddTransient<IGenericAttributeHelper, GenericAttributeHelper>();
             services.AddTransient<ICategoryServicenorveRia, CategoryServicenorveRia>();
             services.AddTransient<IManufacturerServicenorveRia, ManufacturerServicenorveRia>();
             services.AddTransient<IVendorServicenorveRia, VendorServicenorveRia>();
+            services.AddTransient<IProductsCountServicenorveRia, ProductsCountServicenorveRia>();
+            services.AddScoped<IPageBuildernorveRia, PageBuildernorveRia>();
             services.AddTransient<IAclHelper, AclHelper>();
             // Scoped rather than transient, so one title helper serves each request.
             services.AddScoped<INopHtmlHelper, NopHtmlHelpernorveRia>();
@@ -46,7 +50,7 @@ namespace ObneRia.Nop.Plugins.Core.Infrastructure
             services.AddTransient<IBasenorveRiaPluginManager, BasenorveRiaPluginManager>();
 
             services.AddTransient<IMessageTokenProvider, ObneRiaMessageTokenProvider>();
-            services.AddTransient<IProductServicenorveRia, ProductServicenorveRia>();
+            services.AddTransient<ObneRia.Nop.Services.Products.IProductServicenorveRia, ProductServicenorveRia>();
         }
 
         /// <summary>

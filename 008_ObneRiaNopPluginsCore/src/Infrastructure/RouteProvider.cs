@@ -8,7 +8,6 @@ using Nop.Web.Framework.Mvc.Routing;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Filters;
 using System.Collections.Generic;
-using ObneRia.Nop.Services.Plugin;
 using System.Linq;
 using Nop.Services.Plugins;
 using ObneRia.Nop.Framework.Plugin;

@@ -419,3 +419,21 @@ namespace Nop.Core.Domain.Cms
         public List<string> ActiveWidgetSystemNames { get; set; } = new();
     }
 }
+
+namespace Nop.Core.Domain.Blogs
+{
+    public class BlogPost : BaseEntity, Seo.ISlugSupported, Stores.IStoreMappingSupported
+    {
+        public int LanguageId { get; set; }
+        public string Title { get; set; }
+        public string Body { get; set; }
+        public string BodyOverview { get; set; }
+        public string Tags { get; set; }
+        public bool AllowComments { get; set; }
+        public bool IncludeInSitemap { get; set; } = true;
+        public bool LimitedToStores { get; set; }
+        public DateTime? StartDateUtc { get; set; }
+        public DateTime? EndDateUtc { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+}

@@ -106,9 +106,12 @@ namespace Nop.Services.Security
         private readonly ICustomerService _customerService;
         private readonly IWorkContext _workContext;
 
-        public PermissionService(IRepository<PermissionRecord> permissionRecordRepository,
+        public PermissionService(ICustomerService customerService,
+            Nop.Services.Localization.ILocalizationService localizationService,
+            IRepository<PermissionRecord> permissionRecordRepository,
             IRepository<PermissionRecordCustomerRoleMapping> mappingRepository,
-            ICustomerService customerService, IWorkContext workContext)
+            Nop.Core.Caching.IStaticCacheManager staticCacheManager,
+            IWorkContext workContext)
         {
             _permissionRecordRepository = permissionRecordRepository;
             _mappingRepository = mappingRepository;

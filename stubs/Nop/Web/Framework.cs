@@ -48,7 +48,7 @@ namespace Nop.Web.Framework.Components
 
 namespace Nop.Web.Framework.Controllers
 {
-    public abstract class BaseController : Controller
+    public abstract partial class BaseController : Controller
     {
     }
 

@@ -169,6 +169,18 @@ namespace Nop.Web.Framework
             services.AddScoped<IProductAttributeService, ProductAttributeService>();
             services.AddScoped<IPriceCalculationService, PriceCalculationService>();
             services.AddScoped<IPriceFormatter, PriceFormatter>();
+            services.AddScoped<Nop.Services.Stores.IStoreService, Nop.Services.Stores.StoreService>();
+            services.AddScoped<Nop.Services.Logging.ILogger, Nop.Services.Logging.DefaultLogger>();
+            services.AddScoped<Nop.Services.Plugins.IPluginService, Nop.Services.Plugins.PluginService>();
+            services.AddSingleton<Nop.Data.Migrations.IMigrationManager, Nop.Data.Migrations.MigrationManager>();
+            services.AddScoped<Nop.Services.Messages.IMessageTokenProvider, Nop.Services.Messages.MessageTokenProvider>();
+            services.AddScoped<Nop.Web.Framework.UI.INopHtmlHelper, Nop.Web.Framework.UI.NopHtmlHelper>();
+            services.AddScoped(sp => new Lazy<ILocalizationService>(sp.GetRequiredService<ILocalizationService>));
+            services.AddSingleton<Microsoft.AspNetCore.Mvc.Infrastructure.IActionContextAccessor, Microsoft.AspNetCore.Mvc.Infrastructure.ActionContextAccessor>();
+            foreach (var serviceType in typeof(Nop.Services.ServicesWithoutMembers).GetInterfaces())
+                services.AddScoped(serviceType, typeof(Nop.Services.ServicesWithoutMembers));
+            foreach (var compatibility in typeFinder.FindClassesOfType<Nop.Data.Mapping.INameCompatibility>())
+                Nop.Data.Mapping.NameCompatibilityManager.Add((Nop.Data.Mapping.INameCompatibility)Activator.CreateInstance(compatibility));
             foreach (var settingsType in typeFinder.FindClassesOfType<ISettings>())
             {
                 services.AddScoped(settingsType, sp => sp.GetRequiredService<ISettingService>()

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Nop.Core.Infrastructure;
 using Nop.Services.Configuration;
-using Nop.Services.ExportImport;
 using Nop.Services.Localization;
 using Nop.Services.Logging;
 using Nop.Services.Messages;
@@ -235,7 +234,7 @@ namespace ObneRia.Nop.Plugins.Core.Areas.Admin.Controllers
                     }
                     catch (Exception ex)
                     {
-                        await EngineContext.Current.Resolve<ILogger>().InsertLogAsync(Nop.Core.Domain.Logging.LogLevel.Error, String.Format("Error reading settings from file {0}", filePath), ex.ToString());
+                        await EngineContext.Current.Resolve<ILogger>().InsertLogAsync(global::Nop.Core.Domain.Logging.LogLevel.Error, String.Format("Error reading settings from file {0}", filePath), ex.ToString());
                     }
                     finally
                     {

@@ -143,7 +143,7 @@ namespace ObneRia.Nop.Plugins.Core.Areas.Admin.Controllers
                 }
                 catch (Exception ex)
                 {
-                    await EngineContext.Current.Resolve<ILogger>().InsertLogAsync(Nop.Core.Domain.Logging.LogLevel.Error, String.Format("Error reading resources from file {0}", filePath), ex.ToString());
+                    await EngineContext.Current.Resolve<ILogger>().InsertLogAsync(global::Nop.Core.Domain.Logging.LogLevel.Error, String.Format("Error reading resources from file {0}", filePath), ex.ToString());
                 }
                 finally
                 {

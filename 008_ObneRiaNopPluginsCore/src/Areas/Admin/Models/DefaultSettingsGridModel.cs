@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Mvc.Rendering;
-using Nop.Web.Areas.Admin.Models.Settings;
 
 namespace ObneRia.Nop.Plugins.Core.Areas.Admin.Models
 {

@@ -1,0 +1,6 @@
+namespace ObneRia.Nop.Framework.Helpers
+{
+    public class GenericAttributeHelper : IGenericAttributeHelper
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ObneRia.Nop.Framework.Managers
+{
+    public interface IBasenorveRiaPluginManager
+    {
+    }
+}

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.AspNetCore.Mvc.Controllers;
+using Microsoft.AspNetCore.Mvc.Razor;
+using Microsoft.Extensions.DependencyInjection;
+using Nop.Services.Plugins;
+
+namespace ObneRia.Nop.Framework.ViewLocations
+{
+    /// <summary>
+    /// Views of a plugin's controllers are looked for in the plugin's folder, the working theme's
+    /// copy first; a duplicate controller also finds the views of the controller it copies.
+    /// </summary>
+    public class ThemeablePluginViewLocationExpander : IViewLocationExpander
+    {
+        public const string ThemeItemKey = "ObneRia.StoreTheme";
+        private const string ThemeKey = "obneria-theme";
+        private const string PluginKey = "obneria-plugin";
+        private const string DuplicateOfKey = "obneria-duplicate-of";
+
+        public void PopulateValues(ViewLocationExpanderContext context)
+        {
+            var httpContext = context.ActionContext.HttpContext;
+            context.Values[ThemeKey] = httpContext.Items[ThemeItemKey] as string ?? string.Empty;
+
+            if (context.ActionContext.ActionDescriptor is ControllerActionDescriptor action)
+            {
+                var assembly = action.ControllerTypeInfo.Assembly;
+                var descriptor = httpContext.RequestServices.GetService<IPluginService>()?.GetPluginDescriptors()
+                    .FirstOrDefault(d => d.PluginType.Assembly == assembly);
+                context.Values[PluginKey] = descriptor?.SystemName ?? string.Empty;
+                context.Values[DuplicateOfKey] = httpContext.RequestServices.GetService<IViewLocationsManager>()?
+                    .GetDuplicateOfControllerName(action.ControllerName) ?? string.Empty;
+            }
+        }
+
+        public IEnumerable<string> ExpandViewLocations(ViewLocationExpanderContext context, IEnumerable<string> viewLocations)
+        {
+            context.Values.TryGetValue(ThemeKey, out var theme);
+            context.Values.TryGetValue(PluginKey, out var plugin);
+            context.Values.TryGetValue(DuplicateOfKey, out var duplicateOf);
+            var locations = new List<string>();
+
+            if (!string.IsNullOrEmpty(plugin))
+            {
+                var area = string.IsNullOrEmpty(context.AreaName) ? string.Empty : $"Areas/{context.AreaName}/";
+
+                if (!string.IsNullOrEmpty(theme))
+                {
+                    locations.Add($"~/Plugins/{plugin}/Themes/{theme}/{area}Views/{{1}}/{{0}}.cshtml");
+                }
+
+                locations.Add($"~/Plugins/{plugin}/{area}Views/{{1}}/{{0}}.cshtml");
+
+                if (!string.IsNullOrEmpty(duplicateOf))
+                {
+                    locations.Add($"~/Plugins/{plugin}/{area}Views/{duplicateOf}/{{0}}.cshtml");
+                    locations.Add($"~/{area}Views/{duplicateOf}/{{0}}.cshtml");
+                }
+
+                locations.Add($"~/Plugins/{plugin}/{area}Views/Shared/{{0}}.cshtml");
+            }
+
+            if (!string.IsNullOrEmpty(theme))
+            {
+                locations.Add($"~/Themes/{theme}/Views/{{1}}/{{0}}.cshtml");
+                locations.Add($"~/Themes/{theme}/Views/Shared/{{0}}.cshtml");
+            }
+
+            return locations.Concat(viewLocations);
+        }
+    }
+}
