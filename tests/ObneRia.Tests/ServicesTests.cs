@@ -178,3 +178,31 @@ namespace ObneRia.Tests
         }
     }
 }
+
+namespace ObneRia.Tests
+{
+    [Collection("host")]
+    public class ProductServicesTests
+    {
+        private readonly HostFixture _host;
+
+        public ProductServicesTests(HostFixture host) => _host = host;
+
+        [Fact]
+        public async Task Bulk_update_saves_every_product_and_the_store_helper_keeps_the_current_stores()
+        {
+            var shared = _host.InsertProduct("bulk shared");
+            var limited = _host.InsertProduct("bulk other store", p => p.LimitedToStores = true);
+            _host.Insert(new StoreMapping { EntityName = nameof(Product), EntityId = limited.Id, StoreId = _host.OtherStore.Id });
+            shared.Price = 10;
+            limited.Price = 20;
+
+            await _host.Resolve<ObneRia.Nop.Services.Products.IProductServicenorveRia>().UpdateBulkAsync(new[] { shared, limited });
+            var products = _host.Resolve<IRepository<Product>>().Table.Where(p => p.Name.StartsWith("bulk "));
+            var inStore = (await _host.Resolve<IStoreHelper>().GetProductsForCurrentStoreAsync(products)).Select(p => p.Name).ToList();
+
+            Assert.Equal(new[] { 10m, 20m }, products.OrderBy(p => p.Id).Select(p => p.Price));
+            Assert.Equal(new[] { "bulk shared" }, inStore);
+        }
+    }
+}

@@ -8,7 +8,7 @@ using Nop.Core.Domain.Media;
 namespace ObneRia.Nop.Framework.Consumers;
 
 /// <summary>
-/// Collects thumbnail URLs when a product has at least two pictures.
+/// Adds the product's thumbnail URLs to its box when it has at least two pictures.
 /// </summary>
 public class ProductBoxPicturesCarouselConsumer : BaseProductOverviewModelConsumer
 {
@@ -42,6 +42,6 @@ public class ProductBoxPicturesCarouselConsumer : BaseProductOverviewModelConsum
             return;
         }
 
-        await productPictures.SelectAwait(async x => await _pictureService.GetPictureUrlAsync(x.Id, MediaSettings.ProductThumbPictureSize)).ToListAsync();
+        model.CustomProperties.Add("ProductCarouselImages", await productPictures.SelectAwait(async x => await _pictureService.GetPictureUrlAsync(x.Id, MediaSettings.ProductThumbPictureSize)).ToListAsync());
     }
 }

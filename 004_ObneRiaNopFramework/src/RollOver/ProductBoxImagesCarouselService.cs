@@ -60,11 +60,11 @@ namespace ObneRia.Nop.Framework.RollOver
 				// requested only for two or more pictures.
 				if (currentProductPictures.Count > 1)
 				{
-					await currentProductPictures
+					model.CustomProperties.Add("ProductCarouselImages", await currentProductPictures
 						.SelectAwait(async x => await this._pictureService.GetPictureUrlAsync(
 							x.Id,
 							_mediaSettings.ProductThumbPictureSize))
-						.ToListAsync();
+						.ToListAsync());
 				}
 			}
 		}

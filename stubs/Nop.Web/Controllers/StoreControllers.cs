@@ -136,6 +136,19 @@ namespace Nop.Web.Controllers
             return View(model);
         }
 
+        public async Task<IActionResult> Search(string q)
+        {
+            var products = string.IsNullOrWhiteSpace(q) ? new List<Product>() :
+                _productRepository.Table.Where(p => p.Published && !p.Deleted && p.Name.Contains(q)).OrderBy(p => p.DisplayOrder).ToList();
+            var model = new SearchModel
+            {
+                q = q,
+                CatalogProductsModel = new CatalogProductsModel { Products = await _productModelFactory.PrepareProductOverviewModelsAsync(products) }
+            };
+            await _eventPublisher.PublishAsync(new ModelPreparedEvent<BaseNopModel>(model));
+            return View(model);
+        }
+
         public async Task<IActionResult> Manufacturer(int manufacturerId)
         {
             var manufacturer = _manufacturerRepository.Table.FirstOrDefault(m => m.Id == manufacturerId && m.Published && !m.Deleted);

@@ -11,6 +11,7 @@ namespace Nop.Web.Infrastructure
             endpoints.MapControllerRoute("Homepage", "", new { controller = "Home", action = "Index" });
             endpoints.MapControllerRoute("Category", "category/{categoryId:int}", new { controller = "Catalog", action = "Category" });
             endpoints.MapControllerRoute("Manufacturer", "manufacturer/{manufacturerId:int}", new { controller = "Catalog", action = "Manufacturer" });
+            endpoints.MapControllerRoute("ProductSearch", "search", new { controller = "Catalog", action = "Search" });
             endpoints.MapControllerRoute("Product", "product/{productId:int}", new { controller = "Product", action = "ProductDetails" });
             endpoints.MapControllerRoute("ShoppingCart", "cart", new { controller = "ShoppingCart", action = "Cart" });
             endpoints.MapControllerRoute("Checkout", "checkout", new { controller = "Checkout", action = "Index" });
