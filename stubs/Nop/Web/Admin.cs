@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Abstractions;
@@ -27,6 +28,22 @@ namespace Nop.Web.Framework.Controllers
         {
             var list = TempData[NotificationListKey] is string existing ? existing + "\n" : string.Empty;
             TempData[NotificationListKey] = list + type + ":" + message;
+        }
+
+        /// <summary>One locale model for every language of the store.</summary>
+        protected virtual Task AddLocalesAsync<TLocalizedModelLocal>(Nop.Services.Localization.ILanguageService languageService, IList<TLocalizedModelLocal> locales)
+            where TLocalizedModelLocal : ILocalizedLocaleModel, new() => AddLocalesAsync(languageService, locales, null);
+
+        protected virtual async Task AddLocalesAsync<TLocalizedModelLocal>(Nop.Services.Localization.ILanguageService languageService, IList<TLocalizedModelLocal> locales,
+            Func<TLocalizedModelLocal, int, Task> configure) where TLocalizedModelLocal : ILocalizedLocaleModel, new()
+        {
+            foreach (var language in await languageService.GetAllLanguagesAsync(true))
+            {
+                var locale = new TLocalizedModelLocal { LanguageId = language.Id };
+                if (configure != null)
+                    await configure(locale, locale.LanguageId);
+                locales.Add(locale);
+            }
         }
 
         protected virtual IActionResult AccessDeniedView() => RedirectToAction("AccessDenied", "Security", new { area = "Admin" });

@@ -18,6 +18,16 @@ namespace Nop.Web.Framework.Models
     {
         public virtual int Id { get; set; }
     }
+
+    public interface ILocalizedLocaleModel
+    {
+        int LanguageId { get; set; }
+    }
+
+    public interface ILocalizedModel<TLocalizedModel> where TLocalizedModel : ILocalizedLocaleModel
+    {
+        IList<TLocalizedModel> Locales { get; set; }
+    }
 }
 
 namespace Nop.Web.Framework.Events
