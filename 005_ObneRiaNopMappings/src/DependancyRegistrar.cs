@@ -1,4 +1,4 @@
-using Autofac;
+using Microsoft.Extensions.DependencyInjection;
 using ObneRia.Nop.Framework.DependancyRegistrar;
 using ObneRia.Nop.Mappings.Areas.Admin.Models;
 using ObneRia.Nop.Mappings.Domain;
@@ -17,11 +17,11 @@ namespace ObneRia.Nop.Mappings
         /// therefore works with the same mapping service instances as other consumers in that
         /// scope.
         /// </summary>
-        protected override void RegisterPluginServices(ContainerBuilder builder)
+        protected override void RegisterPluginServices(IServiceCollection services)
         {
-            builder.RegisterType<EntityMappingService>().As<IEntityMappingService>().InstancePerLifetimeScope();
-            builder.RegisterType<EntityWidgetMappingService>().As<IEntityWidgetMappingService>().InstancePerLifetimeScope();
-            builder.RegisterType<MappingsInstallerService>().As<IMappingInstallerService>().InstancePerLifetimeScope();
+            services.AddScoped<IEntityMappingService, EntityMappingService>();
+            services.AddScoped<IEntityWidgetMappingService, EntityWidgetMappingService>();
+            services.AddScoped<IMappingInstallerService, MappingsInstallerService>();
         }
 
         protected override void CreateModelMappings()

@@ -1,15 +1,19 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.Extensions.DependencyInjection;
+using Nop.Core.Infrastructure;
 using Nop.Services.Plugins;
 
 namespace ObneRia.Nop.Framework.ViewLocations
 {
     /// <summary>
     /// Views of a plugin's controllers are looked for in the plugin's folder, the working theme's
-    /// copy first; a duplicate controller also finds the views of the controller it copies.
+    /// copy first; a duplicate controller also finds the views of the controller it copies. A
+    /// library of the suite that is no plugin keeps its views in the folder named after its
+    /// assembly. View components' views are also looked for in every such folder.
     /// </summary>
     public class ThemeablePluginViewLocationExpander : IViewLocationExpander
     {
@@ -28,7 +32,10 @@ namespace ObneRia.Nop.Framework.ViewLocations
                 var assembly = action.ControllerTypeInfo.Assembly;
                 var descriptor = httpContext.RequestServices.GetService<IPluginService>()?.GetPluginDescriptors()
                     .FirstOrDefault(d => d.PluginType.Assembly == assembly);
-                context.Values[PluginKey] = descriptor?.SystemName ?? string.Empty;
+                var libraryFolder = assembly.GetName().Name;
+                var fileProvider = httpContext.RequestServices.GetService<INopFileProvider>();
+                context.Values[PluginKey] = descriptor?.SystemName ??
+                    (fileProvider != null && fileProvider.DirectoryExists(fileProvider.MapPath($"~/Plugins/{libraryFolder}")) ? libraryFolder : string.Empty);
                 context.Values[DuplicateOfKey] = httpContext.RequestServices.GetService<IViewLocationsManager>()?
                     .GetDuplicateOfControllerName(action.ControllerName) ?? string.Empty;
             }
@@ -59,6 +66,17 @@ namespace ObneRia.Nop.Framework.ViewLocations
                 }
 
                 locations.Add($"~/Plugins/{plugin}/{area}Views/Shared/{{0}}.cshtml");
+            }
+
+            if (context.ViewName?.StartsWith("Components/") == true)
+            {
+                var fileProvider = context.ActionContext.HttpContext.RequestServices.GetService<INopFileProvider>();
+                var area = string.IsNullOrEmpty(context.AreaName) ? string.Empty : $"Areas/{context.AreaName}/";
+
+                foreach (var folder in Directory.GetDirectories(fileProvider.MapPath("~/Plugins")).Select(Path.GetFileName))
+                {
+                    locations.Add($"~/Plugins/{folder}/{area}Views/Shared/{{0}}.cshtml");
+                }
             }
 
             if (!string.IsNullOrEmpty(theme))

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using ObneRia.Nop.Framework.Domain.Enums;
 
 namespace ObneRia.Nop.Mappings.Services
@@ -10,5 +11,9 @@ namespace ObneRia.Nop.Mappings.Services
         void InstallMappingsForEntity(EntityType entityType);
 
         void UnInstallMappingsForEntity(EntityType entityType);
+
+        Task InstallMappingsForEntityAsync(EntityType entityType);
+
+        Task UnInstallMappingsForEntityAsync(EntityType entityType);
     }
 }

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using ObneRia.Nop.Framework.Domain.Enums;
 
 namespace ObneRia.Nop.Mappings.Services
@@ -34,6 +35,18 @@ namespace ObneRia.Nop.Mappings.Services
         {
             _entityMappingService.DeleteEntityMappingsByEntityType(entityType);
             _entityWidgetMappingService.DeleteEntityWidgetMappingByEntityType(entityType);
+        }
+
+        public Task InstallMappingsForEntityAsync(EntityType entityType)
+        {
+            InstallMappingsForEntity(entityType);
+            return Task.CompletedTask;
+        }
+
+        public Task UnInstallMappingsForEntityAsync(EntityType entityType)
+        {
+            UnInstallMappingsForEntity(entityType);
+            return Task.CompletedTask;
         }
     }
 }

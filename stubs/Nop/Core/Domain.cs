@@ -328,6 +328,14 @@ namespace Nop.Core.Domain.Catalog
         public int PictureId { get; set; }
     }
 
+    public class ProductAttributeCombination : BaseEntity
+    {
+        public int ProductId { get; set; }
+        public string AttributesXml { get; set; }
+        public string Sku { get; set; }
+        public int StockQuantity { get; set; }
+    }
+
     public class SpecificationAttribute : BaseEntity, ILocalizedEntity
     {
         public string Name { get; set; }

@@ -15,7 +15,10 @@ namespace Nop.Services.Catalog
     public interface IProductService
     {
         Task<Product> GetProductByIdAsync(int productId);
+        Product GetProductById(int productId);
         Task<IList<Product>> GetProductsByIdsAsync(int[] productIds);
+        IList<Product> GetProductsByIds(int[] productIds);
+        Product GetProductBySku(string sku);
         Task<int> GetNumberOfProductsInCategoryAsync(IList<int> categoryIds = null, int storeId = 0);
         Task InsertProductAsync(Product product);
         Task UpdateProductAsync(Product product);
@@ -36,7 +39,17 @@ namespace Nop.Services.Catalog
 
         public Task<Product> GetProductByIdAsync(int productId) => _productRepository.GetByIdAsync(productId);
 
+        public Product GetProductById(int productId) => _productRepository.GetById(productId);
+
         public Task<IList<Product>> GetProductsByIdsAsync(int[] productIds) => _productRepository.GetByIdsAsync(productIds);
+
+        public IList<Product> GetProductsByIds(int[] productIds) => _productRepository.GetByIdsAsync(productIds).Result;
+
+        public Product GetProductBySku(string sku)
+        {
+            sku = sku?.Trim();
+            return string.IsNullOrEmpty(sku) ? null : _productRepository.Table.Where(p => !p.Deleted && p.Sku == sku).OrderBy(p => p.Id).FirstOrDefault();
+        }
 
         public Task<int> GetNumberOfProductsInCategoryAsync(IList<int> categoryIds = null, int storeId = 0)
         {
@@ -56,6 +69,8 @@ namespace Nop.Services.Catalog
     public interface ICategoryService
     {
         Task<Category> GetCategoryByIdAsync(int categoryId);
+        Category GetCategoryById(int categoryId);
+        string GetFormattedBreadCrumb(Category category, string separator = ">>");
         Task<IList<Category>> GetAllCategoriesAsync(int storeId = 0, bool showHidden = false);
         Task<IList<Category>> GetAllCategoriesByParentCategoryIdAsync(int parentCategoryId, bool showHidden = false);
         Task<IList<int>> GetChildCategoryIdsAsync(int parentCategoryId, int storeId = 0, bool showHidden = false);
@@ -74,6 +89,21 @@ namespace Nop.Services.Catalog
         }
 
         public Task<Category> GetCategoryByIdAsync(int categoryId) => _categoryRepository.GetByIdAsync(categoryId);
+
+        public Category GetCategoryById(int categoryId) => _categoryRepository.GetById(categoryId);
+
+        /// <summary>The names from the top category down to this one.</summary>
+        public string GetFormattedBreadCrumb(Category category, string separator = ">>")
+        {
+            var names = new List<string>();
+            var visited = new HashSet<int>();
+            while (category != null && visited.Add(category.Id))
+            {
+                names.Insert(0, category.Name);
+                category = category.ParentCategoryId == 0 ? null : _categoryRepository.GetById(category.ParentCategoryId);
+            }
+            return string.Join($" {separator} ", names);
+        }
 
         public Task<IList<Category>> GetAllCategoriesAsync(int storeId = 0, bool showHidden = false) =>
             _categoryRepository.GetAllAsync(q => q.Where(c => !c.Deleted && (showHidden || c.Published)).OrderBy(c => c.ParentCategoryId).ThenBy(c => c.DisplayOrder).ThenBy(c => c.Id));
@@ -102,6 +132,7 @@ namespace Nop.Services.Catalog
         Task<ProductAttribute> GetProductAttributeByIdAsync(int productAttributeId);
         Task<IList<ProductAttributeMapping>> GetProductAttributeMappingsByProductIdAsync(int productId);
         Task<IList<ProductAttributeValue>> GetProductAttributeValuesAsync(int productAttributeMappingId);
+        ProductAttributeCombination GetProductAttributeCombinationBySku(string sku);
     }
 
     public class ProductAttributeService : IProductAttributeService
@@ -110,8 +141,12 @@ namespace Nop.Services.Catalog
         private readonly IRepository<ProductAttributeMapping> _mappingRepository;
         private readonly IRepository<ProductAttributeValue> _valueRepository;
 
-        public ProductAttributeService(IRepository<ProductAttribute> attributeRepository, IRepository<ProductAttributeMapping> mappingRepository, IRepository<ProductAttributeValue> valueRepository)
+        private readonly IRepository<ProductAttributeCombination> _combinationRepository;
+
+        public ProductAttributeService(IRepository<ProductAttribute> attributeRepository, IRepository<ProductAttributeMapping> mappingRepository,
+            IRepository<ProductAttributeValue> valueRepository, IRepository<ProductAttributeCombination> combinationRepository)
         {
+            _combinationRepository = combinationRepository;
             _attributeRepository = attributeRepository;
             _mappingRepository = mappingRepository;
             _valueRepository = valueRepository;
@@ -124,6 +159,26 @@ namespace Nop.Services.Catalog
 
         public Task<IList<ProductAttributeValue>> GetProductAttributeValuesAsync(int productAttributeMappingId) =>
             _valueRepository.GetAllAsync(q => q.Where(v => v.ProductAttributeMappingId == productAttributeMappingId).OrderBy(v => v.DisplayOrder).ThenBy(v => v.Id));
+
+        public ProductAttributeCombination GetProductAttributeCombinationBySku(string sku)
+        {
+            sku = sku?.Trim();
+            return string.IsNullOrEmpty(sku) ? null : _combinationRepository.Table.Where(c => c.Sku == sku).OrderBy(c => c.Id).FirstOrDefault();
+        }
+    }
+
+    public interface IManufacturerService
+    {
+        Manufacturer GetManufacturerById(int manufacturerId);
+    }
+
+    public class ManufacturerService : IManufacturerService
+    {
+        private readonly IRepository<Manufacturer> _manufacturerRepository;
+
+        public ManufacturerService(IRepository<Manufacturer> manufacturerRepository) => _manufacturerRepository = manufacturerRepository;
+
+        public Manufacturer GetManufacturerById(int manufacturerId) => _manufacturerRepository.GetById(manufacturerId);
     }
 
     public interface IPriceCalculationService

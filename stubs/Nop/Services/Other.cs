@@ -251,7 +251,7 @@ namespace Nop.Services
         Blogs.IBlogService, News.INewsService, Html.IHtmlFormatter, Helpers.IDateTimeHelper, Shipping.IShipmentService,
         Payments.IPaymentPluginManager, Payments.IPaymentService, Directory.ICountryService, Directory.IStateProvinceService,
         Customers.ICustomerAttributeFormatter, Vendors.IVendorAttributeFormatter, Orders.IGiftCardService, Orders.IOrderService,
-        Orders.IRewardPointService
+        Orders.IRewardPointService, Shipping.IShippingService
     {
     }
 }

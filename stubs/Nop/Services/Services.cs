@@ -335,6 +335,7 @@ namespace Nop.Services.Vendors
     public interface IVendorService
     {
         Task<Vendor> GetVendorByIdAsync(int vendorId);
+        Vendor GetVendorById(int vendorId);
         Task<IList<Vendor>> GetVendorsByIdsAsync(int[] vendorIds);
     }
 
@@ -345,6 +346,7 @@ namespace Nop.Services.Vendors
         public VendorService(IRepository<Vendor> vendorRepository) => _vendorRepository = vendorRepository;
 
         public Task<Vendor> GetVendorByIdAsync(int vendorId) => _vendorRepository.GetByIdAsync(vendorId);
+        public Vendor GetVendorById(int vendorId) => _vendorRepository.GetById(vendorId);
         public Task<IList<Vendor>> GetVendorsByIdsAsync(int[] vendorIds) => _vendorRepository.GetByIdsAsync(vendorIds);
     }
 }

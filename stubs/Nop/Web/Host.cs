@@ -169,6 +169,12 @@ namespace Nop.Web.Framework
             services.AddScoped<IProductAttributeService, ProductAttributeService>();
             services.AddScoped<IPriceCalculationService, PriceCalculationService>();
             services.AddScoped<IPriceFormatter, PriceFormatter>();
+            services.AddScoped<IManufacturerService, ManufacturerService>();
+            services.AddScoped<Nop.Web.Areas.Admin.Factories.CatalogModelFactories>();
+            services.AddScoped<Nop.Web.Areas.Admin.Factories.ICategoryModelFactory>(sp => sp.GetRequiredService<Nop.Web.Areas.Admin.Factories.CatalogModelFactories>());
+            services.AddScoped<Nop.Web.Areas.Admin.Factories.IManufacturerModelFactory>(sp => sp.GetRequiredService<Nop.Web.Areas.Admin.Factories.CatalogModelFactories>());
+            services.AddScoped<Nop.Web.Areas.Admin.Factories.IProductModelFactory>(sp => sp.GetRequiredService<Nop.Web.Areas.Admin.Factories.CatalogModelFactories>());
+            services.AddScoped<Nop.Web.Areas.Admin.Factories.IVendorModelFactory>(sp => sp.GetRequiredService<Nop.Web.Areas.Admin.Factories.CatalogModelFactories>());
             services.AddScoped<Nop.Services.Stores.IStoreService, Nop.Services.Stores.StoreService>();
             services.AddScoped<Nop.Services.Logging.ILogger, Nop.Services.Logging.DefaultLogger>();
             services.AddScoped<Nop.Services.Plugins.IPluginService, Nop.Services.Plugins.PluginService>();

@@ -33,7 +33,7 @@ namespace ObneRia.Nop.Mappings.Areas.Admin.Components
         {
             // The zone choices depend on pluginFolderName, so each plugin offers its own set of
             // zones.
-            var supportedWidgetZones = _installHelper.GetSupportedWidgetZones(pluginFolderName);
+            var supportedWidgetZones = _installHelper.GetSupportedWidgetZonesAsync(pluginFolderName).Result;
 
             var model = new WidgetMappingModel
             {

@@ -10,6 +10,7 @@ using ObneRia.Nop.Framework.Areas.Admin.Controllers;
 using ObneRia.Nop.Framework.Domain.Enums;
 using ObneRia.Nop.Mappings.Areas.Admin.Models.CategoryMappings;
 using ObneRia.Nop.Mappings.Domain;
+using ObneRia.Nop.Mappings.Extensions;
 using ObneRia.Nop.Mappings.Domain.Enums;
 using ObneRia.Nop.Mappings.Services;
 using System.Linq;

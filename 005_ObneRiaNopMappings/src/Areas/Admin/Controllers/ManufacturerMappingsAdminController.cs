@@ -11,6 +11,7 @@ using Nop.Web.Framework.Models.Extensions;
 using ObneRia.Nop.Framework.Domain.Enums;
 using ObneRia.Nop.Mappings.Areas.Admin.Models.ManufacturerMappings;
 using ObneRia.Nop.Mappings.Domain;
+using ObneRia.Nop.Mappings.Extensions;
 using ObneRia.Nop.Mappings.Domain.Enums;
 using ObneRia.Nop.Mappings.Services;
 using NopMappingsAdminController = ObneRia.Nop.Framework.Areas.Admin.Controllers.BasenorveRiaAdminController;

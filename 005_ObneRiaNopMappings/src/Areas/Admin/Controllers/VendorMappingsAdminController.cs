@@ -7,6 +7,7 @@ using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using ObneRia.Nop.Framework;
 using ObneRia.Nop.Mappings.Domain;
+using ObneRia.Nop.Mappings.Extensions;
 using Nop.Core;
 using Nop.Services.Vendors;
 using Nop.Web.Areas.Admin.Factories;

@@ -6,7 +6,7 @@ namespace ObneRia.Nop.Mappings.Areas.Admin.Controllers
     using ObneRia.Nop.Mappings.Areas.Admin.Models.WidgetMappings;
     using ObneRia.Nop.Mappings.Domain;
     using ObneRia.Nop.Mappings.Services;
-    using Nop.Web.Framework.Kendoui;
+    using global::Nop.Web.Framework.Kendoui;
     using System;
     using System.Linq;
 

@@ -6,7 +6,7 @@ namespace ObneRia.Nop.Mappings.Areas.Admin.Models.WidgetMappings
     /// <summary>
     /// Represents a widget mapping model for list
     /// </summary>
-    public partial class WidgetMappingGridModel : BaseNopEntityModel
+    public partial record WidgetMappingGridModel : BaseNopEntityModel
     {
         /// <summary>
         /// One grid row per widget mapping. Id comes from BaseNopEntityModel.

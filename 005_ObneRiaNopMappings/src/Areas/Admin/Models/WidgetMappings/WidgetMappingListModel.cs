@@ -5,7 +5,7 @@ namespace ObneRia.Nop.Mappings.Areas.Admin.Models.WidgetMappings
     /// <summary>
     /// Paged list of widget mapping rows. The paging fields come from BasePagedListModel.
     /// </summary>
-    public class WidgetMappingListModel : BasePagedListModel<WidgetMappingGridModel>
+    public record WidgetMappingListModel : BasePagedListModel<WidgetMappingGridModel>
     {
     }
 }

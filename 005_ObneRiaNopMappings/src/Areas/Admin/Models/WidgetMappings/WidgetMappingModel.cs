@@ -8,7 +8,7 @@ namespace ObneRia.Nop.Mappings.Areas.Admin.Models.WidgetMappings
     /// <summary>
     /// Represents a widget mapping model
     /// </summary>
-    public partial class WidgetMappingModel : BaseNopEntityModel
+    public partial record WidgetMappingModel : BaseNopEntityModel
     {
         /// <summary>
         /// EntityType and EntityId identify the entity being placed, matching EntityWidgetMapping.
