@@ -41,7 +41,6 @@ foreach (var assembly in typeFinder.GetAssemblies().Where(a => a.GetName().Name!
         mvc.AddApplicationPart(assembly);
 }
 services.AddWebOptimizer();
-services.AddScoped<Nop.Web.Controllers.ProductModelFactory>();
 
 foreach (var startup in typeFinder.FindClassesOfType<INopStartup>().Select(t => (INopStartup)Activator.CreateInstance(t)).OrderBy(s => s.Order))
     startup.ConfigureServices(services, builder.Configuration);

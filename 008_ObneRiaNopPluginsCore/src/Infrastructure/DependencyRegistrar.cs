@@ -18,6 +18,8 @@ using ObneRia.Nop.Services.Products;
 using ObneRia.Nop.Services.Catalog;
 using ObneRia.Nop.Framework.DependancyRegistrar;
 using ObneRia.Nop.Core;
+using ObneRia.Nop.EntitySettings.Services.EntitySettings;
+using ObneRia.Nop.EntitySettings.Services.Install;
 
 namespace ObneRia.Nop.Plugins.Core.Infrastructure
 {
@@ -29,6 +31,8 @@ namespace ObneRia.Nop.Plugins.Core.Infrastructure
             services.AddTransient<ILocalizedSettingService, LocalizedSettingService>();
             services.AddTransient(typeof(ILocalizedConfigurationProvider<>), typeof(LocalizedConfigurationProvider<>));
             services.AddTransient<IInstallHelper, InstallHelper>();
+            services.AddTransient<IEntitySettingService, EntitySettingService>();
+            services.AddTransient<IEntitySettingsInstallerService, EntitySettingsInstallerService>();
             services.AddTransient<IGenericAttributeHelper, GenericAttributeHelper>();
             services.AddTransient<ICategoryServicenorveRia, CategoryServicenorveRia>();
             services.AddTransient<IManufacturerServicenorveRia, ManufacturerServicenorveRia>();

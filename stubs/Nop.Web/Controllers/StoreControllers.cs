@@ -27,53 +27,13 @@ using Nop.Web.Models.Media;
 
 namespace Nop.Web.Controllers
 {
-    public class ProductModelFactory
-    {
-        private readonly IPictureService _pictureService;
-        private readonly IUrlRecordService _urlRecordService;
-        private readonly IPriceFormatter _priceFormatter;
-        private readonly MediaSettings _mediaSettings;
-
-        public ProductModelFactory(IPictureService pictureService, IUrlRecordService urlRecordService, IPriceFormatter priceFormatter, MediaSettings mediaSettings)
-        {
-            _pictureService = pictureService;
-            _urlRecordService = urlRecordService;
-            _priceFormatter = priceFormatter;
-            _mediaSettings = mediaSettings;
-        }
-
-        public async Task<List<ProductOverviewModel>> PrepareProductOverviewModelsAsync(IEnumerable<Product> products)
-        {
-            var models = new List<ProductOverviewModel>();
-            foreach (var product in products)
-            {
-                var picture = (await _pictureService.GetPicturesByProductIdAsync(product.Id, 1)).FirstOrDefault();
-                models.Add(new ProductOverviewModel
-                {
-                    Id = product.Id,
-                    Name = product.Name,
-                    ShortDescription = product.ShortDescription,
-                    SeName = await _urlRecordService.GetSeNameAsync(product),
-                    Sku = product.Sku,
-                    Price = await _priceFormatter.FormatPriceAsync(product.Price),
-                    MarkAsNew = product.MarkAsNew,
-                    PictureModels = new List<PictureModel>
-                    {
-                        new() { ImageUrl = (await _pictureService.GetPictureUrlAsync(picture, _mediaSettings.ProductThumbPictureSize)).Url, Title = product.Name, AlternateText = product.Name }
-                    }
-                });
-            }
-            return models;
-        }
-    }
-
     public class HomeController : BasePublicController
     {
         private readonly IRepository<Product> _productRepository;
         private readonly IEventPublisher _eventPublisher;
-        private readonly ProductModelFactory _productModelFactory;
+        private readonly Nop.Web.Factories.IProductModelFactory _productModelFactory;
 
-        public HomeController(IRepository<Product> productRepository, IEventPublisher eventPublisher, ProductModelFactory productModelFactory)
+        public HomeController(IRepository<Product> productRepository, IEventPublisher eventPublisher, Nop.Web.Factories.IProductModelFactory productModelFactory)
         {
             _productRepository = productRepository;
             _eventPublisher = eventPublisher;
@@ -83,7 +43,7 @@ namespace Nop.Web.Controllers
         public async Task<IActionResult> Index()
         {
             var products = _productRepository.Table.Where(p => p.ShowOnHomepage && p.Published && !p.Deleted).OrderBy(p => p.DisplayOrder).ToList();
-            var models = await _productModelFactory.PrepareProductOverviewModelsAsync(products);
+            var models = (await _productModelFactory.PrepareProductOverviewModelsAsync(products)).ToList();
             await _eventPublisher.PublishAsync(new ModelPreparedEvent<IEnumerable<BaseNopModel>>(models));
             return View(models);
         }
@@ -98,11 +58,11 @@ namespace Nop.Web.Controllers
         private readonly ICategoryService _categoryService;
         private readonly IUrlRecordService _urlRecordService;
         private readonly IEventPublisher _eventPublisher;
-        private readonly ProductModelFactory _productModelFactory;
+        private readonly Nop.Web.Factories.IProductModelFactory _productModelFactory;
 
         public CatalogController(IRepository<Product> productRepository, IRepository<ProductCategory> productCategoryRepository,
             IRepository<ProductManufacturer> productManufacturerRepository, IRepository<Manufacturer> manufacturerRepository,
-            ICategoryService categoryService, IUrlRecordService urlRecordService, IEventPublisher eventPublisher, ProductModelFactory productModelFactory)
+            ICategoryService categoryService, IUrlRecordService urlRecordService, IEventPublisher eventPublisher, Nop.Web.Factories.IProductModelFactory productModelFactory)
         {
             _productRepository = productRepository;
             _productCategoryRepository = productCategoryRepository;
@@ -130,7 +90,7 @@ namespace Nop.Web.Controllers
                 Name = category.Name,
                 Description = category.Description,
                 SeName = await _urlRecordService.GetSeNameAsync(category),
-                CatalogProductsModel = new CatalogProductsModel { Products = await _productModelFactory.PrepareProductOverviewModelsAsync(products) }
+                CatalogProductsModel = new CatalogProductsModel { Products = (await _productModelFactory.PrepareProductOverviewModelsAsync(products)).ToList() }
             };
             await _eventPublisher.PublishAsync(new ModelPreparedEvent<BaseNopModel>(model));
             return View(model);
@@ -143,7 +103,7 @@ namespace Nop.Web.Controllers
             var model = new SearchModel
             {
                 q = q,
-                CatalogProductsModel = new CatalogProductsModel { Products = await _productModelFactory.PrepareProductOverviewModelsAsync(products) }
+                CatalogProductsModel = new CatalogProductsModel { Products = (await _productModelFactory.PrepareProductOverviewModelsAsync(products)).ToList() }
             };
             await _eventPublisher.PublishAsync(new ModelPreparedEvent<BaseNopModel>(model));
             return View(model);
@@ -165,7 +125,7 @@ namespace Nop.Web.Controllers
                 Name = manufacturer.Name,
                 Description = manufacturer.Description,
                 SeName = await _urlRecordService.GetSeNameAsync(manufacturer),
-                CatalogProductsModel = new CatalogProductsModel { Products = await _productModelFactory.PrepareProductOverviewModelsAsync(products) }
+                CatalogProductsModel = new CatalogProductsModel { Products = (await _productModelFactory.PrepareProductOverviewModelsAsync(products)).ToList() }
             };
             await _eventPublisher.PublishAsync(new ModelPreparedEvent<BaseNopModel>(model.CatalogProductsModel));
             return View(model);
@@ -180,8 +140,12 @@ namespace Nop.Web.Controllers
         private readonly IEventPublisher _eventPublisher;
         private readonly MediaSettings _mediaSettings;
 
-        public ProductController(IProductService productService, IPictureService pictureService, IUrlRecordService urlRecordService, IEventPublisher eventPublisher, MediaSettings mediaSettings)
+        private readonly IRecentlyViewedProductsService _recentlyViewedProductsService;
+
+        public ProductController(IProductService productService, IPictureService pictureService, IUrlRecordService urlRecordService, IEventPublisher eventPublisher, MediaSettings mediaSettings,
+            IRecentlyViewedProductsService recentlyViewedProductsService)
         {
+            _recentlyViewedProductsService = recentlyViewedProductsService;
             _productService = productService;
             _pictureService = pictureService;
             _urlRecordService = urlRecordService;
@@ -218,6 +182,7 @@ namespace Nop.Web.Controllers
                 ImageUrl = await _pictureService.GetDefaultPictureUrlAsync(_mediaSettings.ProductDetailsPictureSize),
                 FullSizeImageUrl = await _pictureService.GetDefaultPictureUrlAsync()
             };
+            await _recentlyViewedProductsService.AddProductToRecentlyViewedListAsync(product.Id);
             await _eventPublisher.PublishAsync(new ModelPreparedEvent<BaseNopModel>(model));
             return View(model);
         }

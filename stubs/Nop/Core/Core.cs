@@ -93,7 +93,7 @@ namespace Nop.Core
         public bool HasNextPage => PageIndex + 1 < TotalPages;
     }
 
-    public interface IWorkContext
+    public partial interface IWorkContext
     {
         Task<Customer> GetCurrentCustomerAsync();
         Task<Currency> GetWorkingCurrencyAsync();

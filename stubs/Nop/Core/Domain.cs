@@ -159,6 +159,9 @@ namespace Nop.Core.Domain.Vendors
         public string Name { get; set; }
         public string Email { get; set; }
         public string Description { get; set; }
+        public string MetaKeywords { get; set; }
+        public string MetaDescription { get; set; }
+        public string MetaTitle { get; set; }
         public int PictureId { get; set; }
         public bool Active { get; set; }
         public bool Deleted { get; set; }
@@ -219,6 +222,7 @@ namespace Nop.Core.Domain.Catalog
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public bool ShowOnHomepage { get; set; }
+        public bool VisibleIndividually { get; set; } = true;
         public bool MarkAsNew { get; set; }
         public bool IsShipEnabled { get; set; }
         public bool IsTaxExempt { get; set; }

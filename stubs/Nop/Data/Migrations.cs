@@ -124,12 +124,20 @@ namespace Nop.Data.Migrations
             }
         }
 
-        private static IServiceProvider CreateRunnerServices(Assembly assembly) =>
-            new ServiceCollection()
-                .AddSingleton<IMigrationManager>(new MigrationManager(new AppDomainTypeFinder()))
+        /// <summary>The runner's services; what a migration's constructor takes besides comes from the host.</summary>
+        private static IServiceProvider CreateRunnerServices(Assembly assembly)
+        {
+            var services = new ServiceCollection()
+                .AddSingleton<IMigrationManager>(new MigrationManager(new AppDomainTypeFinder()));
+            foreach (var parameterType in assembly.GetTypes().Where(t => !t.IsAbstract && typeof(IMigration).IsAssignableFrom(t))
+                         .SelectMany(t => t.GetConstructors()).SelectMany(c => c.GetParameters()).Select(p => p.ParameterType)
+                         .Where(t => t != typeof(IMigrationManager)).Distinct())
+                services.AddScoped(parameterType, _ => EngineContext.Current.Resolve(parameterType));
+            return services
                 .AddFluentMigratorCore()
                 .ConfigureRunner(rb => rb.AddSQLite().WithGlobalConnectionString(DataSettingsManager.ConnectionString).ScanIn(assembly).For.Migrations())
                 .BuildServiceProvider(false);
+        }
 
         /// <summary>Runs the assembly's migrations that have not run yet.</summary>
         public void ApplyUpMigrations(Assembly assembly)

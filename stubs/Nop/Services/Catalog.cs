@@ -12,7 +12,7 @@ using Nop.Data;
 
 namespace Nop.Services.Catalog
 {
-    public interface IProductService
+    public partial interface IProductService
     {
         Task<Product> GetProductByIdAsync(int productId);
         Product GetProductById(int productId);
@@ -24,7 +24,7 @@ namespace Nop.Services.Catalog
         Task UpdateProductAsync(Product product);
     }
 
-    public class ProductService : IProductService
+    public partial class ProductService : IProductService
     {
         private readonly IRepository<Product> _productRepository;
         private readonly IRepository<ProductCategory> _productCategoryRepository;
@@ -66,7 +66,7 @@ namespace Nop.Services.Catalog
         public Task UpdateProductAsync(Product product) => _productRepository.UpdateAsync(product);
     }
 
-    public interface ICategoryService
+    public partial interface ICategoryService
     {
         Task<Category> GetCategoryByIdAsync(int categoryId);
         Category GetCategoryById(int categoryId);
@@ -77,7 +77,7 @@ namespace Nop.Services.Catalog
         Task<IList<ProductCategory>> GetProductCategoriesByProductIdAsync(int productId, bool showHidden = false);
     }
 
-    public class CategoryService : ICategoryService
+    public partial class CategoryService : ICategoryService
     {
         private readonly IRepository<Category> _categoryRepository;
         private readonly IRepository<ProductCategory> _productCategoryRepository;
@@ -167,12 +167,12 @@ namespace Nop.Services.Catalog
         }
     }
 
-    public interface IManufacturerService
+    public partial interface IManufacturerService
     {
         Manufacturer GetManufacturerById(int manufacturerId);
     }
 
-    public class ManufacturerService : IManufacturerService
+    public partial class ManufacturerService : IManufacturerService
     {
         private readonly IRepository<Manufacturer> _manufacturerRepository;
 

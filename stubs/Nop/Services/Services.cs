@@ -332,14 +332,14 @@ namespace Nop.Services.Topics
 
 namespace Nop.Services.Vendors
 {
-    public interface IVendorService
+    public partial interface IVendorService
     {
         Task<Vendor> GetVendorByIdAsync(int vendorId);
         Vendor GetVendorById(int vendorId);
         Task<IList<Vendor>> GetVendorsByIdsAsync(int[] vendorIds);
     }
 
-    public class VendorService : IVendorService
+    public partial class VendorService : IVendorService
     {
         private readonly IRepository<Vendor> _vendorRepository;
 

@@ -32,7 +32,7 @@ namespace Nop.Web.Framework.Models
 
 namespace Nop.Web.Framework.Models.Extensions
 {
-    public static class PagedListModelExtensions
+    public static class ModelExtensions
     {
         public static TListModel PrepareToGrid<TListModel, TModel, TObject>(this TListModel listModel, BaseSearchModel searchModel,
             IPagedList<TObject> objectList, Func<IEnumerable<TModel>> dataFillFunction)

@@ -33,7 +33,7 @@ using Nop.Web.Framework.Themes;
 
 namespace Nop.Web.Framework
 {
-    public class WebWorkContext : IWorkContext
+    public partial class WebWorkContext : IWorkContext
     {
         private readonly IRepository<Customer> _customerRepository;
         private readonly IRepository<CustomerRole> _customerRoleRepository;
@@ -170,6 +170,12 @@ namespace Nop.Web.Framework
             services.AddScoped<IPriceCalculationService, PriceCalculationService>();
             services.AddScoped<IPriceFormatter, PriceFormatter>();
             services.AddScoped<IManufacturerService, ManufacturerService>();
+            services.AddScoped<Nop.Services.Stores.IStoreMappingService, Nop.Services.Stores.StoreMappingService>();
+            services.AddScoped<IAclService, AclService>();
+            services.AddScoped<IProductTemplateService, CatalogServicesWithoutMembers>();
+            services.AddScoped<IRecentlyViewedProductsService, RecentlyViewedProductsService>();
+            services.AddScoped<IOrderReportService, OrderReportService>();
+            services.AddScoped<Nop.Web.Factories.IProductModelFactory, Nop.Web.Factories.ProductModelFactory>();
             services.AddScoped<Nop.Web.Areas.Admin.Factories.CatalogModelFactories>();
             services.AddScoped<Nop.Web.Areas.Admin.Factories.ICategoryModelFactory>(sp => sp.GetRequiredService<Nop.Web.Areas.Admin.Factories.CatalogModelFactories>());
             services.AddScoped<Nop.Web.Areas.Admin.Factories.IManufacturerModelFactory>(sp => sp.GetRequiredService<Nop.Web.Areas.Admin.Factories.CatalogModelFactories>());

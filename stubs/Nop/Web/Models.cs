@@ -118,5 +118,14 @@ namespace Nop.Web.Infrastructure.Cache
     {
         /// <summary>Picture id, secured connection, store id.</summary>
         public static CacheKey ProductAttributeImageSquarePictureModelKey => new("Nop.pres.productattribute.imagesquare.picture-{0}-{1}-{2}");
+
+        /// <summary>Category id, picture size, default picture, language id, secured connection, store id.</summary>
+        public static CacheKey CategoryPictureModelKey => new("Nop.pres.category.picture-{0}-{1}-{2}-{3}-{4}-{5}");
+
+        /// <summary>Vendor id, picture size, default picture, language id, secured connection, store id.</summary>
+        public static CacheKey VendorPictureModelKey => new("Nop.pres.vendor.picture-{0}-{1}-{2}-{3}-{4}-{5}");
+
+        /// <summary>Manufacturer id, picture size, default picture, language id, secured connection, store id.</summary>
+        public static CacheKey ManufacturerPictureModelKey => new("Nop.pres.manufacturer.picture-{0}-{1}-{2}-{3}-{4}-{5}");
     }
 }

@@ -4,7 +4,7 @@ using Nop.Data.Migrations;
 using ObneRia.Nop.EntitySettings.Services.Install;
 using ObneRia.Nop.Framework.Migrations;
 using ObneRia.Nop.Framework.Domain.Enums;
-using ObneRia.Nop.Plugins.JCarousel.Infrastructure;
+using ObneRia.Nop.Plugins.JCarousel.Infrastructure.Constants;
 using ObneRia.Nop.Plugins.JCarousel.Services;
 using ObneRia.Nop.Plugins.JCarousel.Domain;
 
@@ -28,7 +28,7 @@ namespace ObneRia.Nop.Plugins.JCarousel.Data.Migrations
         public override void Down()
         {
             // Blocks on the async call because migration methods are synchronous.
-            this._entitySettingsInstallerService.UnInstallEntitySettingsForEntityAsync(EntityType.JCarousel).Wait();
+            this._entitySettingsInstallerService.UnInstallEntitySettingsForEntityAsync(Plugin.EntityType).Wait();
         }
 
         public override void Up()
@@ -40,7 +40,7 @@ namespace ObneRia.Nop.Plugins.JCarousel.Data.Migrations
             if (carousels.Count > 0)
             {
                 this._entitySettingsInstallerService.InstallDefaultSettingsForEntitiesAsync<JCarouselEntitySettings, Carousel>(carousels, 
-                    Constants.Plugin.EntityType).Wait();
+                    Plugin.EntityType).Wait();
             }
         }
     }

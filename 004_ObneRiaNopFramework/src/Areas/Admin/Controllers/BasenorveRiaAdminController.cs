@@ -8,6 +8,7 @@ using Nop.Core.Caching;
 using Nop.Core.Domain.Stores;
 using Nop.Core.Infrastructure;
 using Nop.Data;
+using Nop.Services.Localization;
 using Nop.Services.Stores;
 using Nop.Web.Framework.Controllers;
 using ObneRia.Nop.Framework.Areas.Admin.Models;
@@ -24,6 +25,8 @@ namespace ObneRia.Nop.Framework.Areas.Admin.Controllers
         protected IStoreContext StoreContext => EngineContext.Current.Resolve<IStoreContext>();
 
         protected IStoreService StoreService => EngineContext.Current.Resolve<IStoreService>();
+
+        protected ILocalizationService LocalizationService => EngineContext.Current.Resolve<ILocalizationService>();
 
         protected IStaticCacheManager StaticCacheManager => EngineContext.Current.Resolve<IStaticCacheManager>();
 
