@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using FluentValidation.AspNetCore;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
@@ -41,6 +42,7 @@ foreach (var assembly in typeFinder.GetAssemblies().Where(a => a.GetName().Name!
         mvc.AddApplicationPart(assembly);
 }
 services.AddWebOptimizer();
+services.AddFluentValidationAutoValidation();
 services.AddScoped<Nop.Web.Controllers.ProductModelFactory>();
 
 foreach (var startup in typeFinder.FindClassesOfType<INopStartup>().Select(t => (INopStartup)Activator.CreateInstance(t)).OrderBy(s => s.Order))

@@ -2,14 +2,15 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Razor;
+using Microsoft.AspNetCore.Mvc.ViewComponents;
 using Microsoft.Extensions.DependencyInjection;
 using Nop.Services.Plugins;
 
 namespace ObneRia.Nop.Framework.ViewLocations
 {
     /// <summary>
-    /// Views of a plugin's controllers are looked for in the plugin's folder, the working theme's
-    /// copy first; a duplicate controller also finds the views of the controller it copies.
+    /// Views of a plugin's controllers and view components are looked for in the plugin's folder,
+    /// the working theme's copy first; a duplicate controller also finds the views of the controller it copies.
     /// </summary>
     public class ThemeablePluginViewLocationExpander : IViewLocationExpander
     {
@@ -26,6 +27,15 @@ namespace ObneRia.Nop.Framework.ViewLocations
             if (context.ActionContext.ActionDescriptor is ControllerActionDescriptor action)
             {
                 var assembly = action.ControllerTypeInfo.Assembly;
+
+                // A view component's views are looked for in the folder of the plugin it belongs to.
+                if (context.ViewName.StartsWith("Components/", System.StringComparison.Ordinal))
+                {
+                    var componentName = context.ViewName.Split('/')[1];
+                    assembly = httpContext.RequestServices.GetService<IViewComponentDescriptorCollectionProvider>()?.ViewComponents.Items
+                        .FirstOrDefault(d => d.ShortName == componentName)?.TypeInfo.Assembly ?? assembly;
+                }
+
                 var descriptor = httpContext.RequestServices.GetService<IPluginService>()?.GetPluginDescriptors()
                     .FirstOrDefault(d => d.PluginType.Assembly == assembly);
                 context.Values[PluginKey] = descriptor?.SystemName ?? string.Empty;

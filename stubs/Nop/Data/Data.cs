@@ -63,6 +63,16 @@ namespace Nop.Data
 
         public static DataConnection CreateDataConnection() => new(GetDataOptions());
 
+        /// <summary>Whether the host's tables are made: the setting table exists.</summary>
+        public static bool IsDatabaseInstalled()
+        {
+            if (string.IsNullOrEmpty(ConnectionString))
+                return false;
+            using var db = CreateDataConnection();
+            return db.Execute<long>("select count(*) from sqlite_master where type = 'table' and name = @name",
+                new DataParameter("name", NameCompatibilityManager.GetTableName(typeof(Nop.Core.Domain.Configuration.Setting)))) > 0;
+        }
+
         public static bool IsMappedProperty(PropertyInfo property)
         {
             if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0)

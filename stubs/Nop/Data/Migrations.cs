@@ -27,11 +27,13 @@ namespace Nop.Data.Migrations
         Update
     }
 
-    /// <summary>A migration whose version is its date, "yyyy/MM/dd HH:mm:ss:fffffff".</summary>
+    /// <summary>A migration whose version is its date, "yyyy/MM/dd HH:mm:ss:fffffff" or "yyyy-MM-dd HH:mm:ss".
+    /// It runs outside a transaction: it may change data through the host's services, whose own
+    /// connection to the SQLite file would wait for the runner's transaction.</summary>
     public class NopMigrationAttribute : MigrationAttribute
     {
         public NopMigrationAttribute(string dateTime, string description, MigrationProcessType targetMigrationProcess = MigrationProcessType.NoMatter)
-            : base(GetVersion(dateTime), description)
+            : base(GetVersion(dateTime), TransactionBehavior.None, description)
         {
             TargetMigrationProcess = targetMigrationProcess;
         }
@@ -39,7 +41,7 @@ namespace Nop.Data.Migrations
         public MigrationProcessType TargetMigrationProcess { get; }
 
         private static long GetVersion(string dateTime) =>
-            DateTime.ParseExact(dateTime, "yyyy/MM/dd HH:mm:ss:fffffff", System.Globalization.CultureInfo.InvariantCulture).Ticks;
+            DateTime.ParseExact(dateTime, new[] { "yyyy/MM/dd HH:mm:ss:fffffff", "yyyy-MM-dd HH:mm:ss" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None).Ticks;
     }
 
     public interface IMigrationManager

@@ -57,11 +57,11 @@ public class CloudZoomAdminController : BasenorveRiaAdminController
                 .LoadSettingAsync<CloudZoomSettings>(activeStoreScopeConfiguration);
 
         CloudZoomSettingsModel model = cloudZoomSettings.ToModel();
-        // A missing position falls back to "right" so the position field always has a value to
+        // A missing position falls back to "outside" so the position field always has a value to
         // show.
         if (model.ZoomPosition is null)
         {
-            model.ZoomPosition = "right";
+            model.ZoomPosition = "outside";
         }
 
         model.ActiveStoreScopeConfiguration = activeStoreScopeConfiguration;

@@ -117,8 +117,7 @@ public class CloudZoomSettingsModel
     public IList<SelectListItem> AvailableZoomPositions { get; set; }
 
     /// <summary>
-    /// Offers only "outside" and "inside"; the component's "element" branch cannot be picked from
-    /// this list.
+    /// Offers the positions the component reads: "outside", "inside" and "element".
     /// </summary>
     private static IList<SelectListItem> GetAvailableZoomPositions()
     {
@@ -126,6 +125,7 @@ public class CloudZoomSettingsModel
         {
             "outside",
             "inside",
+            "element",
         };
 
         return positions.Select(position => new SelectListItem

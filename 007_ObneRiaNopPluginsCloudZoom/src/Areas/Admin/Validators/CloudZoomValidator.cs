@@ -5,7 +5,7 @@ using ObneRia.Nop.Plugins.CloudZoom.Areas.Admin.Models;
 
 namespace ObneRia.Nop.Plugins.CloudZoom.Areas.Admin.Validators;
 
-internal class CloudZoomValidator : AbstractValidator<CloudZoomSettingsModel>
+public class CloudZoomValidator : AbstractValidator<CloudZoomSettingsModel>
 {
     public CloudZoomValidator(ILocalizationService localizationService)
     {
