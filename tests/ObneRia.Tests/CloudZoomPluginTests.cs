@@ -9,7 +9,6 @@ using Nop.Data;
 using Nop.Services.Configuration;
 using Nop.Services.Plugins;
 using ObneRia.Nop.Plugins.CloudZoom.Areas.Admin.Models;
-using ObneRia.Nop.Plugins.CloudZoom.Migrations.UpgradeTo460;
 using Xunit;
 
 namespace ObneRia.Tests
@@ -171,11 +170,12 @@ namespace ObneRia.Tests
         }
 
         [Fact]
-        public async Task Upgrade_migration_sets_the_default_image_container_selector()
+        public async Task Upgrade_migration_run_at_install_replaces_a_saved_image_container_selector()
         {
+            _host.UninstallPlugin(SystemName);
             await Settings.SetSettingAsync("cloudzoomsettings.defaultimagecontainerselector", ".picture");
 
-            new SettingMigration().Up();
+            _host.InstallPlugin(SystemName);
 
             Assert.Equal(".product-essential .picture-gallery", Settings.GetSettingByKey<string>("cloudzoomsettings.defaultimagecontainerselector"));
         }
