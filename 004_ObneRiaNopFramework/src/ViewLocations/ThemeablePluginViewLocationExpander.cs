@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Razor;
+using Microsoft.AspNetCore.Mvc.ViewComponents;
 using Microsoft.Extensions.DependencyInjection;
 using Nop.Core.Infrastructure;
 using Nop.Services.Plugins;
@@ -10,10 +10,10 @@ using Nop.Services.Plugins;
 namespace ObneRia.Nop.Framework.ViewLocations
 {
     /// <summary>
-    /// Views of a plugin's controllers are looked for in the plugin's folder, the working theme's
-    /// copy first; a duplicate controller also finds the views of the controller it copies. A
-    /// library of the suite that is no plugin keeps its views in the folder named after its
-    /// assembly. View components' views are also looked for in every such folder.
+    /// Views of a plugin's controllers and view components are looked for in the plugin's folder,
+    /// the working theme's copy first; a duplicate controller also finds the views of the controller
+    /// it copies. A library of the suite that is no plugin keeps its views in the folder named after
+    /// its assembly.
     /// </summary>
     public class ThemeablePluginViewLocationExpander : IViewLocationExpander
     {
@@ -30,6 +30,15 @@ namespace ObneRia.Nop.Framework.ViewLocations
             if (context.ActionContext.ActionDescriptor is ControllerActionDescriptor action)
             {
                 var assembly = action.ControllerTypeInfo.Assembly;
+
+                // A view component's views are looked for in the folder of the plugin it belongs to.
+                if (context.ViewName.StartsWith("Components/", System.StringComparison.Ordinal))
+                {
+                    var componentName = context.ViewName.Split('/')[1];
+                    assembly = httpContext.RequestServices.GetService<IViewComponentDescriptorCollectionProvider>()?.ViewComponents.Items
+                        .FirstOrDefault(d => d.ShortName == componentName)?.TypeInfo.Assembly ?? assembly;
+                }
+
                 var descriptor = httpContext.RequestServices.GetService<IPluginService>()?.GetPluginDescriptors()
                     .FirstOrDefault(d => d.PluginType.Assembly == assembly);
                 var libraryFolder = assembly.GetName().Name;
@@ -66,17 +75,6 @@ namespace ObneRia.Nop.Framework.ViewLocations
                 }
 
                 locations.Add($"~/Plugins/{plugin}/{area}Views/Shared/{{0}}.cshtml");
-            }
-
-            if (context.ViewName?.StartsWith("Components/") == true)
-            {
-                var fileProvider = context.ActionContext.HttpContext.RequestServices.GetService<INopFileProvider>();
-                var area = string.IsNullOrEmpty(context.AreaName) ? string.Empty : $"Areas/{context.AreaName}/";
-
-                foreach (var folder in Directory.GetDirectories(fileProvider.MapPath("~/Plugins")).Select(Path.GetFileName))
-                {
-                    locations.Add($"~/Plugins/{folder}/{area}Views/Shared/{{0}}.cshtml");
-                }
             }
 
             if (!string.IsNullOrEmpty(theme))

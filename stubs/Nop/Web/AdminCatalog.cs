@@ -47,17 +47,6 @@ namespace Nop.Web.Framework.Models.Extensions
     }
 }
 
-namespace Nop.Web.Framework.Mvc.ModelBinding
-{
-    /// <summary>The display name of a model property is the value of a locale resource.</summary>
-    [AttributeUsage(AttributeTargets.Property)]
-    public class NopResourceDisplayNameAttribute : System.ComponentModel.DisplayNameAttribute
-    {
-        public NopResourceDisplayNameAttribute(string resourceKey) : base(resourceKey) => ResourceKey = resourceKey;
-        public string ResourceKey { get; }
-    }
-}
-
 namespace Nop.Web.Areas.Admin.Models.Catalog
 {
     public partial record CategorySearchModel : BaseSearchModel { public string SearchCategoryName { get; set; } }

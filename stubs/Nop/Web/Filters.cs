@@ -1,18 +1,6 @@
-// Stand-in for the host platform: model validation helpers and the form-button action parameter.
+// Stand-in for the host platform: the form-button action parameter.
 using System.Linq;
-using System.Threading.Tasks;
-using FluentValidation;
 using Microsoft.AspNetCore.Mvc.Filters;
-
-namespace Nop.Web.Framework.Validators
-{
-    public static class ValidatorExtensions
-    {
-        /// <summary>The message is the awaited text, a localized resource.</summary>
-        public static IRuleBuilderOptions<T, TProperty> WithMessageAwait<T, TProperty>(this IRuleBuilderOptions<T, TProperty> rule, Task<string> message) =>
-            rule.WithMessage(message.GetAwaiter().GetResult());
-    }
-}
 
 namespace Nop.Web.Framework.Mvc.Filters
 {
