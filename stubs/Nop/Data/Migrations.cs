@@ -158,10 +158,7 @@ namespace Nop.Data.Migrations
             foreach (var migration in loader.LoadMigrations().OrderByDescending(m => m.Key))
             {
                 if (versionLoader.VersionInfo.HasAppliedMigration(migration.Key))
-                {
-                    runner.Down(migration.Value.Migration);
-                    versionLoader.DeleteVersion(migration.Key);
-                }
+                    ((MigrationRunner)runner).ApplyMigrationDown(migration.Value, migration.Value.TransactionBehavior == TransactionBehavior.Default);
             }
         }
     }
