@@ -154,6 +154,24 @@ namespace ObneRia.Tests
         }
 
         [Fact]
+        public async Task Storefront_carousels_of_manufacturers_vendors_and_categories_render_their_boxes()
+        {
+            var manufacturers = CreateCarousel("Manufacturer carousel", "Manufacturers", 10);
+            var vendors = CreateCarousel("Vendor carousel", "Vendors", 1);
+            var categories = CreateCarousel("Category carousel", "HomePageCategories", 10);
+            var notebooks = _host.Resolve<IRepository<Category>>().Table.First(c => c.Name == "Notebooks");
+            _host.Resolve<IEntityMappingService>().InsertEntityMapping(new EntityMapping { EntityType = EntityType.Nop_Plugins_JCarousel, EntityId = categories.Id, MappedEntityId = notebooks.Id, MappingType = MappingType.Category });
+
+            var page = _host.Get("/");
+
+            Assert.Equal(2, Regex.Matches(page, "class=\"manufacturer-item\"").Count);
+            Assert.Single(Regex.Matches(page, "class=\"vendor-item\""));
+            Assert.Contains($"<div class=\"category-item\" data-categoryid=\"{notebooks.Id}\">", page);
+            foreach (var carousel in new[] { manufacturers, vendors, categories })
+                await _host.Resolve<IJCarouselService>().DeleteCarouselAsync(carousel);
+        }
+
+        [Fact]
         public void Entity_settings_migration_gives_existing_carousels_the_default_settings()
         {
             var carousel = new Carousel { Name = "Old carousel", DataSourceType = "None" };
