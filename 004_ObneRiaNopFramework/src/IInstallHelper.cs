@@ -12,6 +12,12 @@ namespace ObneRia.Nop.Framework
         Task<IEnumerable<string>> GetSupportedWidgetZonesAsync(string pluginFolderName);
 
         /// <summary>
+        /// The widget zones of the comma-separated setting settingKey for the store (the value for
+        /// all stores when the store has none); none when the setting is missing.
+        /// </summary>
+        Task<IEnumerable<string>> GetSupportedWidgetZonesAsync(string pluginSystemName, string settingKey, int storeScope);
+
+        /// <summary>
         /// Adds the resources of ~/Plugins/{plugin}/Resources/{set}.{culture}.xml (en-us when a
         /// language has no file of its own) that a language does not have yet.
         /// </summary>

@@ -46,6 +46,13 @@ namespace ObneRia.Nop.Framework
             return Task.FromResult<IEnumerable<string>>(widgetZones);
         }
 
+        public async Task<IEnumerable<string>> GetSupportedWidgetZonesAsync(string pluginSystemName, string settingKey, int storeScope)
+        {
+            var value = await _settingService.GetSettingByKeyAsync(settingKey, string.Empty, storeScope, true);
+
+            return (value ?? string.Empty).Split(',').Select(x => x.Trim()).Where(x => x.Length > 0).ToList();
+        }
+
         private static IEnumerable<(string Name, string Value)> ReadResources(string filePath)
         {
             return XDocument.Load(filePath).Element("Language")?.Elements("LocaleResource")

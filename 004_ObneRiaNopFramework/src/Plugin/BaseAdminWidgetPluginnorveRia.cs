@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc.ViewComponents;
 using Nop.Core.Infrastructure;
 using Nop.Services.Cms;
 
@@ -29,14 +30,20 @@ namespace ObneRia.Nop.Framework.Plugin
             return widgetZones.Concat(GetSupportedAdminWidgetZones()).ToList();
         }
 
+        /// <summary>
+        /// The view component of the name GetWidgetViewComponentName gives; none without a name.
+        /// </summary>
         public virtual Type GetWidgetViewComponent(string widgetZone)
         {
-            return null;
+            var viewComponentName = GetWidgetViewComponentName(widgetZone);
+
+            return viewComponentName == null ? null
+                : EngineContext.Current.Resolve<IViewComponentSelector>().SelectComponent(viewComponentName)?.TypeInfo.AsType();
         }
 
         public virtual string GetWidgetViewComponentName(string widgetZone)
         {
-            return GetWidgetViewComponent(widgetZone)?.Name;
+            return null;
         }
 
         protected virtual IList<string> GetSupportedAdminWidgetZones()

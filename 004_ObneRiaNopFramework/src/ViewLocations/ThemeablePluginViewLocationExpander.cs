@@ -61,6 +61,15 @@ namespace ObneRia.Nop.Framework.ViewLocations
                 locations.Add($"~/Plugins/{plugin}/{area}Views/Shared/{{0}}.cshtml");
             }
 
+            // A plugin's view component may render on any page: its views are looked for in every
+            // plugin folder.
+            if (context.ViewName.StartsWith("Components/", System.StringComparison.Ordinal))
+            {
+                var area = string.IsNullOrEmpty(context.AreaName) ? string.Empty : $"Areas/{context.AreaName}/";
+                locations.AddRange(context.ActionContext.HttpContext.RequestServices.GetService<IPluginService>()?.GetPluginDescriptors()
+                    .Select(d => $"~/Plugins/{d.SystemName}/{area}Views/Shared/{{0}}.cshtml") ?? Enumerable.Empty<string>());
+            }
+
             if (!string.IsNullOrEmpty(theme))
             {
                 locations.Add($"~/Themes/{theme}/Views/{{1}}/{{0}}.cshtml");

@@ -68,13 +68,13 @@ namespace ObneRia.Nop.Plugins.RichBlog.ActionFilters
         {
             // The action runs first, so the model it built can be rewritten before the view
             // renders it.
-            await next();
+            var executedContext = await next();
 
             // Nothing changes unless the plugin is enabled in its own settings and also active as
             // a widget.
             if (this.RichBlogSettings.Enabled && this.WidgetSettings.ActiveWidgetSystemNames.Contains("ObneRia.Nop.Plugins.RichBlog"))
             {
-                var viewResult = filterContext.Result as ViewResult;
+                var viewResult = executedContext.Result as ViewResult;
 
                 if (viewResult != null)
                 {

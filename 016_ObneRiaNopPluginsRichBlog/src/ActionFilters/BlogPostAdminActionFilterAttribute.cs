@@ -13,7 +13,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.ActionFilters
         public override async Task OnActionExecutionAsync(ActionExecutingContext filterContext, ActionExecutionDelegate next)
         {
             // The admin action runs first, and only a view result it returns can be swapped.
-            await next();
+            var executedContext = await next();
 
             // Whether the current user may manage plugins
             bool loggedIn = await EngineContext.Current.Resolve<IPermissionService>().AuthorizeAsync(StandardPermissionProvider.ManagePlugins);
@@ -22,14 +22,14 @@ namespace ObneRia.Nop.Plugins.RichBlog.ActionFilters
             {
                 string actionName = (filterContext.ActionDescriptor as ControllerActionDescriptor)?.ActionName;
 
-                var viewResult = filterContext.Result as ViewResult;
+                var viewResult = executedContext.Result as ViewResult;
 
                 if (viewResult != null)
                 {
                     // The plugin view is picked by action name, so each swapped admin action needs
                     // a matching view file under this path. The model is carried over through the
                     // view data.
-                    filterContext.Result = new ViewResult()
+                    executedContext.Result = new ViewResult()
                     {
                         ViewName = "~/Plugins/ObneRia.Nop.Plugins.RichBlog/Areas/Admin/Views/BlogAdmin/" + actionName + ".cshtml",
                         ViewData = viewResult.ViewData,

@@ -13,7 +13,6 @@ using ObneRia.Nop.Plugins.RichBlog.Services;
 using ObneRia.Nop.Framework.Components;
 using Nop.Core.Domain.Blogs;
 using Nop.Core.Domain.Localization;
-using ObneRia.Nop.Core.Extensions;
 
 namespace ObneRia.Nop.Plugins.RichBlog.Components
 {

@@ -13,7 +13,6 @@ using ObneRia.Nop.Plugins.RichBlog.Infrastructure;
 using ObneRia.Nop.Plugins.RichBlog.Infrastructure.Constants;
 using ObneRia.Nop.Plugins.RichBlog.Models;
 using ObneRia.Nop.Plugins.RichBlog.Services;
-using ObneRia.Nop.Utilities.Extensions;
 namespace ObneRia.Nop.Plugins.RichBlog.Components
 {
     /// <summary>

@@ -5,8 +5,6 @@ using Nop.Services.Blogs;
 using Nop.Services.Catalog;
 using Nop.Services.Common;
 using Nop.Services.Events;
-using Nop.Services.ExportImport;
-using Nop.Services.ExportImport.Help;
 using Nop.Services.Localization;
 using Nop.Services.Media;
 using Nop.Services.Security;

@@ -57,6 +57,14 @@ namespace ObneRia.Nop.Plugins.RichBlog.Infrastructure
         }
 
         /// <summary>
+        /// Runs at start when the plugin is installed.
+        /// </summary>
+        protected override Task CheckBackwardCompatibilityAsync()
+        {
+            return ReindexLuceneAsync();
+        }
+
+        /// <summary>
         /// Marks RichBlog and RichBlogSearch as duplicates of Blog in the view locations manager.
         /// </summary>
         protected override void RegisterDuplicateControllers(IViewLocationsManager viewLocationsManager)
@@ -94,9 +102,9 @@ namespace ObneRia.Nop.Plugins.RichBlog.Infrastructure
             generalActionFilterProvider.Add(new GenericActionFilterFactory<BlogListActionFilterAttribute>("Blog", "BlogByMonth"));
             generalActionFilterProvider.Add(new GenericActionFilterFactory<BlogListActionFilterAttribute>("RichBlog", "Category"));
 
-            // Attaches the admin filter to Blog Create and Edit.
-            generalActionFilterProvider.Add(new GenericActionFilterFactory<BlogPostAdminActionFilterAttribute>("Blog", "Create"));
-            generalActionFilterProvider.Add(new GenericActionFilterFactory<BlogPostAdminActionFilterAttribute>("Blog", "Edit"));
+            // Attaches the admin filter to the admin blog post create and edit pages.
+            generalActionFilterProvider.Add(new GenericActionFilterFactory<BlogPostAdminActionFilterAttribute>("Blog", "BlogPostCreate"));
+            generalActionFilterProvider.Add(new GenericActionFilterFactory<BlogPostAdminActionFilterAttribute>("Blog", "BlogPostEdit"));
 
             providers.Add(generalActionFilterProvider);
         }

@@ -105,6 +105,25 @@ public class RichBlogPostCategoryMappingService : IRichBlogPostCategoryMappingSe
         throw new ArgumentException("category id is not valid");
     }
 
+    public async Task<Dictionary<int, int>> GetBlogPostsCountForEachCategoryAsync(List<int> listOfCategoryIds)
+    {
+        // Counts the posts a category page shows: of the working language, current, and in the
+        // current store.
+        var storeId = (await _storeContext.GetCurrentStoreAsync()).Id;
+        var languageId = (await _workContext.GetWorkingLanguageAsync()).Id;
+        var storeBlogPostIds = _storeMappingRepository.Table
+            .Where(sm => sm.EntityName == nameof(BlogPost) && sm.StoreId == storeId).Select(sm => sm.EntityId);
+
+        var counts = await (from map in _richBlogPostMappingRepository.Table
+                            join blogPost in FilterBlogPostsByStartAndEndDates(_blogPostRepository.Table) on map.BlogPostId equals blogPost.Id
+                            where listOfCategoryIds.Contains(map.CategoryId) && blogPost.LanguageId == languageId
+                                  && (!blogPost.LimitedToStores || storeBlogPostIds.Contains(blogPost.Id))
+                            group map by map.CategoryId into categoryMappings
+                            select new { CategoryId = categoryMappings.Key, Count = categoryMappings.Count() }).ToListAsync();
+
+        return counts.ToDictionary(x => x.CategoryId, x => x.Count);
+    }
+
     public async Task<bool> MappingExistsAsync(int blogPostId, int categoryId)
     {
         if (blogPostId > 0 && categoryId > 0)

@@ -88,10 +88,9 @@ namespace ObneRia.Nop.Plugins.RichBlog.Services
 
         public async Task<IList<BlogPost>> SearchPostsAsync(string postTitle,int languageId,int storeId)
         {
-            // The title match runs on the rich record's Title, not on the core post's title. A
-            // post with no rich record is never found.
-            var categoryMappingsBlogPostIds = _richBlogPostRepository.Table
-               .Where(x =>  x.Title.Contains(postTitle)).Select(x => x.BlogPostId);
+            // The title match runs on the core post's title.
+            var categoryMappingsBlogPostIds = _blogPostRepository.Table
+               .Where(x =>  x.Title.Contains(postTitle)).Select(x => x.Id);
 
             var blogPostsByCategoryId = _blogPostRepository.Table.Where(x => x.LanguageId == languageId && categoryMappingsBlogPostIds.Contains(x.Id));
 
@@ -242,7 +241,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Services
 
         private async Task<IQueryable<BlogPost>> BlogPostsByCategoryIdAsync(int categoryId, int storeId = 0)
         {
-            var categoryMappings = (await _richBlogPostCategoryMappingService.GetRichBlogPostsByCategoryIdAsync(categoryId)).ToList();
+            var categoryMappings = (await _richBlogPostCategoryMappingService.GetMappingsForCategoryAsync(categoryId)).ToList();
 
             IList<int> categoryMappingsBlogPostIds = categoryMappings.Select(x => x.BlogPostId).ToList();
 

@@ -272,21 +272,6 @@ namespace Nop.Web.Controllers
         public IActionResult Index() => View();
     }
 
-    public class BlogController : BasePublicController
-    {
-        private readonly IRepository<BlogPost> _blogPostRepository;
-
-        public BlogController(IRepository<BlogPost> blogPostRepository) => _blogPostRepository = blogPostRepository;
-
-        public IActionResult List() => View(_blogPostRepository.Table.OrderByDescending(b => b.CreatedOnUtc).ToList());
-
-        public IActionResult BlogPost(int blogPostId)
-        {
-            var blogPost = _blogPostRepository.Table.FirstOrDefault(b => b.Id == blogPostId);
-            return blogPost == null ? NotFound() : View(blogPost);
-        }
-    }
-
     public class TopicController : BasePublicController
     {
         private readonly ITopicService _topicService;

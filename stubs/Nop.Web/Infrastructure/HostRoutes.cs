@@ -16,7 +16,7 @@ namespace Nop.Web.Infrastructure
             endpoints.MapControllerRoute("ShoppingCart", "cart", new { controller = "ShoppingCart", action = "Cart" });
             endpoints.MapControllerRoute("Checkout", "checkout", new { controller = "Checkout", action = "Index" });
             endpoints.MapControllerRoute("Blog", "blog", new { controller = "Blog", action = "List" });
-            endpoints.MapControllerRoute("BlogPost", "blog/{blogPostId:int}", new { controller = "Blog", action = "BlogPost" });
+            endpoints.MapControllerRoute("BlogPost", "blog/{SeName}", new { controller = "Blog", action = "BlogPost" });
             endpoints.MapControllerRoute("Topic", "t/{systemName}", new { controller = "Topic", action = "TopicDetails" });
             endpoints.MapControllerRoute("Picture", "images/thumbs/{fileName}", new { controller = "Picture", action = "Thumb" });
             endpoints.MapControllerRoute("AdminHome", "Admin", new { area = "Admin", controller = "Home", action = "Index" });

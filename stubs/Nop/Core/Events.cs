@@ -50,8 +50,14 @@ namespace Nop.Core.Events
         {
             var consumers = (EngineContext.Current.Resolve(typeof(IEnumerable<IConsumer<TEvent>>)) as IEnumerable<IConsumer<TEvent>>)?.ToList()
                             ?? new List<IConsumer<TEvent>>();
+            // The consumers of a plugin run only while it is installed, as the host loads no other plugin's code.
+            var pluginService = consumers.Count == 0 ? null : EngineContext.Current.Resolve<Nop.Services.Plugins.IPluginService>();
             foreach (var consumer in consumers)
-                await consumer.HandleEventAsync(@event);
+            {
+                var descriptor = pluginService?.GetPluginDescriptors().FirstOrDefault(d => d.PluginType?.Assembly == consumer.GetType().Assembly);
+                if (descriptor == null || await pluginService.GetPluginDescriptorBySystemNameAsync<Nop.Services.Plugins.IPlugin>(descriptor.SystemName) != null)
+                    await consumer.HandleEventAsync(@event);
+            }
         }
 
         public void Publish<TEvent>(TEvent @event) => PublishAsync(@event).GetAwaiter().GetResult();

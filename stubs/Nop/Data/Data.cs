@@ -247,6 +247,8 @@ namespace System.Linq
 
     public static class AsyncIEnumerableExtensions
     {
+        public static Task<List<TSource>> ToListAsync<TSource>(this IEnumerable<TSource> source) => Task.FromResult(source.ToList());
+
         public static async IAsyncEnumerable<TResult> SelectAwait<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, ValueTask<TResult>> selector)
         {
             foreach (var item in source)

@@ -141,10 +141,10 @@ namespace Nop.Services.Common
     public interface IGenericAttributeService { }
 }
 
-namespace Nop.Services.Blogs { public interface IBlogService { } }
+namespace Nop.Services.Blogs { public partial interface IBlogService { } }
 namespace Nop.Services.News { public interface INewsService { } }
 namespace Nop.Services.Html { public interface IHtmlFormatter { } }
-namespace Nop.Services.Helpers { public interface IDateTimeHelper { } }
+namespace Nop.Services.Helpers { public partial interface IDateTimeHelper { } }
 namespace Nop.Services.Shipping { public interface IShipmentService { } }
 namespace Nop.Services.Payments
 {
@@ -248,7 +248,7 @@ namespace Nop.Services
 {
     /// <summary>Serves the services that no code of the suite calls a member of yet.</summary>
     public class ServicesWithoutMembers : Common.IAddressAttributeFormatter, Common.IAddressService, Common.IGenericAttributeService,
-        Blogs.IBlogService, News.INewsService, Html.IHtmlFormatter, Helpers.IDateTimeHelper, Shipping.IShipmentService,
+        News.INewsService, Html.IHtmlFormatter, Shipping.IShipmentService,
         Payments.IPaymentPluginManager, Payments.IPaymentService, Directory.ICountryService, Directory.IStateProvinceService,
         Customers.ICustomerAttributeFormatter, Vendors.IVendorAttributeFormatter, Orders.IGiftCardService, Orders.IOrderService,
         Orders.IRewardPointService

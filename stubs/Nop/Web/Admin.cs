@@ -48,7 +48,7 @@ namespace Nop.Web.Framework.Controllers
 
         protected virtual IActionResult AccessDeniedView() => RedirectToAction("AccessDenied", "Security", new { area = "Admin" });
 
-        protected JsonResult AccessDeniedDataTablesJson() => Json(new { error = "You do not have permission to perform the selected operation." });
+        protected Task<JsonResult> AccessDeniedDataTablesJson() => Task.FromResult(Json(new { error = "You do not have permission to perform the selected operation." }));
 
         public virtual void SaveSelectedTabName(string tabName = "", bool persistForTheNextRequest = true) =>
             TempData["nop.selected-tab-name"] = string.IsNullOrEmpty(tabName) ? Request.Form["selected-tab-name"].ToString() : tabName;

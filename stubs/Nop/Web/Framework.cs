@@ -71,6 +71,7 @@ namespace Nop.Web.Controllers
 {
     public abstract class BasePublicController : Nop.Web.Framework.Controllers.BaseController
     {
+        protected virtual IActionResult InvokeHttp404() => NotFound();
     }
 }
 

@@ -19,6 +19,8 @@ namespace Nop.Web.Framework.UI
     public interface INopHtmlHelper
     {
         void AddTitleParts(string part);
+        void AddMetaDescriptionParts(string part);
+        void AddMetaKeywordParts(string part);
         Task<IHtmlContent> GenerateTitleAsync(bool addDefaultTitle = true, string part = "");
     }
 
@@ -35,6 +37,21 @@ namespace Nop.Web.Framework.UI
             _htmlEncoder = htmlEncoder;
             _seoSettings = seoSettings;
         }
+
+        public virtual void AddMetaDescriptionParts(string part)
+        {
+            if (!string.IsNullOrEmpty(part))
+                MetaDescriptionParts.Add(part);
+        }
+
+        public virtual void AddMetaKeywordParts(string part)
+        {
+            if (!string.IsNullOrEmpty(part))
+                MetaKeywordParts.Add(part);
+        }
+
+        public List<string> MetaDescriptionParts { get; } = new();
+        public List<string> MetaKeywordParts { get; } = new();
 
         public virtual void AddTitleParts(string part)
         {

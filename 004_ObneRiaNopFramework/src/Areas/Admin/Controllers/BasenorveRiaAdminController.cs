@@ -30,7 +30,7 @@ namespace ObneRia.Nop.Framework.Areas.Admin.Controllers
         /// <summary>
         /// An empty JSON object, the answer of a grid update or delete.
         /// </summary>
-        protected ActionResult EmptyJson => Json(new { });
+        protected JsonResult EmptyJson => Json(new { });
 
         /// <summary>
         /// The stores to choose from and, unless excluded, the ones the entity is limited to.

@@ -9,7 +9,7 @@ using Nop.Web.Areas.Admin.Infrastructure.Mapper.Extensions;
 using Nop.Web.Areas.Admin.Models.Blogs;
 using Nop.Web.Framework.Controllers;
 using Nop.Web.Framework.Models.Extensions;
-using ObneRia.Nop.Framework.Areas.Admin.Controllers.Base;
+using ObneRia.Nop.Framework.Areas.Admin.Controllers;
 using ObneRia.Nop.Framework.Areas.Admin.ControllerAttributes;
 using ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Models;
 using ObneRia.Nop.Plugins.RichBlog.Domain;
@@ -99,7 +99,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Controllers
             {
                 model.CategoryId,
                 RefreshPage = true,
-                btnId = refreshBtnId
+                refreshBtnId = refreshBtnId
             });
         }
 

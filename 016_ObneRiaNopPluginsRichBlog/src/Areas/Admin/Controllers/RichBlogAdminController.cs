@@ -14,7 +14,6 @@ using Nop.Services.Blogs;
 using Nop.Services.Configuration;
 using Nop.Services.Localization;
 using Nop.Services.Security;
-using Nop.Web.Areas.Admin.Factories;
 using Nop.Web.Areas.Admin.Infrastructure.Mapper.Extensions;
 using Nop.Web.Areas.Admin.Models.Blogs;
 using Nop.Web.Framework.Models.Extensions;
@@ -222,7 +221,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Controllers
             // No rich record exists yet, so a new one is built from the whole model.
             if (richBlogPost == null)
             {
-                await this._richBlogPostService.InsertRichBlogPostAsync(model.ToEntity());
+                await this._richBlogPostService.InsertRichBlogPostAsync(richBlogPost = model.ToEntity());
             }
             else
             {

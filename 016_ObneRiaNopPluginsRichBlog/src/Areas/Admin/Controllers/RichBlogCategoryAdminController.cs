@@ -16,8 +16,8 @@ using Nop.Services.Security;
 using Nop.Services.Seo;
 using Nop.Services.Stores;
 using Nop.Web.Areas.Admin.Models.Blogs;
-using Nop.Web.Areas.Admin.Validators.Blogs;
 using Nop.Web.Framework.Mvc.Filters;
+using Nop.Web.Framework.Models.Extensions;
 using ObneRia.Nop.Framework.Areas.Admin.ControllerAttributes;
 using ObneRia.Nop.Framework.Areas.Admin.Controllers;
 using ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Extensions;
@@ -125,7 +125,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Controllers
             if (category == null)
             {
                 // An unknown id leads back to the List action rather than an error page.
-                return RedirectToAction("List");
+                return RedirectToAction("ManageRichBlogCategories");
             }
 
             var categoryModel = category.ToModel();
