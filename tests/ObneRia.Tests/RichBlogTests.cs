@@ -116,17 +116,23 @@ namespace ObneRia.Tests
         }
 
         [Fact]
-        public void Reindex_rebuilds_the_index()
+        public void Reindex_and_a_start_without_an_index_rebuild_it()
         {
-            Directory.Delete(_host.Resolve<INopFileProvider>().MapPath($"~/Plugins/{SystemName}/Lucene/"), true);
+            var folder = _host.Resolve<INopFileProvider>().MapPath($"~/Plugins/{SystemName}/Lucene/");
+            Directory.Delete(folder, true);
             Assert.Empty(Search("sample"));
             Assert.Equal(HttpStatusCode.OK, _host.Post("/Admin/RichBlogAdmin/Reindex").StatusCode);
+            Assert.Single(Search("sample"));
+
+            Directory.Delete(folder, true);
+            _host.Restart();
             Assert.Single(Search("sample"));
         }
 
         [Fact]
         public void Categories_are_created_edited_listed_and_deleted()
         {
+            Assert.Contains("name=\"SEName\"", _host.Get("/Admin/RichBlogCategoryAdmin/Create"));
             var response = _host.Post("/Admin/RichBlogCategoryAdmin/Create", ("Name", "Travel notes"), ("LanguageId", _host.Language.Id.ToString()),
                 ("Published", "true"), ("save-continue", ""));
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
@@ -155,6 +161,8 @@ namespace ObneRia.Tests
             var category = AddCategory("Walks");
             var other = AddCategory("Rivers");
             Assert.Contains("River walks", Json($"/Admin/BlogPostToCategoryAdmin/ListPosts?categoryId={category.Id}", ("SearchPostTitle", "River")));
+            Assert.Contains("name=\"CategoryId\"", _host.Get($"/Admin/BlogPostToCategoryAdmin/AvailableBlogPosts?categoryId={category.Id}"));
+            Assert.Contains("name=\"PostId\"", _host.Get($"/Admin/CategoriesToBlogPostsAdmin/AvailableCategories?postId={first.Id}"));
 
             var response = _host.Post("/Admin/BlogPostToCategoryAdmin/AvailableBlogPosts?refreshBtnId=btnRefresh", ("CategoryId", category.Id.ToString()),
                 ("SelectedPostIds", first.Id.ToString()), ("SelectedPostIds", second.Id.ToString()), ("save", ""));
@@ -177,6 +185,7 @@ namespace ObneRia.Tests
             var summer = AddPost("Summer");
             var autumn = AddPost("Autumn");
             Assert.Contains("Summer", Json("/Admin/RelatedBlogPostAdmin/RelatedBlogPostsPopupList", ("BlogPostId", post.Id.ToString())));
+            Assert.Contains("name=\"BlogPostId\"", _host.Get($"/Admin/RelatedBlogPostAdmin/RelatedBlogPosts?blogPostId={post.Id}"));
             foreach (var _ in new[] { 1, 2 })
                 _host.Post("/Admin/RelatedBlogPostAdmin/RelatedBlogPosts", ("BlogPostId", post.Id.ToString()), ("SelectedBlogPostIds", post.Id.ToString()),
                     ("SelectedBlogPostIds", summer.Id.ToString()), ("SelectedBlogPostIds", autumn.Id.ToString()), ("save", ""));
@@ -202,6 +211,7 @@ namespace ObneRia.Tests
             Assert.Contains("action=\"/Admin/RichBlogAdmin/RichBlogTab\"", page);
             Assert.Contains("rich-blog-categories", page);
             Assert.Contains("rich-blog-related", page);
+            Assert.DoesNotContain("RichBlogTab", _host.Get("/Admin/Blog/BlogPostCreate"));
 
             var fresh = AddPost("Fresh");
             var response = _host.Post("/Admin/RichBlogAdmin/RichBlogTab", ("__RequestVerificationToken", Token(page)), ("BlogPostId", fresh.Id.ToString()),
@@ -235,6 +245,7 @@ namespace ObneRia.Tests
             var details = _host.Get("/blog/newer-news");
             Assert.Contains("<meta property=\"og:title\" content=\"Newer news\" />", details);
             Assert.Contains("class=\"prev\" href=\"/blog/older-news\"", details);
+            Assert.Contains("class=\"next\" href=\"/blog/newer-news\"", _host.Get("/blog/older-news"));
             Assert.Contains("href=\"/blog/category/news\">News</a>", details);
             Assert.Contains("href=\"/blog/older-news\">Older news</a>", details);
 
