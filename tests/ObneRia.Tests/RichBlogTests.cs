@@ -252,6 +252,8 @@ namespace ObneRia.Tests
             var categoryPage = _host.Get("/blog/category/news");
             Assert.Contains("Blog: News", categoryPage);
             Assert.DoesNotContain("Welcome to the sample store", categoryPage);
+            Assert.Equal(categoryPage, _host.Get("/news"));
+            Assert.Equal(HttpStatusCode.NotFound, _host.Client.GetAsync("/older-news").Result.StatusCode);
         }
 
         [Fact]

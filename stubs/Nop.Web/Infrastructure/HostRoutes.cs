@@ -22,6 +22,7 @@ namespace Nop.Web.Infrastructure
             endpoints.MapControllerRoute("AdminHome", "Admin", new { area = "Admin", controller = "Home", action = "Index" });
             endpoints.MapControllerRoute("areaRoute", "{area:exists}/{controller=Home}/{action=Index}/{id?}");
             endpoints.MapControllerRoute("default", "{controller=Home}/{action=Index}/{id?}");
+            endpoints.MapDynamicControllerRoute<Nop.Web.Framework.Mvc.Routing.SlugRouteTransformer>("{SeName}", null, 1);
         }
     }
 }

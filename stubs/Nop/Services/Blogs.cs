@@ -150,6 +150,7 @@ namespace Nop.Web.Framework
             services.AddScoped<Nop.Services.Stores.IStoreMappingService, Nop.Services.Stores.StoreMappingService>();
             services.AddScoped<Nop.Services.Helpers.IDateTimeHelper, Nop.Services.Helpers.DateTimeHelper>();
             services.AddScoped<Nop.Web.Factories.IBlogModelFactory, Nop.Web.Factories.BlogModelFactory>();
+            services.AddScoped<Nop.Web.Framework.Mvc.Routing.SlugRouteTransformer>();
             return services;
         }
     }
