@@ -287,7 +287,9 @@ namespace ObneRia.Tests
             Assert.Single(Search("volcano"));
 
             var category = AddCategory("Hikes", post);
-            Assert.Contains(">Hikes</a>", _host.Get("/blog"));
+            Assert.Contains(">Hikes</a> (<span class=\"count\">1</span>)", _host.Get("/blog"));
+            _host.Insert(new RichBlogPostCategoryMapping { BlogPostId = AddPost("Ridge hike").Id, CategoryId = category.Id });
+            Assert.Contains(">Hikes</a> (<span class=\"count\">2</span>)", _host.Get("/blog"));
             category.Name = "Climbs";
             _host.Resolve<IRichBlogCategoryService>().UpdateCategoryAsync(category).Wait();
             Assert.Contains(">Climbs</a>", _host.Get("/blog/glacier-hike"));

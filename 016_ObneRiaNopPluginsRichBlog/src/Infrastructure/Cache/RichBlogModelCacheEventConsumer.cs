@@ -20,8 +20,11 @@ namespace ObneRia.Nop.Plugins.RichBlog.Infrastructure.Cache
         IConsumer<EntityInsertedEvent<BlogPost>>,
         IConsumer<EntityUpdatedEvent<BlogPost>>,
         IConsumer<EntityDeletedEvent<BlogPost>>,
+        IConsumer<EntityInsertedEvent<RichBlogCategory>>,
         IConsumer<EntityUpdatedEvent<RichBlogCategory>>,
         IConsumer<EntityDeletedEvent<RichBlogCategory>>,
+        IConsumer<EntityInsertedEvent<RichBlogPostCategoryMapping>>,
+        IConsumer<EntityDeletedEvent<RichBlogPostCategoryMapping>>,
         IConsumer<EntityInsertedEvent<RichBlogRelatedBlog>>,
         IConsumer<EntityUpdatedEvent<RichBlogRelatedBlog>>,
         IConsumer<EntityDeletedEvent<RichBlogRelatedBlog>>,
@@ -130,6 +133,21 @@ namespace ObneRia.Nop.Plugins.RichBlog.Infrastructure.Cache
         /// Category and related post changes only clear the cache; the index rows built here hold
         /// none of their data.
         /// </summary>
+        public async Task HandleEventAsync(EntityInsertedEvent<RichBlogCategory> eventMessage)
+        {
+            await _staticCacheManager.RemoveByPrefixAsync("nop.pres.norveria.rich.blog");
+        }
+
+        public async Task HandleEventAsync(EntityInsertedEvent<RichBlogPostCategoryMapping> eventMessage)
+        {
+            await _staticCacheManager.RemoveByPrefixAsync("nop.pres.norveria.rich.blog");
+        }
+
+        public async Task HandleEventAsync(EntityDeletedEvent<RichBlogPostCategoryMapping> eventMessage)
+        {
+            await _staticCacheManager.RemoveByPrefixAsync("nop.pres.norveria.rich.blog");
+        }
+
         public async Task HandleEventAsync(EntityUpdatedEvent<RichBlogCategory> eventMessage)
         {
             await _staticCacheManager.RemoveByPrefixAsync("nop.pres.norveria.rich.blog");

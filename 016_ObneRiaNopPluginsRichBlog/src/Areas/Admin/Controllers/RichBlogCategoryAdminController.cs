@@ -124,7 +124,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Controllers
             var category = await this._richBlogCategoryService.GetCategoryByIdAsync(categoryId);
             if (category == null)
             {
-                // An unknown id leads back to the List action rather than an error page.
+                // An unknown id leads back to the category list page rather than an error page.
                 return RedirectToAction("ManageRichBlogCategories");
             }
 
