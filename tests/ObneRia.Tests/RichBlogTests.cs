@@ -99,7 +99,7 @@ namespace ObneRia.Tests
         }
 
         [Fact]
-        public void Settings_page_offers_the_zones_and_saves_per_store()
+        public void Settings_page_offers_the_zones_saves_per_store_and_refuses_no_posts()
         {
             var page = _host.Get("/Admin/RichBlogAdmin/Settings");
             Assert.Contains("<option selected=\"selected\" value=\"home_page_bottom\">", page);
@@ -113,6 +113,9 @@ namespace ObneRia.Tests
             Assert.Equal(7, settingService.LoadSettingAsync<RichBlogSettings>(_host.OtherStore.Id).Result.NumberOfBlogPostsToShow);
             Assert.Equal(3, settingService.LoadSettingAsync<RichBlogSettings>(_host.Store.Id).Result.NumberOfBlogPostsToShow);
             Assert.Contains("value=\"7\"", _host.Get($"/Admin/RichBlogAdmin/Settings?storeScope={_host.OtherStore.Id}"));
+
+            _host.Post("/Admin/RichBlogAdmin/Settings", ("Enabled", "true"), ("NumberOfBlogPostsToShow", "0"));
+            Assert.Equal(3, settingService.LoadSettingAsync<RichBlogSettings>(_host.Store.Id).Result.NumberOfBlogPostsToShow);
         }
 
         [Fact]

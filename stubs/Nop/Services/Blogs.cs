@@ -151,6 +151,7 @@ namespace Nop.Web.Framework
             services.AddScoped<Nop.Services.Helpers.IDateTimeHelper, Nop.Services.Helpers.DateTimeHelper>();
             services.AddScoped<Nop.Web.Factories.IBlogModelFactory, Nop.Web.Factories.BlogModelFactory>();
             services.AddScoped<Nop.Web.Framework.Mvc.Routing.SlugRouteTransformer>();
+            services.Configure<Microsoft.AspNetCore.Mvc.MvcOptions>(options => options.Filters.Add<Nop.Web.Framework.Validators.ValidatorsActionFilter>());
             return services;
         }
     }
