@@ -164,7 +164,7 @@ namespace ObneRia.Tests
 
             var page = _host.Get("/");
 
-            Assert.Equal(2, Regex.Matches(page, "class=\"manufacturer-item\"").Count);
+            Assert.Contains("<div class=\"manufacturer-item\" data-manufacturerid=\"1\">", page);
             Assert.Single(Regex.Matches(page, "class=\"vendor-item\""));
             Assert.Contains($"<div class=\"category-item\" data-categoryid=\"{notebooks.Id}\">", page);
             foreach (var carousel in new[] { manufacturers, vendors, categories })

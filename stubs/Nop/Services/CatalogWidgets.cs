@@ -70,39 +70,6 @@ namespace Nop.Web.Framework
     }
 }
 
-namespace Nop.Services.Stores
-{
-    public interface IStoreMappingService
-    {
-        Task<bool> AuthorizeAsync<TEntity>(TEntity entity, int storeId = 0) where TEntity : BaseEntity, IStoreMappingSupported;
-    }
-
-    /// <summary>An entity not limited to stores, or mapped to the store (the current one unless given).</summary>
-    public class StoreMappingService : IStoreMappingService
-    {
-        private readonly IRepository<StoreMapping> _storeMappingRepository;
-        private readonly IStoreContext _storeContext;
-
-        public StoreMappingService(IRepository<StoreMapping> storeMappingRepository, IStoreContext storeContext)
-        {
-            _storeMappingRepository = storeMappingRepository;
-            _storeContext = storeContext;
-        }
-
-        public async Task<bool> AuthorizeAsync<TEntity>(TEntity entity, int storeId = 0) where TEntity : BaseEntity, IStoreMappingSupported
-        {
-            if (entity == null)
-                return false;
-            if (!entity.LimitedToStores)
-                return true;
-            if (storeId == 0)
-                storeId = (await _storeContext.GetCurrentStoreAsync()).Id;
-            var entityName = typeof(TEntity).Name;
-            return _storeMappingRepository.Table.Any(sm => sm.EntityName == entityName && sm.EntityId == entity.Id && sm.StoreId == storeId);
-        }
-    }
-}
-
 namespace Nop.Services.Security
 {
     using Nop.Services.Customers;

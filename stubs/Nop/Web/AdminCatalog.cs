@@ -11,14 +11,15 @@ using Nop.Web.Framework.Models;
 
 namespace Nop.Web.Framework.Models
 {
-    /// <summary>The paging of a grid request: Start rows skipped, Length rows asked for.</summary>
+    /// <summary>The paging of a grid request: the 1-based page and its size, or Start rows skipped and
+    /// Length rows asked for.</summary>
     public abstract partial record BaseSearchModel : BaseNopModel
     {
         public int Draw { get; set; }
         public int Start { get; set; }
         public int Length { get; set; } = 10;
-        public int Page => Length == 0 ? 1 : Start / Length + 1;
-        public int PageSize => Length == 0 ? 10 : Length;
+        public int Page { get; set; } = 1;
+        public int PageSize { get; set; } = 10;
     }
 
     public abstract partial record BasePagedListModel<T> : BaseNopModel where T : BaseNopModel

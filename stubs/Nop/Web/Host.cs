@@ -170,7 +170,6 @@ namespace Nop.Web.Framework
             services.AddScoped<IPriceCalculationService, PriceCalculationService>();
             services.AddScoped<IPriceFormatter, PriceFormatter>();
             services.AddScoped<IManufacturerService, ManufacturerService>();
-            services.AddScoped<Nop.Services.Stores.IStoreMappingService, Nop.Services.Stores.StoreMappingService>();
             services.AddScoped<IAclService, AclService>();
             services.AddScoped<IProductTemplateService, CatalogServicesWithoutMembers>();
             services.AddScoped<IRecentlyViewedProductsService, RecentlyViewedProductsService>();
@@ -199,6 +198,7 @@ namespace Nop.Web.Framework
                     .LoadSetting(settingsType, sp.GetRequiredService<IStoreContext>().GetCurrentStore()?.Id ?? 0));
             }
             Nop.Services.Logging.ActivityLogServiceCollectionExtensions.AddNopHostActivityLog(services);
+            services.AddNopHostBlog();
             return services;
         }
 
