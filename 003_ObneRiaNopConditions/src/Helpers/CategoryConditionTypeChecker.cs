@@ -59,7 +59,7 @@ namespace ObneRia.Nop.Conditions.Helpers
 
             switch (conditionStatement.ConditionProperty)
             {
-                case ConditionProperty.Name:
+                case (int)CategoryConditionProperty.Name:
                     return this.CheckName(category, value);
                 default:
                     // Any property other than Name never matches.

@@ -89,23 +89,23 @@ namespace ObneRia.Nop.Conditions.Helpers
 
             var targetValue = conditionStatement.Value;
 
-            if (conditionStatement.ConditionProperty == ConditionProperty.CustomerEmail)
+            if (conditionStatement.ConditionProperty == (int)CustomerConditionProperty.Email)
             {
                 return this.CheckEmail(customer, targetValue);
             }
-            else if (conditionStatement.ConditionProperty == ConditionProperty.CustomerUsername)
+            else if (conditionStatement.ConditionProperty == (int)CustomerConditionProperty.UserName)
             {
                 return this.CheckUserName(customer, targetValue);
             }
-            else if (conditionStatement.ConditionProperty == ConditionProperty.CustomerIsLoggedIn)
+            else if (conditionStatement.ConditionProperty == (int)CustomerConditionProperty.IsLoggedIn)
             {
                 return await this.CheckIsLoggedInAsync(customer, targetValue);
             }
-            else if (conditionStatement.ConditionProperty == ConditionProperty.CustomerIsInCustomerRole)
+            else if (conditionStatement.ConditionProperty == (int)CustomerConditionProperty.IsInRole)
             {
                 return await this.CheckIsInRoleAsync(customer, targetValue);
             }
-            else if (conditionStatement.ConditionProperty == ConditionProperty.CustomerIsNotInCustomerRole)
+            else if (conditionStatement.ConditionProperty == (int)CustomerConditionProperty.IsNotInRole)
             {
                 return await this.CheckIsNotInRoleAsync(customer, targetValue);
             }

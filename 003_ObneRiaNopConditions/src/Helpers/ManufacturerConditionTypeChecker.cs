@@ -51,7 +51,7 @@ namespace ObneRia.Nop.Conditions.Helpers
 
             var targetValue = conditionStatement.Value;
 
-            if (conditionStatement.ConditionProperty == ConditionProperty.ManufacturerName)
+            if (conditionStatement.ConditionProperty == (int)ManufacturerConditionProperty.Name)
             {
                 return this.CheckName(manufacturer, targetValue);
             }

@@ -165,7 +165,7 @@ namespace ObneRia.Nop.Conditions.Helpers
             {
                 return await CheckManufacturerAsync(product, value, conditionStatement.OperatorType);
             }
-            if (conditionStatement.ConditionProperty == (int)ProductConditionProperty.Age)
+            if (conditionStatement.ConditionProperty == (int)ProductConditionProperty.ProductAgeHours)
             {
                 return CheckAge(product, value);
             }
@@ -185,7 +185,7 @@ namespace ObneRia.Nop.Conditions.Helpers
             {
                 return await CheckPriceDifferencePercentageAsync(product, value);
             }
-            if (conditionStatement.ConditionProperty == (int)ProductConditionProperty.Price)
+            if (conditionStatement.ConditionProperty == (int)ProductConditionProperty.MinPrice)
             {
                 return await CheckPriceAsync(product, value);
             }
@@ -193,7 +193,7 @@ namespace ObneRia.Nop.Conditions.Helpers
             {
                 return await CheckQuantityAsync(product, value);
             }
-            if (conditionStatement.ConditionProperty == (int)ProductConditionProperty.PreOrdered)
+            if (conditionStatement.ConditionProperty == (int)ProductConditionProperty.PreOrder)
             {
                 return await CheckPreOrderedAsync(product, value);
             }
@@ -201,7 +201,7 @@ namespace ObneRia.Nop.Conditions.Helpers
             {
                 return await CheckFreeShippingAsync(product, value);
             }
-            if (conditionStatement.ConditionProperty == (int)ProductConditionProperty.SpecialPrice)
+            if (conditionStatement.ConditionProperty == (int)ProductConditionProperty.HasSpecialPrice)
             {
                 return await CheckSpecialPriceAsync(product, value);
             }

@@ -65,7 +65,7 @@ namespace ObneRia.Nop.Conditions.Helpers
 
             // Only Equal returns the match directly. Every other operator type is treated as
             // negation, so "greater than" behaves like "not equal".
-            if (operatorType == OperatorType.Equal)
+            if (operatorType == OperatorType.EqualTo)
             {
                 return matchFound;
             }

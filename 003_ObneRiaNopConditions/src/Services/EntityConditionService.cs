@@ -3,7 +3,6 @@ using Nop.Core.Events;
 using Nop.Data;
 using ObneRia.Nop.Conditions.Domain;
 using ObneRia.Nop.Framework.Domain.Enums;
-using ObneRia.Nop.Framework.Extensions.BaseExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using Nop.Core.Domain.Catalog;
 using Nop.Data;
 using Nop.Services.Catalog;
 using ObneRia.Nop.Conditions.Domain;
-using ObneRia.Nop.Framework.Extensions.BaseExtensions;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Dynamic.Core;

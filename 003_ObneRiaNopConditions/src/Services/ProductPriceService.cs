@@ -172,7 +172,7 @@ namespace ObneRia.Nop.Conditions.Services
                 {
                     var priceTuple = await _priceCalculationService.GetFinalPriceAsync(associatedProduct, await _workContext.GetCurrentCustomerAsync(), currentStore);
 
-                    var (priceBase, _) = await _taxService.GetProductPriceAsync(associatedProduct, priceTuple.Item1);
+                    var (priceBase, _) = await _taxService.GetProductPriceAsync(associatedProduct, priceTuple.Item2);
                     var associatedProductPrice = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(priceBase, await _workContext.GetWorkingCurrencyAsync());
 
                     // Zero is used to mean "nothing seen yet". Because of this, a later price of 0
@@ -192,7 +192,7 @@ namespace ObneRia.Nop.Conditions.Services
             {
                 var priceTuple = await _priceCalculationService.GetFinalPriceAsync(product, await _workContext.GetCurrentCustomerAsync(), currentStore);
 
-                var (priceBase, _) = await _taxService.GetProductPriceAsync(product, priceTuple.Item1);
+                var (priceBase, _) = await _taxService.GetProductPriceAsync(product, priceTuple.Item2);
                 var productPrice = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(priceBase, await _workContext.GetWorkingCurrencyAsync());
 
                 if (minPrice == 0)

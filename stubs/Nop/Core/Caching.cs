@@ -47,6 +47,7 @@ namespace Nop.Core.Caching
     public class MemoryCacheManager : IStaticCacheManager
     {
         private readonly ConcurrentDictionary<string, object> _items = new(StringComparer.OrdinalIgnoreCase);
+        private readonly ConcurrentDictionary<string, System.Collections.Generic.List<string>> _itemPrefixes = new(StringComparer.OrdinalIgnoreCase);
 
         private static object CreateCacheKeyParameters(object parameter) => parameter switch
         {
@@ -70,7 +71,10 @@ namespace Nop.Core.Caching
                 return (T)value;
             var result = await acquire();
             if (result != null && key.CacheTime > 0)
+            {
                 _items[key.Key] = result;
+                _itemPrefixes[key.Key] = key.Prefixes;
+            }
             return result;
         }
 
@@ -93,7 +97,8 @@ namespace Nop.Core.Caching
         {
             if (prefixParameters?.Length > 0)
                 prefix = string.Format(CultureInfo.InvariantCulture, prefix, prefixParameters.Select(CreateCacheKeyParameters).ToArray());
-            foreach (var key in _items.Keys.Where(k => k.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)).ToList())
+            foreach (var key in _items.Keys.Where(k => k.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)
+                         || (_itemPrefixes.TryGetValue(k, out var prefixes) && prefixes.Any(p => p.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)))).ToList())
                 _items.TryRemove(key, out _);
             return Task.CompletedTask;
         }

@@ -231,6 +231,16 @@ namespace Nop.Core.Domain.Catalog
         public DateTime? AvailableEndDateTimeUtc { get; set; }
         public DateTime CreatedOnUtc { get; set; }
         public DateTime UpdatedOnUtc { get; set; }
+        public ProductType ProductType { get; set; }
+        public int ParentGroupedProductId { get; set; }
+        public bool CustomerEntersPrice { get; set; }
+        public bool CallForPrice { get; set; }
+        public bool HasTierPrices { get; set; }
+        public ManageInventoryMethod ManageInventoryMethod { get; set; }
+        public bool AvailableForPreOrder { get; set; }
+        public bool IsFreeShipping { get; set; }
+        public DateTime? MarkAsNewStartDateTimeUtc { get; set; }
+        public DateTime? MarkAsNewEndDateTimeUtc { get; set; }
     }
 
     public class Category : BaseEntity, ILocalizedEntity, ISlugSupported, IAclSupported, IStoreMappingSupported

@@ -192,6 +192,7 @@ namespace Nop.Web.Framework
                 services.AddScoped(settingsType, sp => sp.GetRequiredService<ISettingService>()
                     .LoadSetting(settingsType, sp.GetRequiredService<IStoreContext>().GetCurrentStore()?.Id ?? 0));
             }
+            services.AddNopHostConditions();
             return services;
         }
 

@@ -8,16 +8,11 @@ using Nop.Services.Security;
 using Nop.Web.Framework.Controllers;
 using Nop.Web.Framework.Models.Extensions;
 using Nop.Web.Framework.Mvc.Filters;
-using ObneRia.Nop.Conditions.Areas.Admin.Factories;
 using ObneRia.Nop.Conditions.Areas.Admin.Models;
 using ObneRia.Nop.Conditions.Domain;
 using ObneRia.Nop.Conditions.Services;
 using ObneRia.Nop.Framework.Areas.Admin.Controllers;
 using ObneRia.Nop.Framework.Domain.Enums;
-using ObneRia.Nop.Framework.Domain.Extensions;
-using ObneRia.Nop.Framework.Helpers.Interfaces;
-using ObneRia.Nop.Framework.Services;
-using ObneRia.Nop.Framework.Validators.Base;
 
 namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
 {

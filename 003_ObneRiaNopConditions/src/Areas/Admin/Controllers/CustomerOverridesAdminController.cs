@@ -19,7 +19,6 @@ using ObneRia.Nop.Conditions.Domain;
 using ObneRia.Nop.Conditions.Services;
 using ObneRia.Nop.Framework.Areas.Admin.Controllers;
 using ObneRia.Nop.Framework.Controllers;
-using ObneRia.Nop.Framework.Domain.Entities;
 using ObneRia.Nop.Framework.Domain.Enums;
 
 namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers

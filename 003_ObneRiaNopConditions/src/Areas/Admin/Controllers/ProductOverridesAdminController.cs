@@ -122,8 +122,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
                 searchModel.Page - 1,
                 searchModel.PageSize);
 
-            var gridModel = searchModel.PrepareToGrid<OverridedProductListModel, OverridedProductModel, OverridedProductModel>(
-                new OverridedProductListModel(),
+            var gridModel = new OverridedProductListModel().PrepareToGrid(
                 searchModel,
                 productOverridesPagedList,
                 () => productOverridesPagedList);
@@ -333,8 +332,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
                     searchModel.PageSize);
 
             // Fill in the grid
-            var gridModel = searchModel.PrepareToGrid<OverridedProductListModel, OverridedProductModel, OverridedProductModel>(
-                new OverridedProductListModel(),
+            var gridModel = new OverridedProductListModel().PrepareToGrid(
                 searchModel,
                 pagedList,
                 () => pagedList);

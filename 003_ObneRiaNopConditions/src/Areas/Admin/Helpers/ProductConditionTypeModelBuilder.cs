@@ -2,7 +2,6 @@ using Nop.Core.Domain.Catalog;
 using Nop.Core.Infrastructure;
 using Nop.Services.Catalog;
 using Nop.Services.Vendors;
-using ObneRia.Nop.Conditions.Areas.Admin.Infrastructure;
 using ObneRia.Nop.Conditions.Areas.Admin.Extensions;
 using ObneRia.Nop.Conditions.Areas.Admin.Models;
 using ObneRia.Nop.Conditions.Domain;

@@ -2,7 +2,6 @@ using Nop.Core.Infrastructure;
 using Nop.Services.Catalog;
 using Nop.Web.Areas.Admin.Infrastructure.Mapper.Extensions;
 using Nop.Web.Areas.Admin.Models.Catalog;
-using ObneRia.Nop.Conditions.Areas.Admin.Infrastructure;
 using ObneRia.Nop.Conditions.Areas.Admin.Models;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace ObneRia.Nop.Conditions.Areas.Admin.Models
 {
     /// <summary>
-    /// Does not derive from BaseNopEntityModel, unlike CustomerOverridesModel, so the id is carried
+    /// Does not derive from BaseNopEntityModel, unlike OverridedCustomerModel, so the id is carried
     /// in ConditionId.
     /// </summary>
     public class ConditionModel

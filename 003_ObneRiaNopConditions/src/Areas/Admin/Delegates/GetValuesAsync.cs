@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using ObneRia.Nop.Conditions.Areas.Admin.Models;
 
 namespace ObneRia.Nop.Conditions.Areas.Admin.Delegates
@@ -6,5 +7,5 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Delegates
     /// <summary>
     /// Returns value suggestions matching the given search term.
     /// </summary>
-    public delegate IList<ConditionValueModel> GetValues(string searchTerm);
+    public delegate Task<IList<ConditionValueModel>> GetValuesAsync(string searchTerm);
 }

@@ -1,18 +1,17 @@
 using Microsoft.AspNetCore.Mvc.Rendering;
-using Nop.Web.Areas.Admin.Models.Customers;
 using Nop.Web.Framework.Models;
 using Nop.Web.Framework.Mvc.ModelBinding;
 using System.Collections.Generic;
 
 namespace ObneRia.Nop.Conditions.Areas.Admin.Models
 {
-    public record CustomerOverridesModel : BaseNopEntityModel
+    public record CustomerOverridesSearchModel : BaseSearchModel
     {
         /// <summary>
         /// Only OverrideStates is pre-initialized. AvailableCustomerRoles and the id arrays stay
         /// null until they are set.
         /// </summary>
-        public CustomerOverridesModel()
+        public CustomerOverridesSearchModel()
         {
             OverrideStates = new List<SelectListItem>();
         }
@@ -21,7 +20,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Models
 
         public IList<SelectListItem> OverrideStates { get; set; }
 
-        public List<CustomerRoleModel> AvailableCustomerRoles { get; set; }
+        public IList<SelectListItem> AvailableCustomerRoles { get; set; }
         /// <summary>
         /// The search labels reuse the core customer-list resource keys, so the plug-in needs no
         /// strings of its own for them.
@@ -33,7 +32,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Models
         [NopResourceDisplayName("Admin.Customers.Customers.List.SearchLastName")]
         public string SearchLastName { get; set; }
 
-        public int[] SearchCustomerRoleIds { get; set; }
+        public IList<int> SearchCustomerRoleIds { get; set; }
 
         public int[] SelectedCustomerIds { get; set; }
     }
