@@ -54,7 +54,7 @@ namespace ObneRia.Nop.Conditions.Services
 			var defaultGroup = await _conditionService.GetDefaultConditionGroupByConditionAsync(condition.Id);
 			var conditionGroupsForCondition = await _conditionService.GetConditionGroupsByConditionAsync(condition.Id);
 			// The default group never adds to the expression.
-			groups = conditionGroupsForCondition.Where(cg => cg.Id != defaultGroup.Id).ToList();
+			groups = conditionGroupsForCondition.Where(cg => defaultGroup == null || cg.Id != defaultGroup.Id).ToList();
 
 			for (var i = 0; i < groups.Count; i++)
 			{
@@ -118,11 +118,13 @@ namespace ObneRia.Nop.Conditions.Services
 
 			for (var i = 0; i < statements.Count; i++)
 			{
-				result += CheckStatement(statements[i]);
-				if (i < statements.Count - 1)
+				// Statements of unmapped properties give an empty string and add no AND.
+				var statementResult = CheckStatement(statements[i]);
+				if (result != string.Empty && statementResult != string.Empty)
 				{
 					result += " AND ";
 				}
+				result += statementResult;
 			}
 
 			return result;
@@ -135,11 +137,10 @@ namespace ObneRia.Nop.Conditions.Services
 			var property = ParseConditionStatementProperty((ProductConditionProperty)statement.ConditionProperty);
 			var conditionOperator = ParseConditionStatementOperator(statement.OperatorType);
 
-			// For Contains the operator text itself is put inside the quotes, so "LIKE" becomes
-			// "'%LIKE%'".
+			// Dynamic LINQ has no LIKE: the property's text is searched for the value.
 			if (conditionOperator.Contains("LIKE") || conditionOperator.Contains("NOT LIKE"))
 			{
-				conditionOperator = string.Format("'%{0}%'", conditionOperator);
+				return string.Format(property, ".ToString().Contains(", $"\"{statement.Value}\")" + (conditionOperator == "NOT LIKE" ? " == false" : string.Empty));
 			}
 
 			var value = statement.Value;
@@ -163,9 +164,8 @@ namespace ObneRia.Nop.Conditions.Services
 			}
 			else if (property == ProductConditionProperty.PriceDifferencePercentage)
 			{
-				// With Price 80 and OldPrice 100 this gives 100 - 20 * 100 = -1900, computed
-				// exactly as written.
-				return "100 - (OldPrice - Price) * 100 {0} {1}";
+				// With Price 80 and OldPrice 100 this gives 100 - 80 / 100 * 100 = 20.
+				return "100 - Price / OldPrice * 100 {0} {1}";
 			}
 			else if (property == ProductConditionProperty.MinPrice)
 			{
@@ -189,7 +189,7 @@ namespace ObneRia.Nop.Conditions.Services
 			}
 			else if (property == ProductConditionProperty.ShippingEnabled)
 			{
-				return "ProductId {0} {1}";
+				return "IsShipEnabled {0} {1}";
 			}
 
 			// An unmapped property yields an empty template, and the statement then adds nothing

@@ -636,20 +636,17 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
             }
 
             condition = model.ToEntity(condition);
+            await this._conditionService.UpdateConditionAsync(condition);
 
             // Empty groups are pruned on save as well as on load.
             await DeleteUnusedConditionGroups(condition.Id);
 
-            // The default statement is found by the id the form posted back, which the GET Edit
-            // filled from the default group.
-            ConditionStatement defConditionStatement = await this._conditionService.GetConditionStatementByIdAsync(model.DefaultConditionStatementId);
-            defConditionStatement.Value = model.DefaultConditionValue;
-            await this._conditionService.UpdateConditionStatementAsync(defConditionStatement);
+            // The default statement is the first one of the default group, if the condition has one.
+            await UpdateDefaultConditionGroupStatement(condition.Id, model.DefaultConditionValue);
 
             SuccessNotification(await _localizationService.GetResourceAsync("ObneRia.Conditions.Admin.Condition.Edited"));
-            // continueEditing is true when the form was submitted with the "save-continue" button.
-            // In that case the editor reopens, and otherwise the list is shown.
-            return continueEditing ? RedirectToAction("Edit", new { model.ConditionId }) : RedirectToAction("List");
+            // The suite has no list of conditions: either button reopens the editor.
+            return RedirectToAction("Edit", new { id = model.ConditionId });
         }
     }
 }
