@@ -86,13 +86,19 @@ namespace ObneRia.Tests
         }
 
         [Fact]
-        public async Task Uninstall_of_an_entity_type_deletes_its_conditions_with_their_groups_and_links()
+        public async Task Install_of_an_entity_type_drops_old_links_and_uninstall_deletes_its_conditions_with_their_groups()
         {
-            var condition = await NewCondition(9711, "Pass");
-            await _host.Resolve<IConditionsInstallerService>().UnInstallConditionsForEntityAsync(Carousel);
+            var kept = await NewCondition(9711, "Pass");
+            var installer = _host.Resolve<IConditionsInstallerService>();
+            await installer.InstallConditionsForEntityAsync(Carousel);
+            Assert.Null(await Conditions.GetConditionByEntityTypeAndEntityIdAsync(Carousel, 9711));
+            Assert.NotNull(await Conditions.GetConditionByIdAsync(kept.Id));
 
-            Assert.Null(await Conditions.GetConditionByIdAsync(condition.Id));
-            Assert.Empty(await Conditions.GetConditionGroupsByConditionAsync(condition.Id));
+            var removed = await NewCondition(9712, "Pass");
+            await installer.UnInstallConditionsForEntityAsync(Carousel);
+
+            Assert.Null(await Conditions.GetConditionByIdAsync(removed.Id));
+            Assert.Empty(await Conditions.GetConditionGroupsByConditionAsync(removed.Id));
             Assert.Empty(await _host.Resolve<IEntityConditionService>().GetAllConditionsByEntityTypeAsync(Carousel));
         }
 
@@ -125,6 +131,8 @@ namespace ObneRia.Tests
         [InlineData(ConditionType.Product, (int)ProductConditionProperty.ProductAgeHours, OperatorType.LessThan, "1", true)]
         [InlineData(ConditionType.Product, (int)ProductConditionProperty.Category, OperatorType.NotEqualTo, "Notebooks", false)]
         [InlineData(ConditionType.Category, (int)CategoryConditionProperty.Name, OperatorType.NotEqualTo, "Notebooks", false)]
+        [InlineData(ConditionType.ProductSpecification, 1, OperatorType.EqualTo, "77", true)]
+        [InlineData(ConditionType.ProductSpecification, 1, OperatorType.NotEqualTo, "77", false)]
         public async Task Checker_applies_each_operator_family_to_its_property(ConditionType type, int property, OperatorType op, string value, bool expected)
         {
             var notebooks = CategoryId("Notebooks");
@@ -132,10 +140,11 @@ namespace ObneRia.Tests
             var product = Product("Operator notebook", 50, notebooks);
             var customer = _host.Insert(new Customer { Email = "operator@shop.example", Active = true });
             var category = _host.Resolve<IRepository<Category>>().Table.First(c => c.Id == notebooks);
+            _host.Insert(new ProductSpecificationAttribute { ProductId = product.Id, SpecificationAttributeOptionId = 77 });
 
             var condition = await NewCondition(0, null, new[] { S(type, property, op, value) });
 
-            Assert.Equal(expected, await _host.Resolve<IConditionChecker>().CheckAsync(condition, new List<BaseEntity> { customer, product, category }));
+            Assert.Equal(expected, await _host.Resolve<IConditionChecker>().CheckAsync(condition, new List<BaseEntity> { customer, product, category, new ObneRia.Nop.Conditions.Domain.FakeEntity.ProductSpecification(product) }));
         }
 
         [Fact]
