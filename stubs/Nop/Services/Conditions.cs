@@ -98,7 +98,7 @@ namespace Nop.Services.Catalog
         Task<SpecificationAttributeOption> GetSpecificationAttributeOptionByIdAsync(int specificationAttributeOptionId);
         Task<IList<SpecificationAttribute>> GetSpecificationAttributesAsync();
         Task<IList<SpecificationAttributeOption>> GetSpecificationAttributeOptionsBySpecificationAttributeAsync(int specificationAttributeId);
-        Task<IList<ProductSpecificationAttribute>> GetProductSpecificationAttributesAsync(int productId = 0);
+        Task<IList<ProductSpecificationAttribute>> GetProductSpecificationAttributesAsync(int productId);
     }
 
     public class SpecificationAttributeService : ISpecificationAttributeService
@@ -125,8 +125,8 @@ namespace Nop.Services.Catalog
         public Task<IList<SpecificationAttributeOption>> GetSpecificationAttributeOptionsBySpecificationAttributeAsync(int specificationAttributeId) =>
             _optionRepository.GetAllAsync(q => q.Where(o => o.SpecificationAttributeId == specificationAttributeId).OrderBy(o => o.DisplayOrder).ThenBy(o => o.Id));
 
-        public Task<IList<ProductSpecificationAttribute>> GetProductSpecificationAttributesAsync(int productId = 0) =>
-            _productAttributeRepository.GetAllAsync(q => q.Where(a => productId == 0 || a.ProductId == productId).OrderBy(a => a.Id));
+        public Task<IList<ProductSpecificationAttribute>> GetProductSpecificationAttributesAsync(int productId) =>
+            _productAttributeRepository.GetAllAsync(q => q.Where(a => a.ProductId == productId).OrderBy(a => a.Id));
     }
 
     /// <summary>The async catalog look-ups, computed from the rows.</summary>
@@ -134,16 +134,15 @@ namespace Nop.Services.Catalog
     {
         private static IRepository<T> Repository<T>() where T : BaseEntity => EngineContext.Current.Resolve<IRepository<T>>();
 
-        public static Task<IList<Product>> GetAssociatedProductsAsync(this IProductService productService, int parentGroupedProductId, int storeId = 0, int vendorId = 0, bool showHidden = false)
+        public static Task<IList<Product>> GetAssociatedProductsAsync(this IProductService productService, int parentGroupedProductId, int storeId = 0)
         {
             var storeMappings = Repository<StoreMapping>().Table;
-            return Repository<Product>().GetAllAsync(q => q.Where(p => p.ParentGroupedProductId == parentGroupedProductId && !p.Deleted && (showHidden || p.Published)
-                && (vendorId == 0 || p.VendorId == vendorId)
+            return Repository<Product>().GetAllAsync(q => q.Where(p => p.ParentGroupedProductId == parentGroupedProductId && !p.Deleted && p.Published
                 && (storeId == 0 || !p.LimitedToStores || storeMappings.Any(sm => sm.EntityName == nameof(Product) && sm.EntityId == p.Id && sm.StoreId == storeId)))
                 .OrderBy(p => p.DisplayOrder).ThenBy(p => p.Id));
         }
 
-        public static Task<int> GetTotalStockQuantityAsync(this IProductService productService, Product product, bool useReservedQuantity = true, int warehouseId = 0) =>
+        public static Task<int> GetTotalStockQuantityAsync(this IProductService productService, Product product) =>
             Task.FromResult(product.ManageInventoryMethod == ManageInventoryMethod.ManageStock ? product.StockQuantity : 0);
 
         /// <summary>The tier price with the largest quantity not above the one asked for, in the store.</summary>
@@ -174,7 +173,7 @@ namespace Nop.Services.Catalog
             return new PagedList<Product>(products, pageIndex, pageSize);
         }
 
-        public static Task<IList<Category>> GetAllCategoriesAsync(this ICategoryService categoryService, string categoryName, int storeId = 0, int pageIndex = 0, int pageSize = int.MaxValue, bool showHidden = false) =>
+        public static Task<IList<Category>> GetAllCategoriesAsync(this ICategoryService categoryService, string categoryName, int pageIndex = 0, int pageSize = int.MaxValue, bool showHidden = false) =>
             Repository<Category>().GetAllAsync(q => q.Where(c => !c.Deleted && (showHidden || c.Published) && (string.IsNullOrEmpty(categoryName) || c.Name.Contains(categoryName)))
                 .OrderBy(c => c.ParentCategoryId).ThenBy(c => c.DisplayOrder).ThenBy(c => c.Id).Skip(pageIndex * pageSize).Take(pageSize));
 
@@ -183,11 +182,11 @@ namespace Nop.Services.Catalog
 
         public static Task<Manufacturer> GetManufacturerByIdAsync(this IManufacturerService manufacturerService, int manufacturerId) => Repository<Manufacturer>().GetByIdAsync(manufacturerId);
 
-        public static Task<IList<Manufacturer>> GetAllManufacturersAsync(this IManufacturerService manufacturerService, string manufacturerName = "", int storeId = 0, int pageIndex = 0, int pageSize = int.MaxValue, bool showHidden = false) =>
+        public static Task<IList<Manufacturer>> GetAllManufacturersAsync(this IManufacturerService manufacturerService, string manufacturerName = "", bool showHidden = false) =>
             Repository<Manufacturer>().GetAllAsync(q => q.Where(m => !m.Deleted && (showHidden || m.Published) && (string.IsNullOrEmpty(manufacturerName) || m.Name.Contains(manufacturerName)))
-                .OrderBy(m => m.DisplayOrder).ThenBy(m => m.Id).Skip(pageIndex * pageSize).Take(pageSize));
+                .OrderBy(m => m.DisplayOrder).ThenBy(m => m.Id));
 
-        public static Task<IList<ProductManufacturer>> GetProductManufacturersByProductIdAsync(this IManufacturerService manufacturerService, int productId, bool showHidden = false) =>
+        public static Task<IList<ProductManufacturer>> GetProductManufacturersByProductIdAsync(this IManufacturerService manufacturerService, int productId) =>
             Repository<ProductManufacturer>().GetAllAsync(q => q.Where(pm => pm.ProductId == productId).OrderBy(pm => pm.DisplayOrder));
 
         /// <summary>
@@ -208,9 +207,9 @@ namespace Nop.Services.Vendors
 {
     public static class ConditionsVendorExtensions
     {
-        public static Task<IList<Vendor>> GetAllVendorsAsync(this IVendorService vendorService, string name = "", string email = "", int pageIndex = 0, int pageSize = int.MaxValue, bool showHidden = false) =>
+        public static Task<IList<Vendor>> GetAllVendorsAsync(this IVendorService vendorService, string name = "", bool showHidden = false) =>
             EngineContext.Current.Resolve<IRepository<Vendor>>().GetAllAsync(q => q.Where(v => !v.Deleted && (showHidden || v.Active) && (string.IsNullOrEmpty(name) || v.Name.Contains(name)))
-                .OrderBy(v => v.DisplayOrder).ThenBy(v => v.Id).Skip(pageIndex * pageSize).Take(pageSize));
+                .OrderBy(v => v.DisplayOrder).ThenBy(v => v.Id));
     }
 }
 
@@ -230,8 +229,8 @@ namespace Nop.Services.Customers
 
         public static Task<IList<Customer>> GetCustomersByIdsAsync(this ICustomerService customerService, int[] customerIds) => Repository<Customer>().GetByIdsAsync(customerIds);
 
-        public static Task<bool> IsGuestAsync(this ICustomerService customerService, Customer customer, bool onlyActiveCustomerRoles = true) =>
-            customerService.IsInCustomerRoleAsync(customer, NopCustomerDefaults.GuestsRoleName, onlyActiveCustomerRoles);
+        public static Task<bool> IsGuestAsync(this ICustomerService customerService, Customer customer) =>
+            customerService.IsInCustomerRoleAsync(customer, NopCustomerDefaults.GuestsRoleName);
 
         public static Task<string> GetCustomerFullNameAsync(this ICustomerService customerService, Customer customer) =>
             Task.FromResult(customer == null ? string.Empty : $"{customer.FirstName} {customer.LastName}".Trim());
