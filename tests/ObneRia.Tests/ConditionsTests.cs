@@ -155,16 +155,18 @@ namespace ObneRia.Tests
             var dear = Product("Match dear", 150, cameras, p => p.OldPrice = 200);
             var shipped = Product("Match shipped", 30, CategoryId("Desktops"), p => p.IsShipEnabled = true);
             var included = Product("Match included", 10);
+            var vendored = Product("Match vendored", 500, change: p => p.VendorId = 98765);
             var condition = await NewCondition(0, "Fail",
                 new[] { S(ConditionType.Product, ProductConditionProperty.Category, OperatorType.EqualTo, cameras), S(ConditionType.Product, ProductConditionProperty.Name, OperatorType.EqualTo, 1), S(ConditionType.Product, ProductConditionProperty.MinPrice, OperatorType.LessThan, 100) },
                 new[] { S(ConditionType.Product, ProductConditionProperty.ShippingEnabled, OperatorType.EqualTo, "True"), S(ConditionType.Product, ProductConditionProperty.MinPrice, OperatorType.LessThan, 31) },
-                new[] { S(ConditionType.Product, ProductConditionProperty.PriceDifferencePercentage, OperatorType.GreaterThanOrEqualTo, 25), S(ConditionType.Product, ProductConditionProperty.Category, OperatorType.EqualTo, cameras) });
+                new[] { S(ConditionType.Product, ProductConditionProperty.PriceDifferencePercentage, OperatorType.GreaterThanOrEqualTo, 25), S(ConditionType.Product, ProductConditionProperty.Category, OperatorType.EqualTo, cameras) },
+                new[] { S(ConditionType.Product, ProductConditionProperty.Vendor, OperatorType.Contains, "8765"), S(ConditionType.Product, ProductConditionProperty.Vendor, OperatorType.DoesNotContain, "1234") });
             await Conditions.InsertProductOverrideAsync(new ProductOverride { ConditionId = condition.Id, ProductId = cheap.Id, ProductState = OverrideState.Exclude });
             await Conditions.CreateUpdateProductOverrideAsync(condition.Id, included.Id);
 
             var products = await _host.Resolve<IProductConditionService>().GetProductsBasedOnAConditionAsync(condition);
 
-            Assert.Equal(new[] { dear.Id, shipped.Id, included.Id }, products.Select(p => p.Id).Where(id => id >= cheap.Id).OrderBy(id => id));
+            Assert.Equal(new[] { dear.Id, shipped.Id, included.Id, vendored.Id }, products.Select(p => p.Id).Where(id => id >= cheap.Id).OrderBy(id => id));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using ObneRia.Nop.Conditions.Domain;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Dynamic.Core;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace ObneRia.Nop.Conditions.Services
@@ -140,7 +141,8 @@ namespace ObneRia.Nop.Conditions.Services
 			// Dynamic LINQ has no LIKE: the property's text is searched for the value.
 			if (conditionOperator.Contains("LIKE") || conditionOperator.Contains("NOT LIKE"))
 			{
-				return string.Format(property, ".ToString().Contains(", $"\"{statement.Value}\")" + (conditionOperator == "NOT LIKE" ? " == false" : string.Empty));
+				return Regex.Replace(string.Format(property, conditionOperator, statement.Value), @"([\w.]+) (NOT )?LIKE ([^)]*)",
+					m => $"{(m.Groups[2].Success ? "!" : string.Empty)}({m.Groups[1].Value} + \"\").Contains(\"{m.Groups[3].Value}\")");
 			}
 
 			var value = statement.Value;
