@@ -2,10 +2,10 @@ using Nop.Core.Domain.Catalog;
 using Nop.Data;
 using Nop.Services.Catalog;
 using ObneRia.Nop.Conditions.Domain;
-using ObneRia.Nop.Framework.Extensions.BaseExtensions;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Dynamic.Core;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace ObneRia.Nop.Conditions.Services
@@ -55,7 +55,7 @@ namespace ObneRia.Nop.Conditions.Services
 			var defaultGroup = await _conditionService.GetDefaultConditionGroupByConditionAsync(condition.Id);
 			var conditionGroupsForCondition = await _conditionService.GetConditionGroupsByConditionAsync(condition.Id);
 			// The default group never adds to the expression.
-			groups = conditionGroupsForCondition.Where(cg => cg.Id != defaultGroup.Id).ToList();
+			groups = conditionGroupsForCondition.Where(cg => defaultGroup == null || cg.Id != defaultGroup.Id).ToList();
 
 			for (var i = 0; i < groups.Count; i++)
 			{
@@ -119,11 +119,13 @@ namespace ObneRia.Nop.Conditions.Services
 
 			for (var i = 0; i < statements.Count; i++)
 			{
-				result += CheckStatement(statements[i]);
-				if (i < statements.Count - 1)
+				// Statements of unmapped properties give an empty string and add no AND.
+				var statementResult = CheckStatement(statements[i]);
+				if (result != string.Empty && statementResult != string.Empty)
 				{
 					result += " AND ";
 				}
+				result += statementResult;
 			}
 
 			return result;
@@ -136,11 +138,11 @@ namespace ObneRia.Nop.Conditions.Services
 			var property = ParseConditionStatementProperty((ProductConditionProperty)statement.ConditionProperty);
 			var conditionOperator = ParseConditionStatementOperator(statement.OperatorType);
 
-			// For Contains the operator text itself is put inside the quotes, so "LIKE" becomes
-			// "'%LIKE%'".
+			// Dynamic LINQ has no LIKE: the property's text is searched for the value.
 			if (conditionOperator.Contains("LIKE") || conditionOperator.Contains("NOT LIKE"))
 			{
-				conditionOperator = string.Format("'%{0}%'", conditionOperator);
+				return Regex.Replace(string.Format(property, conditionOperator, statement.Value), @"([\w.]+) (NOT )?LIKE ([^)]*)",
+					m => $"{(m.Groups[2].Success ? "!" : string.Empty)}({m.Groups[1].Value} + \"\").Contains(\"{m.Groups[3].Value}\")");
 			}
 
 			var value = statement.Value;
@@ -164,9 +166,8 @@ namespace ObneRia.Nop.Conditions.Services
 			}
 			else if (property == ProductConditionProperty.PriceDifferencePercentage)
 			{
-				// With Price 80 and OldPrice 100 this gives 100 - 20 * 100 = -1900, computed
-				// exactly as written.
-				return "100 - (OldPrice - Price) * 100 {0} {1}";
+				// With Price 80 and OldPrice 100 this gives 100 - 80 / 100 * 100 = 20.
+				return "100 - Price / OldPrice * 100 {0} {1}";
 			}
 			else if (property == ProductConditionProperty.MinPrice)
 			{
@@ -190,7 +191,7 @@ namespace ObneRia.Nop.Conditions.Services
 			}
 			else if (property == ProductConditionProperty.ShippingEnabled)
 			{
-				return "ProductId {0} {1}";
+				return "IsShipEnabled {0} {1}";
 			}
 
 			// An unmapped property yields an empty template, and the statement then adds nothing

@@ -221,12 +221,6 @@ namespace Nop.Services.Catalog
         }
     }
 
-    public enum ProductType
-    {
-        SimpleProduct = 5,
-        GroupedProduct = 10
-    }
-
     public partial interface ICategoryService
     {
         Task<IList<Category>> GetAllCategoriesDisplayedOnHomepageAsync(bool showHidden = false);

@@ -199,6 +199,7 @@ namespace Nop.Web.Framework
             }
             Nop.Services.Logging.ActivityLogServiceCollectionExtensions.AddNopHostActivityLog(services);
             services.AddNopHostBlog();
+            services.AddNopHostConditions();
             return services;
         }
 
