@@ -35,7 +35,6 @@ using ObneRia.Nop.Plugins.RealOnePageCheckout.Domain.Settings;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.Extensions;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.Managers;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.Models.Public;
-using ObneRia.Nop.Plugins.RealOnePageCheckout.Models.Response;
 
 namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
 {

@@ -1,53 +1,49 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Extensions;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Nop.Core;
+using Nop.Core.Domain.Common;
+using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Directory;
+using Nop.Core.Domain.Localization;
+using Nop.Core.Domain.Orders;
+using Nop.Core.Domain.Shipping;
+using Nop.Core.Domain.Tax;
+using Nop.Services.Catalog;
+using Nop.Services.Common;
+using Nop.Services.Customers;
+using Nop.Services.Directory;
+using Nop.Services.Localization;
+using Nop.Services.Logging;
+using Nop.Services.Media;
+using Nop.Services.Messages;
+using Nop.Services.Orders;
+using Nop.Services.Payments;
+using Nop.Services.Security;
+using Nop.Services.Shipping;
+using Nop.Services.Stores;
+using Nop.Services.Tax;
+using Nop.Web.Controllers;
+using Nop.Web.Extensions;
+using Nop.Web.Factories;
+using Nop.Web.Framework.Controllers;
+using Nop.Web.Models.Common;
+using System.Collections.Generic;
+using Nop.Web.Models.Checkout;
+using Nop.Web.Models.Media;
+using ObneRia.Nop.Plugins.RealOnePageCheckout.Domain.Settings;
+using ObneRia.Nop.Plugins.RealOnePageCheckout.Models.Public;
+using ObneRia.Nop.Plugins.RealOnePageCheckout.Services;
+using System.Text;
+using Nop.Core.Domain.Media;
+using System.Reflection;
+
 namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
 {
-    using System;
-    using System.Linq;
-    using System.Threading.Tasks;
-    using Microsoft.AspNetCore.Http;
-    using Microsoft.AspNetCore.Http.Extensions;
-    using Microsoft.AspNetCore.Mvc;
-    using Microsoft.AspNetCore.Mvc.Rendering;
-    using Nop.Core;
-    using Nop.Core.Domain.Common;
-    using Nop.Core.Domain.Customers;
-    using Nop.Core.Domain.Directory;
-    using Nop.Core.Domain.Localization;
-    using Nop.Core.Domain.Orders;
-    using Nop.Core.Domain.Shipping;
-    using Nop.Core.Domain.Tax;
-    using Nop.Core.Http.Extensions;
-    using Nop.Services.Catalog;
-    using Nop.Services.Common;
-    using Nop.Services.Directory;
-    using Nop.Services.Localization;
-    using Nop.Services.Logging;
-    using Nop.Services.Media;
-    using Nop.Services.Messages;
-    using Nop.Services.Orders;
-    using Nop.Services.Payments;
-    using Nop.Services.Security;
-    using Nop.Services.Shipping;
-    using Nop.Services.Stores;
-    using Nop.Services.Tax;
-    using Nop.Web.Controllers;
-    using Nop.Web.Extensions;
-    using Nop.Web.Factories;
-    using Nop.Web.Framework.Controllers;
-    using Nop.Web.Framework.Security;
-    using Nop.Web.Models.Common;
-    using Nop.Web.Models.Tax;
-    using System.Collections.Generic;
-    using Nop.Services.Shipping.Pickup;
-    using Nop.Web.Models.Checkout;
-    using Nop.Web.Models.Media;
-    using ObneRia.Nop.Plugins.RealOnePageCheckout.Domain.Settings;
-    using ObneRia.Nop.Plugins.RealOnePageCheckout.Factories;
-    using ObneRia.Nop.Plugins.RealOnePageCheckout.Models.Public;
-    using ObneRia.Nop.Plugins.RealOnePageCheckout.Services;
-    using System.Text;
-    using Nop.Core.Domain.Media;
-    using System.Reflection;
-
     public partial class RealOnePageCheckoutController : ShoppingCartController
     {
         #region Payment methods
@@ -108,7 +104,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
 
             if (model.AllowPickUpInStore)
             {
-                model.DisplayPickupPointsOnMap = this._shippingSettings.AllowPickupInStore;
+                model.DisplayPickupPointsOnMap = this._shippingSettings.DisplayPickupPointsOnMap;
                 model.GoogleMapsApiKey = this._shippingSettings.GoogleMapsApiKey;
 
                 if (model.DisplayPickupPointsOnMap && string.IsNullOrEmpty(model.GoogleMapsApiKey))
@@ -183,7 +179,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
                     }
 
                     model.PickUpInStore = pickupPointProviders.Any();
-                    model.PickUpInStoreOnly = !((await this._shippingPluginManager.LoadActivePluginsAsync(await this._workContext.GetCurrentCustomerAsync(), await this._storeContext.GetActiveStoreScopeConfigurationAsync())).Any());
+                    model.PickUpInStoreOnly = !((await this._shippingPluginManager.LoadActivePluginsAsync(await this._workContext.GetCurrentCustomerAsync(), (await this._storeContext.GetCurrentStoreAsync()).Id)).Any());
                 }
             }
 

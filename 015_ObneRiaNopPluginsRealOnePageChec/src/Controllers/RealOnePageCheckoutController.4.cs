@@ -21,7 +21,6 @@ using Nop.Services.Orders;
 using Nop.Services.Plugins;
 using Nop.Services.Security;
 using Nop.Services.Shipping;
-using Nop.Services.Shipping.Pickup;
 using Nop.Services.Tax;
 using Nop.Web.Controllers;
 using Nop.Web.Factories;
@@ -162,7 +161,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
 
                 var selectedShippingOption = shippingOptions
                     .Find(so => !String.IsNullOrEmpty(so.Name)
-                                && so.Name.Equals(model.ShippingOption, StringComparison.InvariantCultureIgnoreCase));
+                                && so.Name.Equals(model.SelectedName, StringComparison.InvariantCultureIgnoreCase));
                 if (selectedShippingOption == null)
                     throw new Exception("Selected shipping method can't be loaded");
 

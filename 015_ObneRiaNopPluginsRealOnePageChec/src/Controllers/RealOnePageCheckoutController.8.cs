@@ -35,8 +35,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Nop.Web.Framework;
 using Nop.Web.Framework.Controllers;
-using Nop.Web.Framework.Filters;
-using Nop.Web.Framework.Mvc.Filters;
 using Nop.Web.Models.ShoppingCart;
 
 namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers

@@ -36,9 +36,7 @@ using Nop.Web.Factories;
 using Nop.Web.Framework;
 using Nop.Web.Framework.Controllers;
 using Nop.Web.Framework.Mvc;
-using Nop.Web.Framework.Security;
 using Nop.Web.Models.Common;
-using Nop.Web.Models.Customer;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.ActionAttributes;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.ActionResults;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.Domain.Settings;
@@ -60,7 +58,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
     /// A single-page checkout built on the standard shopping cart controller. It reuses the base
     /// services and adds the checkout-specific ones it needs.
     /// </summary>
-    public class RealOnePageCheckoutController : ShoppingCartController
+    public partial class RealOnePageCheckoutController : ShoppingCartController
     {
         #region Fields
 

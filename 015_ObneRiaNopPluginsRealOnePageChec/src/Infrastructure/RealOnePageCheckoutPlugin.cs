@@ -31,7 +31,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Infrastructure
         /// This only enables nopCommerce's built-in one-page checkout, and saves only when it is
         /// currently off, so an enabled setting is left untouched.
         /// </summary>
-        protected virtual async Task InstallAdditionalSettingsAsync()
+        protected override async Task InstallAdditionalSettingsAsync()
         {
             if(_orderSettings.OnePageCheckoutEnabled)
             {

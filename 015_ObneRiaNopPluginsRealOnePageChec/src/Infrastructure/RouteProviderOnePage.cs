@@ -39,7 +39,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Infrastructure
 			{
 				new DuplicateControllerInfo()
 				{
-					DuplicateControllerName = "RealOnePageCheckoutShoppingCart",
+					DuplicateControllerName = "RealOnePageCheckout",
 					DuplicateOfControllerName = "ShoppingCart"
 				}
 			});

@@ -223,53 +223,12 @@ namespace Nop.Web.Controllers
         }
     }
 
-    public class ShoppingCartController : BasePublicController
-    {
-        private readonly IShoppingCartService _shoppingCartService;
-        private readonly IProductService _productService;
-        private readonly IWorkContext _workContext;
-        private readonly IStoreContext _storeContext;
-
-        public ShoppingCartController(IShoppingCartService shoppingCartService, IProductService productService, IWorkContext workContext, IStoreContext storeContext)
-        {
-            _shoppingCartService = shoppingCartService;
-            _productService = productService;
-            _workContext = workContext;
-            _storeContext = storeContext;
-        }
-
-        public async Task<IActionResult> Cart()
-        {
-            var cart = await _shoppingCartService.GetShoppingCartAsync(await _workContext.GetCurrentCustomerAsync(), ShoppingCartType.ShoppingCart, (await _storeContext.GetCurrentStoreAsync()).Id);
-            var lines = new List<(ShoppingCartItem Item, Product Product)>();
-            foreach (var item in cart)
-                lines.Add((item, await _productService.GetProductByIdAsync(item.ProductId)));
-            return View(lines);
-        }
-
-        [HttpPost]
-        public async Task<IActionResult> AddProductToCart(int productId, int quantity = 1)
-        {
-            var product = await _productService.GetProductByIdAsync(productId);
-            if (product == null)
-                return NotFound();
-            await _shoppingCartService.InsertShoppingCartItemAsync(new ShoppingCartItem
-            {
-                CustomerId = (await _workContext.GetCurrentCustomerAsync()).Id,
-                StoreId = (await _storeContext.GetCurrentStoreAsync()).Id,
-                ProductId = productId,
-                Quantity = Math.Max(quantity, 1),
-                ShoppingCartType = ShoppingCartType.ShoppingCart,
-                CreatedOnUtc = DateTime.UtcNow,
-                UpdatedOnUtc = DateTime.UtcNow
-            });
-            return RedirectToRoute("ShoppingCart");
-        }
-    }
-
     public class CheckoutController : BasePublicController
     {
         public IActionResult Index() => View();
+
+        public async Task<IActionResult> Completed(int orderId, [FromServices] IOrderService orderService) =>
+            await orderService.GetOrderByIdAsync(orderId) is Order order ? View(order) : NotFound();
     }
 
     public class BlogController : BasePublicController

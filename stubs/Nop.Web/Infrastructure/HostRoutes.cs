@@ -15,6 +15,7 @@ namespace Nop.Web.Infrastructure
             endpoints.MapControllerRoute("Product", "product/{productId:int}", new { controller = "Product", action = "ProductDetails" });
             endpoints.MapControllerRoute("ShoppingCart", "cart", new { controller = "ShoppingCart", action = "Cart" });
             endpoints.MapControllerRoute("Checkout", "checkout", new { controller = "Checkout", action = "Index" });
+            endpoints.MapControllerRoute("CheckoutCompleted", "checkout/completed/{orderId:int}", new { controller = "Checkout", action = "Completed" });
             endpoints.MapControllerRoute("Blog", "blog", new { controller = "Blog", action = "List" });
             endpoints.MapControllerRoute("BlogPost", "blog/{blogPostId:int}", new { controller = "Blog", action = "BlogPost" });
             endpoints.MapControllerRoute("Topic", "t/{systemName}", new { controller = "Topic", action = "TopicDetails" });

@@ -107,7 +107,7 @@ namespace Nop.Core
         Task<int> GetActiveStoreScopeConfigurationAsync();
     }
 
-    public interface IWebHelper
+    public partial interface IWebHelper
     {
         bool IsCurrentConnectionSecured();
         string GetStoreLocation(bool? useSsl = null);

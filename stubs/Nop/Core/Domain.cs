@@ -120,6 +120,8 @@ namespace Nop.Core.Domain.Customers
         public string SystemName { get; set; }
         public int VendorId { get; set; }
         public int RegisteredInStoreId { get; set; }
+        public int? BillingAddressId { get; set; }
+        public int? ShippingAddressId { get; set; }
         public DateTime CreatedOnUtc { get; set; }
     }
 
@@ -221,6 +223,7 @@ namespace Nop.Core.Domain.Catalog
         public bool ShowOnHomepage { get; set; }
         public bool MarkAsNew { get; set; }
         public bool IsShipEnabled { get; set; }
+        public bool IsDownload { get; set; }
         public bool IsTaxExempt { get; set; }
         public int StockQuantity { get; set; }
         public int DisplayOrder { get; set; }
@@ -296,7 +299,9 @@ namespace Nop.Core.Domain.Catalog
         Checkboxes = 3,
         TextBox = 4,
         ColorSquares = 5,
-        ImageSquares = 6
+        ImageSquares = 6,
+        MultilineTextbox = 10,
+        ReadonlyCheckboxes = 50
     }
 
     public class ProductAttributeMapping : BaseEntity, ILocalizedEntity
@@ -393,6 +398,9 @@ namespace Nop.Core.Domain.Orders
         public int ShoppingCartTypeId { get; set; }
         public int Quantity { get; set; }
         public string AttributesXml { get; set; }
+        public decimal CustomerEnteredPrice { get; set; }
+        public DateTime? RentalStartDateUtc { get; set; }
+        public DateTime? RentalEndDateUtc { get; set; }
         public DateTime CreatedOnUtc { get; set; }
         public DateTime UpdatedOnUtc { get; set; }
 

@@ -131,9 +131,15 @@ namespace Nop.Data.Migrations
                 .ConfigureRunner(rb => rb.AddSQLite().WithGlobalConnectionString(DataSettingsManager.ConnectionString).ScanIn(assembly).For.Migrations())
                 .BuildServiceProvider(false);
 
+        /// <summary>A plugin without migrations has nothing to run (the runner would fail on it).</summary>
+        private static bool HasMigrations(Assembly assembly) =>
+            assembly.GetTypes().Any(t => !t.IsAbstract && typeof(FluentMigrator.IMigration).IsAssignableFrom(t));
+
         /// <summary>Runs the assembly's migrations that have not run yet.</summary>
         public void ApplyUpMigrations(Assembly assembly)
         {
+            if (!HasMigrations(assembly))
+                return;
             using var scope = CreateRunnerServices(assembly).CreateScope();
             scope.ServiceProvider.GetRequiredService<IMigrationRunner>().MigrateUp();
         }
@@ -141,6 +147,8 @@ namespace Nop.Data.Migrations
         /// <summary>Rolls back the assembly's migrations that have run, newest first.</summary>
         public void ApplyDownMigrations(Assembly assembly)
         {
+            if (!HasMigrations(assembly))
+                return;
             using var scope = CreateRunnerServices(assembly).CreateScope();
             var runner = scope.ServiceProvider.GetRequiredService<IMigrationRunner>();
             var loader = scope.ServiceProvider.GetRequiredService<IMigrationInformationLoader>();

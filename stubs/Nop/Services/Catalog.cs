@@ -12,7 +12,7 @@ using Nop.Data;
 
 namespace Nop.Services.Catalog
 {
-    public interface IProductService
+    public partial interface IProductService
     {
         Task<Product> GetProductByIdAsync(int productId);
         Task<IList<Product>> GetProductsByIdsAsync(int[] productIds);
@@ -21,7 +21,7 @@ namespace Nop.Services.Catalog
         Task UpdateProductAsync(Product product);
     }
 
-    public class ProductService : IProductService
+    public partial class ProductService : IProductService
     {
         private readonly IRepository<Product> _productRepository;
         private readonly IRepository<ProductCategory> _productCategoryRepository;
@@ -139,13 +139,13 @@ namespace Nop.Services.Catalog
                 : value.PriceAdjustment);
     }
 
-    public interface IPriceFormatter
+    public partial interface IPriceFormatter
     {
         Task<string> FormatPriceAsync(decimal price);
         Task<string> FormatPriceAsync(decimal price, bool showCurrency, bool showTax);
     }
 
-    public class PriceFormatter : IPriceFormatter
+    public partial class PriceFormatter : IPriceFormatter
     {
         private readonly IWorkContext _workContext;
 

@@ -35,7 +35,7 @@ namespace Nop.Services.Localization
         public Language GetLanguageById(int languageId) => _languageRepository.GetById(languageId);
     }
 
-    public interface ILocalizationService
+    public partial interface ILocalizationService
     {
         Task<string> GetResourceAsync(string resourceKey);
         Task<string> GetResourceAsync(string resourceKey, int languageId, bool logIfNotFound = true, string defaultValue = "", bool returnEmptyIfNotFound = false);
@@ -58,7 +58,7 @@ namespace Nop.Services.Localization
         Task<string> GetLocalizedValueAsync(int languageId, int entityId, string localeKeyGroup, string localeKey);
     }
 
-    public class LocalizationService : ILocalizationService, ILocalizedEntityService
+    public partial class LocalizationService : ILocalizationService, ILocalizedEntityService
     {
         private readonly IRepository<LocaleStringResource> _resourceRepository;
         private readonly IRepository<LocalizedProperty> _localizedPropertyRepository;

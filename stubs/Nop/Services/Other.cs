@@ -70,7 +70,8 @@ namespace Nop.Core.Domain.Payments
 {
     public class PaymentSettings : ISettings
     {
-        public List<string> ActivePaymentMethodSystemNames { get; set; } = new();
+        public List<string> ActivePaymentMethodSystemNames { get; set; } = new() { "Payments.StandIn" };
+        public bool ShowPaymentMethodDescriptions { get; set; } = true;
     }
 }
 
@@ -79,6 +80,9 @@ namespace Nop.Core.Domain.Tax
     public class TaxSettings : ISettings
     {
         public bool PricesIncludeTax { get; set; }
+        public TaxBasedOn TaxBasedOn { get; set; } = TaxBasedOn.BillingAddress;
+        public bool EuVatEnabled { get; set; }
+        public bool EuVatEmailAdminWhenNewVatSubmitted { get; set; }
     }
 }
 
@@ -137,8 +141,6 @@ namespace Nop.Services.Stores
 namespace Nop.Services.Common
 {
     public interface IAddressAttributeFormatter { }
-    public interface IAddressService { }
-    public interface IGenericAttributeService { }
 }
 
 namespace Nop.Services.Blogs { public interface IBlogService { } }
@@ -146,27 +148,8 @@ namespace Nop.Services.News { public interface INewsService { } }
 namespace Nop.Services.Html { public interface IHtmlFormatter { } }
 namespace Nop.Services.Helpers { public interface IDateTimeHelper { } }
 namespace Nop.Services.Shipping { public interface IShipmentService { } }
-namespace Nop.Services.Payments
-{
-    public interface IPaymentPluginManager { }
-    public interface IPaymentService { }
-}
-
-namespace Nop.Services.Directory
-{
-    public interface ICountryService { }
-    public interface IStateProvinceService { }
-}
-
 namespace Nop.Services.Customers { public interface ICustomerAttributeFormatter { } }
 namespace Nop.Services.Vendors { public interface IVendorAttributeFormatter { } }
-namespace Nop.Services.Orders
-{
-    public interface IGiftCardService { }
-    public interface IOrderService { }
-    public interface IRewardPointService { }
-}
-
 namespace Nop.Services.Messages
 {
     using Microsoft.AspNetCore.Mvc.Infrastructure;
@@ -247,11 +230,9 @@ namespace Nop.Services.Messages
 namespace Nop.Services
 {
     /// <summary>Serves the services that no code of the suite calls a member of yet.</summary>
-    public class ServicesWithoutMembers : Common.IAddressAttributeFormatter, Common.IAddressService, Common.IGenericAttributeService,
+    public class ServicesWithoutMembers : Common.IAddressAttributeFormatter,
         Blogs.IBlogService, News.INewsService, Html.IHtmlFormatter, Helpers.IDateTimeHelper, Shipping.IShipmentService,
-        Payments.IPaymentPluginManager, Payments.IPaymentService, Directory.ICountryService, Directory.IStateProvinceService,
-        Customers.ICustomerAttributeFormatter, Vendors.IVendorAttributeFormatter, Orders.IGiftCardService, Orders.IOrderService,
-        Orders.IRewardPointService
+        Customers.ICustomerAttributeFormatter, Vendors.IVendorAttributeFormatter
     {
     }
 }

@@ -21,14 +21,14 @@ using Nop.Data;
 
 namespace Nop.Services.Customers
 {
-    public static class NopCustomerDefaults
+    public static partial class NopCustomerDefaults
     {
         public const string AdministratorsRoleName = "Administrators";
         public const string RegisteredRoleName = "Registered";
         public const string GuestsRoleName = "Guests";
     }
 
-    public interface ICustomerService
+    public partial interface ICustomerService
     {
         Task<Customer> GetCustomerByIdAsync(int customerId);
         Task<int[]> GetCustomerRoleIdsAsync(Customer customer, bool showHidden = false);
@@ -37,7 +37,7 @@ namespace Nop.Services.Customers
         Task<bool> IsAdminAsync(Customer customer, bool onlyActiveCustomerRoles = true);
     }
 
-    public class CustomerService : ICustomerService
+    public partial class CustomerService : ICustomerService
     {
         private readonly IRepository<Customer> _customerRepository;
         private readonly IRepository<CustomerRole> _customerRoleRepository;
@@ -373,13 +373,13 @@ namespace Nop.Services.Directory
 
 namespace Nop.Services.Tax
 {
-    public interface ITaxService
+    public partial interface ITaxService
     {
         Task<(decimal price, decimal taxRate)> GetProductPriceAsync(Product product, decimal price);
     }
 
     /// <summary>The sample store charges no tax: prices pass through at rate 0.</summary>
-    public class TaxService : ITaxService
+    public partial class TaxService : ITaxService
     {
         public Task<(decimal price, decimal taxRate)> GetProductPriceAsync(Product product, decimal price) => Task.FromResult((price, 0m));
     }
@@ -387,14 +387,14 @@ namespace Nop.Services.Tax
 
 namespace Nop.Services.Orders
 {
-    public interface IShoppingCartService
+    public partial interface IShoppingCartService
     {
         Task<IList<ShoppingCartItem>> GetShoppingCartAsync(Customer customer, ShoppingCartType? shoppingCartType = null, int storeId = 0, int? productId = null, DateTime? createdFromUtc = null, DateTime? createdToUtc = null);
         Task DeleteShoppingCartItemAsync(ShoppingCartItem shoppingCartItem, bool resetCheckoutData = true, bool ensureOnlyActiveCheckoutAttributes = false);
         Task InsertShoppingCartItemAsync(ShoppingCartItem item);
     }
 
-    public class ShoppingCartService : IShoppingCartService
+    public partial class ShoppingCartService : IShoppingCartService
     {
         private readonly IRepository<ShoppingCartItem> _itemRepository;
 

@@ -94,7 +94,7 @@ namespace Nop.Web.Framework
         }
     }
 
-    public class WebHelper : IWebHelper
+    public partial class WebHelper : IWebHelper
     {
         private readonly IHttpContextAccessor _httpContextAccessor;
 
@@ -186,6 +186,7 @@ namespace Nop.Web.Framework
                 services.AddScoped(settingsType, sp => sp.GetRequiredService<ISettingService>()
                     .LoadSetting(settingsType, sp.GetRequiredService<IStoreContext>().GetCurrentStore()?.Id ?? 0));
             }
+            Nop.Services.CheckoutHostServices.AddNopHostCheckout(services);
             return services;
         }
 

@@ -16,13 +16,13 @@ using WebOptimizer;
 
 namespace Nop.Web.Framework.UI
 {
-    public interface INopHtmlHelper
+    public partial interface INopHtmlHelper
     {
         void AddTitleParts(string part);
         Task<IHtmlContent> GenerateTitleAsync(bool addDefaultTitle = true, string part = "");
     }
 
-    public class NopHtmlHelper : INopHtmlHelper
+    public partial class NopHtmlHelper : INopHtmlHelper
     {
         private readonly HtmlEncoder _htmlEncoder;
         private readonly SeoSettings _seoSettings;

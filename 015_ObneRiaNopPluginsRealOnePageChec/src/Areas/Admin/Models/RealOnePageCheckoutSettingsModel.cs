@@ -1,11 +1,10 @@
+using System.Collections.Generic;
+using Nop.Core.Domain.Tax;
+using Nop.Web.Framework.Models;
+using Nop.Web.Framework.Mvc.ModelBinding;
+
 namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Areas.Admin.Models
 {
-    using System.Collections.Generic;
-
-    using Nop.Core.Domain.Tax;
-    using Nop.Web.Framework.Models;
-    using Nop.Web.Framework.Mvc.ModelBinding;
-
     /// <summary>
     /// The type representing real one page checkout general settings model.
     /// </summary>

@@ -1,0 +1,36 @@
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.Extensions.DependencyInjection;
+using ObneRia.Nop.Framework.ActionFilters;
+using ObneRia.Nop.Plugins.RealOnePageCheckout.Domain.Settings;
+
+namespace ObneRia.Nop.Plugins.RealOnePageCheckout.ActionFilters
+{
+    public class OnePageCheckoutActionFilterFactory : IControllerActionFilterFactory
+    {
+        public OnePageCheckoutActionFilterFactory(string controllerName, string actionName)
+        {
+            ControllerName = controllerName;
+            ActionName = actionName;
+        }
+
+        public string ControllerName { get; }
+
+        public string ActionName { get; }
+
+        public ActionFilterAttribute GetActionFilterAttribute() => new OnePageCheckoutActionFilterAttribute();
+    }
+
+    /// <summary>
+    /// Sends the host's one-page checkout to this plugin's checkout page while the plugin's checkout is on.
+    /// </summary>
+    public class OnePageCheckoutActionFilterAttribute : ActionFilterAttribute
+    {
+        public override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            var settings = filterContext.HttpContext.RequestServices.GetRequiredService<RealOnePageCheckoutSettings>();
+            if (settings.EnableRealOnePageCheckout)
+                filterContext.Result = new RedirectToRouteResult("RealOnePageCheckout", null);
+        }
+    }
+}
