@@ -7,6 +7,9 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using Nop.Core;
 using Nop.Core.Domain.Catalog;
+using Nop.Core.Domain.Common;
+using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Discounts;
 using Nop.Core.Domain.Directory;
 using Nop.Core.Domain.Orders;
 using Nop.Data;
@@ -22,6 +25,7 @@ namespace ObneRia.Tests
         private const string SystemName = "ObneRia.Nop.Plugins.RealOnePageCheckout";
         private readonly HostFixture _host;
         private readonly Country _country;
+        private readonly StateProvince _state;
 
         public RealOnePageCheckoutTests(HostFixture host)
         {
@@ -29,6 +33,8 @@ namespace ObneRia.Tests
             _host.InstallPlugin(SystemName);
             _country = _host.Resolve<IRepository<Country>>().Table.FirstOrDefault(c => c.TwoLetterIsoCode == "ZZ")
                 ?? _host.Insert(new Country { Name = "Testland", TwoLetterIsoCode = "ZZ", AllowsBilling = true, AllowsShipping = true, Published = true });
+            _state = _host.Resolve<IRepository<StateProvince>>().Table.FirstOrDefault(s => s.CountryId == _country.Id)
+                ?? _host.Insert(new StateProvince { CountryId = _country.Id, Name = "North", Published = true });
             SetSetting("ordersettings.minimumorderplacementinterval", "0");
             ClearCart();
         }
@@ -37,9 +43,16 @@ namespace ObneRia.Tests
         {
             ClearCart();
             _host.Resolve<ISecurityRequestManager>().ResetAttemptsAsync().GetAwaiter().GetResult();
-            var settings = _host.Resolve<ISettingService>();
-            settings.DeleteSettingAsync(settings.GetSettingAsync("ordersettings.minimumorderplacementinterval").GetAwaiter().GetResult()).GetAwaiter().GetResult();
+            foreach (var key in new[] { "ordersettings.minimumorderplacementinterval", "shippingsettings.allowpickupinstore", "realonepagecheckoutsettings.ajaxupdateshippingmethodsoncountyupdate" })
+                DeleteSetting(key);
             _host.UninstallPlugin(SystemName);
+        }
+
+        private void DeleteSetting(string key)
+        {
+            var settings = _host.Resolve<ISettingService>();
+            if (settings.GetSettingAsync(key).GetAwaiter().GetResult() is { } setting)
+                settings.DeleteSettingAsync(setting).GetAwaiter().GetResult();
         }
 
         private void SetSetting(string key, string value) => _host.Resolve<ISettingService>().SetSettingAsync(key, value).GetAwaiter().GetResult();
@@ -63,6 +76,12 @@ namespace ObneRia.Tests
             return JsonDocument.Parse(response.Content.ReadAsStringAsync().GetAwaiter().GetResult()).RootElement;
         }
 
+        private void OpenCheckout()
+        {
+            _host.Get("/order/checkout/");
+            GetJson("/RealOnePageCheckout/GetCheckoutData");
+        }
+
         private JsonElement ConfirmOrder(params (string Key, string Value)[] form)
         {
             var response = _host.Post("/RealOnePageCheckout/ConfirmOrder", form);
@@ -70,12 +89,257 @@ namespace ObneRia.Tests
             return JsonDocument.Parse(response.Content.ReadAsStringAsync().GetAwaiter().GetResult()).RootElement;
         }
 
+        private static void AssertPlaced(JsonElement result) => Assert.True(result.TryGetProperty("success", out var success) && success.GetBoolean(), result.ToString());
+
         private (string, string)[] BillingForm() => new[]
         {
-            ("billingFirstName", "Ann"), ("billingLastName", "Buyer"), ("billingEmail", "ann@example.test"), ("billingCountry", _country.Id.ToString()),
+            ("billingFirstName", "Ann"), ("billingLastName", "Buyer"), ("billingEmail", "ann@example.test"), ("billingCountry", _country.Id.ToString()), ("billingStateProvince", _state.Id.ToString()),
             ("billingCity", "Town"), ("billingAddress1", "1 Main street"), ("billingZipPostalCode", "12345"), ("billingPhoneNumber", "555"),
             ("shipToSameAddress", "true")
         };
+
+        private string Setting(string key, int storeId = 0) => _host.Resolve<ISettingService>().GetSettingAsync(key, storeId).GetAwaiter().GetResult()?.Value;
+
+        private Customer Customer() => _host.Resolve<IRepository<Customer>>().GetById(_host.Resolve<IWorkContext>().GetCurrentCustomerAsync().GetAwaiter().GetResult().Id);
+
+        private Address Address(int? id) => _host.Resolve<IRepository<Address>>().GetById(id);
+
+        private JsonElement Totals() => GetJson("/RealOnePageCheckout/GetOrderTotals");
+
+        [Fact]
+        public void Install_switches_on_the_one_page_checkout_and_uninstall_turns_the_plugin_off()
+        {
+            Assert.True(bool.Parse(Setting("ordersettings.onepagecheckoutenabled")));
+            Assert.True(bool.Parse(Setting("realonepagecheckoutsettings.enablerealonepagecheckout")));
+            AddToCart(5m);
+            Assert.Equal(HttpStatusCode.OK, _host.Client.GetAsync("/order/checkout/").GetAwaiter().GetResult().StatusCode);
+
+            _host.UninstallPlugin(SystemName);
+            try
+            {
+                Assert.Null(Setting("realonepagecheckoutsettings.enablerealonepagecheckout"));
+                var response = _host.Client.GetAsync("/order/checkout/").GetAwaiter().GetResult();
+                Assert.Equal("/checkout", response.Headers.Location?.OriginalString);
+                Assert.Equal(HttpStatusCode.OK, _host.Client.GetAsync("/checkout").GetAwaiter().GetResult().StatusCode);
+            }
+            finally
+            {
+                _host.InstallPlugin(SystemName);
+            }
+        }
+
+        [Fact]
+        public void The_admin_settings_page_saves_a_setting_for_one_store()
+        {
+            var page = _host.Get("/Admin/RealOnePageCheckoutPluginAdmin/Settings?storeScope=" + _host.OtherStore.Id);
+            Assert.Contains("name=\"ShowDiscountBox_OverrideForStore\"", page);
+            Assert.Contains("Tax is based on: BillingAddress", page);
+
+            var response = _host.Post("/Admin/RealOnePageCheckoutPluginAdmin/Settings?storeScope=" + _host.OtherStore.Id,
+                ("EnableRealOnePageCheckout", "true"), ("ShowDiscountBox_OverrideForStore", "true"), ("ShowGiftCardBox", "true"));
+            Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+            Assert.False(bool.Parse(Setting("realonepagecheckoutsettings.showdiscountbox", _host.OtherStore.Id)));
+            Assert.Null(Setting("realonepagecheckoutsettings.showgiftcardbox", _host.OtherStore.Id));
+            Assert.True(bool.Parse(Setting("realonepagecheckoutsettings.showdiscountbox")));
+        }
+
+        [Fact]
+        public void The_old_boolean_settings_are_moved_into_the_lists_at_start()
+        {
+            SetSetting("realonepagecheckoutsettings.ajaxupdateshippingmethodsoncountyupdate", "True");
+            SetSetting("realonepagecheckoutsettings.ajaxupdateshippingmethodsoncityupdate", "True");
+            SetSetting("realonepagecheckoutsettings.ajaxupdatepaymentmethodsoncountryupdate", "False");
+            SetSetting("realonepagecheckoutsettings.persistedshippingaddressfields", "CountryId");
+            _host.Restart();
+
+            Assert.Null(Setting("realonepagecheckoutsettings.ajaxupdateshippingmethodsoncityupdate"));
+            Assert.Null(Setting("realonepagecheckoutsettings.ajaxupdatepaymentmethodsoncountryupdate"));
+            Assert.Equal("CountryId,StateProvinceId,City,ZipPostalCode", Setting("realonepagecheckoutsettings.ajaxupdateshippingmethodsonaddressfieldsupdate"));
+            Assert.Equal("CountryId,City", Setting("realonepagecheckoutsettings.persistedshippingaddressfields"));
+            Assert.Equal("CountryId", Setting("realonepagecheckoutsettings.ajaxupdatepaymentmethodsonaddressfieldsupdate"));
+            Assert.Equal("True", Setting("realonepagecheckoutsettings.ajaxupdateshippingmethodsoncountyupdate"));
+        }
+
+        [Fact]
+        public void Buy_now_adds_the_product_the_old_url_and_the_host_pages_lead_to_the_checkout_and_the_flyout_cart_refreshes()
+        {
+            var product = _host.InsertProduct("Buy now product", p => p.Price = 3m);
+            _host.Get("/order/checkout/?productId=" + product.Id);
+            _host.Get("/order/checkout/?productId=" + product.Id);
+            Assert.Equal(1, _host.Resolve<IRepository<ShoppingCartItem>>().Table.Single(i => i.ProductId == product.Id).Quantity);
+            Assert.Contains("Buy now product x 1", _host.Get("/NopOPCFlyoutCart/"));
+
+            var old = _host.Client.GetAsync("/realonepagecheckout/").GetAwaiter().GetResult();
+            Assert.Equal(HttpStatusCode.MovedPermanently, old.StatusCode);
+            Assert.Equal("/order/checkout", old.Headers.Location?.OriginalString);
+            Assert.Equal("/order/checkout", _host.Client.GetAsync("/checkout").GetAwaiter().GetResult().Headers.Location?.OriginalString);
+            Assert.Equal(HttpStatusCode.OK, _host.Client.GetAsync("/cart").GetAwaiter().GetResult().StatusCode);
+            SetSetting("realonepagecheckoutsettings.disableshoppingcart", "True");
+            Assert.Equal("/order/checkout", _host.Client.GetAsync("/cart").GetAwaiter().GetResult().Headers.Location?.OriginalString);
+        }
+
+        [Fact]
+        public void Address_edits_change_the_temporary_addresses_and_the_states_of_a_country_are_listed()
+        {
+            AddToCart(5m);
+            _host.Get("/order/checkout/");
+            Assert.Equal(JsonValueKind.Null, PostJson("/RealOnePageCheckout/UpdateCountry", new { AddressType = "billing", CountryId = _country.Id }).ValueKind);
+            PostJson("/RealOnePageCheckout/UpdateAddress", new { AddressType = "shipping", Field = "City", Value = "Harbour" });
+            PostJson("/RealOnePageCheckout/UpdateAddress", new { AddressType = "shipping", Field = "StateProvinceId", Value = _state.Id.ToString() });
+            var customer = Customer();
+            Assert.Equal(_country.Id, Address(customer.BillingAddressId).CountryId);
+            Assert.Equal("Harbour", Address(customer.ShippingAddressId).City);
+            Assert.Equal(_state.Id, Address(customer.ShippingAddressId).StateProvinceId);
+
+            Assert.Equal("Valid", PostJson("/RealOnePageCheckout/CheckVatNumber", new { VatNumber = "ZZ12345" }).GetProperty("vatNumberStatus").GetString());
+            Assert.Equal("Invalid", PostJson("/RealOnePageCheckout/CheckVatNumber", new { VatNumber = "12" }).GetProperty("vatNumberStatus").GetString());
+            var states = GetJson("/RealOnePageCheckout/GetStatesByCountryId?countryId=" + _country.Id + "&addSelectStateItem=true");
+            Assert.Equal(new[] { "Address.SelectState", "North" }.Length, states.GetArrayLength());
+            Assert.Equal("North", states[1].GetProperty("text").GetString());
+        }
+
+        [Fact]
+        public void Shipping_methods_estimate_and_pickup_point_set_the_shipping_option()
+        {
+            AddToCart(5m, ship: true, quantity: 3);
+            _host.Get("/order/checkout/");
+            var methods = GetJson("/RealOnePageCheckout/GetShippingMethods?countryId=" + _country.Id).GetProperty("shippingMethods");
+            Assert.Equal(7.5m, methods[0].GetProperty("rate").GetDecimal());
+            PostJson("/RealOnePageCheckout/UpdateShippingMethod", new { ShippingMethodSystemName = "Shipping.StandIn", SelectedName = "Ground" });
+            Assert.Equal("7.50 USD", Totals().GetProperty("shipping").GetString());
+
+            var estimate = PostJson("/RealOnePageCheckout/CalculateEstimateShipping", new { CountryId = _country.Id, ZipPostalCode = "123" });
+            Assert.Equal(7.5m, estimate.GetProperty("shippingOptions")[0].GetProperty("rate").GetDecimal());
+            Assert.Equal(2, PostJson("/RealOnePageCheckout/CalculateEstimateShipping", new { ZipPostalCode = "" }).GetProperty("errors").GetArrayLength());
+
+            SetSetting("shippingsettings.allowpickupinstore", "True");
+            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = true, PickUpPoint = _host.Store.Id + "___Shipping.StandIn" });
+            Assert.Equal("Pickup point: " + _host.Store.Name, Totals().GetProperty("selectedShippingMethod").GetString());
+            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = false, PickUpPoint = "0___Shipping.StandIn" });
+            Assert.Equal("Ground", Totals().GetProperty("selectedShippingMethod").GetString());
+        }
+
+        [Fact]
+        public void Payment_methods_and_reward_points_are_chosen_and_counted_in_the_totals()
+        {
+            AddToCart(20m);
+            var customer = Customer();
+            _host.Insert(new RewardPointsHistory { CustomerId = customer.Id, StoreId = _host.Store.Id, Points = 5, CreatedOnUtc = DateTime.UtcNow });
+            _host.Get("/order/checkout/");
+            PostJson("/RealOnePageCheckout/UpdatePaymentMethod", new { PaymentMethodSystemName = "Payments.StandIn" });
+            PostJson("/RealOnePageCheckout/UseRewardPoints", new { UseRewardPoints = true });
+            var payment = GetJson("/RealOnePageCheckout/GetPaymentMethods");
+            Assert.True(payment.GetProperty("paymentMethods")[0].GetProperty("selected").GetBoolean());
+            Assert.Equal("You pay when the order arrives.", payment.GetProperty("paymentMethods")[0].GetProperty("customProperties").GetProperty("paymentInfo").GetString());
+            Assert.Equal(5, payment.GetProperty("rewardPointsBalance").GetInt32());
+            Assert.Equal("15.00 USD", Totals().GetProperty("orderTotal").GetString());
+            _host.Resolve<IRepository<RewardPointsHistory>>().DeleteAsync(h => h.CustomerId == customer.Id).GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void Cart_lines_are_updated_and_deleted()
+        {
+            AddToCart(4m);
+            var line = _host.Resolve<IRepository<ShoppingCartItem>>().Table.Single();
+            Assert.Equal(0, PostJson("/RealOnePageCheckout/UpdateShoppingCartItem", new { CartItemId = line.Id, CartItemQuantity = 3 }).GetArrayLength());
+            Assert.Equal(3, GetJson("/RealOnePageCheckout/GetShoppingCartItems").GetProperty("items")[0].GetProperty("quantity").GetInt32());
+            Assert.Equal("12.00 USD", Totals().GetProperty("subTotal").GetString());
+            Assert.Equal(0, PostJson("/RealOnePageCheckout/DeleteShoppingCartItem", new { CartItemId = line.Id }).GetProperty("cartItemsCount").GetInt32());
+        }
+
+        [Fact]
+        public void Checkout_attributes_are_listed_saved_and_required_at_confirmation()
+        {
+            var attribute = _host.Insert(new CheckoutAttribute { Name = "Gift note", IsRequired = true, AttributeControlType = AttributeControlType.TextBox });
+            try
+            {
+                AddToCart(5m);
+                OpenCheckout();
+                Assert.Equal("Gift note", GetJson("/RealOnePageCheckout/GetCheckoutAttributes")[0].GetProperty("name").GetString());
+                Assert.Contains("Please select Gift note", ConfirmOrder(BillingForm()).GetProperty("errors").EnumerateArray().Select(e => e.GetString()));
+
+                var response = _host.Post("/RealOnePageCheckout/UpdateCheckoutAttributes", ("checkout_attribute_" + attribute.Id, "With love"));
+                Assert.Contains("With love", response.Content.ReadAsStringAsync().GetAwaiter().GetResult());
+                AssertPlaced(ConfirmOrder(BillingForm()));
+            }
+            finally
+            {
+                _host.Resolve<IRepository<CheckoutAttribute>>().DeleteAsync(attribute).GetAwaiter().GetResult();
+            }
+        }
+
+        [Fact]
+        public void A_discount_code_lowers_the_totals_until_it_is_removed_and_a_wrong_code_is_refused()
+        {
+            var discount = _host.Insert(new Discount { Name = "Ten percent", CouponCode = "SAVE10-" + Guid.NewGuid().ToString("N")[..4], RequiresCouponCode = true, UsePercentage = true, DiscountPercentage = 10 });
+            AddToCart(25m, quantity: 2);
+            var box = PostJson("/RealOnePageCheckout/ApplyDiscountCode", new { DiscountCouponCode = " " + discount.CouponCode + " " });
+            Assert.Equal("The coupon code was applied", box.GetProperty("messages")[0].GetString());
+            Assert.Equal(discount.Id, box.GetProperty("appliedDiscountsWithCodes")[0].GetProperty("id").GetInt32());
+            Assert.Equal("-5.00 USD", Totals().GetProperty("orderTotalDiscount").GetString());
+            Assert.Equal("45.00 USD", Totals().GetProperty("orderTotal").GetString());
+
+            Assert.Equal("The coupon code you entered couldn't be applied to your order",
+                PostJson("/RealOnePageCheckout/ApplyDiscountCode", new { DiscountCouponCode = "NOPE" }).GetProperty("messages")[0].GetString());
+            PostJson("/RealOnePageCheckout/RemoveDiscountCode", new { DiscountId = discount.Id });
+            Assert.Equal("50.00 USD", Totals().GetProperty("orderTotal").GetString());
+        }
+
+        [Fact]
+        public void A_gift_card_pays_part_of_the_order_until_it_is_removed()
+        {
+            var card = _host.Insert(new GiftCard { Amount = 15m, IsGiftCardActivated = true, GiftCardCouponCode = "GC-" + Guid.NewGuid().ToString("N")[..6] });
+            AddToCart(40m);
+            Assert.True(PostJson("/RealOnePageCheckout/ApplyGiftCard", new { GiftCardCouponCode = card.GiftCardCouponCode }).GetProperty("isApplied").GetBoolean());
+            Assert.False(PostJson("/RealOnePageCheckout/ApplyGiftCard", new { GiftCardCouponCode = "GC-NONE" }).GetProperty("isApplied").GetBoolean());
+            Assert.Equal("25.00 USD", Totals().GetProperty("orderTotal").GetString());
+            PostJson("/RealOnePageCheckout/RemoveGiftCardCode", new { GiftCardId = card.Id });
+            Assert.Equal("40.00 USD", Totals().GetProperty("orderTotal").GetString());
+        }
+
+        [Fact]
+        public void Confirm_order_collects_every_error_of_an_empty_address_and_places_nothing()
+        {
+            AddToCart(5m);
+            var orders = _host.Resolve<IRepository<Order>>().Table.Count();
+            var result = ConfirmOrder(("shipToSameAddress", "true"));
+            Assert.False(result.GetProperty("success").GetBoolean());
+            var errors = result.GetProperty("errors").EnumerateArray().Select(e => e.GetString()).ToList();
+            foreach (var key in new[] { "Address.Fields.FirstName.Required", "Address.Fields.LastName.Required", "Address.Fields.Email.Required", "Address.Fields.Country.Required", "Account.Fields.City.Required", "Account.Fields.ZipPostalCode.Required" })
+                Assert.True(errors.Contains(key), string.Join(" | ", errors));
+            Assert.Equal(orders, _host.Resolve<IRepository<Order>>().Table.Count());
+        }
+
+        [Fact]
+        public void Repeated_attempts_within_two_seconds_are_throttled_and_an_order_just_placed_blocks_the_next()
+        {
+            AddToCart(5m);
+            // the fifth quick attempt after the first is refused (the fourth when the last test's attempt was just before)
+            var attempts = Enumerable.Range(0, 6).Select(_ => ConfirmOrder()).ToList();
+            var throttled = attempts.FindIndex(a => !a.TryGetProperty("success", out _));
+            Assert.InRange(throttled, 4, 5);
+            Assert.All(attempts.Take(throttled), a => Assert.False(a.GetProperty("success").GetBoolean()));
+            Assert.Equal("Please wait several seconds before placing a new order!", attempts[throttled].GetProperty("errors")[0].GetString());
+            _host.Resolve<ISecurityRequestManager>().ResetAttemptsAsync().GetAwaiter().GetResult();
+
+            OpenCheckout();
+            AssertPlaced(ConfirmOrder(BillingForm()));
+            SetSetting("ordersettings.minimumorderplacementinterval", "60");
+            AddToCart(5m);
+            OpenCheckout();
+            Assert.Contains("already placed another order", ConfirmOrder(BillingForm()).GetProperty("errors")[0].GetString());
+        }
+
+        [Fact]
+        public void Post_processing_after_a_redirect_goes_home_for_unknown_orders_and_methods_without_redirection()
+        {
+            AddToCart(5m);
+            OpenCheckout();
+            AssertPlaced(ConfirmOrder(BillingForm()));
+            var order = _host.Resolve<IRepository<Order>>().Table.OrderByDescending(o => o.Id).First();
+            foreach (var id in new[] { 0, 999999, order.Id })
+                Assert.Equal("/", _host.Client.GetAsync("/RealOnePageCheckout/PostProcessPaymentAfterRedirect?orderId=" + id).GetAwaiter().GetResult().Headers.Location?.OriginalString);
+        }
 
         [Fact]
         public void A_sample_cart_goes_through_the_checkout_page_to_a_placed_order()
@@ -88,7 +352,7 @@ namespace ObneRia.Tests
             Assert.Equal("Payments.StandIn", data.GetProperty("paymentMethods").GetProperty("paymentMethods")[0].GetProperty("paymentMethodSystemName").GetString());
 
             var result = ConfirmOrder(BillingForm());
-            Assert.True(result.GetProperty("success").GetBoolean(), result.ToString());
+            AssertPlaced(result);
             var order = _host.Resolve<IRepository<Order>>().Table.OrderByDescending(o => o.Id).First();
             Assert.Equal("/checkout/completed/" + order.Id, result.GetProperty("redirect").GetString());
             Assert.Equal(20m, order.OrderTotal);

@@ -1178,16 +1178,18 @@ namespace Nop.Services.Shipping
         Task<GetPickupPointsResponse> GetPickupPointsAsync(int addressId, Customer customer = null, string providerSystemName = null, int storeId = 0);
     }
 
-    /// <summary>Shipping options from the active shipping methods; the stand-in has no pickup point providers.</summary>
+    /// <summary>Shipping options and pickup points from the active shipping methods.</summary>
     public class ShippingService : IShippingService, IShippingPluginManager
     {
         private readonly ShippingSettings _shippingSettings;
         private readonly IEnumerable<IShippingRateComputationMethod> _methods;
+        private readonly Nop.Services.Stores.IStoreService _storeService;
 
-        public ShippingService(ShippingSettings shippingSettings, IEnumerable<IShippingRateComputationMethod> methods)
+        public ShippingService(ShippingSettings shippingSettings, IEnumerable<IShippingRateComputationMethod> methods, Nop.Services.Stores.IStoreService storeService)
         {
             _shippingSettings = shippingSettings;
             _methods = methods;
+            _storeService = storeService;
         }
 
         public Task<IList<IShippingRateComputationMethod>> LoadActivePluginsAsync(Customer customer = null, int storeId = 0, string systemName = null) =>
@@ -1213,8 +1215,18 @@ namespace Nop.Services.Shipping
             return result;
         }
 
-        public Task<GetPickupPointsResponse> GetPickupPointsAsync(int addressId, Customer customer = null, string providerSystemName = null, int storeId = 0) =>
-            Task.FromResult(new GetPickupPointsResponse { Errors = { "No pickup points are available" } });
+        /// <summary>The store itself is the one pickup point, offered by each active shipping method.</summary>
+        public async Task<GetPickupPointsResponse> GetPickupPointsAsync(int addressId, Customer customer = null, string providerSystemName = null, int storeId = 0)
+        {
+            var response = new GetPickupPointsResponse();
+            var store = await _storeService.GetStoreByIdAsync(storeId);
+            foreach (var method in await LoadActivePluginsAsync(customer, storeId, providerSystemName))
+                if (store != null)
+                    response.PickupPoints.Add(new PickupPoint { Id = store.Id.ToString(), Name = store.Name, ProviderSystemName = method.PluginDescriptor.SystemName });
+            if (!response.PickupPoints.Any())
+                response.Errors.Add("No pickup points are available");
+            return response;
+        }
     }
 }
 

@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
+using Microsoft.AspNetCore.Mvc.ViewComponents;
 using Microsoft.AspNetCore.Mvc.ViewEngines;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.Extensions.DependencyInjection;
@@ -366,7 +367,7 @@ namespace Nop.Web.Validators.Common
             RuleFor(x => x.Email).NotEmpty().WithMessage(Text("Address.Fields.Email.Required"));
             RuleFor(x => x.Email).EmailAddress().WithMessage(Text("Common.WrongEmail"));
             if (addressSettings.CountryEnabled)
-                RuleFor(x => x.CountryId).NotNull().NotEqual(0).WithMessage(Text("Address.Fields.Country.Required"));
+                RuleFor(x => x.CountryId).Must(id => (id ?? 0) != 0).WithMessage(Text("Address.Fields.Country.Required"));
             if (addressSettings.CountryEnabled && addressSettings.StateProvinceEnabled)
                 RuleFor(x => x.StateProvinceId).Must((x, id) => stateProvinceService.GetStateProvincesByCountryIdAsync(x.CountryId ?? 0).Result.Count == 0 || (id ?? 0) != 0)
                     .WithMessage(Text("Address.Fields.StateProvince.Required"));
@@ -430,6 +431,7 @@ namespace Nop.Web.Factories
         private readonly IGenericAttributeService _genericAttributeService;
         private readonly ICheckoutAttributeService _checkoutAttributeService;
         private readonly IGiftCardService _giftCardService;
+        private readonly IDiscountService _discountService;
         private readonly IWorkContext _workContext;
         private readonly IStoreContext _storeContext;
         private readonly AddressSettings _addressSettings;
@@ -438,8 +440,8 @@ namespace Nop.Web.Factories
         public CheckoutModelFactory(ICountryService countryService, IStateProvinceService stateProvinceService, ICustomerService customerService,
             IShippingService shippingService, IShoppingCartService shoppingCartService, IOrderTotalCalculationService orderTotalCalculationService,
             IPriceFormatter priceFormatter, IProductService productService, IUrlRecordService urlRecordService, IGenericAttributeService genericAttributeService,
-            ICheckoutAttributeService checkoutAttributeService, IGiftCardService giftCardService, IWorkContext workContext, IStoreContext storeContext,
-            AddressSettings addressSettings, ShippingSettings shippingSettings)
+            ICheckoutAttributeService checkoutAttributeService, IGiftCardService giftCardService, IDiscountService discountService, IWorkContext workContext,
+            IStoreContext storeContext, AddressSettings addressSettings, ShippingSettings shippingSettings)
         {
             _countryService = countryService;
             _stateProvinceService = stateProvinceService;
@@ -453,6 +455,7 @@ namespace Nop.Web.Factories
             _genericAttributeService = genericAttributeService;
             _checkoutAttributeService = checkoutAttributeService;
             _giftCardService = giftCardService;
+            _discountService = discountService;
             _workContext = workContext;
             _storeContext = storeContext;
             _addressSettings = addressSettings;
@@ -608,7 +611,8 @@ namespace Nop.Web.Factories
             }
             model.DiscountBox.Display = true;
             foreach (var code in await _customerService.ParseAppliedDiscountCouponCodesAsync(customer))
-                model.DiscountBox.AppliedDiscountsWithCodes.Add(new ShoppingCartModel.DiscountBoxModel.DiscountInfoModel { CouponCode = code });
+                foreach (var discount in await _discountService.GetAllDiscountsAsync(couponCode: code))
+                    model.DiscountBox.AppliedDiscountsWithCodes.Add(new ShoppingCartModel.DiscountBoxModel.DiscountInfoModel { Id = discount.Id, CouponCode = code });
             model.GiftCardBox.Display = true;
             return model;
         }
@@ -836,6 +840,33 @@ namespace Nop.Web.Controllers
 
 namespace Nop.Web.Components
 {
+    /// <summary>The mini cart: the number of items and each line of the current customer's cart.</summary>
+    public class FlyoutShoppingCartViewComponent : ViewComponent
+    {
+        private readonly IShoppingCartService _shoppingCartService;
+        private readonly IProductService _productService;
+        private readonly IWorkContext _workContext;
+        private readonly IStoreContext _storeContext;
+
+        public FlyoutShoppingCartViewComponent(IShoppingCartService shoppingCartService, IProductService productService, IWorkContext workContext, IStoreContext storeContext)
+        {
+            _shoppingCartService = shoppingCartService;
+            _productService = productService;
+            _workContext = workContext;
+            _storeContext = storeContext;
+        }
+
+        public async Task<IViewComponentResult> InvokeAsync()
+        {
+            var cart = await _shoppingCartService.GetShoppingCartAsync(await _workContext.GetCurrentCustomerAsync(), ShoppingCartType.ShoppingCart, (await _storeContext.GetCurrentStoreAsync()).Id);
+            var html = new HtmlContentBuilder();
+            html.AppendHtml($"<div id=\"flyout-cart\"><span class=\"count\">{cart.Sum(i => i.Quantity)}</span><ul>");
+            foreach (var item in cart)
+                html.AppendHtml("<li>").Append($"{(await _productService.GetProductByIdAsync(item.ProductId))?.Name} x {item.Quantity}").AppendHtml("</li>");
+            return new HtmlContentViewComponentResult(html.AppendHtml("</ul></div>"));
+        }
+    }
+
     /// <summary>The payment information part of the stand-in's own payment method: its description.</summary>
     public class PaymentStandInViewComponent : ViewComponent
     {
