@@ -13,7 +13,19 @@ using Nop.Core.Domain.Discounts;
 using Nop.Core.Domain.Directory;
 using Nop.Core.Domain.Orders;
 using Nop.Data;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Mvc.Infrastructure;
+using Microsoft.AspNetCore.Routing;
+using Nop.Core.Domain.Payments;
 using Nop.Services.Configuration;
+using Nop.Services.Directory;
+using Nop.Services.Payments;
+using Nop.Services.Plugins;
+using Nop.Web.Framework.Events;
+using Nop.Web.Framework.UI;
+using ObneRia.Nop.Plugins.RealOnePageCheckout.Infrastructure.Consumers;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.Managers;
 using Xunit;
 
@@ -339,6 +351,26 @@ namespace ObneRia.Tests
             var order = _host.Resolve<IRepository<Order>>().Table.OrderByDescending(o => o.Id).First();
             foreach (var id in new[] { 0, 999999, order.Id })
                 Assert.Equal("/", _host.Client.GetAsync("/RealOnePageCheckout/PostProcessPaymentAfterRedirect?orderId=" + id).GetAwaiter().GetResult().Headers.Location?.OriginalString);
+        }
+
+        [Fact]
+        public void The_payment_script_consumer_adds_an_active_payment_plugins_script_to_the_checkout_page_only()
+        {
+            SetSetting("squarePaymentSettings.UseSandbox", "True");
+            var square = new StandInPaymentMethod { PluginDescriptor = new PluginDescriptor { SystemName = "Payments.Square", Installed = true } };
+            var manager = new PaymentPluginManager(new PaymentSettings { ActivePaymentMethodSystemNames = { "Payments.Square" } }, new IPaymentMethod[] { square });
+            string Scripts(string controller, string action)
+            {
+                var html = _host.Resolve<INopHtmlHelper>();
+                var routeData = new RouteData(new RouteValueDictionary { ["controller"] = controller, ["action"] = action });
+                var accessor = new ActionContextAccessor { ActionContext = new ActionContext(new DefaultHttpContext(), routeData, new ActionDescriptor()) };
+                new PageRenderingEventConsumer(_host.Resolve<IPaymentService>(), manager, new PaymentSettings(), _host.Resolve<ISettingService>(),
+                    new CurrencySettings(), _host.Resolve<ICurrencyService>(), accessor).HandleEventAsync(new PageRenderingEvent(html)).GetAwaiter().GetResult();
+                return html.GenerateScripts(ResourceLocation.Footer).ToString();
+            }
+            Assert.Contains("https://js.squareupsandbox.com/v2/paymentform", Scripts("RealOnePageCheckout", "RealOnePageCheckout"));
+            Assert.Equal(string.Empty, Scripts("ShoppingCart", "Cart"));
+            DeleteSetting("squarepaymentsettings.usesandbox");
         }
 
         [Fact]

@@ -72,6 +72,7 @@ namespace Nop.Web.Infrastructure
             public List<ProductData> Products { get; set; } = new();
             public List<BlogPost> BlogPosts { get; set; } = new();
             public List<Topic> Topics { get; set; } = new();
+            public List<Country> Countries { get; set; } = new();
         }
 
         public static void InstallIfEmpty(IServiceProvider rootServices, string filePath)
@@ -169,6 +170,8 @@ namespace Nop.Web.Infrastructure
                 blogPost.CreatedOnUtc = now;
                 Slug(Insert(blogPost), blogPost.Title);
             }
+            foreach (var country in data.Countries)
+                Insert(country);
             foreach (var topic in data.Topics)
                 Slug(Insert(topic), topic.SystemName);
         }
