@@ -708,11 +708,7 @@ namespace Nop.Web.Framework
     {
         public bool IsRequestBeingRedirected => _httpContextAccessor?.HttpContext?.Response is HttpResponse response && response.StatusCode is >= 300 and < 400;
 
-        public bool IsPostBeingDone
-        {
-            get => _httpContextAccessor?.HttpContext?.Items["nop.IsPOSTBeingDone"] is true;
-            set { if (_httpContextAccessor?.HttpContext != null) _httpContextAccessor.HttpContext.Items["nop.IsPOSTBeingDone"] = value; }
-        }
+        public bool IsPostBeingDone => _httpContextAccessor?.HttpContext?.Items["nop.IsPOSTBeingDone"] is true;
     }
 }
 
@@ -721,7 +717,7 @@ namespace Nop.Core
     public partial interface IWebHelper
     {
         bool IsRequestBeingRedirected { get; }
-        bool IsPostBeingDone { get; set; }
+        bool IsPostBeingDone { get; }
     }
 }
 
