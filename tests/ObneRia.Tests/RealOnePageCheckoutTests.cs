@@ -211,7 +211,7 @@ namespace ObneRia.Tests
         }
 
         [Fact]
-        public void Shipping_methods_estimate_and_pickup_point_set_the_shipping_option()
+        public void Shipping_methods_estimate_and_pickup_point_set_the_shipping_option_the_placed_order_carries()
         {
             AddToCart(5m, ship: true, quantity: 3);
             _host.Get("/order/checkout/");
@@ -229,6 +229,12 @@ namespace ObneRia.Tests
             Assert.Equal("Pickup point: " + _host.Store.Name, Totals().GetProperty("selectedShippingMethod").GetString());
             PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = false, PickUpPoint = "0___Shipping.StandIn" });
             Assert.Equal("Ground", Totals().GetProperty("selectedShippingMethod").GetString());
+
+            GetJson("/RealOnePageCheckout/GetCheckoutData");
+            AssertPlaced(ConfirmOrder(BillingForm()));
+            var order = _host.Resolve<IRepository<Order>>().Table.OrderByDescending(o => o.Id).First();
+            Assert.Equal((7.5m, "Ground", 22.5m), (order.OrderShipping, order.ShippingMethod, order.OrderTotal));
+            Assert.Equal("Town", Address(order.ShippingAddressId).City);
         }
 
         [Fact]
