@@ -194,13 +194,13 @@ namespace Nop.Services.Catalog
                 : value.PriceAdjustment);
     }
 
-    public interface IPriceFormatter
+    public partial interface IPriceFormatter
     {
         Task<string> FormatPriceAsync(decimal price);
         Task<string> FormatPriceAsync(decimal price, bool showCurrency, bool showTax);
     }
 
-    public class PriceFormatter : IPriceFormatter
+    public partial class PriceFormatter : IPriceFormatter
     {
         private readonly IWorkContext _workContext;
 

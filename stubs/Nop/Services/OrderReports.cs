@@ -8,26 +8,6 @@ using Nop.Core;
 using Nop.Core.Domain.Orders;
 using Nop.Data;
 
-namespace Nop.Core.Domain.Orders
-{
-    public class Order : BaseEntity
-    {
-        public int StoreId { get; set; }
-        public int CustomerId { get; set; }
-        public int OrderStatusId { get; set; }
-        public bool Deleted { get; set; }
-        public DateTime CreatedOnUtc { get; set; }
-    }
-
-    public class OrderItem : BaseEntity
-    {
-        public int OrderId { get; set; }
-        public int ProductId { get; set; }
-        public int Quantity { get; set; }
-        public decimal Price { get; set; }
-    }
-}
-
 namespace Nop.Services.Orders
 {
     public enum OrderByEnum

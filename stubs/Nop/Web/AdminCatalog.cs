@@ -194,8 +194,3 @@ namespace Nop.Core.Domain.Common
         public int DefaultGridPageSize { get; set; } = 15;
     }
 }
-
-namespace Nop.Services.Shipping
-{
-    public interface IShippingService { }
-}

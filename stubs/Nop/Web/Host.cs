@@ -94,7 +94,7 @@ namespace Nop.Web.Framework
         }
     }
 
-    public class WebHelper : IWebHelper
+    public partial class WebHelper : IWebHelper
     {
         private readonly IHttpContextAccessor _httpContextAccessor;
 
@@ -200,6 +200,7 @@ namespace Nop.Web.Framework
             Nop.Services.Logging.ActivityLogServiceCollectionExtensions.AddNopHostActivityLog(services);
             services.AddNopHostBlog();
             services.AddNopHostConditions();
+            Nop.Services.CheckoutHostServices.AddNopHostCheckout(services);
             return services;
         }
 

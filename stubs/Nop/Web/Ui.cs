@@ -16,7 +16,7 @@ using WebOptimizer;
 
 namespace Nop.Web.Framework.UI
 {
-    public interface INopHtmlHelper
+    public partial interface INopHtmlHelper
     {
         void AddTitleParts(string part);
         void AddMetaDescriptionParts(string part);
@@ -24,7 +24,7 @@ namespace Nop.Web.Framework.UI
         Task<IHtmlContent> GenerateTitleAsync(bool addDefaultTitle = true, string part = "");
     }
 
-    public class NopHtmlHelper : INopHtmlHelper
+    public partial class NopHtmlHelper : INopHtmlHelper
     {
         private readonly HtmlEncoder _htmlEncoder;
         private readonly SeoSettings _seoSettings;
