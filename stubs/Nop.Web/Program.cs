@@ -44,7 +44,8 @@ foreach (var assembly in typeFinder.GetAssemblies().Where(a => a.GetName().Name!
 services.AddWebOptimizer();
 services.AddFluentValidationAutoValidation();
 
-foreach (var startup in typeFinder.FindClassesOfType<INopStartup>().Select(t => (INopStartup)Activator.CreateInstance(t)).OrderBy(s => s.Order))
+var startups = typeFinder.FindClassesOfType<INopStartup>().Select(t => (INopStartup)Activator.CreateInstance(t)).OrderBy(s => s.Order).ToList();
+foreach (var startup in startups)
     startup.ConfigureServices(services, builder.Configuration);
 foreach (var registrar in typeFinder.FindClassesOfType<IDependencyRegistrar>().Select(t => (IDependencyRegistrar)Activator.CreateInstance(t)).OrderBy(r => r.Order))
     registrar.Register(services, typeFinder, new AppSettings());
@@ -62,7 +63,7 @@ SampleData.InstallIfEmpty(app.Services, Path.Combine(contentRoot, "App_Data", "s
 app.UseStaticFiles();
 app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(contentRoot, "Plugins")), RequestPath = "/Plugins" });
 app.UseRouting();
-foreach (var startup in typeFinder.FindClassesOfType<INopStartup>().Select(t => (INopStartup)Activator.CreateInstance(t)).OrderBy(s => s.Order))
+foreach (var startup in startups)
     startup.Configure(app);
 
 foreach (var routeProvider in typeFinder.FindClassesOfType<IRouteProvider>().Select(t => (IRouteProvider)Activator.CreateInstance(t)).OrderByDescending(r => r.Priority))

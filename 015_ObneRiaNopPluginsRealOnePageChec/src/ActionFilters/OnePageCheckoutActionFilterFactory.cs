@@ -1,28 +1,20 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.DependencyInjection;
-using ObneRia.Nop.Framework.ActionFilters;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.Domain.Settings;
 
 namespace ObneRia.Nop.Plugins.RealOnePageCheckout.ActionFilters
 {
-    public class OnePageCheckoutActionFilterFactory : IControllerActionFilterFactory
+    public class OnePageCheckoutActionFilterFactory : ActionFilterFactory<OnePageCheckoutActionFilterAttribute>
     {
         public OnePageCheckoutActionFilterFactory(string controllerName, string actionName)
+            : base(controllerName, actionName)
         {
-            ControllerName = controllerName;
-            ActionName = actionName;
         }
-
-        public string ControllerName { get; }
-
-        public string ActionName { get; }
-
-        public ActionFilterAttribute GetActionFilterAttribute() => new OnePageCheckoutActionFilterAttribute();
     }
 
     /// <summary>
-    /// Sends the host's one-page checkout to this plugin's checkout page while the plugin's checkout is on.
+    /// Sends the host's checkout pages to this plugin's checkout page while the plugin's checkout is on.
     /// </summary>
     public class OnePageCheckoutActionFilterAttribute : ActionFilterAttribute
     {

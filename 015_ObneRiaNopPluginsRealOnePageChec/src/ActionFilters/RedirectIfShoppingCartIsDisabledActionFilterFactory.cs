@@ -1,24 +1,16 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.DependencyInjection;
-using ObneRia.Nop.Framework.ActionFilters;
 using ObneRia.Nop.Plugins.RealOnePageCheckout.Domain.Settings;
 
 namespace ObneRia.Nop.Plugins.RealOnePageCheckout.ActionFilters
 {
-    public class RedirectIfShoppingCartIsDisabledActionFilterFactory : IControllerActionFilterFactory
+    public class RedirectIfShoppingCartIsDisabledActionFilterFactory : ActionFilterFactory<RedirectIfShoppingCartIsDisabledActionFilterAttribute>
     {
         public RedirectIfShoppingCartIsDisabledActionFilterFactory(string controllerName, string actionName)
+            : base(controllerName, actionName)
         {
-            ControllerName = controllerName;
-            ActionName = actionName;
         }
-
-        public string ControllerName { get; }
-
-        public string ActionName { get; }
-
-        public ActionFilterAttribute GetActionFilterAttribute() => new RedirectIfShoppingCartIsDisabledActionFilterAttribute();
     }
 
     /// <summary>
