@@ -218,6 +218,32 @@ namespace ObneRia.Tests
             Assert.NotNull(await Conditions.GetDefaultConditionGroupByConditionAsync(condition.Id));
         }
 
+        [Fact]
+        public async Task Example_caller_gives_an_entity_a_condition_that_the_editor_opens_and_the_checker_and_matching_products_follow()
+        {
+            var engine = global::Nop.Core.Infrastructure.EngineContext.Current;
+            var console = Console.Out;
+            var output = new System.IO.StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, await ConditionsExample.Program.Main(new[] { global::Nop.Data.DataSettingsManager.ConnectionString["Data Source=".Length..] }));
+            }
+            finally
+            {
+                Console.SetOut(console);
+                global::Nop.Core.Infrastructure.EngineContext.Replace(engine);
+            }
+
+            var text = output.ToString();
+            var conditionId = System.Text.RegularExpressions.Regex.Match(text, @"/Admin/ConditionsAdmin/Edit/(\d+)").Groups[1].Value;
+            Assert.Contains("value=\"Fail\"", _host.Get($"/Admin/ConditionsAdmin/Edit/{conditionId}"));
+            Assert.Contains("with Contoso Notebook 14: True", text);
+            Assert.Contains("with Contoso Desktop Tower: False", text);
+            Assert.Contains("Match Contoso Notebook 14: min price 899.00, below old price by 10.01%", text);
+            Assert.DoesNotContain("Match Contoso Desktop", text);
+        }
+
         private string Dropdown(string action, string body) =>
             _host.Client.PostAsync($"/Admin/ConditionsAdmin/{action}", new System.Net.Http.StringContent(body, System.Text.Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
 
