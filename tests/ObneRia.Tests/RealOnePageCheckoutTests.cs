@@ -238,6 +238,36 @@ namespace ObneRia.Tests
         }
 
         [Fact]
+        public void A_chosen_pickup_point_places_the_order_for_pickup_without_a_shipping_address()
+        {
+            AddToCart(5m, ship: true);
+            OpenCheckout();
+            SetSetting("shippingsettings.allowpickupinstore", "True");
+            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = true, PickUpPoint = _host.Store.Id + "___Shipping.StandIn" });
+            AssertPlaced(ConfirmOrder(BillingForm().Append(("PickupInStore", "true")).ToArray()));
+            var order = _host.Resolve<IRepository<Order>>().Table.OrderByDescending(o => o.Id).First();
+            Assert.Equal((true, null, "Pickup point: " + _host.Store.Name, 5m), (order.PickupInStore, order.ShippingAddressId, order.ShippingMethod, order.OrderTotal));
+        }
+
+        [Fact]
+        public void After_a_cart_change_the_page_takes_the_shipping_methods_and_totals_again_at_the_new_rate()
+        {
+            AddToCart(5m, ship: true, quantity: 2);
+            var page = _host.Get("/order/checkout/");
+            GetJson("/RealOnePageCheckout/GetCheckoutData");
+            Assert.Equal("5.00 USD", Totals().GetProperty("shipping").GetString());
+            Assert.Matches(@"refresh = function \(form\) \{\s*if \(!form\.closest\('#opc-cart'\)\) return;[^}]*fetch\('/RealOnePageCheckout/GetShippingMethods\?countryId=' \+ countryId\)\)\s*\.then\(function \(\) \{ return fetch\('/RealOnePageCheckout/GetOrderTotals'\); \}\)", page);
+            Assert.Contains("body: JSON.stringify(data) }).then(show).then(function () { refresh(form); });", page);
+
+            var line = _host.Resolve<IRepository<ShoppingCartItem>>().Table.Single();
+            PostJson("/RealOnePageCheckout/UpdateShoppingCartItem", new { CartItemId = line.Id, CartItemQuantity = 4 });
+            GetJson("/RealOnePageCheckout/GetShippingMethods?countryId=0");
+            Assert.Equal("10.00 USD", Totals().GetProperty("shipping").GetString());
+            AssertPlaced(ConfirmOrder(BillingForm()));
+            Assert.Equal(10m, _host.Resolve<IRepository<Order>>().Table.OrderByDescending(o => o.Id).First().OrderShipping);
+        }
+
+        [Fact]
         public void Payment_methods_and_reward_points_are_chosen_and_counted_in_the_totals()
         {
             AddToCart(20m);
@@ -266,9 +296,11 @@ namespace ObneRia.Tests
         }
 
         [Fact]
-        public void Checkout_attributes_are_listed_saved_and_required_at_confirmation()
+        public void Checkout_attributes_are_listed_saved_priced_and_required_at_confirmation()
         {
             var attribute = _host.Insert(new CheckoutAttribute { Name = "Gift note", IsRequired = true, AttributeControlType = AttributeControlType.TextBox });
+            var wrap = _host.Insert(new CheckoutAttribute { Name = "Gift wrap", DisplayOrder = 1, AttributeControlType = AttributeControlType.DropdownList });
+            var wrapped = _host.Insert(new CheckoutAttributeValue { CheckoutAttributeId = wrap.Id, Name = "Wrapped", PriceAdjustment = 4.75m });
             try
             {
                 AddToCart(5m);
@@ -276,12 +308,18 @@ namespace ObneRia.Tests
                 Assert.Equal("Gift note", GetJson("/RealOnePageCheckout/GetCheckoutAttributes")[0].GetProperty("name").GetString());
                 Assert.Contains("Please select Gift note", ConfirmOrder(BillingForm()).GetProperty("errors").EnumerateArray().Select(e => e.GetString()));
 
-                var response = _host.Post("/RealOnePageCheckout/UpdateCheckoutAttributes", ("checkout_attribute_" + attribute.Id, "With love"));
-                Assert.Contains("With love", response.Content.ReadAsStringAsync().GetAwaiter().GetResult());
+                var response = _host.Post("/RealOnePageCheckout/UpdateCheckoutAttributes", ("checkout_attribute_" + attribute.Id, "Happy 40th, Mo"), ("checkout_attribute_" + wrap.Id, wrapped.Id.ToString()));
+                var xml = JsonDocument.Parse(response.Content.ReadAsStringAsync().GetAwaiter().GetResult()).RootElement.GetProperty("selectedcheckoutattributesectionhtml").GetString();
+                Assert.Contains("<CheckoutAttributeValue><Value>Happy 40th, Mo</Value></CheckoutAttributeValue></CheckoutAttribute>", xml);
+                Assert.Equal("9.75 USD", Totals().GetProperty("subTotal").GetString());
                 AssertPlaced(ConfirmOrder(BillingForm()));
+                var order = _host.Resolve<IRepository<Order>>().Table.OrderByDescending(o => o.Id).First();
+                Assert.Equal((9.75m, 9.75m, xml), (order.OrderSubtotal, order.OrderTotal, order.CheckoutAttributesXml));
             }
             finally
             {
+                _host.Resolve<IRepository<CheckoutAttributeValue>>().DeleteAsync(wrapped).GetAwaiter().GetResult();
+                _host.Resolve<IRepository<CheckoutAttribute>>().DeleteAsync(wrap).GetAwaiter().GetResult();
                 _host.Resolve<IRepository<CheckoutAttribute>>().DeleteAsync(attribute).GetAwaiter().GetResult();
             }
         }

@@ -260,7 +260,7 @@ namespace ObneRia.Tests
         }
 
         [Fact]
-        public void Search_dropdown_and_results_page_find_posts_of_the_language_and_store_with_highlighting()
+        public void Search_dropdown_and_results_page_in_the_store_layout_find_posts_of_the_language_and_store_with_highlighting()
         {
             AddPost("Kayak trips", "<p>We paddled the <b>kayak</b> down the river.</p>");
             AddPost("Kayak abroad", change: p => p.LanguageId = _host.Language.Id + 100);
@@ -277,6 +277,7 @@ namespace ObneRia.Tests
 
             var results = _host.Get("/RichBlogSearch/ListResults?phrase=paddled");
             Assert.Contains("... We <B>paddled</B> the kayak down the river. ...", results);
+            Assert.Contains("<header>", results);
         }
 
         [Fact]

@@ -256,7 +256,6 @@ namespace Nop.Core.Domain.Shipping
         public decimal Rate { get; set; }
         public string Name { get; set; }
         public string Description { get; set; }
-        public bool IsPickupInStore { get; set; }
     }
 
     public class PickupPoint

@@ -593,11 +593,14 @@ namespace Nop.Services.Orders
         private readonly IPaymentService _paymentService;
         private readonly IShoppingCartService _shoppingCartService;
         private readonly RewardPointsSettings _rewardPointsSettings;
+        private readonly ICheckoutAttributeService _checkoutAttributeService;
 
         public OrderTotalCalculationService(IProductService productService, IDiscountService discountService, IGiftCardService giftCardService,
             IRewardPointService rewardPointService, IGenericAttributeService genericAttributeService, CustomerCheckoutService customerCheckoutService,
-            ICustomerService customerService, IPaymentService paymentService, IShoppingCartService shoppingCartService, RewardPointsSettings rewardPointsSettings)
+            ICustomerService customerService, IPaymentService paymentService, IShoppingCartService shoppingCartService, RewardPointsSettings rewardPointsSettings,
+            ICheckoutAttributeService checkoutAttributeService)
         {
+            _checkoutAttributeService = checkoutAttributeService;
             _productService = productService;
             _discountService = discountService;
             _giftCardService = giftCardService;
@@ -626,6 +629,10 @@ namespace Nop.Services.Orders
             var customer = await _customerService.GetCustomerByIdAsync(cart[0].CustomerId);
             var storeId = cart[0].StoreId;
             totals.SubTotal = await GetSubTotalAsync(cart);
+            // the price adjustments of the chosen checkout attribute values
+            foreach (var (id, value) in AttributesXml.Parse(await _genericAttributeService.GetAttributeAsync<string>(customer, NopCustomerDefaults.CheckoutAttributes, storeId), "CheckoutAttribute"))
+                if ((await _checkoutAttributeService.GetCheckoutAttributeByIdAsync(id))?.ShouldHaveValues() == true && int.TryParse(value, out var valueId))
+                    totals.SubTotal += (await _checkoutAttributeService.GetCheckoutAttributeValuesAsync(id)).FirstOrDefault(v => v.Id == valueId)?.PriceAdjustment ?? 0;
 
             // the best applied coupon discount
             foreach (var code in await _customerCheckoutService.ParseAppliedDiscountCouponCodesAsync(customer))
@@ -745,11 +752,12 @@ namespace Nop.Services.Orders
             var totals = await _orderTotalCalculationService.GetCartTotalsAsync(cart);
             var requiresShipping = await _shoppingCartService.ShoppingCartRequiresShippingAsync(cart);
             var shippingOption = await _genericAttributeService.GetAttributeAsync<ShippingOption>(customer, NopCustomerDefaults.SelectedShippingOptionAttribute, storeId);
+            var pickupInStore = await _genericAttributeService.GetAttributeAsync<PickupPoint>(customer, NopCustomerDefaults.SelectedPickupPointAttribute, storeId) != null;
             if (totals.Total == null)
                 result.Errors.Add("Shipping rate couldn't be calculated");
             if (customer.BillingAddressId == null)
                 result.Errors.Add("Billing address is not provided");
-            if (requiresShipping && shippingOption?.IsPickupInStore != true && customer.ShippingAddressId == null)
+            if (requiresShipping && !pickupInStore && customer.ShippingAddressId == null)
                 result.Errors.Add("Shipping address is not provided");
             if (result.Errors.Any())
                 return result;
@@ -768,8 +776,8 @@ namespace Nop.Services.Orders
                 StoreId = storeId,
                 CustomerId = customer.Id,
                 BillingAddressId = customer.BillingAddressId.Value,
-                ShippingAddressId = requiresShipping && shippingOption?.IsPickupInStore != true ? customer.ShippingAddressId : null,
-                PickupInStore = shippingOption?.IsPickupInStore == true,
+                ShippingAddressId = requiresShipping && !pickupInStore ? customer.ShippingAddressId : null,
+                PickupInStore = requiresShipping && pickupInStore,
                 OrderStatusId = (int)OrderStatus.Pending,
                 PaymentStatusId = (int)paymentResult.NewPaymentStatus,
                 PaymentMethodSystemName = processPaymentRequest.PaymentMethodSystemName,

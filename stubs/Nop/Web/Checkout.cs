@@ -751,7 +751,8 @@ namespace Nop.Web.Controllers
             foreach (var attribute in await _checkoutAttributeService.GetAllCheckoutAttributesAsync((await _storeContext.GetCurrentStoreAsync()).Id,
                 !await _shoppingCartService.ShoppingCartRequiresShippingAsync(cart)))
             {
-                foreach (var value in form[$"checkout_attribute_{attribute.Id}"].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                // only the values of lists and check boxes are ids joined by commas; a text is one value
+                foreach (var value in form[$"checkout_attribute_{attribute.Id}"].ToString().Split(attribute.ShouldHaveValues() ? "," : null, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
                     if (!attribute.ShouldHaveValues() || int.TryParse(value, out var valueId) && valueId > 0)
                         attributesXml = _checkoutAttributeParser.AddCheckoutAttribute(attributesXml, attribute, value);
             }
