@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using FluentValidation.AspNetCore;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
@@ -42,7 +41,6 @@ foreach (var assembly in typeFinder.GetAssemblies().Where(a => a.GetName().Name!
         mvc.AddApplicationPart(assembly);
 }
 services.AddWebOptimizer();
-services.AddFluentValidationAutoValidation();
 
 var startups = typeFinder.FindClassesOfType<INopStartup>().Select(t => (INopStartup)Activator.CreateInstance(t)).OrderBy(s => s.Order).ToList();
 foreach (var startup in startups)

@@ -19,6 +19,7 @@ namespace ObneRia.Tests
     [Collection("host")]
     public class CorePluginTests
     {
+        private const string JCarousel = "ObneRia.Nop.Plugins.JCarousel";
         private readonly HostFixture _host;
 
         public CorePluginTests(HostFixture host) => _host = host;
@@ -42,6 +43,7 @@ namespace ObneRia.Tests
             Assert.True(HasResource("ObneRia.Conditions.Admin.Condition.Active"));
             Assert.True(HasResource("ObneRia.Plugins.Admin.ResetDefaultSettings.SuccessMessage"));
 
+            _host.UninstallPlugin(JCarousel);
             _host.UninstallPlugin("ObneRia.Core");
             try
             {
@@ -55,6 +57,46 @@ namespace ObneRia.Tests
                 _host.InstallPlugin("ObneRia.Core");
             }
             Assert.NotNull(TableSql("SS_C_Condition"));
+        }
+
+        [Fact]
+        public void Plugin_list_refuses_to_uninstall_core_under_jcarousel_or_to_install_jcarousel_before_core()
+        {
+            _host.InstallPlugin(JCarousel);
+            _host.UninstallPlugin("ObneRia.Core");
+            Assert.Contains("error:The plugin ObneRia Core is needed by ObneRia JCarousel", _host.Get("/Admin/Plugin/List"));
+            Assert.NotNull(TableSql("SS_MAP_EntityMapping"));
+
+            _host.UninstallPlugin(JCarousel);
+            _host.UninstallPlugin("ObneRia.Core");
+            try
+            {
+                _host.InstallPlugin(JCarousel);
+                Assert.Contains("error:The plugin ObneRia JCarousel depends on ObneRia.Core", _host.Get("/Admin/Plugin/List"));
+                Assert.Null(TableSql("SS_JC_JCarousel"));
+            }
+            finally
+            {
+                _host.InstallPlugin("ObneRia.Core");
+            }
+        }
+
+        [Fact]
+        public void Store_scope_change_with_success_message_sets_the_scope_and_goes_back()
+        {
+            const string returnUrl = "/Admin/JCarouselAdmin/Settings";
+            var hostAction = _host.Client.GetAsync($"/Admin/DefaultSettingsAdmin/ChangeStoreScopeConfigurationWithSuccessMessage?returnUrl={returnUrl}&selectedStoreId={_host.OtherStore.Id}").Result.Headers.Location;
+            try
+            {
+                Assert.Equal(returnUrl, _host.Client.GetAsync(hostAction).Result.Headers.Location?.OriginalString);
+                var page = _host.Get(returnUrl);
+                Assert.Contains($"action=\"{returnUrl}?storeScope={_host.OtherStore.Id}\"", page);
+                Assert.Contains("success:The default settings have been restored.", page);
+            }
+            finally
+            {
+                _host.Client.GetAsync("/Admin/Setting/ChangeStoreScopeConfiguration?storeid=0").Wait();
+            }
         }
 
         [Fact]

@@ -69,7 +69,12 @@ namespace ObneRia.Tests
             Assert.Contains("<img src=\"/images/thumbs/0000001_contoso-notebook-14_415.png\" alt=\"Contoso Notebook 14\" />", _host.Get("/"));
 
             await WithSettingAsync("obneriacommonsettings.lazyloadimages", true, () =>
-                Assert.Contains("<img data-src=\"/images/thumbs/0000001_contoso-notebook-14_415.png\" alt=\"Contoso Notebook 14\" loading=\"lazy\" class=\"lazy\" />", _host.Get("/")));
+            {
+                var page = _host.Get("/");
+                Assert.Contains("<img data-src=\"/images/thumbs/0000001_contoso-notebook-14_415.png\" alt=\"Contoso Notebook 14\" loading=\"lazy\" class=\"lazy\" />", page);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(page, "new IntersectionObserver"));
+                Assert.Contains("e.target.src = e.target.dataset.src;", page);
+            });
         }
 
         [Fact]

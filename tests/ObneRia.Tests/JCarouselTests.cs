@@ -154,6 +154,27 @@ namespace ObneRia.Tests
         }
 
         [Fact]
+        public async Task Storefront_carousel_of_hand_picked_products_shows_each_once()
+        {
+            var carousel = CreateCarousel("Picked carousel", "None", 10);
+            foreach (var productId in new[] { 5, 2 })
+                _host.Resolve<IEntityMappingService>().InsertEntityMapping(new EntityMapping { EntityType = EntityType.Nop_Plugins_JCarousel, EntityId = carousel.Id, MappedEntityId = productId, MappingType = MappingType.Product });
+
+            Assert.Equal(new[] { "5", "2" }, CarouselProductIds(_host.Get("/"), carousel.Id));
+            await _host.Resolve<IJCarouselService>().DeleteCarouselAsync(carousel);
+        }
+
+        [Fact]
+        public async Task Carousel_admin_shows_each_validation_message_once()
+        {
+            var page = await _host.Post("/Admin/JCarouselAdmin/Create", ("Title", "Invalid"), ("DataSourceType", "None"),
+                ("JCarouselEntitySettings.ProductImageSize", "-1"), ("save", "save")).Content.ReadAsStringAsync();
+
+            Assert.Single(Regex.Matches(page, "The name is required."));
+            Assert.Single(Regex.Matches(page, "The image size must not be negative."));
+        }
+
+        [Fact]
         public async Task Storefront_carousels_of_manufacturers_vendors_and_categories_render_their_boxes()
         {
             var manufacturers = CreateCarousel("Manufacturer carousel", "Manufacturers", 10);
@@ -165,6 +186,8 @@ namespace ObneRia.Tests
             var page = _host.Get("/");
 
             Assert.Contains("<div class=\"manufacturer-item\" data-manufacturerid=\"1\">", page);
+            var placeholder = Regex.Match(page, "data-manufacturerid=\"1\">\\s*<img src=\"([^\"]+)\"").Groups[1].Value;
+            Assert.Equal("image/png", (await _host.Client.GetAsync(placeholder)).EnsureSuccessStatusCode().Content.Headers.ContentType?.MediaType);
             Assert.Single(Regex.Matches(page, "class=\"vendor-item\""));
             Assert.Contains($"<div class=\"category-item\" data-categoryid=\"{notebooks.Id}\">", page);
             foreach (var carousel in new[] { manufacturers, vendors, categories })

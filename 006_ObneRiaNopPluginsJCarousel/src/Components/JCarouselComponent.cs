@@ -534,13 +534,13 @@ namespace ObneRia.Nop.Plugins.JCarousel.Components
 
         /// <summary>
         /// The mapped products are appended to the source products and duplicates are removed by
-        /// reference equality. A ProductImageSize of 0 or less falls back to the store's product
+        /// id. A ProductImageSize of 0 or less falls back to the store's product
         /// thumbnail size.
         /// </summary>
         private async Task<IList<JCarouselItemModel>> CreateJCarouselProductModelAsync(IEnumerable<Product> products, Carousel jCarousel)
         {
             var productCarouselItems = await this._itemsMappingService.GetProductsMappedToTheJCarouselAsync(jCarousel.Id);
-            products = products.Concat(productCarouselItems).Distinct();
+            products = products.Concat(productCarouselItems).DistinctBy(p => p.Id);
             var imageSize = jCarousel.JCarouselEntitySettings.ProductImageSize > 0
                 ? jCarousel.JCarouselEntitySettings.ProductImageSize
                 : this._mediaSettings.ProductThumbPictureSize;

@@ -215,9 +215,11 @@ namespace Nop.Web.Controllers
 
         public PictureController(IPictureService pictureService) => _pictureService = pictureService;
 
-        /// <summary>Serves "0000012_name_size.ext": the picture with id 12.</summary>
+        /// <summary>Serves "0000012_name_size.ext": the picture with id 12; "default-image_size.png": the blank placeholder.</summary>
         public async Task<IActionResult> Thumb(string fileName)
         {
+            if (fileName.StartsWith("default-image", StringComparison.Ordinal))
+                return File("~/images/default-image.png", "image/png");
             if (!int.TryParse(fileName.Split('_', '.')[0], out var pictureId))
                 return NotFound();
             var picture = await _pictureService.GetPictureByIdAsync(pictureId);

@@ -63,6 +63,7 @@ namespace Nop.Services.Plugins
             public int DisplayOrder { get; set; }
             public string FileName { get; set; }
             public string Description { get; set; }
+            public List<string> DependsOn { get; set; }
         }
 
         public IList<PluginDescriptor> GetPluginDescriptors()
@@ -91,6 +92,7 @@ namespace Nop.Services.Plugins
                         DisplayOrder = json.DisplayOrder,
                         Description = json.Description,
                         OriginalAssemblyFile = json.FileName,
+                        DependsOn = json.DependsOn ?? new List<string>(),
                         PluginType = pluginType
                     });
                 }

@@ -18,6 +18,8 @@ namespace Nop.Services.Plugins
         public IList<string> SupportedVersions { get; set; } = new List<string>();
         public Type PluginType { get; set; }
         public string OriginalAssemblyFile { get; set; }
+        /// <summary>System names of the plugins this one needs installed first (plugin.json "DependsOn").</summary>
+        public IList<string> DependsOn { get; set; } = new List<string>();
     }
 
     public interface IPlugin

@@ -86,10 +86,13 @@ namespace Nop.Web.Framework
 
         public Task<Store> GetCurrentStoreAsync() => Task.FromResult(GetCurrentStore());
 
-        /// <summary>The admin's store scope: the "storeScope" query value, 0 for all stores.</summary>
+        public const string StoreScopeCookieName = "storeScope";
+
+        /// <summary>The admin's store scope: the "storeScope" query value, else the one the admin set (a cookie), 0 for all stores.</summary>
         public Task<int> GetActiveStoreScopeConfigurationAsync()
         {
-            var value = _httpContextAccessor?.HttpContext?.Request.Query["storeScope"].ToString();
+            var request = _httpContextAccessor?.HttpContext?.Request;
+            var value = request?.Query.ContainsKey("storeScope") == true ? request.Query["storeScope"].ToString() : request?.Cookies[StoreScopeCookieName];
             return Task.FromResult(int.TryParse(value, out var storeId) && _storeRepository.Table.Any(s => s.Id == storeId) ? storeId : 0);
         }
     }
