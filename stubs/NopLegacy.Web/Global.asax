@@ -1,0 +1,1 @@
+<%@ Application Inherits="NopLegacy.Web.MvcApplication" Language="C#" %>
