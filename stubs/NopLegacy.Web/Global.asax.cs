@@ -1,6 +1,14 @@
-// Stand-in for the older host's web application: its start (routes, container, view engine).
+// Stand-in for the older host's web application: its start. The engine's container (every
+// dependency registrar, every consumer), the sample store in memory, the view engine, every route
+// provider and then the host's own routes.
+using System.IO;
+using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
+using Nop.Core.Infrastructure;
+using Nop.Data;
+using Nop.Web.Framework.Mvc.Routes;
+using Nop.Web.Framework.Themes;
 
 namespace NopLegacy.Web
 {
@@ -8,8 +16,17 @@ namespace NopLegacy.Web
     {
         protected void Application_Start()
         {
-            RouteTable.Routes.MapRoute("HomePage", "", new { controller = "Home", action = "Index" });
-            RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}", new { id = UrlParameter.Optional });
+            EngineContext.Initialize(false);
+            SampleData.InstallIfEmpty(Path.Combine(HostingEnvironment.ApplicationPhysicalPath, "..", "Nop.Web", "App_Data", "sample-data.json"));
+
+            ViewEngines.Engines.Clear();
+            ViewEngines.Engines.Add(new ThemeableRazorViewEngine());
+
+            var routes = RouteTable.Routes;
+            routes.IgnoreRoute("favicon.ico");
+            routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+            EngineContext.Current.Resolve<IRoutePublisher>().RegisterRoutes(routes);
+            HostRoutes.Register(routes);
         }
     }
 }

@@ -1,0 +1,133 @@
+// Stand-in for the older host's web application: the admin area's home page, menu (the installed
+// plugins' menu items), plugin list with install and uninstall, and the widgets page with each
+// widget's configuration.
+using System.Linq;
+using System.Web.Mvc;
+using System.Web.Routing;
+using Nop.Core.Plugins;
+using Nop.Services.Cms;
+using Nop.Web.Framework.Menu;
+
+namespace Nop.Admin.Controllers
+{
+    public class HomeController : BaseNopController
+    {
+        private readonly IPluginFinder _pluginFinder;
+
+        public HomeController(IPluginFinder pluginFinder)
+        {
+            _pluginFinder = pluginFinder;
+        }
+
+        public ActionResult Index()
+        {
+            return View();
+        }
+
+        [ChildActionOnly]
+        public ActionResult Menu()
+        {
+            var root = new SiteMapNode { SystemName = "Home", Title = "Admin" };
+            foreach (var plugin in _pluginFinder.GetPlugins<IAdminMenuPlugin>())
+            {
+                var node = plugin.BuildMenuItem();
+                if (node != null)
+                    root.ChildNodes.Add(node);
+            }
+            return PartialView(root);
+        }
+    }
+
+    public class PluginController : BaseNopController
+    {
+        private readonly IPluginFinder _pluginFinder;
+
+        public PluginController(IPluginFinder pluginFinder)
+        {
+            _pluginFinder = pluginFinder;
+        }
+
+        public ActionResult List()
+        {
+            return View(_pluginFinder.GetPluginDescriptors(false).ToList());
+        }
+
+        [HttpPost]
+        public ActionResult Install(string systemName)
+        {
+            var descriptor = _pluginFinder.GetPluginDescriptorBySystemName(systemName, false);
+            if (descriptor == null)
+                return HttpNotFound();
+            if (!descriptor.Installed)
+            {
+                descriptor.Instance().Install();
+                SuccessNotification("The plugin " + descriptor.FriendlyName + " has been installed.");
+            }
+            return RedirectToAction("List");
+        }
+
+        [HttpPost]
+        public ActionResult Uninstall(string systemName)
+        {
+            var descriptor = _pluginFinder.GetPluginDescriptorBySystemName(systemName, false);
+            if (descriptor == null)
+                return HttpNotFound();
+            if (descriptor.Installed)
+            {
+                descriptor.Instance().Uninstall();
+                SuccessNotification("The plugin " + descriptor.FriendlyName + " has been uninstalled.");
+            }
+            return RedirectToAction("List");
+        }
+    }
+
+    public class WidgetConfigurationModel
+    {
+        public PluginDescriptor Descriptor { get; set; }
+        public bool IsActive { get; set; }
+        public string ConfigurationActionName { get; set; }
+        public string ConfigurationControllerName { get; set; }
+        public RouteValueDictionary ConfigurationRouteValues { get; set; }
+    }
+
+    public class WidgetController : BaseNopController
+    {
+        private readonly IWidgetService _widgetService;
+
+        public WidgetController(IWidgetService widgetService)
+        {
+            _widgetService = widgetService;
+        }
+
+        private WidgetConfigurationModel Prepare(IWidgetPlugin widget)
+        {
+            string actionName, controllerName;
+            RouteValueDictionary routeValues;
+            widget.GetConfigurationRoute(out actionName, out controllerName, out routeValues);
+            return new WidgetConfigurationModel
+            {
+                Descriptor = widget.PluginDescriptor,
+                IsActive = _widgetService.LoadActiveWidgets().Any(w => w.PluginDescriptor.SystemName == widget.PluginDescriptor.SystemName),
+                ConfigurationActionName = actionName,
+                ConfigurationControllerName = controllerName,
+                ConfigurationRouteValues = routeValues ?? new RouteValueDictionary()
+            };
+        }
+
+        public ActionResult List()
+        {
+            return View(_widgetService.LoadAllWidgets().Select(Prepare).ToList());
+        }
+
+        /// <summary>
+        /// The widget's configuration page (its configuration action) inside the widgets page.
+        /// </summary>
+        public ActionResult ConfigureWidget(string systemName)
+        {
+            var widget = _widgetService.LoadWidgetBySystemName(systemName);
+            if (widget == null)
+                return RedirectToAction("List");
+            return View(Prepare(widget));
+        }
+    }
+}
