@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using NopLegacy.Web.Server;
 using Xunit;
 
@@ -12,7 +15,7 @@ namespace ObneRia.Legacy.Tests
     public sealed class LegacyHostFixture : IDisposable
     {
         private readonly LegacyServer server;
-        public readonly HttpClient Client;
+        private readonly HttpClient client;
 
         public LegacyHostFixture()
         {
@@ -28,12 +31,44 @@ namespace ObneRia.Legacy.Tests
             var url = "http://127.0.0.1:" + port + "/";
             server = new LegacyServer(url, Path.Combine(dir, "stubs", "NopLegacy.Web"));
             server.Start();
-            Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(url) };
+            client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(url) };
+        }
+
+        public string Get(string path)
+        {
+            var response = client.GetAsync(path).Result;
+            var body = response.Content.ReadAsStringAsync().Result;
+            if (!response.IsSuccessStatusCode)
+            {
+                throw new HttpRequestException(path + ": " + (int)response.StatusCode + "\n" + Regex.Replace(body, "<[^>]*>", string.Empty));
+            }
+            return body;
+        }
+
+        public HttpResponseMessage Post(string path, params string[] pairs)
+        {
+            var form = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                form.Add(new KeyValuePair<string, string>(pairs[i], pairs[i + 1]));
+            }
+            return client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
+        }
+
+        public string PostText(string path, params string[] pairs)
+        {
+            return Post(path, pairs).Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>An object of the test assembly made in the web application's domain.</summary>
+        public T InApp<T>() where T : MarshalByRefObject
+        {
+            return (T)server.Domain.CreateInstanceFromAndUnwrap(typeof(T).Assembly.Location, typeof(T).FullName);
         }
 
         public void Dispose()
         {
-            Client.Dispose();
+            client.Dispose();
             server.Dispose();
         }
     }

@@ -11,8 +11,11 @@ using System.Web.Hosting;
 
 namespace NopLegacy.Web.Server
 {
-    [Serializable]
-    public class RequestData
+    /// <summary>
+    /// A request as it crosses into the web application's domain (only framework types cross, so the
+    /// server's assembly may be loaded there more than once).
+    /// </summary>
+    internal class RequestData
     {
         public string Method;
         public string Path;
@@ -25,15 +28,6 @@ namespace NopLegacy.Web.Server
         public string ServerName;
     }
 
-    [Serializable]
-    public class ResponseData
-    {
-        public int Status = 200;
-        public string StatusText = "OK";
-        public List<string[]> Headers = new List<string[]>();
-        public byte[] Body;
-    }
-
     /// <summary>The object living in the web application's domain; runs one request at a time through ASP.NET.</summary>
     public class AppHost : MarshalByRefObject
     {
@@ -42,17 +36,27 @@ namespace NopLegacy.Web.Server
             return null;
         }
 
-        public ResponseData Process(RequestData request)
+        /// <summary>
+        /// request: method, path, query, remote address, local address, local port, server name;
+        /// headers: names and values in turn. Gives the body, the status and the response headers.
+        /// </summary>
+        public byte[] Process(string[] request, string[] headers, byte[] body, out int status, out string[] responseHeaders)
         {
-            var worker = new WorkerRequest(request);
-            HttpRuntime.ProcessRequest(worker);
-            if (!worker.Done.WaitOne(TimeSpan.FromMinutes(5)))
+            var worker = new WorkerRequest(new RequestData
             {
-                worker.Response.Status = 504;
-                worker.Response.StatusText = "Timeout";
-            }
-            worker.Response.Body = worker.Output.ToArray();
-            return worker.Response;
+                Method = request[0], Path = request[1], Query = request[2], RemoteAddress = request[3], LocalAddress = request[4],
+                LocalPort = int.Parse(request[5]), ServerName = request[6], Body = body,
+                Headers = Enumerable.Range(0, headers.Length / 2).Select(i => new[] { headers[2 * i], headers[2 * i + 1] }).ToArray()
+            });
+            HttpRuntime.ProcessRequest(worker);
+            status = worker.Done.WaitOne(TimeSpan.FromMinutes(5)) ? worker.Status : 504;
+            responseHeaders = worker.Headers.ToArray();
+            return worker.Output.ToArray();
+        }
+
+        public AppDomain Domain
+        {
+            get { return AppDomain.CurrentDomain; }
         }
 
         public void Shutdown()
@@ -64,7 +68,8 @@ namespace NopLegacy.Web.Server
     internal class WorkerRequest : SimpleWorkerRequest
     {
         private readonly RequestData request;
-        public readonly ResponseData Response = new ResponseData();
+        public readonly List<string> Headers = new List<string>();
+        public int Status = 200;
         public readonly MemoryStream Output = new MemoryStream();
         public readonly ManualResetEvent Done = new ManualResetEvent(false);
 
@@ -106,18 +111,19 @@ namespace NopLegacy.Web.Server
 
         public override void SendStatus(int statusCode, string statusDescription)
         {
-            Response.Status = statusCode;
-            Response.StatusText = statusDescription;
+            Status = statusCode;
         }
 
         public override void SendKnownResponseHeader(int index, string value)
         {
-            Response.Headers.Add(new[] { GetKnownResponseHeaderName(index), value });
+            Headers.Add(GetKnownResponseHeaderName(index));
+            Headers.Add(value);
         }
 
         public override void SendUnknownResponseHeader(string name, string value)
         {
-            Response.Headers.Add(new[] { name, value });
+            Headers.Add(name);
+            Headers.Add(value);
         }
 
         public override void SendResponseFromMemory(byte[] data, int length)
@@ -163,6 +169,14 @@ namespace NopLegacy.Web.Server
             listener.Prefixes.Add(url.TrimEnd('/') + "/");
         }
 
+        /// <summary>
+        /// The web application's domain.
+        /// </summary>
+        public AppDomain Domain
+        {
+            get { return host.Domain; }
+        }
+
         public void Start()
         {
             listener.Start();
@@ -197,24 +211,20 @@ namespace NopLegacy.Web.Server
                 {
                     req.InputStream.CopyTo(body);
                 }
-                var data = new RequestData
+                var request = new[]
                 {
-                    Method = req.HttpMethod,
-                    Path = req.Url.AbsolutePath,
-                    Query = req.Url.Query.TrimStart('?'),
-                    Headers = req.Headers.AllKeys.Select(k => new[] { k, req.Headers[k] }).ToArray(),
-                    Body = body.ToArray(),
-                    RemoteAddress = req.RemoteEndPoint.Address.ToString(),
-                    LocalAddress = req.LocalEndPoint.Address.ToString(),
-                    LocalPort = req.LocalEndPoint.Port,
-                    ServerName = url.Host
+                    req.HttpMethod, req.Url.AbsolutePath, req.Url.Query.TrimStart('?'), req.RemoteEndPoint.Address.ToString(),
+                    req.LocalEndPoint.Address.ToString(), req.LocalEndPoint.Port.ToString(), url.Host
                 };
-                var answer = host.Process(data);
-                res.StatusCode = answer.Status;
-                res.StatusDescription = answer.StatusText ?? string.Empty;
-                foreach (var header in answer.Headers)
+                var headers = req.Headers.AllKeys.SelectMany(k => new[] { k, req.Headers[k] }).ToArray();
+                int status;
+                string[] answerHeaders;
+                var answer = host.Process(request, headers, body.ToArray(), out status, out answerHeaders);
+                res.StatusCode = status;
+                for (int i = 0; i + 1 < answerHeaders.Length; i += 2)
                 {
-                    switch (header[0].ToLowerInvariant())
+                    string name = answerHeaders[i], value = answerHeaders[i + 1];
+                    switch (name.ToLowerInvariant())
                     {
                         case "content-length":
                         case "transfer-encoding":
@@ -222,20 +232,22 @@ namespace NopLegacy.Web.Server
                         case "keep-alive":
                             break;
                         case "content-type":
-                            res.ContentType = header[1];
+                            res.ContentType = value;
                             break;
                         default:
-                            res.Headers.Add(header[0], header[1]);
+                            res.Headers.Add(name, value);
                             break;
                     }
                 }
-                res.ContentLength64 = answer.Body.Length;
-                res.OutputStream.Write(answer.Body, 0, answer.Body.Length);
+                res.ContentLength64 = answer.Length;
+                res.OutputStream.Write(answer, 0, answer.Length);
             }
             catch (Exception ex)
             {
                 Console.Error.WriteLine(ex);
                 res.StatusCode = 500;
+                var text = System.Text.Encoding.UTF8.GetBytes(ex.ToString());
+                res.OutputStream.Write(text, 0, text.Length);
             }
             finally
             {
