@@ -37,7 +37,7 @@ namespace ObneRia.Nop.Plugins.Core
         {
             get 
             {
-                return SystemName;
+                return Plugin.ObneRiaCorePlugin.SystemName;
             }
         }
     }

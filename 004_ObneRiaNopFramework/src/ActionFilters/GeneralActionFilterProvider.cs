@@ -7,7 +7,7 @@ namespace ObneRia.Nop.Framework.ActionFilters
     /// <summary>
     /// This action filter provider add general action filter for each action that is provided from general action filters container.
     /// </summary>
-    public class GeneralActionFilterProvider : IFilterProvider
+    public partial class GeneralActionFilterProvider : IFilterProvider
     {
         /// <summary>
         /// Yields last-scope filters, order 0, for registered entries whose controller and action

@@ -5,7 +5,6 @@ using System.Web;
 using Nop.Core.Infrastructure;
 using ObneRia.Nop.Framework.ActionResults;
 using ObneRia.Nop.Services.Helpers;
-using ObneRia.Nop.Services.Stores;
 using Environment = System.Environment;
 
 namespace ObneRia.Nop.Plugins.Core.ActionFilters

@@ -14,7 +14,6 @@ using ObneRia.Nop.Plugins.CategoriesHeaderMenu.Domain;
 using Nop.Core.Infrastructure;
 using Nop.Services.Localization;
 using Nop.Services.Seo;
-using Nop.Web.Infrastructure.Cache;
 using ObneRia.Nop.Framework.Theme;
 
 namespace ObneRia.Nop.Plugins.CategoriesHeaderMenu.Controllers

@@ -1,0 +1,166 @@
+// Stand-in for the older host platform: the entities and settings classes the older callers use
+// (one product variant per product).
+using System;
+using System.Collections.Generic;
+using Nop.Core.Configuration;
+
+namespace Nop.Core.Domain.Localization
+{
+    public interface ILocalizedEntity
+    {
+    }
+
+    public class Language : BaseEntity
+    {
+        public string Name { get; set; }
+        public string LanguageCulture { get; set; }
+        public string UniqueSeoCode { get; set; }
+        public bool Published { get; set; }
+        public int DisplayOrder { get; set; }
+    }
+
+    public class LocaleStringResource : BaseEntity
+    {
+        public int LanguageId { get; set; }
+        public string ResourceName { get; set; }
+        public string ResourceValue { get; set; }
+    }
+
+    public class LocalizedProperty : BaseEntity
+    {
+        public int EntityId { get; set; }
+        public int LanguageId { get; set; }
+        public string LocaleKeyGroup { get; set; }
+        public string LocaleKey { get; set; }
+        public string LocaleValue { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Seo
+{
+    public interface ISlugSupported
+    {
+    }
+
+    public class UrlRecord : BaseEntity
+    {
+        public int EntityId { get; set; }
+        public string EntityName { get; set; }
+        public string Slug { get; set; }
+        public bool IsActive { get; set; }
+        public int LanguageId { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Configuration
+{
+    public class Setting : BaseEntity
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Customers
+{
+    public class Customer : BaseEntity
+    {
+        public Guid CustomerGuid { get; set; }
+        public string Username { get; set; }
+        public string Email { get; set; }
+        public bool Active { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Cms
+{
+    public class WidgetSettings : ISettings
+    {
+        public WidgetSettings()
+        {
+            ActiveWidgetSystemNames = new List<string>();
+        }
+
+        public List<string> ActiveWidgetSystemNames { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain
+{
+    public class StoreInformationSettings : ISettings
+    {
+        public string StoreName { get; set; }
+        public string DefaultStoreTheme { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Catalog
+{
+    using Nop.Core.Domain.Localization;
+    using Nop.Core.Domain.Seo;
+
+    public class Category : BaseEntity, ILocalizedEntity, ISlugSupported
+    {
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int ParentCategoryId { get; set; }
+        public bool ShowOnHomePage { get; set; }
+        public bool Published { get; set; }
+        public bool Deleted { get; set; }
+        public int DisplayOrder { get; set; }
+    }
+
+    public class Manufacturer : BaseEntity, ILocalizedEntity, ISlugSupported
+    {
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public bool Published { get; set; }
+        public bool Deleted { get; set; }
+        public int DisplayOrder { get; set; }
+    }
+
+    public class Product : BaseEntity, ILocalizedEntity, ISlugSupported
+    {
+        public string Name { get; set; }
+        public string ShortDescription { get; set; }
+        public string FullDescription { get; set; }
+        public bool ShowOnHomePage { get; set; }
+        public bool Published { get; set; }
+        public bool Deleted { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+
+    public class ProductVariant : BaseEntity
+    {
+        public int ProductId { get; set; }
+        public string Name { get; set; }
+        public string Sku { get; set; }
+        public decimal Price { get; set; }
+        public decimal OldPrice { get; set; }
+        public bool Published { get; set; }
+        public bool Deleted { get; set; }
+        public int DisplayOrder { get; set; }
+    }
+
+    public class ProductCategory : BaseEntity
+    {
+        public int ProductId { get; set; }
+        public int CategoryId { get; set; }
+        public bool IsFeaturedProduct { get; set; }
+        public int DisplayOrder { get; set; }
+
+        /// <summary>
+        /// Filled by the category service when it returns the row.
+        /// </summary>
+        public Category Category { get; set; }
+    }
+
+    public class ProductManufacturer : BaseEntity
+    {
+        public int ProductId { get; set; }
+        public int ManufacturerId { get; set; }
+        public bool IsFeaturedProduct { get; set; }
+        public int DisplayOrder { get; set; }
+    }
+}

@@ -1,0 +1,292 @@
+// Stand-in for the older host platform: settings, languages, localization, localized properties,
+// search engine names and customers over the in-memory repositories.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using Nop.Core;
+using Nop.Core.Configuration;
+using Nop.Core.Data;
+using Nop.Core.Domain.Configuration;
+using Nop.Core.Domain.Customers;
+using Nop.Core.Domain.Localization;
+using Nop.Core.Domain.Seo;
+using Nop.Core.Infrastructure;
+
+namespace Nop.Services.Configuration
+{
+    public interface ISettingService
+    {
+        Setting GetSettingByName(string name);
+        T GetSettingByKey<T>(string key, T defaultValue = default(T));
+        void SetSetting<T>(string key, T value);
+        IList<Setting> GetAllSettings();
+        void DeleteSetting(Setting setting);
+        T LoadSetting<T>() where T : ISettings, new();
+        void SaveSetting<T>(T settings) where T : ISettings, new();
+        Task<T> GetSettingByKeyAsync<T>(string key, T defaultValue = default(T));
+        Task SetSettingAsync<T>(string key, T value);
+    }
+
+    /// <summary>
+    /// Settings are kept by lower-case name; a settings class's property is "class.property".
+    /// </summary>
+    public class SettingService : ISettingService
+    {
+        private readonly IRepository<Setting> _settingRepository;
+
+        public SettingService(IRepository<Setting> settingRepository)
+        {
+            _settingRepository = settingRepository;
+        }
+
+        public Setting GetSettingByName(string name)
+        {
+            var key = (name ?? string.Empty).Trim().ToLowerInvariant();
+            return _settingRepository.Table.FirstOrDefault(s => s.Name == key);
+        }
+
+        public T GetSettingByKey<T>(string key, T defaultValue = default(T))
+        {
+            var setting = GetSettingByName(key);
+            return setting == null ? defaultValue : CommonHelper.To<T>(setting.Value);
+        }
+
+        public void SetSetting<T>(string key, T value)
+        {
+            var text = CommonHelper.ToStorage(value);
+            var setting = GetSettingByName(key);
+            if (setting == null)
+            {
+                _settingRepository.Insert(new Setting { Name = key.Trim().ToLowerInvariant(), Value = text });
+            }
+            else
+            {
+                setting.Value = text;
+                _settingRepository.Update(setting);
+            }
+        }
+
+        public IList<Setting> GetAllSettings()
+        {
+            return _settingRepository.Table.OrderBy(s => s.Name).ToList();
+        }
+
+        public void DeleteSetting(Setting setting)
+        {
+            _settingRepository.Delete(setting);
+        }
+
+        public T LoadSetting<T>() where T : ISettings, new()
+        {
+            var settings = new T();
+            foreach (var property in typeof(T).GetProperties().Where(p => p.CanRead && p.CanWrite))
+            {
+                var setting = GetSettingByName(typeof(T).Name + "." + property.Name);
+                if (setting != null)
+                    property.SetValue(settings, CommonHelper.To(setting.Value, property.PropertyType), null);
+            }
+            return settings;
+        }
+
+        public void SaveSetting<T>(T settings) where T : ISettings, new()
+        {
+            foreach (var property in typeof(T).GetProperties().Where(p => p.CanRead && p.CanWrite))
+                SetSetting(typeof(T).Name + "." + property.Name, property.GetValue(settings, null));
+        }
+
+        public Task<T> GetSettingByKeyAsync<T>(string key, T defaultValue = default(T))
+        {
+            return Task.FromResult(GetSettingByKey(key, defaultValue));
+        }
+
+        public Task SetSettingAsync<T>(string key, T value)
+        {
+            SetSetting(key, value);
+            return Task.FromResult(0);
+        }
+    }
+}
+
+namespace Nop.Services.Localization
+{
+    using Nop.Services.Configuration;
+
+    public interface ILanguageService
+    {
+        Language GetLanguageById(int languageId);
+        IList<Language> GetAllLanguages(bool showHidden = false);
+    }
+
+    public class LanguageService : ILanguageService
+    {
+        private readonly IRepository<Language> _languageRepository;
+
+        public LanguageService(IRepository<Language> languageRepository)
+        {
+            _languageRepository = languageRepository;
+        }
+
+        public Language GetLanguageById(int languageId)
+        {
+            return languageId == 0 ? null : _languageRepository.GetById(languageId);
+        }
+
+        public IList<Language> GetAllLanguages(bool showHidden = false)
+        {
+            return _languageRepository.Table.Where(l => showHidden || l.Published).OrderBy(l => l.DisplayOrder).ToList();
+        }
+    }
+
+    public interface ILocalizationService
+    {
+        /// <summary>
+        /// The resource of the working language; the key itself when there is none.
+        /// </summary>
+        string GetResource(string resourceKey);
+        LocaleStringResource GetLocaleStringResourceByName(string resourceName, int languageId);
+        void InsertLocaleStringResource(LocaleStringResource resource);
+        void DeleteLocaleStringResource(LocaleStringResource resource);
+        IList<LocaleStringResource> GetAllResources(int languageId);
+    }
+
+    public class LocalizationService : ILocalizationService
+    {
+        private readonly IRepository<LocaleStringResource> _resourceRepository;
+        private readonly IWorkContext _workContext;
+
+        public LocalizationService(IRepository<LocaleStringResource> resourceRepository, IWorkContext workContext)
+        {
+            _resourceRepository = resourceRepository;
+            _workContext = workContext;
+        }
+
+        public string GetResource(string resourceKey)
+        {
+            var language = _workContext.WorkingLanguage;
+            var resource = language == null ? null : GetLocaleStringResourceByName(resourceKey, language.Id);
+            return resource != null ? resource.ResourceValue : resourceKey;
+        }
+
+        public LocaleStringResource GetLocaleStringResourceByName(string resourceName, int languageId)
+        {
+            return _resourceRepository.Table.FirstOrDefault(r => r.LanguageId == languageId &&
+                string.Equals(r.ResourceName, resourceName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public void InsertLocaleStringResource(LocaleStringResource resource)
+        {
+            _resourceRepository.Insert(resource);
+        }
+
+        public void DeleteLocaleStringResource(LocaleStringResource resource)
+        {
+            _resourceRepository.Delete(resource);
+        }
+
+        public IList<LocaleStringResource> GetAllResources(int languageId)
+        {
+            return _resourceRepository.Table.Where(r => r.LanguageId == languageId).OrderBy(r => r.ResourceName).ToList();
+        }
+    }
+
+    public static class LocalizationExtensions
+    {
+        /// <summary>
+        /// The entity's value in the language (a localized property); the entity's own value when
+        /// there is none and returnDefaultValue is set, or when fewer than two languages are
+        /// published and ensureTwoPublishedLanguages is set.
+        /// </summary>
+        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector, int languageId,
+            bool returnDefaultValue = true, bool ensureTwoPublishedLanguages = true) where T : BaseEntity, ILocalizedEntity
+        {
+            var property = (PropertyInfo)((MemberExpression)keySelector.Body).Member;
+            var defaultValue = returnDefaultValue ? keySelector.Compile()(entity) : string.Empty;
+            if (ensureTwoPublishedLanguages && EngineContext.Current.Resolve<ILanguageService>().GetAllLanguages().Count < 2)
+                return defaultValue;
+            var entityName = typeof(T).Name;
+            var localized = EngineContext.Current.Resolve<IRepository<LocalizedProperty>>().Table.FirstOrDefault(lp =>
+                lp.EntityId == entity.Id && lp.LanguageId == languageId && lp.LocaleKeyGroup == entityName && lp.LocaleKey == property.Name);
+            return localized != null && !string.IsNullOrEmpty(localized.LocaleValue) ? localized.LocaleValue : defaultValue;
+        }
+    }
+}
+
+namespace Nop.Services.Seo
+{
+    public interface IUrlRecordService
+    {
+        UrlRecord GetBySlug(string slug);
+    }
+
+    public class UrlRecordService : IUrlRecordService
+    {
+        private readonly IRepository<UrlRecord> _urlRecordRepository;
+
+        public UrlRecordService(IRepository<UrlRecord> urlRecordRepository)
+        {
+            _urlRecordRepository = urlRecordRepository;
+        }
+
+        public UrlRecord GetBySlug(string slug)
+        {
+            return _urlRecordRepository.Table.FirstOrDefault(u => u.IsActive && string.Equals(u.Slug, slug, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    public static class SeoExtensions
+    {
+        /// <summary>
+        /// The entity's active slug; its id when it has none.
+        /// </summary>
+        public static string GetSeName<T>(this T entity) where T : BaseEntity, ISlugSupported
+        {
+            var entityName = typeof(T).Name;
+            var record = EngineContext.Current.Resolve<IRepository<UrlRecord>>().Table
+                .FirstOrDefault(u => u.EntityId == entity.Id && u.EntityName == entityName && u.IsActive && u.LanguageId == 0);
+            return record != null ? record.Slug : entity.Id.ToString();
+        }
+
+        /// <summary>
+        /// A name made fit for a URL: lower case letters and digits, other runs of characters as "-".
+        /// </summary>
+        public static string GetSeName(string name)
+        {
+            var builder = new StringBuilder();
+            foreach (var c in (name ?? string.Empty).Trim().ToLowerInvariant())
+            {
+                if (char.IsLetterOrDigit(c))
+                    builder.Append(c);
+                else if (builder.Length > 0 && builder[builder.Length - 1] != '-')
+                    builder.Append('-');
+            }
+            return builder.ToString().Trim('-');
+        }
+    }
+}
+
+namespace Nop.Services.Customers
+{
+    public interface ICustomerService
+    {
+        IList<Customer> GetAllCustomers();
+    }
+
+    public class CustomerService : ICustomerService
+    {
+        private readonly IRepository<Customer> _customerRepository;
+
+        public CustomerService(IRepository<Customer> customerRepository)
+        {
+            _customerRepository = customerRepository;
+        }
+
+        public IList<Customer> GetAllCustomers()
+        {
+            return _customerRepository.Table.OrderBy(c => c.Id).ToList();
+        }
+    }
+}
