@@ -40,6 +40,8 @@ namespace ObneRia.Nop.Plugins.Core
             builder.RegisterType<LocalizedSettingService>().As<ILocalizedSettingService>().InstancePerHttpRequest();
 
             builder.RegisterType<InstallHelper>().As<IInstallHelper>().InstancePerHttpRequest();
+
+            builder.RegisterType<PageBuildernorveRia>().As<IPageBuildernorveRia>().InstancePerHttpRequest();
         }
 
         /// <summary>

@@ -33,6 +33,16 @@ namespace ObneRia.Nop.Plugins.Core
             ViewEngines.Engines.Insert(0, new ViewEnginenorveRia());
         }
 
+        /// <summary>
+        /// The widget filter appends the page builder's styles and scripts to each widget zone.
+        /// </summary>
+        protected override void RegisterPluginActionFilters()
+        {
+            var filterProvider = new ObneRia.Nop.Framework.ActionFilters.GeneralActionFilterProvider(string.Empty, string.Empty);
+            filterProvider.Add(new WidgetActionFilterFactory());
+            FilterProviders.Providers.Add(filterProvider);
+        }
+
         protected override string PluginSystemName
         {
             get 
