@@ -127,7 +127,8 @@ namespace ObneRia.Legacy.Tests
             Save(true, true, false);
             menu = Menu(host.Get("notebooks"));
             Assert.DoesNotContain("title=\"Fabrikam\"", menu);
-            Assert.Contains("<ul class=\"top-level-categories\"></ul>", menu);
+            Assert.Contains("<ul class=\"top-level-categories\"><li class=\"has-sub\"><a href=\"/computers\" title=\"Computers\"><span>Computers</span></a></li></ul>", menu);
+            Assert.DoesNotContain("Electronics", menu);
         }
 
         [Fact]
