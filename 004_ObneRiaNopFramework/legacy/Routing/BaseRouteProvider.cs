@@ -75,8 +75,8 @@ namespace ObneRia.Nop.Framework.Routing
 
         /// <summary>
         /// The plugin's controllers (those of this provider's assembly) are reached by
-        /// "Admin/{controller}/{action}/{id}" in the Admin area, put before the other routes, and by
-        /// "Plugins/{system name}/{controller}/{action}/{id}"; both look in their namespaces only.
+        /// "Admin/{controller}/{action}/{id}" in the Admin area and by "{controller}/{action}/{id}", both
+        /// put before the other routes; both look in their namespaces only.
         /// </summary>
         protected virtual void RegisterPluginRoutes(RouteCollection routes)
         {
@@ -97,8 +97,10 @@ namespace ObneRia.Nop.Framework.Routing
             adminRoute.Constraints = new RouteValueDictionary(controllerNames);
             adminRoute.DataTokens["UseNamespaceFallback"] = false;
 
-            var publicRoute = routes.MapRoute(PluginSystemName, "Plugins/" + PluginSystemName + "/{controller}/{action}/{id}", defaults, controllerNames, namespaces);
+            var publicRoute = routes.MapRoute(PluginSystemName, "{controller}/{action}/{id}", defaults, controllerNames, namespaces);
             publicRoute.DataTokens["UseNamespaceFallback"] = false;
+            routes.Remove(publicRoute);
+            routes.Insert(0, publicRoute);
 
             if (!string.IsNullOrEmpty(ThemeTopMenuPartial) && !namespaces.Contains(ThemeTopMenuPartial))
             {
