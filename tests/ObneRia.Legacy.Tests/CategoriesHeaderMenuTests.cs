@@ -157,7 +157,7 @@ namespace ObneRia.Legacy.Tests
         [Fact]
         public void MenuSaysModuleNotInstalledWhenThePluginIsNot()
         {
-            const string display = "Plugins/" + SystemName + "/CategoriesHeaderMenu/CategoriesHeaderMenu";
+            const string display = "CategoriesHeaderMenu/CategoriesHeaderMenu";
             Assert.NotNull(Menu(host.Get(display)));
             host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
             Assert.Equal("Module not installed", host.Get(display));
