@@ -101,7 +101,7 @@ namespace Nop.Web.Framework
     {
         public void Register(ContainerBuilder builder, ITypeFinder typeFinder)
         {
-            builder.RegisterControllers(typeFinder.GetAssemblies().ToArray()).InstancePerHttpRequest();
+            builder.RegisterControllers(typeFinder.GetAssemblies().ToArray());
             builder.RegisterGeneric(typeof(MemoryRepository<>)).As(typeof(IRepository<>)).InstancePerLifetimeScope();
             builder.RegisterType<MemoryCacheManager>().As<ICacheManager>().SingleInstance();
             builder.RegisterType<WorkContext>().As<IWorkContext>().InstancePerHttpRequest();
