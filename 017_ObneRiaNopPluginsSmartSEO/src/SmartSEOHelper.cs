@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using Nop.Core.Infrastructure;
 using Nop.Services.Catalog;
 using Nop.Web.Models.Catalog;
-using Nop.Services.Media;
 using ObneRia.Nop.Plugins.SmartSEO.Services;
 using ObneRia.Nop.Plugins.SmartSEO.Domain;
 using Nop.Services.Localization;

@@ -28,7 +28,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
             new MenuItemnorveRia()
             {
                 SubMenuName = PluginConstants.SEOTemplatesSubMenu,
-                SubMenuRelativePath="Admin/SEOTemplates/List"
+                SubMenuRelativePath="Admin/SmartSEO/Configure"
             }
         };
 

@@ -23,7 +23,7 @@ namespace NopLegacy.Web
             routes.Add("GenericUrl", new GenericPathRoute("{generic_se_name}", new MvcRouteHandler()) { DataTokens = new RouteValueDictionary { { "Namespaces", StoreNamespaces } } });
             MapSlugRoute(routes, "Category", "Catalog", "Category");
             MapSlugRoute(routes, "Manufacturer", "Catalog", "Manufacturer");
-            MapSlugRoute(routes, "Product", "Product", "ProductDetails");
+            MapSlugRoute(routes, "Product", "Catalog", "Product");
             routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Home", action = "Index", id = UrlParameter.Optional }, StoreNamespaces);
         }
 
@@ -67,7 +67,7 @@ namespace NopLegacy.Web
                 case "Manufacturer":
                     return Values(data, "Catalog", "Manufacturer", "manufacturerId", record);
                 case "Product":
-                    return Values(data, "Product", "ProductDetails", "productId", record);
+                    return Values(data, "Catalog", "Product", "productId", record);
                 default:
                     return null;
             }

@@ -123,18 +123,18 @@ namespace ObneRia.Nop.Plugins.SmartSEO.ActionFilters
 
         /// <summary>
         /// Builds lower-cased product keywords, optionally prefixed by each product's first
-        /// manufacturer name. It reuses the category template flags, and unlike the category filter
-        /// it does not check EnableSmartSEO.
+        /// manufacturer name, as the manufacturer template flags say. Unlike the category filter it
+        /// does not check EnableSmartSEO.
         /// </summary>
         private string GetProductForKeywordsAppend(IEnumerable<ProductOverviewModel> products)
         {
-            if (!this.SEOTemplate.AppendProductsToKeywordsForCategories)
+            if (!this.SEOTemplate.AppendProductsToKeywordsForManufacturers)
             {
                 return string.Empty;
             }
 
             var productKeywords = new StringBuilder();
-            var prefixWithManufacturerName = this.SEOTemplate.PrefixProductKeywordsForCategoriesWithManufacturerName;
+            var prefixWithManufacturerName = this.SEOTemplate.PrefixProductKeywordsForManufacturersWithManufacturerName;
 
             // Created only when prefixing; every read is behind the same flag.
             Dictionary<int, string> manufacturerNames = null;

@@ -19,8 +19,9 @@ namespace ObneRia.Nop.Plugins.SmartSEO.ActionFilters
         {
             get
             {
-                // The filter is attached only to an action whose name matches this string.
-                return "PRODUCT_ACTION_NAME";
+                // The filter is attached only to an action whose name matches this string: the
+                // product page.
+                return "Product";
             }
         }
 

@@ -83,6 +83,14 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Controllers
                         // and model exactly, or the localized value is read from a different key.
                         locale.ProductKeywrodsSEOTemplateRegex = seoTemplate
                             .GetLocalized(x => x.ProductKeywrodsSEOTemplateRegex, languageId, false, false);
+                        locale.ManufacturerTitleSEOTemplate = seoTemplate
+                            .GetLocalized(x => x.ManufacturerTitleSEOTemplate, languageId, false, false);
+                        locale.ManufacturerDescriptionSEOTemplate = seoTemplate
+                            .GetLocalized(x => x.ManufacturerDescriptionSEOTemplate, languageId, false, false);
+                        locale.ManufacturerKeywordsSEOTemplate = seoTemplate
+                            .GetLocalized(x => x.ManufacturerKeywordsSEOTemplate, languageId, false, false);
+                        locale.ManufacturerKeywordsSEOTemplateRegex = seoTemplate
+                            .GetLocalized(x => x.ManufacturerKeywordsSEOTemplateRegex, languageId, false, false);
                     };
             }
             else
@@ -105,7 +113,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Controllers
                            SmartSEOSettingsModel = smartSEOSettingsModel
                        };
 
-            return View("~/Plugins/SmartSEO/Views/SmartSEO.cshtml", smartSEOModel);
+            return View("~/Plugins/ObneRia.Nop.Plugins.SmartSEO/Views/SmartSEO.cshtml", smartSEOModel);
         }
 
         [HttpPost]
@@ -164,11 +172,11 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Controllers
 
             // Returns the posted model rather than redirecting, so the view shows exactly what was
             // submitted.
-            return View("~/Plugins/SmartSEO/Views/SmartSEO.cshtml", smartSEOModel);
+            return View("~/Plugins/ObneRia.Nop.Plugins.SmartSEO/Views/SmartSEO.cshtml", smartSEOModel);
         }
 
         /// <summary>
-        /// Writes all eight localized fields for every language row posted; a field saved empty for
+        /// Writes all twelve localized fields for every language row posted; a field saved empty for
         /// a language is passed on to SaveLocalizedValue as is.
         /// </summary>
         private void UpdateSEOTemplateLocales(SEOTemplate seoTemplate, SEOTemplateModel seoTemplateModel)
@@ -214,6 +222,11 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Controllers
                                                                x => x.ProductKeywrodsSEOTemplateRegex,
                                                                localizedModelLocal.ProductKeywrodsSEOTemplateRegex,
                                                                localizedModelLocal.LanguageId);
+
+                this._localizedEntityService.SaveLocalizedValue(seoTemplate, x => x.ManufacturerTitleSEOTemplate, localizedModelLocal.ManufacturerTitleSEOTemplate, localizedModelLocal.LanguageId);
+                this._localizedEntityService.SaveLocalizedValue(seoTemplate, x => x.ManufacturerDescriptionSEOTemplate, localizedModelLocal.ManufacturerDescriptionSEOTemplate, localizedModelLocal.LanguageId);
+                this._localizedEntityService.SaveLocalizedValue(seoTemplate, x => x.ManufacturerKeywordsSEOTemplate, localizedModelLocal.ManufacturerKeywordsSEOTemplate, localizedModelLocal.LanguageId);
+                this._localizedEntityService.SaveLocalizedValue(seoTemplate, x => x.ManufacturerKeywordsSEOTemplateRegex, localizedModelLocal.ManufacturerKeywordsSEOTemplateRegex, localizedModelLocal.LanguageId);
             }
         }
     }

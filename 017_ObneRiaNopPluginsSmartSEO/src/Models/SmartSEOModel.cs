@@ -23,18 +23,17 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Models
         public SEOTemplateModel SEOTemplateModel { get; set; }
 
         /// <summary>
-        /// Reads go through SEOTemplateModel, so it must be set before Locales is read or a
-        /// NullReferenceException follows.
+        /// The locales of SEOTemplateModel; kept here while there is none.
         /// </summary>
         public IList<SEOTemplateLocalizedModel> Locales
         {
             get
             {
-                return this.SEOTemplateModel.Locales;
+                return this.SEOTemplateModel != null ? this.SEOTemplateModel.Locales : this.locales;
             }
             set
             {
-                this.locales = value;
+                if (this.SEOTemplateModel != null) this.SEOTemplateModel.Locales = value; else this.locales = value;
             }
         }
     }

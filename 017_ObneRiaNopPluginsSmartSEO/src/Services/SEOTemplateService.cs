@@ -110,7 +110,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Services
         {
             if (seoTemplate == null)
             {
-                throw new ArgumentNullException("bingTools");
+                throw new ArgumentNullException("seoTemplate");
             }
 
             this.SEOTemplateRepository.Insert(seoTemplate);
@@ -120,7 +120,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Services
         {
             if (seoTemplate == null)
             {
-                throw new ArgumentNullException("bingTools");
+                throw new ArgumentNullException("seoTemplate");
             }
 
             this.SEOTemplateRepository.Delete(seoTemplate);
@@ -130,7 +130,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Services
         {
             if (seoTemplate == null)
             {
-                throw new ArgumentNullException("bingTools");
+                throw new ArgumentNullException("seoTemplate");
             }
 
             this.SEOTemplateRepository.Update(seoTemplate);

@@ -73,6 +73,17 @@ namespace Nop.Core.Domain.Customers
     }
 }
 
+namespace Nop.Core.Domain.Logging
+{
+    public class ActivityLog : BaseEntity
+    {
+        public string SystemKeyword { get; set; }
+        public int CustomerId { get; set; }
+        public string Comment { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+}
+
 namespace Nop.Core.Domain.Cms
 {
     public class WidgetSettings : ISettings
@@ -104,6 +115,9 @@ namespace Nop.Core.Domain.Catalog
     {
         public string Name { get; set; }
         public string Description { get; set; }
+        public string MetaTitle { get; set; }
+        public string MetaDescription { get; set; }
+        public string MetaKeywords { get; set; }
         public int ParentCategoryId { get; set; }
         public bool ShowOnHomePage { get; set; }
         public bool Published { get; set; }
@@ -115,6 +129,9 @@ namespace Nop.Core.Domain.Catalog
     {
         public string Name { get; set; }
         public string Description { get; set; }
+        public string MetaTitle { get; set; }
+        public string MetaDescription { get; set; }
+        public string MetaKeywords { get; set; }
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public int DisplayOrder { get; set; }
@@ -125,10 +142,18 @@ namespace Nop.Core.Domain.Catalog
         public string Name { get; set; }
         public string ShortDescription { get; set; }
         public string FullDescription { get; set; }
+        public string MetaTitle { get; set; }
+        public string MetaDescription { get; set; }
+        public string MetaKeywords { get; set; }
         public bool ShowOnHomePage { get; set; }
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+
+        /// <summary>
+        /// Filled by the product service when it returns the product.
+        /// </summary>
+        public ICollection<ProductManufacturer> ProductManufacturers { get; set; }
     }
 
     public class ProductVariant : BaseEntity
@@ -162,5 +187,10 @@ namespace Nop.Core.Domain.Catalog
         public int ManufacturerId { get; set; }
         public bool IsFeaturedProduct { get; set; }
         public int DisplayOrder { get; set; }
+
+        /// <summary>
+        /// Filled by the manufacturer and product services when they return the row.
+        /// </summary>
+        public Manufacturer Manufacturer { get; set; }
     }
 }

@@ -106,7 +106,10 @@ namespace Nop.Services.Catalog
 
         public IList<ProductManufacturer> GetProductManufacturersByProductId(int productId)
         {
-            return _productManufacturerRepository.Table.Where(pm => pm.ProductId == productId).OrderBy(pm => pm.DisplayOrder).ToList();
+            var productManufacturers = _productManufacturerRepository.Table.Where(pm => pm.ProductId == productId).OrderBy(pm => pm.DisplayOrder).ToList();
+            foreach (var productManufacturer in productManufacturers)
+                productManufacturer.Manufacturer = GetManufacturerById(productManufacturer.ManufacturerId);
+            return productManufacturers;
         }
 
         public void InsertProductManufacturer(ProductManufacturer productManufacturer)
@@ -138,16 +141,21 @@ namespace Nop.Services.Catalog
     {
         private readonly IRepository<Product> _productRepository;
         private readonly IRepository<ProductVariant> _productVariantRepository;
+        private readonly IManufacturerService _manufacturerService;
 
-        public ProductService(IRepository<Product> productRepository, IRepository<ProductVariant> productVariantRepository)
+        public ProductService(IRepository<Product> productRepository, IRepository<ProductVariant> productVariantRepository, IManufacturerService manufacturerService)
         {
             _productRepository = productRepository;
             _productVariantRepository = productVariantRepository;
+            _manufacturerService = manufacturerService;
         }
 
         public Product GetProductById(int productId)
         {
-            return productId == 0 ? null : _productRepository.GetById(productId);
+            var product = productId == 0 ? null : _productRepository.GetById(productId);
+            if (product != null)
+                product.ProductManufacturers = _manufacturerService.GetProductManufacturersByProductId(productId);
+            return product;
         }
 
         public IList<ProductVariant> GetProductVariantsByProductId(int productId, bool showHidden = false)

@@ -111,6 +111,29 @@ namespace Nop.Services.Configuration
     }
 }
 
+namespace Nop.Core.Configuration
+{
+    using Nop.Services.Configuration;
+
+    public interface IConfigurationProvider<TSettings> where TSettings : ISettings, new()
+    {
+        TSettings Settings { get; }
+    }
+
+    /// <summary>
+    /// The settings of TSettings as stored when the provider is made.
+    /// </summary>
+    public class ConfigurationProvider<TSettings> : IConfigurationProvider<TSettings> where TSettings : ISettings, new()
+    {
+        public ConfigurationProvider(ISettingService settingService)
+        {
+            Settings = settingService.LoadSetting<TSettings>();
+        }
+
+        public TSettings Settings { get; private set; }
+    }
+}
+
 namespace Nop.Services.Localization
 {
     using Nop.Services.Configuration;
@@ -211,6 +234,93 @@ namespace Nop.Services.Localization
             var localized = EngineContext.Current.Resolve<IRepository<LocalizedProperty>>().Table.FirstOrDefault(lp =>
                 lp.EntityId == entity.Id && lp.LanguageId == languageId && lp.LocaleKeyGroup == entityName && lp.LocaleKey == property.Name);
             return localized != null && !string.IsNullOrEmpty(localized.LocaleValue) ? localized.LocaleValue : defaultValue;
+        }
+
+        /// <summary>
+        /// The entity's value in the working language.
+        /// </summary>
+        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector) where T : BaseEntity, ILocalizedEntity
+        {
+            return GetLocalized(entity, keySelector, EngineContext.Current.Resolve<IWorkContext>().WorkingLanguage.Id);
+        }
+    }
+
+    public interface ILocalizedEntityService
+    {
+        void SaveLocalizedValue<T>(T entity, Expression<Func<T, string>> keySelector, string localeValue, int languageId) where T : BaseEntity, ILocalizedEntity;
+    }
+
+    /// <summary>
+    /// Keeps an entity's property value in a language as a localized property; an empty value
+    /// removes it.
+    /// </summary>
+    public class LocalizedEntityService : ILocalizedEntityService
+    {
+        private readonly IRepository<LocalizedProperty> _localizedPropertyRepository;
+
+        public LocalizedEntityService(IRepository<LocalizedProperty> localizedPropertyRepository)
+        {
+            _localizedPropertyRepository = localizedPropertyRepository;
+        }
+
+        public void SaveLocalizedValue<T>(T entity, Expression<Func<T, string>> keySelector, string localeValue, int languageId) where T : BaseEntity, ILocalizedEntity
+        {
+            var key = ((MemberExpression)keySelector.Body).Member.Name;
+            var group = typeof(T).Name;
+            var property = _localizedPropertyRepository.Table.FirstOrDefault(lp =>
+                lp.EntityId == entity.Id && lp.LanguageId == languageId && lp.LocaleKeyGroup == group && lp.LocaleKey == key);
+            if (property != null && string.IsNullOrWhiteSpace(localeValue))
+            {
+                _localizedPropertyRepository.Delete(property);
+            }
+            else if (property != null)
+            {
+                property.LocaleValue = localeValue;
+                _localizedPropertyRepository.Update(property);
+            }
+            else if (!string.IsNullOrWhiteSpace(localeValue))
+            {
+                _localizedPropertyRepository.Insert(new LocalizedProperty { EntityId = entity.Id, LanguageId = languageId, LocaleKeyGroup = group, LocaleKey = key, LocaleValue = localeValue });
+            }
+        }
+    }
+}
+
+namespace Nop.Services.Logging
+{
+    using Nop.Core.Domain.Logging;
+
+    public interface ICustomerActivityService
+    {
+        ActivityLog InsertActivity(string systemKeyword, string comment, params object[] commentParams);
+    }
+
+    /// <summary>
+    /// The current customer's activities, the comment formatted with its parameters.
+    /// </summary>
+    public class CustomerActivityService : ICustomerActivityService
+    {
+        private readonly IRepository<ActivityLog> _activityLogRepository;
+        private readonly IWorkContext _workContext;
+
+        public CustomerActivityService(IRepository<ActivityLog> activityLogRepository, IWorkContext workContext)
+        {
+            _activityLogRepository = activityLogRepository;
+            _workContext = workContext;
+        }
+
+        public ActivityLog InsertActivity(string systemKeyword, string comment, params object[] commentParams)
+        {
+            var customer = _workContext.CurrentCustomer;
+            var activity = new ActivityLog
+            {
+                SystemKeyword = systemKeyword,
+                CustomerId = customer == null ? 0 : customer.Id,
+                Comment = string.Format(comment ?? string.Empty, commentParams),
+                CreatedOnUtc = DateTime.UtcNow
+            };
+            _activityLogRepository.Insert(activity);
+            return activity;
         }
     }
 }

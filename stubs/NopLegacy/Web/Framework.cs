@@ -119,6 +119,9 @@ namespace Nop.Web.Framework
             builder.RegisterType<ThemeContext>().As<IThemeContext>().InstancePerHttpRequest();
             builder.RegisterType<EventPublisher>().As<IEventPublisher>().SingleInstance();
             builder.RegisterType<RoutePublisher>().As<IRoutePublisher>().SingleInstance();
+            builder.RegisterGeneric(typeof(ConfigurationProvider<>)).As(typeof(IConfigurationProvider<>)).InstancePerHttpRequest();
+            builder.RegisterType<LocalizedEntityService>().As<ILocalizedEntityService>().InstancePerHttpRequest();
+            builder.RegisterType<Nop.Services.Logging.CustomerActivityService>().As<Nop.Services.Logging.ICustomerActivityService>().InstancePerHttpRequest();
 
             foreach (var consumer in typeFinder.FindClassesOfType(typeof(IConsumer<>)))
                 builder.RegisterType(consumer)
@@ -137,6 +140,24 @@ namespace Nop.Web.Framework.Mvc
 {
     public class BaseNopModel
     {
+    }
+
+    public class BaseNopEntityModel : BaseNopModel
+    {
+        public int Id { get; set; }
+    }
+}
+
+namespace Nop.Web.Framework.Localization
+{
+    public interface ILocalizedModel<TLocalizedModel>
+    {
+        IList<TLocalizedModel> Locales { get; set; }
+    }
+
+    public interface ILocalizedModelLocal
+    {
+        int LanguageId { get; set; }
     }
 }
 
@@ -176,10 +197,40 @@ namespace Nop.Web.Controllers
     }
 }
 
+namespace Nop.Web.Framework.Controllers
+{
+    /// <summary>
+    /// Lets in only a request that acts as a customer (here always the sample administrator).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple = true)]
+    public class AdminAuthorizeAttribute : FilterAttribute, IAuthorizationFilter
+    {
+        public void OnAuthorization(AuthorizationContext filterContext)
+        {
+            if (EngineContext.Current.Resolve<IWorkContext>().CurrentCustomer == null)
+                filterContext.Result = new HttpUnauthorizedResult();
+        }
+    }
+}
+
 namespace Nop.Admin.Controllers
 {
     public abstract class BaseNopController : Nop.Web.Framework.Controllers.BaseController
     {
+        /// <summary>
+        /// One localized model per language, each given to configure with its language's id.
+        /// </summary>
+        protected virtual void AddLocales<TLocalizedModelLocal>(ILanguageService languageService, IList<TLocalizedModelLocal> locales,
+            Action<TLocalizedModelLocal, int> configure) where TLocalizedModelLocal : Nop.Web.Framework.Localization.ILocalizedModelLocal, new()
+        {
+            foreach (var language in languageService.GetAllLanguages(true))
+            {
+                var locale = new TLocalizedModelLocal { LanguageId = language.Id };
+                if (configure != null)
+                    configure(locale, locale.LanguageId);
+                locales.Add(locale);
+            }
+        }
     }
 }
 
@@ -187,10 +238,78 @@ namespace Nop.Web.Models.Catalog
 {
     public class CategoryModel
     {
+        public CategoryModel()
+        {
+            Products = new List<ProductOverviewModel>();
+        }
+
         public int Id { get; set; }
         public string Name { get; set; }
         public string Description { get; set; }
         public string SeName { get; set; }
+        public string MetaTitle { get; set; }
+        public string MetaDescription { get; set; }
+        public string MetaKeywords { get; set; }
+        public IList<ProductOverviewModel> Products { get; set; }
+    }
+
+    public class ManufacturerModel
+    {
+        public ManufacturerModel()
+        {
+            Products = new List<ProductOverviewModel>();
+        }
+
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string SeName { get; set; }
+        public string MetaTitle { get; set; }
+        public string MetaDescription { get; set; }
+        public string MetaKeywords { get; set; }
+        public IList<ProductOverviewModel> Products { get; set; }
+    }
+
+    public class ProductOverviewModel
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string ShortDescription { get; set; }
+        public string SeName { get; set; }
+    }
+
+    public class ProductDetailsModel
+    {
+        public ProductDetailsModel()
+        {
+            ProductVariantModels = new List<ProductVariantModel>();
+        }
+
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string ShortDescription { get; set; }
+        public string FullDescription { get; set; }
+        public string SeName { get; set; }
+        public string MetaTitle { get; set; }
+        public string MetaDescription { get; set; }
+        public string MetaKeywords { get; set; }
+        public IList<ProductVariantModel> ProductVariantModels { get; set; }
+
+        public class ProductVariantModel
+        {
+            public int Id { get; set; }
+            public string Name { get; set; }
+            public string Sku { get; set; }
+            public ProductVariantPriceModel ProductVariantPrice { get; set; }
+
+            public class ProductVariantPriceModel
+            {
+                /// <summary>
+                /// The price as shown.
+                /// </summary>
+                public string Price { get; set; }
+            }
+        }
     }
 }
 
