@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
-using Nop.Data;
 
 namespace ObneRia.Nop.Framework.Data
 {
@@ -34,14 +33,8 @@ namespace ObneRia.Nop.Framework.Data
         {
         }
 
-        /// <summary>
-        /// Where the host has no database (the older host's stand-in keeps its rows in memory) there
-        /// are no tables to make or drop.
-        /// </summary>
         public void Install()
         {
-            if (!DataSettingsHelper.DatabaseIsInstalled())
-                return;
             SetDatabaseInitializerToNull();
 
             var script = ((IObjectContextAdapter)this).ObjectContext.CreateDatabaseScript();
@@ -51,8 +44,6 @@ namespace ObneRia.Nop.Framework.Data
 
         public void Uninstall()
         {
-            if (!DataSettingsHelper.DatabaseIsInstalled())
-                return;
             foreach (var table in GetTablesToDrop())
             {
                 Database.ExecuteSqlCommand("DROP TABLE [" + table + "]");

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using AutoMapper;
 using Autofac;
-using Autofac.Integration.Mvc;
-using Nop.Core;
 using Nop.Core.Caching;
 using Nop.Core.Infrastructure;
 using Nop.Core.Infrastructure.DependencyManagement;
-using Nop.Data;
-using ObneRia.Nop.Framework.Data;
 
 namespace ObneRia.Nop.Framework.DependancyRegistrar
 {
@@ -67,24 +63,6 @@ namespace ObneRia.Nop.Framework.DependancyRegistrar
         }
 
         protected virtual void RegisterPluginServices(ContainerBuilder builder)
-        {
-        }
-
-        /// <summary>
-        /// The plugin's object context, one per request, on the host's connection string (on the
-        /// context's name where the host has no database: it then makes no tables).
-        /// </summary>
-        protected void RegisterPluginObjectContext<TContext>(ContainerBuilder builder, Func<string, TContext> factory) where TContext : BasenorveRiaObjectContext
-        {
-            builder.Register(c => factory(DataSettingsHelper.DataConnectionString ?? ObjectContextName))
-                .As<TContext>().Named<BasenorveRiaObjectContext>(ObjectContextName).InstancePerHttpRequest();
-        }
-
-        /// <summary>
-        /// The entity's rows are kept by the host's repository (IRepository of the entity), which
-        /// the host registers for every entity: in memory in the older host's stand-in.
-        /// </summary>
-        protected void RegisterPluginRepository<TEntity>(ContainerBuilder builder) where TEntity : BaseEntity
         {
         }
 

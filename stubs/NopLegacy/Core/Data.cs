@@ -56,27 +56,6 @@ namespace Nop.Data
         }
     }
 
-    /// <summary>
-    /// The host's database: the connection string "DataConnection" of the application's
-    /// configuration. The stand-in's web application names none (its data is in memory).
-    /// </summary>
-    public static class DataSettingsHelper
-    {
-        public static string DataConnectionString
-        {
-            get
-            {
-                var connectionString = System.Configuration.ConfigurationManager.ConnectionStrings["DataConnection"];
-                return connectionString == null ? null : connectionString.ConnectionString;
-            }
-        }
-
-        public static bool DatabaseIsInstalled()
-        {
-            return !string.IsNullOrEmpty(DataConnectionString);
-        }
-    }
-
     public class MemoryRepository<T> : IRepository<T> where T : BaseEntity
     {
         public T GetById(object id)
