@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Web.Mvc;
+using System.Web.Routing;
 using ObneRia.Nop.Framework.Routing;
 using Nop.Core.Infrastructure;
 using ObneRia.Nop.Framework.AutomaticIntegration;
@@ -59,13 +60,24 @@ namespace ObneRia.Nop.Plugins.AjaxCart
             FilterProviders.Providers.Add(filterProvider);
         }
 
+        /// <summary>
+        /// Also the admin menu's path (see AjaxCartPlugin) to the settings page.
+        /// </summary>
+        protected override void RegisterPluginRoutes(RouteCollection routes)
+        {
+            base.RegisterPluginRoutes(routes);
+
+            routes.MapRoute(RouteNames.NopAjaxCartAdmin_Settings, PluginNames.PluginSystemName + "/NopAjaxCartAdmin/Settings",
+                new { controller = "NopAjaxCartAdmin", action = "Settings" }, new[] { ControllerNames.Default_Controller_Namespace });
+        }
+
         protected override string PluginSystemName
         {
             get
             {
-                // Taken from the descriptor so routing and plugin registration use the same system
+                // Taken from PluginNames so routing and plugin registration use the same system
                 // name.
-                return AjaxCartPluginDescriptor.PluginSystemName;
+                return PluginNames.PluginSystemName;
             }
         }
 	}

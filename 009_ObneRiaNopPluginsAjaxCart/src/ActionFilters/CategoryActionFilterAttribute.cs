@@ -4,7 +4,6 @@ using Nop.Core.Configuration;
 using Nop.Core.Infrastructure;
 using Nop.Services.Catalog;
 using Nop.Web.Models.Catalog;
-using Nop.Web.Models.ShoppingCart;
 using System.Web.Routing;
 
 namespace ObneRia.Nop.Plugins.AjaxCart.ActionFilters

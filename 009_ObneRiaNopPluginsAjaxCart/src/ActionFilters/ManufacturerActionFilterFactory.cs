@@ -21,7 +21,7 @@ namespace ObneRia.Nop.Plugins.AjaxCart.ActionFilters
         {
             get
             {
-                return typeof (CatalogController).Name;
+                return typeof (CatalogController).Name.Replace("Controller", string.Empty);
             }
         }
 

@@ -5,9 +5,7 @@ using ObneRia.Nop.Plugins.AjaxCart.MVC;
 using Nop.Core.Configuration;
 using Nop.Core.Domain.Orders;
 using Nop.Core.Infrastructure;
-using Nop.Services.Discounts;
 using Nop.Services.Localization;
-using Nop.Services.Security;
 
 namespace ObneRia.Nop.Plugins.AjaxCart.Plugin
 {

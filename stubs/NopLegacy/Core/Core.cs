@@ -1,5 +1,5 @@
 // Stand-in for the older host platform: base entity, type conversion, paths, the work context
-// contract and the settings marker.
+// contract, the settings marker and its configuration provider.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -68,5 +68,14 @@ namespace Nop.Core.Configuration
 {
     public interface ISettings
     {
+    }
+
+    /// <summary>
+    /// A settings class as stored (read when the provider is made) and its saving.
+    /// </summary>
+    public interface IConfigurationProvider<TSettings> where TSettings : ISettings, new()
+    {
+        TSettings Settings { get; }
+        void SaveSettings(TSettings settings);
     }
 }

@@ -86,6 +86,14 @@ namespace Nop.Core.Domain.Cms
     }
 }
 
+namespace Nop.Core.Domain.Orders
+{
+    public class ShoppingCartSettings : ISettings
+    {
+        public bool DisplayCartAfterAddingProduct { get; set; }
+    }
+}
+
 namespace Nop.Core.Domain
 {
     public class StoreInformationSettings : ISettings
@@ -141,6 +149,7 @@ namespace Nop.Core.Domain.Catalog
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public int DisplayOrder { get; set; }
+        public bool DisableBuyButton { get; set; }
     }
 
     public class ProductCategory : BaseEntity

@@ -1,7 +1,9 @@
 // Stand-in for the older host platform: categories, manufacturers and products over the in-memory
-// repositories; changes are published as entity events.
+// repositories; changes are published as entity events. The visitor's recently viewed products.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Web;
 using Nop.Core.Data;
 using Nop.Core.Domain.Catalog;
 using Nop.Services.Events;
@@ -154,6 +156,49 @@ namespace Nop.Services.Catalog
         {
             return _productVariantRepository.Table.Where(pv => pv.ProductId == productId && !pv.Deleted && (showHidden || pv.Published))
                 .OrderBy(pv => pv.DisplayOrder).ToList();
+        }
+    }
+
+    public interface IRecentlyViewedProductsService
+    {
+        IList<Product> GetRecentlyViewedProducts(int number);
+        void AddProductToRecentlyViewedList(int productId);
+    }
+
+    /// <summary>
+    /// The ids of the products the visitor viewed, the last one first, kept in a cookie.
+    /// </summary>
+    public class RecentlyViewedProductsService : IRecentlyViewedProductsService
+    {
+        private const string CookieName = "Nop.RecentlyViewedProducts";
+        private const int MaxProducts = 10;
+        private readonly IProductService _productService;
+
+        public RecentlyViewedProductsService(IProductService productService)
+        {
+            _productService = productService;
+        }
+
+        private static List<int> ProductIds()
+        {
+            var cookie = HttpContext.Current == null ? null : HttpContext.Current.Request.Cookies[CookieName];
+            int id;
+            return (cookie == null ? string.Empty : cookie.Value).Split(',')
+                .Where(s => int.TryParse(s, out id)).Select(int.Parse).ToList();
+        }
+
+        public IList<Product> GetRecentlyViewedProducts(int number)
+        {
+            return ProductIds().Take(number).Select(_productService.GetProductById)
+                .Where(p => p != null && p.Published && !p.Deleted).ToList();
+        }
+
+        public void AddProductToRecentlyViewedList(int productId)
+        {
+            var ids = ProductIds();
+            ids.Remove(productId);
+            ids.Insert(0, productId);
+            HttpContext.Current.Response.Cookies.Set(new HttpCookie(CookieName, string.Join(",", ids.Take(MaxProducts))) { Expires = DateTime.Now.AddDays(10) });
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the older host platform: settings, languages, localization, localized properties,
+// Stand-in for the older host platform: settings (and their configuration provider), languages, localization, localized properties,
 // search engine names and customers over the in-memory repositories.
 using System;
 using System.Collections.Generic;
@@ -107,6 +107,31 @@ namespace Nop.Services.Configuration
         {
             SetSetting(key, value);
             return Task.FromResult(0);
+        }
+    }
+}
+
+namespace Nop.Services.Configuration
+{
+    /// <summary>
+    /// The settings class from the stored settings; saving stores each of its properties.
+    /// </summary>
+    public class ConfigurationProvider<TSettings> : IConfigurationProvider<TSettings> where TSettings : ISettings, new()
+    {
+        private readonly ISettingService _settingService;
+
+        public ConfigurationProvider(ISettingService settingService)
+        {
+            _settingService = settingService;
+            Settings = settingService.LoadSetting<TSettings>();
+        }
+
+        public TSettings Settings { get; private set; }
+
+        public void SaveSettings(TSettings settings)
+        {
+            _settingService.SaveSetting(settings);
+            Settings = settings;
         }
     }
 }

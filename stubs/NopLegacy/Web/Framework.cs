@@ -1,6 +1,7 @@
 // Stand-in for the older host platform: the web framework's base classes and attributes, the work
 // context (every request acts as the sample store's administrator in its first language), the
-// route publisher, the admin menu and pager contracts, and the registration of the host services.
+// route publisher, the admin menu and pager contracts, the catalog's page and product box models, and
+// the registration of the host services.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -114,6 +115,8 @@ namespace Nop.Web.Framework
             builder.RegisterType<CategoryService>().As<ICategoryService>().InstancePerHttpRequest();
             builder.RegisterType<ManufacturerService>().As<IManufacturerService>().InstancePerHttpRequest();
             builder.RegisterType<ProductService>().As<IProductService>().InstancePerHttpRequest();
+            builder.RegisterType<RecentlyViewedProductsService>().As<IRecentlyViewedProductsService>().InstancePerHttpRequest();
+            builder.RegisterGeneric(typeof(ConfigurationProvider<>)).As(typeof(IConfigurationProvider<>)).InstancePerHttpRequest();
             builder.RegisterType<PluginFinder>().As<IPluginFinder>().SingleInstance();
             builder.RegisterType<WidgetService>().As<IWidgetService>().InstancePerHttpRequest();
             builder.RegisterType<ThemeContext>().As<IThemeContext>().InstancePerHttpRequest();
@@ -191,6 +194,39 @@ namespace Nop.Web.Models.Catalog
         public string Name { get; set; }
         public string Description { get; set; }
         public string SeName { get; set; }
+        public IList<CategoryModel> SubCategories { get; set; }
+        public IList<ProductOverviewModel> Products { get; set; }
+    }
+
+    public class ManufacturerModel
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public IList<ProductOverviewModel> Products { get; set; }
+    }
+
+    /// <summary>
+    /// A product's box in a list: its price and whether its buy button is hidden.
+    /// </summary>
+    public class ProductOverviewModel
+    {
+        public ProductOverviewModel()
+        {
+            ProductPrice = new ProductPriceModel();
+        }
+
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string ShortDescription { get; set; }
+        public string SeName { get; set; }
+        public ProductPriceModel ProductPrice { get; set; }
+
+        public class ProductPriceModel
+        {
+            public string Price { get; set; }
+            public bool DisableBuyButton { get; set; }
+        }
     }
 }
 
