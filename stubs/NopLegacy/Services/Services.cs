@@ -1,5 +1,5 @@
-// Stand-in for the older host platform: settings, languages, localization, localized properties,
-// search engine names and customers over the in-memory repositories.
+// Stand-in for the older host platform: settings (and their configuration provider), languages, localization, localized properties,
+// search engine names, customers and their activity log over the in-memory repositories.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -111,26 +111,28 @@ namespace Nop.Services.Configuration
     }
 }
 
-namespace Nop.Core.Configuration
+namespace Nop.Services.Configuration
 {
-    using Nop.Services.Configuration;
-
-    public interface IConfigurationProvider<TSettings> where TSettings : ISettings, new()
-    {
-        TSettings Settings { get; }
-    }
-
     /// <summary>
-    /// The settings of TSettings as stored when the provider is made.
+    /// The settings class from the stored settings; saving stores each of its properties.
     /// </summary>
     public class ConfigurationProvider<TSettings> : IConfigurationProvider<TSettings> where TSettings : ISettings, new()
     {
+        private readonly ISettingService _settingService;
+
         public ConfigurationProvider(ISettingService settingService)
         {
+            _settingService = settingService;
             Settings = settingService.LoadSetting<TSettings>();
         }
 
         public TSettings Settings { get; private set; }
+
+        public void SaveSettings(TSettings settings)
+        {
+            _settingService.SaveSetting(settings);
+            Settings = settings;
+        }
     }
 }
 
