@@ -1,5 +1,5 @@
-// Stand-in for the older host's web application: the store pages (home, product, cart; the catalog's
-// pages are the library's CatalogController) and the widgets of a zone.
+// Stand-in for the older host's web application: the store pages (home, cart; the catalog's pages,
+// the product's included, are the library's CatalogController) and the widgets of a zone.
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
@@ -36,28 +36,6 @@ namespace Nop.Web.Controllers
                 SubCategories = _categoryService.GetAllCategoriesByParentCategoryId(0).Where(c => c.ShowOnHomePage).ToList(),
                 Products = _productRepository.Table.Where(p => p.ShowOnHomePage && p.Published && !p.Deleted).ToList()
             });
-        }
-    }
-
-    public class ProductController : BaseNopController
-    {
-        private readonly IProductService _productService;
-        private readonly IRecentlyViewedProductsService _recentlyViewedProductsService;
-
-        public ProductController(IProductService productService, IRecentlyViewedProductsService recentlyViewedProductsService)
-        {
-            _productService = productService;
-            _recentlyViewedProductsService = recentlyViewedProductsService;
-        }
-
-        public ActionResult ProductDetails(int productId)
-        {
-            var product = _productService.GetProductById(productId);
-            if (product == null || !product.Published || product.Deleted)
-                return HttpNotFound();
-            ViewData["Variants"] = _productService.GetProductVariantsByProductId(productId);
-            _recentlyViewedProductsService.AddProductToRecentlyViewedList(productId);
-            return View(product);
         }
     }
 

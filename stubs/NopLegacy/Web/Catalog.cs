@@ -1,7 +1,8 @@
-// Stand-in for the older host platform: the store's catalog controller (category and manufacturer
-// pages, the recently added and the recently viewed products) with its product boxes; the suite's
-// catalog action filters name this controller and its actions.
+// Stand-in for the older host platform: the store's catalog controller (category, manufacturer and
+// product pages with their meta data, the recently added and the recently viewed products) with its
+// product boxes; the suite's catalog action filters name this controller and its actions.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Web.Mvc;
 using Nop.Core.Data;
@@ -71,6 +72,9 @@ namespace Nop.Web.Controllers
                 Name = category.Name,
                 Description = category.Description,
                 SeName = category.GetSeName(),
+                MetaTitle = category.MetaTitle,
+                MetaDescription = category.MetaDescription,
+                MetaKeywords = category.MetaKeywords,
                 SubCategories = _categoryService.GetAllCategoriesByParentCategoryId(categoryId)
                     .Select(c => new CategoryModel { Id = c.Id, Name = c.Name, SeName = c.GetSeName() }).ToList(),
                 Products = PrepareProductOverviewModels(Products(_productCategoryRepository.Table.Where(pc => pc.CategoryId == categoryId).OrderBy(pc => pc.DisplayOrder).Select(pc => pc.ProductId)))
@@ -87,8 +91,44 @@ namespace Nop.Web.Controllers
                 Id = manufacturer.Id,
                 Name = manufacturer.Name,
                 Description = manufacturer.Description,
+                SeName = manufacturer.GetSeName(),
+                MetaTitle = manufacturer.MetaTitle,
+                MetaDescription = manufacturer.MetaDescription,
+                MetaKeywords = manufacturer.MetaKeywords,
                 Products = PrepareProductOverviewModels(Products(_productManufacturerRepository.Table.Where(pm => pm.ManufacturerId == manufacturerId).OrderBy(pm => pm.DisplayOrder).Select(pm => pm.ProductId)))
             });
+        }
+
+        /// <summary>
+        /// The product's page (its variants with their prices); the product becomes the visitor's
+        /// last viewed.
+        /// </summary>
+        public ActionResult Product(int productId)
+        {
+            var product = _productService.GetProductById(productId);
+            if (product == null || !product.Published || product.Deleted)
+                return HttpNotFound();
+            var model = new ProductDetailsModel
+            {
+                Id = product.Id,
+                Name = product.Name,
+                ShortDescription = product.ShortDescription,
+                FullDescription = product.FullDescription,
+                SeName = product.GetSeName(),
+                MetaTitle = product.MetaTitle,
+                MetaDescription = product.MetaDescription,
+                MetaKeywords = product.MetaKeywords
+            };
+            foreach (var variant in _productService.GetProductVariantsByProductId(productId))
+                model.ProductVariantModels.Add(new ProductDetailsModel.ProductVariantModel
+                {
+                    Id = variant.Id,
+                    Name = variant.Name,
+                    Sku = variant.Sku,
+                    ProductVariantPrice = new ProductDetailsModel.ProductVariantModel.ProductVariantPriceModel { Price = variant.Price.ToString("0.00", CultureInfo.InvariantCulture) }
+                });
+            _recentlyViewedProductsService.AddProductToRecentlyViewedList(productId);
+            return View(model);
         }
 
         /// <summary>
