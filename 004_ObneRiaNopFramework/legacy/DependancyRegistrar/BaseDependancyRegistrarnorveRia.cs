@@ -2,9 +2,14 @@ using System;
 using System.Collections.Generic;
 using AutoMapper;
 using Autofac;
+using Autofac.Integration.Mvc;
+using Nop.Core;
 using Nop.Core.Caching;
+using Nop.Core.Data;
 using Nop.Core.Infrastructure;
 using Nop.Core.Infrastructure.DependencyManagement;
+using Nop.Data;
+using ObneRia.Nop.Framework.Data;
 
 namespace ObneRia.Nop.Framework.DependancyRegistrar
 {
@@ -64,6 +69,26 @@ namespace ObneRia.Nop.Framework.DependancyRegistrar
 
         protected virtual void RegisterPluginServices(ContainerBuilder builder)
         {
+        }
+
+        /// <summary>
+        /// The plugin's object context, one per request, made over the connection string of the
+        /// registrar's context name; also resolved by that name.
+        /// </summary>
+        protected void RegisterPluginObjectContext<TContext>(ContainerBuilder builder, Func<string, TContext> createContext)
+            where TContext : BasenorveRiaObjectContext
+        {
+            builder.Register(c => createContext(ObjectContextName)).As<TContext>()
+                .Named<BasenorveRiaObjectContext>(ObjectContextName).InstancePerHttpRequest();
+        }
+
+        /// <summary>
+        /// The repository of the plugin's entity: its rows are kept with the host's (in memory, the
+        /// stand-in host has no database).
+        /// </summary>
+        protected void RegisterPluginRepository<TEntity>(ContainerBuilder builder) where TEntity : BaseEntity
+        {
+            builder.RegisterType<MemoryRepository<TEntity>>().As<IRepository<TEntity>>().InstancePerHttpRequest();
         }
 
         /// <summary>
