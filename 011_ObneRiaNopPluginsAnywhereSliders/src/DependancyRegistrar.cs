@@ -10,6 +10,7 @@ using ObneRia.Nop.Plugins.AnywhereSliders.Models.Carousel3D;
 using ObneRia.Nop.Plugins.AnywhereSliders.Models.Nivo;
 using ObneRia.Nop.Plugins.AnywhereSliders.Models.Sliders.Admin;
 using ObneRia.Nop.Plugins.AnywhereSliders.Services;
+using ObneRia.Nop.Plugins.AnywhereSliders.MVC;
 
 namespace ObneRia.Nop.Plugins.AnywhereSliders
 {
@@ -19,7 +20,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders
     /// </summary>
     public class DependancyRegistrar : BaseDependancyRegistrarnorveRia
     {
-        public DependancyRegistrar() : base(AnywhereSlidersPluginInfo.Instance.SystemName)
+        public DependancyRegistrar() : base(PluginNames.AnywhereSlidersContextName)
         {
         }
         protected override void RegisterPluginObjectContext(ContainerBuilder builder)

@@ -60,6 +60,11 @@ namespace ObneRia.Legacy.Tests
             return Post(path, pairs).Content.ReadAsStringAsync().Result;
         }
 
+        public HttpResponseMessage Post(string path, HttpContent content)
+        {
+            return client.PostAsync(path, content).Result;
+        }
+
         /// <summary>An object of the test assembly made in the web application's domain.</summary>
         public T InApp<T>() where T : MarshalByRefObject
         {

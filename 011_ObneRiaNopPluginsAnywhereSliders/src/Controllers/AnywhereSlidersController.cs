@@ -15,6 +15,7 @@ using ObneRia.Nop.Plugins.AnywhereSliders.Models.Carousel;
 using ObneRia.Nop.Plugins.AnywhereSliders.Models.Carousel3D;
 using ObneRia.Nop.Plugins.AnywhereSliders.Models.Nivo;
 using ObneRia.Nop.Plugins.AnywhereSliders.Models.Sliders;
+using ObneRia.Nop.Plugins.AnywhereSliders.MVC;
 using ObneRia.Nop.Plugins.AnywhereSliders.Services;
 
 namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
@@ -57,7 +58,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
 
             switch ((SliderType)slider.SliderType)
             {
-                case SliderType.JCarousel:
+                case SliderType.Carousel2D:
                     #region Carousel
 
                     var carouselModel = new CarouselModel();
@@ -74,9 +75,9 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
                     carouselModel.SliderId = slider.Id;
                     carouselModel.SliderHtmlElementId = elementIdPrefix;
                     carouselModel.Settings = carouselSettingsModel;
-                    carouselModel.Theme = ThemeHelper.GetPluginTheme(AnywhereSlidersPluginInfo.Instance.SystemName);
+                    carouselModel.Theme = ThemeHelper.GetPluginTheme(PluginNames.PluginSystemName);
                     
-                    return this.GetSliderView("GetCarouselSlider", carouselModel);
+                    return this.GetSliderView(PluginNames.ViewCarouselSlider, carouselModel);
                     #endregion
 
                 case SliderType.Nivo:
@@ -94,9 +95,9 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
                     nivoModel.SliderId = slider.Id;
                     nivoModel.SliderHtmlElementId = elementIdPrefix;
                     nivoModel.Settings = nivoSettingsModel;
-                    nivoModel.Theme = ThemeHelper.GetPluginTheme(AnywhereSlidersPluginInfo.Instance.SystemName);
+                    nivoModel.Theme = ThemeHelper.GetPluginTheme(PluginNames.PluginSystemName);
                     
-                    return this.GetSliderView("GetNivoSlider", nivoModel);
+                    return this.GetSliderView(PluginNames.ViewNivoSlider, nivoModel);
                     #endregion
 
                 case SliderType.Carousel3D:
@@ -108,15 +109,15 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
 
                     // No size is passed here, so 3D carousel images come from the one-argument
                     // overload, which requests picture size 0.
-                    var sliderImageModelsForCarousel3D = sliderImages.Select(this.CreateSliderImageModel).ToList();
+                    var sliderImageModelsForCarousel3D = sliderImages.Select(sliderImage => this.CreateSliderImageModel(sliderImage)).ToList();
 
                     carousel3DModel.SliderImages = sliderImageModelsForCarousel3D;
                     carousel3DModel.SliderId = slider.Id;
                     carousel3DModel.SliderHtmlElementId = elementIdPrefix;
                     carousel3DModel.Settings = carousel3DSettingsModel;
-                    carousel3DModel.Theme = ThemeHelper.GetPluginTheme(AnywhereSlidersPluginInfo.Instance.SystemName);
+                    carousel3DModel.Theme = ThemeHelper.GetPluginTheme(PluginNames.PluginSystemName);
                     
-                    return this.GetSliderView("GetCarousel3DSlider", carousel3DModel);
+                    return this.GetSliderView(PluginNames.ViewCarousel3DSlider, carousel3DModel);
                     #endregion
 
                 default:

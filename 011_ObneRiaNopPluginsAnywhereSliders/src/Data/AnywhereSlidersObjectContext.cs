@@ -80,13 +80,13 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Data
         {
             var tablesToDrop = new List<string>();
 
-            tablesToDrop.Add("SliderImage");
-            tablesToDrop.Add("Slider");
-            tablesToDrop.Add("SliderWidget");
-            tablesToDrop.Add("SliderCategory");
-            tablesToDrop.Add("CarouselSettings");
-            tablesToDrop.Add("Carousel3DSettings");
-            tablesToDrop.Add("NivoSettings");
+            tablesToDrop.Add("Nop_norveRia_AnywhereSliders_SliderImage");
+            tablesToDrop.Add("Nop_norveRia_AnywhereSliders_Slider");
+            tablesToDrop.Add("Nop_norveRia_AnywhereSliders_SliderWidget");
+            tablesToDrop.Add("Nop_norveRia_AnywhereSliders_SliderCategory");
+            tablesToDrop.Add("Nop_norveRia_AnywhereSliders_CarouselSettings");
+            tablesToDrop.Add("Nop_norveRia_AnywhereSliders_Carousel3DSettings");
+            tablesToDrop.Add("Nop_norveRia_AnywhereSliders_NivoSettings");
 
             return tablesToDrop;
         }

@@ -88,7 +88,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Plugin
         /// <param name="routeValues">Route values.</param>
         public void GetDisplayWidgetRoute(string widgetZone, out string actionName, out string controllerName, out RouteValueDictionary routeValues)
         {
-            actionName = "GetWidgetSlider";
+            actionName = "WidgetSlider";
             controllerName = "AnywhereSliders";
             // "Namespaces" limits the controller lookup to this plugin's controllers, so a
             // controller with the same name elsewhere is not picked. A null "area" keeps the call

@@ -1,5 +1,5 @@
 // Stand-in for the older host's web application: the store pages (home, category, manufacturer,
-// product, cart) and the widgets of a zone.
+// product, cart), the pictures and the widgets of a zone.
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
@@ -113,6 +113,22 @@ namespace Nop.Web.Controllers
         public ActionResult Cart()
         {
             return View();
+        }
+    }
+
+    public class PictureController : BaseNopController
+    {
+        private readonly Nop.Services.Media.IPictureService _pictureService;
+
+        public PictureController(Nop.Services.Media.IPictureService pictureService)
+        {
+            _pictureService = pictureService;
+        }
+
+        public ActionResult Show(int id)
+        {
+            var picture = _pictureService.GetPictureById(id);
+            return picture == null ? (ActionResult)HttpNotFound() : File(picture.PictureBinary, picture.MimeType);
         }
     }
 

@@ -36,6 +36,17 @@ namespace Nop.Core.Domain.Localization
     }
 }
 
+namespace Nop.Core.Domain.Media
+{
+    public class Picture : BaseEntity
+    {
+        public byte[] PictureBinary { get; set; }
+        public string MimeType { get; set; }
+        public string SeoFilename { get; set; }
+        public bool IsNew { get; set; }
+    }
+}
+
 namespace Nop.Core.Domain.Seo
 {
     public interface ISlugSupported

@@ -1,5 +1,5 @@
 // Stand-in for the older host platform: settings, languages, localization, localized properties,
-// search engine names and customers over the in-memory repositories.
+// search engine names, customers and pictures over the in-memory repositories.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -212,6 +212,54 @@ namespace Nop.Services.Localization
                 lp.EntityId == entity.Id && lp.LanguageId == languageId && lp.LocaleKeyGroup == entityName && lp.LocaleKey == property.Name);
             return localized != null && !string.IsNullOrEmpty(localized.LocaleValue) ? localized.LocaleValue : defaultValue;
         }
+
+        /// <summary>
+        /// The entity's value in the working language.
+        /// </summary>
+        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector) where T : BaseEntity, ILocalizedEntity
+        {
+            return GetLocalized(entity, keySelector, EngineContext.Current.Resolve<IWorkContext>().WorkingLanguage.Id);
+        }
+    }
+
+    public interface ILocalizedEntityService
+    {
+        void SaveLocalizedValue<T>(T entity, Expression<Func<T, string>> keySelector, string localeValue, int languageId) where T : BaseEntity, ILocalizedEntity;
+    }
+
+    /// <summary>
+    /// The localized properties of entities: an empty value removes the property.
+    /// </summary>
+    public class LocalizedEntityService : ILocalizedEntityService
+    {
+        private readonly IRepository<LocalizedProperty> _localizedPropertyRepository;
+
+        public LocalizedEntityService(IRepository<LocalizedProperty> localizedPropertyRepository)
+        {
+            _localizedPropertyRepository = localizedPropertyRepository;
+        }
+
+        public void SaveLocalizedValue<T>(T entity, Expression<Func<T, string>> keySelector, string localeValue, int languageId) where T : BaseEntity, ILocalizedEntity
+        {
+            var key = ((MemberExpression)keySelector.Body).Member.Name;
+            var group = typeof(T).Name;
+            var property = _localizedPropertyRepository.Table.FirstOrDefault(lp =>
+                lp.EntityId == entity.Id && lp.LanguageId == languageId && lp.LocaleKeyGroup == group && lp.LocaleKey == key);
+            if (string.IsNullOrEmpty(localeValue))
+            {
+                if (property != null)
+                    _localizedPropertyRepository.Delete(property);
+            }
+            else if (property == null)
+            {
+                _localizedPropertyRepository.Insert(new LocalizedProperty { EntityId = entity.Id, LanguageId = languageId, LocaleKeyGroup = group, LocaleKey = key, LocaleValue = localeValue });
+            }
+            else
+            {
+                property.LocaleValue = localeValue;
+                _localizedPropertyRepository.Update(property);
+            }
+        }
     }
 }
 
@@ -287,6 +335,50 @@ namespace Nop.Services.Customers
         public IList<Customer> GetAllCustomers()
         {
             return _customerRepository.Table.OrderBy(c => c.Id).ToList();
+        }
+    }
+}
+
+namespace Nop.Services.Media
+{
+    using Nop.Core.Domain.Media;
+
+    public interface IPictureService
+    {
+        string GetPictureUrl(int pictureId, int targetSize = 0, bool showDefaultPicture = true);
+        Picture GetPictureById(int pictureId);
+        Picture InsertPicture(byte[] pictureBinary, string mimeType, string seoFilename, bool isNew);
+    }
+
+    /// <summary>
+    /// Pictures kept in memory, served whole (at any size) by the host's picture action.
+    /// </summary>
+    public class PictureService : IPictureService
+    {
+        private readonly IRepository<Picture> _pictureRepository;
+
+        public PictureService(IRepository<Picture> pictureRepository)
+        {
+            _pictureRepository = pictureRepository;
+        }
+
+        public string GetPictureUrl(int pictureId, int targetSize = 0, bool showDefaultPicture = true)
+        {
+            if (GetPictureById(pictureId) != null)
+                return "/Picture/Show/" + pictureId;
+            return showDefaultPicture ? "/Content/default-image.png" : string.Empty;
+        }
+
+        public Picture GetPictureById(int pictureId)
+        {
+            return pictureId == 0 ? null : _pictureRepository.GetById(pictureId);
+        }
+
+        public Picture InsertPicture(byte[] pictureBinary, string mimeType, string seoFilename, bool isNew)
+        {
+            var picture = new Picture { PictureBinary = pictureBinary, MimeType = mimeType, SeoFilename = seoFilename, IsNew = isNew };
+            _pictureRepository.Insert(picture);
+            return picture;
         }
     }
 }

@@ -109,6 +109,8 @@ namespace Nop.Web.Framework
             builder.RegisterSource(new SettingsSource());
             builder.RegisterType<LanguageService>().As<ILanguageService>().InstancePerHttpRequest();
             builder.RegisterType<LocalizationService>().As<ILocalizationService>().InstancePerHttpRequest();
+            builder.RegisterType<LocalizedEntityService>().As<ILocalizedEntityService>().InstancePerHttpRequest();
+            builder.RegisterType<Nop.Services.Media.PictureService>().As<Nop.Services.Media.IPictureService>().InstancePerHttpRequest();
             builder.RegisterType<CustomerService>().As<ICustomerService>().InstancePerHttpRequest();
             builder.RegisterType<UrlRecordService>().As<IUrlRecordService>().InstancePerHttpRequest();
             builder.RegisterType<CategoryService>().As<ICategoryService>().InstancePerHttpRequest();
@@ -137,6 +139,27 @@ namespace Nop.Web.Framework.Mvc
 {
     public class BaseNopModel
     {
+    }
+
+    public class BaseNopEntityModel : BaseNopModel
+    {
+        public int Id { get; set; }
+    }
+}
+
+namespace Nop.Web.Framework.Localization
+{
+    /// <summary>
+    /// A model with its values in each language.
+    /// </summary>
+    public interface ILocalizedModel<TLocalizedModel>
+    {
+        IList<TLocalizedModel> Locales { get; set; }
+    }
+
+    public interface ILocalizedModelLocal
+    {
+        int LanguageId { get; set; }
     }
 }
 

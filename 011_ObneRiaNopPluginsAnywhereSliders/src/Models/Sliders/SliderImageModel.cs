@@ -4,6 +4,7 @@ using Nop.Web.Framework.Mvc;
 using Nop.Web.Framework.Localization;
 using ObneRia.Nop.Plugins.AnywhereSliders.Validators;
 using Nop.Web.Framework;
+using ObneRia.Nop.Plugins.AnywhereSliders.Models.Sliders.Admin;
 
 namespace ObneRia.Nop.Plugins.AnywhereSliders.Models.Sliders
 {
@@ -12,7 +13,6 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Models.Sliders
     /// id. It has no visibility or order field, so whatever builds the list decides which slides
     /// appear and in what order. Locales starts empty.
     /// </summary>
-    [Validator(typeof(SliderImageValidator))]
     public class SliderImageModel : BaseNopEntityModel, ILocalizedModel<SliderImageLocalizedModel>
     {
         private string url;
