@@ -16,7 +16,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders
 {
     /// <summary>
     /// Wires the plugin's context, repositories, services and model mappings into the container
-    /// under the plugin's system name.
+    /// under the plugin's object context name.
     /// </summary>
     public class DependancyRegistrar : BaseDependancyRegistrarnorveRia
     {
