@@ -78,6 +78,7 @@ namespace ObneRia.Legacy.Tests
         public void PluginListInstallsAndUninstallsTheWidgetAndItsMenu()
         {
             Assert.Contains("<a href=\"/" + Admin + "List\">Sliders</a>", host.Get("Admin"));
+            Assert.Contains("<td class=\"active\">True</td>", Regex.Match(host.Get("Admin/Widget/List"), "<tr data-systemname=\"" + SystemName + "\".*?</tr>", RegexOptions.Singleline).Value);
             var slider = CreateSlider("top", Nivo);
             AddImage(slider, "/computers", "Computers");
             Place(slider, "home_page_top");
