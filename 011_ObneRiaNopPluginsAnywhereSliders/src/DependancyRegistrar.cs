@@ -10,16 +10,17 @@ using ObneRia.Nop.Plugins.AnywhereSliders.Models.Carousel3D;
 using ObneRia.Nop.Plugins.AnywhereSliders.Models.Nivo;
 using ObneRia.Nop.Plugins.AnywhereSliders.Models.Sliders.Admin;
 using ObneRia.Nop.Plugins.AnywhereSliders.Services;
+using ObneRia.Nop.Plugins.AnywhereSliders.MVC;
 
 namespace ObneRia.Nop.Plugins.AnywhereSliders
 {
     /// <summary>
     /// Wires the plugin's context, repositories, services and model mappings into the container
-    /// under the plugin's system name.
+    /// under the plugin's object context name.
     /// </summary>
     public class DependancyRegistrar : BaseDependancyRegistrarnorveRia
     {
-        public DependancyRegistrar() : base(AnywhereSlidersPluginInfo.Instance.SystemName)
+        public DependancyRegistrar() : base(PluginNames.AnywhereSlidersContextName)
         {
         }
         protected override void RegisterPluginObjectContext(ContainerBuilder builder)

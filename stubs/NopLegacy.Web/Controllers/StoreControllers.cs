@@ -1,5 +1,5 @@
 // Stand-in for the older host's web application: the store pages (home, cart; the catalog's pages,
-// the product's included, are the library's CatalogController) and the widgets of a zone.
+// the product's included, are the library's CatalogController), the pictures and the widgets of a zone.
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
@@ -44,6 +44,22 @@ namespace Nop.Web.Controllers
         public ActionResult Cart()
         {
             return View();
+        }
+    }
+
+    public class PictureController : BaseNopController
+    {
+        private readonly Nop.Services.Media.IPictureService _pictureService;
+
+        public PictureController(Nop.Services.Media.IPictureService pictureService)
+        {
+            _pictureService = pictureService;
+        }
+
+        public ActionResult Show(int id)
+        {
+            var picture = _pictureService.GetPictureById(id);
+            return picture == null ? (ActionResult)HttpNotFound() : File(picture.PictureBinary, picture.MimeType);
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the older host platform: settings (and their configuration provider), languages, localization, localized properties,
-// search engine names, customers and their activity log over the in-memory repositories.
+// search engine names, customers and their activity log, pictures over the in-memory repositories.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -399,6 +399,50 @@ namespace Nop.Services.Customers
         public IList<Customer> GetAllCustomers()
         {
             return _customerRepository.Table.OrderBy(c => c.Id).ToList();
+        }
+    }
+}
+
+namespace Nop.Services.Media
+{
+    using Nop.Core.Domain.Media;
+
+    public interface IPictureService
+    {
+        string GetPictureUrl(int pictureId, int targetSize = 0, bool showDefaultPicture = true);
+        Picture GetPictureById(int pictureId);
+        Picture InsertPicture(byte[] pictureBinary, string mimeType, string seoFilename, bool isNew);
+    }
+
+    /// <summary>
+    /// Pictures kept in memory, served whole (at any size) by the host's picture action.
+    /// </summary>
+    public class PictureService : IPictureService
+    {
+        private readonly IRepository<Picture> _pictureRepository;
+
+        public PictureService(IRepository<Picture> pictureRepository)
+        {
+            _pictureRepository = pictureRepository;
+        }
+
+        public string GetPictureUrl(int pictureId, int targetSize = 0, bool showDefaultPicture = true)
+        {
+            if (GetPictureById(pictureId) != null)
+                return "/Picture/Show/" + pictureId;
+            return showDefaultPicture ? "/Content/default-image.png" : string.Empty;
+        }
+
+        public Picture GetPictureById(int pictureId)
+        {
+            return pictureId == 0 ? null : _pictureRepository.GetById(pictureId);
+        }
+
+        public Picture InsertPicture(byte[] pictureBinary, string mimeType, string seoFilename, bool isNew)
+        {
+            var picture = new Picture { PictureBinary = pictureBinary, MimeType = mimeType, SeoFilename = seoFilename, IsNew = isNew };
+            _pictureRepository.Insert(picture);
+            return picture;
         }
     }
 }

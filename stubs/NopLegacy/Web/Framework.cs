@@ -110,6 +110,8 @@ namespace Nop.Web.Framework
             builder.RegisterSource(new SettingsSource());
             builder.RegisterType<LanguageService>().As<ILanguageService>().InstancePerHttpRequest();
             builder.RegisterType<LocalizationService>().As<ILocalizationService>().InstancePerHttpRequest();
+            builder.RegisterType<LocalizedEntityService>().As<ILocalizedEntityService>().InstancePerHttpRequest();
+            builder.RegisterType<Nop.Services.Media.PictureService>().As<Nop.Services.Media.IPictureService>().InstancePerHttpRequest();
             builder.RegisterType<CustomerService>().As<ICustomerService>().InstancePerHttpRequest();
             builder.RegisterType<UrlRecordService>().As<IUrlRecordService>().InstancePerHttpRequest();
             builder.RegisterType<CategoryService>().As<ICategoryService>().InstancePerHttpRequest();
@@ -122,7 +124,6 @@ namespace Nop.Web.Framework
             builder.RegisterType<ThemeContext>().As<IThemeContext>().InstancePerHttpRequest();
             builder.RegisterType<EventPublisher>().As<IEventPublisher>().SingleInstance();
             builder.RegisterType<RoutePublisher>().As<IRoutePublisher>().SingleInstance();
-            builder.RegisterType<LocalizedEntityService>().As<ILocalizedEntityService>().InstancePerHttpRequest();
             builder.RegisterType<Nop.Services.Logging.CustomerActivityService>().As<Nop.Services.Logging.ICustomerActivityService>().InstancePerHttpRequest();
 
             foreach (var consumer in typeFinder.FindClassesOfType(typeof(IConsumer<>)))
@@ -152,6 +153,9 @@ namespace Nop.Web.Framework.Mvc
 
 namespace Nop.Web.Framework.Localization
 {
+    /// <summary>
+    /// A model with its values in each language.
+    /// </summary>
     public interface ILocalizedModel<TLocalizedModel>
     {
         IList<TLocalizedModel> Locales { get; set; }
