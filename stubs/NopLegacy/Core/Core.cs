@@ -17,7 +17,7 @@ namespace Nop.Core
         public int Id { get; set; }
     }
 
-    public interface IWorkContext
+    public partial interface IWorkContext
     {
         Customer CurrentCustomer { get; }
         Language WorkingLanguage { get; }

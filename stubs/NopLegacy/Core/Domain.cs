@@ -100,7 +100,7 @@ namespace Nop.Core.Domain.Catalog
     using Nop.Core.Domain.Localization;
     using Nop.Core.Domain.Seo;
 
-    public class Category : BaseEntity, ILocalizedEntity, ISlugSupported
+    public partial class Category : BaseEntity, ILocalizedEntity, ISlugSupported
     {
         public string Name { get; set; }
         public string Description { get; set; }
@@ -120,7 +120,7 @@ namespace Nop.Core.Domain.Catalog
         public int DisplayOrder { get; set; }
     }
 
-    public class Product : BaseEntity, ILocalizedEntity, ISlugSupported
+    public partial class Product : BaseEntity, ILocalizedEntity, ISlugSupported
     {
         public string Name { get; set; }
         public string ShortDescription { get; set; }
@@ -131,7 +131,7 @@ namespace Nop.Core.Domain.Catalog
         public DateTime CreatedOnUtc { get; set; }
     }
 
-    public class ProductVariant : BaseEntity
+    public partial class ProductVariant : BaseEntity
     {
         public int ProductId { get; set; }
         public string Name { get; set; }

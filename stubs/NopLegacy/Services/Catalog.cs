@@ -13,6 +13,7 @@ namespace Nop.Services.Catalog
         Category GetCategoryById(int categoryId);
         IList<Category> GetAllCategoriesByParentCategoryId(int parentCategoryId, bool showHidden = false);
         IList<ProductCategory> GetProductCategoriesByProductId(int productId, bool showHidden = false);
+        IList<ProductCategory> GetProductCategoriesByCategoryId(int categoryId);
         void InsertCategory(Category category);
         void UpdateCategory(Category category);
         void DeleteCategory(Category category);
@@ -51,6 +52,11 @@ namespace Nop.Services.Catalog
             return productCategories.Where(pc => pc.Category != null && !pc.Category.Deleted && (showHidden || pc.Category.Published)).ToList();
         }
 
+        public IList<ProductCategory> GetProductCategoriesByCategoryId(int categoryId)
+        {
+            return _productCategoryRepository.Table.Where(pc => pc.CategoryId == categoryId).OrderBy(pc => pc.DisplayOrder).ToList();
+        }
+
         public void InsertCategory(Category category)
         {
             _categoryRepository.Insert(category);
@@ -76,6 +82,7 @@ namespace Nop.Services.Catalog
         Manufacturer GetManufacturerById(int manufacturerId);
         IList<Manufacturer> GetAllManufacturers(bool showHidden = false);
         IList<ProductManufacturer> GetProductManufacturersByProductId(int productId);
+        IList<ProductManufacturer> GetProductManufacturersByManufacturerId(int manufacturerId);
         void InsertProductManufacturer(ProductManufacturer productManufacturer);
         void UpdateProductManufacturer(ProductManufacturer productManufacturer);
         void DeleteProductManufacturer(ProductManufacturer productManufacturer);
@@ -107,6 +114,11 @@ namespace Nop.Services.Catalog
         public IList<ProductManufacturer> GetProductManufacturersByProductId(int productId)
         {
             return _productManufacturerRepository.Table.Where(pm => pm.ProductId == productId).OrderBy(pm => pm.DisplayOrder).ToList();
+        }
+
+        public IList<ProductManufacturer> GetProductManufacturersByManufacturerId(int manufacturerId)
+        {
+            return _productManufacturerRepository.Table.Where(pm => pm.ManufacturerId == manufacturerId).OrderBy(pm => pm.DisplayOrder).ToList();
         }
 
         public void InsertProductManufacturer(ProductManufacturer productManufacturer)
