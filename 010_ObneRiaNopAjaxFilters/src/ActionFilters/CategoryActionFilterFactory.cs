@@ -11,12 +11,12 @@ namespace ObneRia.Nop.AjaxFilters.ActionFilters
         {
             // The controller and action names must match the routed names that the framework
             // compares against.
-            get { return "catalog"; }
+            get { return "Catalog"; }
         }
 
         public string ActionName
         {
-            get { return "category"; }
+            get { return "Category"; }
         }
 
         public System.Web.Mvc.ActionFilterAttribute GetActionFilterAttribute()

@@ -52,8 +52,7 @@ namespace ObneRia.Nop.AjaxFilters.Controllers
         #region Fields
 
         /// <summary>
-        /// Populated by the constructor; the StaticCacheManager getter falls back to a container
-        /// lookup only while this is still null.
+        /// Set by the StaticCacheManager getter from the container's named static cache.
         /// </summary>
         private ICacheManager staticCacheManager;
 
@@ -510,10 +509,6 @@ namespace ObneRia.Nop.AjaxFilters.Controllers
                 captchaSettings,
                 cacheManager)
         {
-            // Set directly on the field rather than through a property, because StaticCacheManager
-            // has no setter.
-            this.staticCacheManager = staticCacheManager;
-
             this.ProductServicenorveRia = productServicenorveRia;
             this.ProductService = productService;
             this.SpecificationAttributeService = specificationAttributeService;
@@ -827,7 +822,7 @@ namespace ObneRia.Nop.AjaxFilters.Controllers
         /// Sets the disable state of the filter items of the <see cref="AttributeFilterModelnorveRia"/> whether the option have product or not.
         /// </summary>
         /// <param name="attributeFiltersModel">The attribute filter model.</param>
-        /// <param name="productVariantIds">The product variant IDs.</param>
+        /// <param name="productVariantIds">The product variant attribute IDs found on the products.</param>
         private void SetModelDisableStateFilterItemsWhoHaveNoProduct(AttributeFilterModelnorveRia attributeFiltersModel, IList<int> productVariantIds)
         {
             // Itterate Attribute Filter Group

@@ -108,10 +108,10 @@ namespace ObneRia.Nop.AjaxFilters.Plugin
                 Int32.TryParse(manufacturerIdInRouteData.Value.ToString(), out manufacturerId);
             }
 
-            // Any non-null productId selects the richer route: category, controller name and
-            // manufacturer are added to name, arguments and zone. Otherwise only those three base
-            // values are passed.
-            if (productIdInRouteData.Value != null)
+            // Off a product page (no productId) the richer route is taken: category, controller
+            // name and manufacturer are added to name, arguments and zone. On a product page only
+            // those three base values are passed.
+            if (productIdInRouteData.Value == null)
             {
                 actionName = NopWidgetActions.RenderWidget;
                 controllerName = "NopAjaxFilters";

@@ -14,7 +14,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
     /// <summary>
     /// Product attribute service
     /// </summary>
-    public class ProductAttributeServicenorveRia : IProductAttributeServicenorveRia
+    public partial class ProductAttributeServicenorveRia : IProductAttributeServicenorveRia
     {
 
         #region Constructors

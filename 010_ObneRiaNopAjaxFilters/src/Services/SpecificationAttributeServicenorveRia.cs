@@ -375,11 +375,11 @@ namespace ObneRia.Nop.AjaxFilters.Services
             var queryResults = this.CacheManager.Get("Nop.sao.dictionary", () =>
             {
                 // Sorting by attribute id keeps each attribute's rows together, and the loop below
-                // depends on that.
+                // depends on that. An option used by several products is taken once.
                 var query = from psa in this.ProductSpecificationAttributeRepository.Table
                             orderby psa.SpecificationAttributeId
                             select new { psa.SpecificationAttributeId, psa.SpecificationAttributeOptionId };
-                return query.ToList();
+                return query.Distinct().ToList();
             });
 
             var dictionary = new Dictionary<int, IList<int>>();
@@ -398,8 +398,6 @@ namespace ObneRia.Nop.AjaxFilters.Services
                     {
                         foreach (int key in tempSpecificationAttributeOptionIds)
                         {
-                            // Add throws when an option id is already a key, which happens if the
-                            // same option appears on more than one product.
                             dictionary.Add(key, tempSpecificationAttributeOptionIds);
                         }
                     }
