@@ -130,7 +130,7 @@ namespace Nop.Core.Domain.Catalog
     using Nop.Core.Domain.Localization;
     using Nop.Core.Domain.Seo;
 
-    public class Category : BaseEntity, ILocalizedEntity, ISlugSupported
+    public partial class Category : BaseEntity, ILocalizedEntity, ISlugSupported
     {
         public string Name { get; set; }
         public string Description { get; set; }
@@ -156,7 +156,7 @@ namespace Nop.Core.Domain.Catalog
         public int DisplayOrder { get; set; }
     }
 
-    public class Product : BaseEntity, ILocalizedEntity, ISlugSupported
+    public partial class Product : BaseEntity, ILocalizedEntity, ISlugSupported
     {
         public string Name { get; set; }
         public string ShortDescription { get; set; }
@@ -168,14 +168,9 @@ namespace Nop.Core.Domain.Catalog
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public DateTime CreatedOnUtc { get; set; }
-
-        /// <summary>
-        /// Filled by the product service when it returns the product.
-        /// </summary>
-        public ICollection<ProductManufacturer> ProductManufacturers { get; set; }
     }
 
-    public class ProductVariant : BaseEntity
+    public partial class ProductVariant : BaseEntity
     {
         public int ProductId { get; set; }
         public string Name { get; set; }
@@ -209,7 +204,7 @@ namespace Nop.Core.Domain.Catalog
         public int DisplayOrder { get; set; }
 
         /// <summary>
-        /// Filled by the manufacturer and product services when they return the row.
+        /// Filled by the manufacturer service and the product's ProductManufacturers when they return the row.
         /// </summary>
         public Manufacturer Manufacturer { get; set; }
     }

@@ -15,6 +15,7 @@ namespace Nop.Services.Catalog
         Category GetCategoryById(int categoryId);
         IList<Category> GetAllCategoriesByParentCategoryId(int parentCategoryId, bool showHidden = false);
         IList<ProductCategory> GetProductCategoriesByProductId(int productId, bool showHidden = false);
+        IList<ProductCategory> GetProductCategoriesByCategoryId(int categoryId);
         void InsertCategory(Category category);
         void UpdateCategory(Category category);
         void DeleteCategory(Category category);
@@ -53,6 +54,11 @@ namespace Nop.Services.Catalog
             return productCategories.Where(pc => pc.Category != null && !pc.Category.Deleted && (showHidden || pc.Category.Published)).ToList();
         }
 
+        public IList<ProductCategory> GetProductCategoriesByCategoryId(int categoryId)
+        {
+            return _productCategoryRepository.Table.Where(pc => pc.CategoryId == categoryId).OrderBy(pc => pc.DisplayOrder).ToList();
+        }
+
         public void InsertCategory(Category category)
         {
             _categoryRepository.Insert(category);
@@ -78,6 +84,7 @@ namespace Nop.Services.Catalog
         Manufacturer GetManufacturerById(int manufacturerId);
         IList<Manufacturer> GetAllManufacturers(bool showHidden = false);
         IList<ProductManufacturer> GetProductManufacturersByProductId(int productId);
+        IList<ProductManufacturer> GetProductManufacturersByManufacturerId(int manufacturerId);
         void InsertProductManufacturer(ProductManufacturer productManufacturer);
         void UpdateProductManufacturer(ProductManufacturer productManufacturer);
         void DeleteProductManufacturer(ProductManufacturer productManufacturer);
@@ -114,6 +121,11 @@ namespace Nop.Services.Catalog
             return productManufacturers;
         }
 
+        public IList<ProductManufacturer> GetProductManufacturersByManufacturerId(int manufacturerId)
+        {
+            return _productManufacturerRepository.Table.Where(pm => pm.ManufacturerId == manufacturerId).OrderBy(pm => pm.DisplayOrder).ToList();
+        }
+
         public void InsertProductManufacturer(ProductManufacturer productManufacturer)
         {
             _productManufacturerRepository.Insert(productManufacturer);
@@ -143,21 +155,16 @@ namespace Nop.Services.Catalog
     {
         private readonly IRepository<Product> _productRepository;
         private readonly IRepository<ProductVariant> _productVariantRepository;
-        private readonly IManufacturerService _manufacturerService;
 
-        public ProductService(IRepository<Product> productRepository, IRepository<ProductVariant> productVariantRepository, IManufacturerService manufacturerService)
+        public ProductService(IRepository<Product> productRepository, IRepository<ProductVariant> productVariantRepository)
         {
             _productRepository = productRepository;
             _productVariantRepository = productVariantRepository;
-            _manufacturerService = manufacturerService;
         }
 
         public Product GetProductById(int productId)
         {
-            var product = productId == 0 ? null : _productRepository.GetById(productId);
-            if (product != null)
-                product.ProductManufacturers = _manufacturerService.GetProductManufacturersByProductId(productId);
-            return product;
+            return productId == 0 ? null : _productRepository.GetById(productId);
         }
 
         public IList<ProductVariant> GetProductVariantsByProductId(int productId, bool showHidden = false)

@@ -50,7 +50,7 @@ namespace Nop.Web.Framework
         }
     }
 
-    public class WorkContext : IWorkContext
+    public partial class WorkContext : IWorkContext
     {
         private readonly ICustomerService _customerService;
         private readonly ILanguageService _languageService;
@@ -242,7 +242,7 @@ namespace Nop.Admin.Controllers
 
 namespace Nop.Web.Models.Catalog
 {
-    public class CategoryModel
+    public partial class CategoryModel
     {
         public int Id { get; set; }
         public string Name { get; set; }
