@@ -2,6 +2,7 @@ using Nop.Core.Configuration;
 using Nop.Core.Infrastructure;
 using ObneRia.Nop.Core.Helpers;
 using ObneRia.Nop.Framework.AutomaticIntegration;
+using ObneRia.Nop.Framework.MVCExtensions;
 using ObneRia.Nop.Framework.Routing;
 using ObneRia.Nop.Plugins.NopQuickTabs.Domain;
 using System;
@@ -43,6 +44,17 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs
             AutomaticIntegrationHelper.SetIntegrationStatus(
                 IsAutomaticIntegrationEnabled(),
                 Names.AutomaticIntegrationInfo);
+        }
+
+        /// <summary>
+        /// The admin menu's addresses (Admin/ObneRiaQuickTabs/...) reach the tab and product tab
+        /// admin controllers.
+        /// </summary>
+        protected override void RegisterPluginRoutes(RouteCollection routes)
+        {
+            base.RegisterPluginRoutes(routes);
+            routes.MapAdminRoute(Names.RouteAdminProductTabsList, "ObneRiaQuickTabs/ProductTabs/List", new { controller = "ProductTabAdmin", action = "List" }, new[] { Names.ControllersNamespace });
+            routes.MapAdminRoute(Names.RouteAdminTabsList, "ObneRiaQuickTabs/{action}", new { controller = "TabAdmin", action = "List" }, new[] { Names.ControllersNamespace });
         }
     }
 }

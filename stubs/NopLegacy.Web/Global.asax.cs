@@ -5,6 +5,7 @@ using System.IO;
 using System.Web.Hosting;
 using System.Web.Mvc;
 using System.Web.Routing;
+using FluentValidation.Mvc;
 using Nop.Core.Infrastructure;
 using Nop.Data;
 using Nop.Web.Framework.Mvc.Routes;
@@ -21,6 +22,7 @@ namespace NopLegacy.Web
 
             ViewEngines.Engines.Clear();
             ViewEngines.Engines.Add(new ThemeableRazorViewEngine());
+            ModelValidatorProviders.Providers.Add(new FluentValidationModelValidatorProvider());
 
             var routes = RouteTable.Routes;
             routes.IgnoreRoute("favicon.ico");

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using AutoMapper;
 using Autofac;
+using Nop.Core;
+using Nop.Core.Data;
+using Nop.Data;
+using ObneRia.Nop.Framework.Data;
 using Nop.Core.Caching;
 using Nop.Core.Infrastructure;
 using Nop.Core.Infrastructure.DependencyManagement;
@@ -64,6 +68,23 @@ namespace ObneRia.Nop.Framework.DependancyRegistrar
 
         protected virtual void RegisterPluginServices(ContainerBuilder builder)
         {
+        }
+
+        /// <summary>
+        /// The repository of a plugin's entity (the host's: rows in memory in the stand-in).
+        /// </summary>
+        protected void RegisterPluginRepository<TEntity>(ContainerBuilder builder) where TEntity : BaseEntity
+        {
+            builder.RegisterType<MemoryRepository<TEntity>>().As<IRepository<TEntity>>().InstancePerLifetimeScope();
+        }
+
+        /// <summary>
+        /// The plugin's object context, made by its constructor with the name of its connection.
+        /// </summary>
+        protected void RegisterPluginObjectContext<TContext>(ContainerBuilder builder, Func<string, TContext> constructor)
+            where TContext : BasenorveRiaObjectContext
+        {
+            builder.Register(c => constructor(ObjectContextName)).AsSelf().Named<BasenorveRiaObjectContext>(ObjectContextName).InstancePerLifetimeScope();
         }
 
         /// <summary>

@@ -9,5 +9,13 @@ namespace ObneRia.Nop.Core.Helpers
         {
             return EngineContext.Current.Resolve<IPluginFinder>().GetPluginDescriptorBySystemName(systemName) != null;
         }
+
+        /// <summary>
+        /// A plugin's route-time setup reads its settings: only once it is installed.
+        /// </summary>
+        public static bool IsSafeToRegisterRoutes(string pluginSystemName)
+        {
+            return IsPluginInstalled(pluginSystemName);
+        }
     }
 }

@@ -99,7 +99,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
                 new ManufacturerTab
                 {
                     TabId = model.TabId,
-                    ManufacturerId = int.Parse(model.Manufacturer),
+                    ManufacturerId = model.ManufacturerId,
                     DisplayOrder = model.DisplayOrder
                 };
 
@@ -119,10 +119,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
             if (tabManifacturer == null)
                 throw new ArgumentException("No tab manufacturer found with the specified id");
 
-            // On update the Manufacturer field carries an id, while the list sends it back as a
-            // display name (see PrepareTabManufacturerModel). The editor must post the id, or the
-            // parse fails.
-            tabManifacturer.ManufacturerId = int.Parse(model.Manufacturer);
+            tabManifacturer.ManufacturerId = model.ManufacturerId;
             tabManifacturer.DisplayOrder = model.DisplayOrder;
 
             this.tabService.UpdateManufacturerTab(tabManifacturer);
@@ -181,7 +178,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
                 new CategoryTab
                 {
                     TabId = model.TabId,
-                    CategoryId = int.Parse(model.Category),
+                    CategoryId = model.CategoryId,
                     DisplayOrder = model.DisplayOrder
                 };
 
@@ -200,9 +197,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
             if (tabCategory == null)
                 throw new ArgumentException("No tab category found with the specified id");
 
-            // The Category field carries an id on update, but the list fills it with a breadcrumb
-            // text. The editor must post the numeric id.
-            tabCategory.CategoryId = int.Parse(model.Category);
+            tabCategory.CategoryId = model.CategoryId;
             tabCategory.DisplayOrder = model.DisplayOrder;
 
             this.tabService.UpdateCategoryTab(tabCategory);
@@ -335,6 +330,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 
             var model = new TabAddProductModel
                             {
+                                TabId = tabId,
                                 Products = new GridModel<ProductModel>
                                 {
                                     Data = products.Select(x => x.ToModel()),

@@ -168,8 +168,8 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
                 tabsModel.Tabs.Add(model);
             }
             tabsModel.Settings = this._tabSettings.ToModel();
-            tabsModel.Settings.Theme = ThemeHelper.GetPluginTheme(PluginInfo.SystemName);
-            return PartialView(PluginInfo.Views.ProductTabs.ProductTabs, tabsModel);
+            tabsModel.Settings.Theme = ThemeHelper.GetPluginTheme(Names.PluginSystemName);
+            return PartialView(Names.ViewProductTabsProductTabsPartial, tabsModel);
         }
 
         public ActionResult ProductTab(int id)
@@ -179,14 +179,14 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
             model.Id = id;
             model.Description = tab.GetLocalized(p => p.Description);
 
-            return PartialView(PluginInfo.Views.ProductTabs.ProductTab, model);
+            return PartialView(Names.ViewProductTabsProductTabPartial, model);
         }
 
         public ActionResult ProductSpecificationsTab(int id)
         {
             ViewBag.productId = id;
 
-            return base.PartialView(PluginInfo.Views.ProductTabs.ProductSpecificationsTab);
+            return base.PartialView(Names.ViewProductTabsProductSpecificationsPartial);
         }
 
         public ActionResult ProductReviewsTab(int id)
@@ -203,7 +203,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
                 ModelState.AddModelError("", this._localizationService.GetResource("Reviews.OnlyRegisteredUsersCanWriteReviews"));
             //default value
             model.AddProductReview.Rating = this._catalogSettings.DefaultProductRatingValue;
-            return PartialView(PluginInfo.Views.ProductTabs.ProductReviewsTab, model);
+            return PartialView(Names.ViewProductTabsProductReviewsPartial, model);
         }
 
         [HttpPost, ActionName("ProductReviewsTabAddNew")]
@@ -260,13 +260,13 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
                     else
                         model.AddProductReview.Result = this._localizationService.GetResource("Reviews.SuccessfullyAdded");
 
-                    return PartialView(PluginInfo.Views.ProductTabs.ProductReviewsTab, model);
+                    return PartialView(Names.ViewProductTabsProductReviewsPartial, model);
                 }
             }
 
             //If we got this far, something failed, redisplay form
             PrepareProductReviewsModel(model, product);
-            return PartialView(PluginInfo.Views.ProductTabs.ProductReviewsTab, model);
+            return PartialView(Names.ViewProductTabsProductReviewsPartial, model);
         }
 
         public ActionResult TopicBlock(string systemName)

@@ -81,7 +81,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 				Total = tabs.Count
 			};
 
-			return View("ObneRia.Nop.Plugins.NopQuickTabs.Views.Tab.List", tabsListModel);
+			return View(Names.ViewAdminTabsList, tabsListModel);
 		}
 
 		[HttpPost]
@@ -104,7 +104,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 			
 			AddLocales(_languageService, model.Locales);
 
-			return View("ObneRia.Nop.Plugins.NopQuickTabs.Views.Tab.Create", model);
+			return View(Names.ViewAdminTabsCreate, model);
 		}
 
 		[HttpPost, FormValueExists("save", "save-continue", "continueEditing")]
@@ -134,7 +134,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 				});
 			}
 
-			return View("ObneRia.Nop.Plugins.NopQuickTabs.Views.Tab.Create", model);
+			return View(Names.ViewAdminTabsCreate, model);
 		}
 
 		[HttpPost, FormValueExists("save", "save-continue", "continueEditing")]
@@ -169,7 +169,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 				});
 			}
 
-			return View("ObneRia.Nop.Plugins.NopQuickTabs.Views.Tab.Edit", model);
+			return View(Names.ViewAdminTabsEdit, model);
 		}
 
 		public ActionResult Edit(int id)
@@ -187,7 +187,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 				locale.Description = tab.GetLocalized(x => x.Description, languageId, false, false);
 			});
 
-			return View("ObneRia.Nop.Plugins.NopQuickTabs.Views.Tab.Edit", model);
+			return View(Names.ViewAdminTabsEdit, model);
 		}
 
 		[HttpPost]
@@ -195,6 +195,8 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 		{
 
 			var tab = this._tabService.GetTabById(id);
+			if (tab == null)
+				return RedirectToAction("List");
 
 			this._tabService.DeleteTab(tab);
 
@@ -218,7 +220,7 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 
 			var model = this._tabSettings.ToModel();
 
-			return View("ObneRia.Nop.Plugins.NopQuickTabs.Views.Tab.Setting", model);
+			return View(Names.ViewAdminTabsSetting, model);
 		}
 
 		[HttpPost]

@@ -30,10 +30,10 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Database
 		protected override List<string> GetTablesToDrop()
 		{
 			var tablesToDrop = new List<string>();
-			tablesToDrop.Add("ObneRia_Nop_Plugins_NopQuickTabs_Tab");
-			tablesToDrop.Add("ObneRia_Nop_Plugins_NopQuickTabs_ProductTab");
-			tablesToDrop.Add("ObneRia_Nop_Plugins_NopQuickTabs_CategoryTab");
-			tablesToDrop.Add("ObneRia_Nop_Plugins_NopQuickTabs_ManufacturerTab");
+			tablesToDrop.Add("SS_NopQuickTabs_ProductTab");
+			tablesToDrop.Add("SS_NopQuickTabs_CategoryTab");
+			tablesToDrop.Add("SS_NopQuickTabs_ManufacturerTab");
+			tablesToDrop.Add("Tab");
 
 			return tablesToDrop;
 		}

@@ -3,7 +3,6 @@ using Nop.Services.Configuration;
 using Nop.Services.Localization;
 using Nop.Services.Logging;
 using Nop.Services.Orders;
-using Nop.Services.Tasks;
 using ObneRia.Nop.Framework.Data;
 using ObneRia.Nop.Framework.Plugin;
 using ObneRia.Nop.Plugins.NopQuickTabs.Database;

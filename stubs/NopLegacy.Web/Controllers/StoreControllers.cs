@@ -1,5 +1,5 @@
-// Stand-in for the older host's web application: the store pages (home, category, manufacturer,
-// product, cart) and the widgets of a zone.
+// Stand-in for the older host's web application: the store pages (home, product, cart; the
+// category and manufacturer pages are the library's catalog controller) and the widgets of a zone.
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
@@ -11,13 +11,6 @@ using Nop.Services.Cms;
 
 namespace Nop.Web.Controllers
 {
-    public class PageModel<T>
-    {
-        public T Entity { get; set; }
-        public IList<Category> SubCategories { get; set; }
-        public IList<Product> Products { get; set; }
-    }
-
     public class HomeController : BaseNopController
     {
         private readonly ICategoryService _categoryService;
@@ -35,56 +28,6 @@ namespace Nop.Web.Controllers
             {
                 SubCategories = _categoryService.GetAllCategoriesByParentCategoryId(0).Where(c => c.ShowOnHomePage).ToList(),
                 Products = _productRepository.Table.Where(p => p.ShowOnHomePage && p.Published && !p.Deleted).ToList()
-            });
-        }
-    }
-
-    public class CatalogController : BaseNopController
-    {
-        private readonly ICategoryService _categoryService;
-        private readonly IManufacturerService _manufacturerService;
-        private readonly IRepository<Product> _productRepository;
-        private readonly IRepository<ProductCategory> _productCategoryRepository;
-        private readonly IRepository<ProductManufacturer> _productManufacturerRepository;
-
-        public CatalogController(ICategoryService categoryService, IManufacturerService manufacturerService, IRepository<Product> productRepository,
-            IRepository<ProductCategory> productCategoryRepository, IRepository<ProductManufacturer> productManufacturerRepository)
-        {
-            _categoryService = categoryService;
-            _manufacturerService = manufacturerService;
-            _productRepository = productRepository;
-            _productCategoryRepository = productCategoryRepository;
-            _productManufacturerRepository = productManufacturerRepository;
-        }
-
-        private IList<Product> Products(IEnumerable<int> productIds)
-        {
-            var ids = productIds.ToList();
-            return _productRepository.Table.Where(p => ids.Contains(p.Id) && p.Published && !p.Deleted).ToList();
-        }
-
-        public ActionResult Category(int categoryId)
-        {
-            var category = _categoryService.GetCategoryById(categoryId);
-            if (category == null || !category.Published || category.Deleted)
-                return HttpNotFound();
-            return View(new PageModel<Category>
-            {
-                Entity = category,
-                SubCategories = _categoryService.GetAllCategoriesByParentCategoryId(categoryId),
-                Products = Products(_productCategoryRepository.Table.Where(pc => pc.CategoryId == categoryId).OrderBy(pc => pc.DisplayOrder).Select(pc => pc.ProductId))
-            });
-        }
-
-        public ActionResult Manufacturer(int manufacturerId)
-        {
-            var manufacturer = _manufacturerService.GetManufacturerById(manufacturerId);
-            if (manufacturer == null || !manufacturer.Published || manufacturer.Deleted)
-                return HttpNotFound();
-            return View(new PageModel<Manufacturer>
-            {
-                Entity = manufacturer,
-                Products = Products(_productManufacturerRepository.Table.Where(pm => pm.ManufacturerId == manufacturerId).OrderBy(pm => pm.DisplayOrder).Select(pm => pm.ProductId))
             });
         }
     }

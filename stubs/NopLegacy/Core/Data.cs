@@ -13,6 +13,7 @@ using Nop.Core.Domain.Configuration;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Seo;
+using Nop.Core.Domain.Topics;
 using Nop.Services.Seo;
 
 namespace Nop.Core.Data
@@ -29,6 +30,17 @@ namespace Nop.Core.Data
 
 namespace Nop.Data
 {
+    public static class DataSettingsHelper
+    {
+        /// <summary>
+        /// Whether the host has a database: the stand-in keeps its rows in memory, it has none.
+        /// </summary>
+        public static bool DatabaseIsInstalled()
+        {
+            return false;
+        }
+    }
+
     public static class MemoryStore
     {
         internal static readonly object Lock = new object();
@@ -112,7 +124,7 @@ namespace Nop.Data
 
     /// <summary>
     /// The sample store of a JSON file (language, administrator, settings, resources, category
-    /// tree, manufacturers, products with one variant each), loaded when there is no language yet.
+    /// tree, manufacturers, products with one variant each, topics), loaded when there is no language yet.
     /// </summary>
     public static class SampleData
     {
@@ -141,6 +153,9 @@ namespace Nop.Data
                 Insert(new Setting { Name = setting.Key.ToLowerInvariant(), Value = (string)setting.Value });
             foreach (var resource in (JObject)data["Resources"] ?? new JObject())
                 Insert(new LocaleStringResource { LanguageId = language.Id, ResourceName = resource.Key, ResourceValue = (string)resource.Value });
+
+            foreach (var item in data["Topics"] ?? new JArray())
+                Insert(new Topic { SystemName = (string)item["SystemName"], Title = (string)item["Title"], Body = (string)item["Body"] });
 
             var categories = new Dictionary<string, Category>();
             void AddCategories(JToken items, int parentId)
@@ -173,7 +188,7 @@ namespace Nop.Data
                 var product = Insert(new Product
                 {
                     Name = (string)item["Name"], ShortDescription = (string)item["ShortDescription"], FullDescription = (string)item["FullDescription"],
-                    ShowOnHomePage = (bool?)item["ShowOnHomepage"] ?? false, Published = true, CreatedOnUtc = DateTime.UtcNow
+                    ShowOnHomePage = (bool?)item["ShowOnHomepage"] ?? false, Published = true, CreatedOnUtc = DateTime.UtcNow, AllowCustomerReviews = true
                 });
                 Slug(product, product.Name);
                 Insert(new ProductVariant { ProductId = product.Id, Sku = (string)item["Sku"], Price = (decimal?)item["Price"] ?? 0, OldPrice = (decimal?)item["OldPrice"] ?? 0, Published = true });

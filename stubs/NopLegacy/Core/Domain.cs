@@ -2,6 +2,7 @@
 // (one product variant per product).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Nop.Core.Configuration;
 
 namespace Nop.Core.Domain.Localization
@@ -70,6 +71,36 @@ namespace Nop.Core.Domain.Customers
         public string Email { get; set; }
         public bool Active { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+
+        private ICollection<CustomerRole> _customerRoles;
+
+        public ICollection<CustomerRole> CustomerRoles
+        {
+            get { return _customerRoles ?? (_customerRoles = new List<CustomerRole>()); }
+            set { _customerRoles = value; }
+        }
+    }
+
+    public class CustomerRole : BaseEntity
+    {
+        public string Name { get; set; }
+        public string SystemName { get; set; }
+        public bool Active { get; set; }
+    }
+
+    public static class CustomerExtensions
+    {
+        /// <summary>
+        /// Whether the customer is in the active role "Guests".
+        /// </summary>
+        public static bool IsGuest(this Customer customer)
+        {
+            return customer.CustomerRoles.Any(r => r.Active && r.SystemName == "Guests");
+        }
+    }
+
+    public class CustomerSettings : ISettings
+    {
     }
 }
 
@@ -129,6 +160,24 @@ namespace Nop.Core.Domain.Catalog
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+        public bool AllowCustomerReviews { get; set; }
+        public int ApprovedRatingSum { get; set; }
+        public int NotApprovedRatingSum { get; set; }
+        public int ApprovedTotalReviews { get; set; }
+        public int NotApprovedTotalReviews { get; set; }
+
+        /// <summary>
+        /// The product's rows of the category and manufacturer mappings (read from their tables).
+        /// </summary>
+        public ICollection<ProductCategory> ProductCategories
+        {
+            get { return new Nop.Data.MemoryRepository<ProductCategory>().Table.Where(pc => pc.ProductId == Id).ToList(); }
+        }
+
+        public ICollection<ProductManufacturer> ProductManufacturers
+        {
+            get { return new Nop.Data.MemoryRepository<ProductManufacturer>().Table.Where(pm => pm.ProductId == Id).ToList(); }
+        }
     }
 
     public class ProductVariant : BaseEntity
@@ -162,5 +211,131 @@ namespace Nop.Core.Domain.Catalog
         public int ManufacturerId { get; set; }
         public bool IsFeaturedProduct { get; set; }
         public int DisplayOrder { get; set; }
+    }
+}
+
+// The entities and settings of the product page's reviews, topics, messages, activity log and
+// specifications, and the settings the catalog pages take.
+namespace Nop.Core.Domain.Catalog
+{
+    public class CustomerContent : BaseEntity
+    {
+        public int CustomerId { get; set; }
+        public string IpAddress { get; set; }
+        public bool IsApproved { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+        public DateTime UpdatedOnUtc { get; set; }
+    }
+
+    public class ProductReview : CustomerContent
+    {
+        public int ProductId { get; set; }
+        public string Title { get; set; }
+        public string ReviewText { get; set; }
+        public int Rating { get; set; }
+        public int HelpfulYesTotal { get; set; }
+        public int HelpfulNoTotal { get; set; }
+    }
+
+    public class CatalogSettings : ISettings
+    {
+        public CatalogSettings()
+        {
+            DefaultProductRatingValue = 5;
+        }
+
+        public bool AllowAnonymousUsersToReviewProduct { get; set; }
+        public int DefaultProductRatingValue { get; set; }
+        public bool ProductReviewsMustBeApproved { get; set; }
+        public bool NotifyStoreOwnerAboutNewProductReviews { get; set; }
+    }
+
+    public class SpecificationAttribute : BaseEntity
+    {
+        public string Name { get; set; }
+        public int DisplayOrder { get; set; }
+    }
+
+    public class SpecificationAttributeOption : BaseEntity
+    {
+        public int SpecificationAttributeId { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class ProductSpecificationAttribute : BaseEntity
+    {
+        public int ProductId { get; set; }
+        public int SpecificationAttributeOptionId { get; set; }
+        public bool ShowOnProductPage { get; set; }
+        public int DisplayOrder { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Topics
+{
+    using Nop.Core.Domain.Localization;
+
+    public class Topic : BaseEntity, ILocalizedEntity
+    {
+        public string SystemName { get; set; }
+        public string Title { get; set; }
+        public string Body { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Messages
+{
+    public class QueuedEmail : BaseEntity
+    {
+        public string To { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Logging
+{
+    public class ActivityLog : BaseEntity
+    {
+        public string SystemKeyword { get; set; }
+        public int CustomerId { get; set; }
+        public string Comment { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Localization
+{
+    public class LocalizationSettings : ISettings
+    {
+        public int DefaultAdminLanguageId { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Media
+{
+    public class MediaSettings : ISettings
+    {
+    }
+}
+
+namespace Nop.Core.Domain.Orders
+{
+    public class ShoppingCartSettings : ISettings
+    {
+    }
+}
+
+namespace Nop.Core.Domain.Common
+{
+    public class AdminAreaSettings : ISettings
+    {
+        public AdminAreaSettings()
+        {
+            GridPageSize = 15;
+        }
+
+        public int GridPageSize { get; set; }
     }
 }

@@ -2,6 +2,7 @@
 // repositories; changes are published as entity events.
 using System.Collections.Generic;
 using System.Linq;
+using Nop.Core;
 using Nop.Core.Data;
 using Nop.Core.Domain.Catalog;
 using Nop.Services.Events;
@@ -11,6 +12,7 @@ namespace Nop.Services.Catalog
     public interface ICategoryService
     {
         Category GetCategoryById(int categoryId);
+        IList<Category> GetAllCategories(bool showHidden = false);
         IList<Category> GetAllCategoriesByParentCategoryId(int parentCategoryId, bool showHidden = false);
         IList<ProductCategory> GetProductCategoriesByProductId(int productId, bool showHidden = false);
         void InsertCategory(Category category);
@@ -34,6 +36,25 @@ namespace Nop.Services.Catalog
         public Category GetCategoryById(int categoryId)
         {
             return categoryId == 0 ? null : _categoryRepository.GetById(categoryId);
+        }
+
+        /// <summary>
+        /// Every category, as a tree: each one followed by its children.
+        /// </summary>
+        public IList<Category> GetAllCategories(bool showHidden = false)
+        {
+            var categories = _categoryRepository.Table.Where(c => !c.Deleted && (showHidden || c.Published)).OrderBy(c => c.DisplayOrder).ToList();
+            var tree = new List<Category>();
+            void Add(int parentId)
+            {
+                foreach (var category in categories.Where(c => c.ParentCategoryId == parentId))
+                {
+                    tree.Add(category);
+                    Add(category.Id);
+                }
+            }
+            Add(0);
+            return tree;
         }
 
         public IList<Category> GetAllCategoriesByParentCategoryId(int parentCategoryId, bool showHidden = false)
@@ -132,17 +153,88 @@ namespace Nop.Services.Catalog
     {
         Product GetProductById(int productId);
         IList<ProductVariant> GetProductVariantsByProductId(int productId, bool showHidden = false);
+        IPagedList<Product> SearchProducts(int categoryId, int manufacturerId, bool? featuredProducts,
+            decimal? priceMin, decimal? priceMax, int productTagId, string keywords, bool searchDescriptions,
+            int languageId, IList<int> filteredSpecs, ProductSortingEnum orderBy, int pageIndex, int pageSize,
+            bool loadFilterableSpecificationAttributeOptionIds, out IList<int> filterableSpecificationAttributeOptionIds,
+            bool showHidden = false);
+        void UpdateProductReviewTotals(Product product);
+    }
+
+    public enum ProductSortingEnum
+    {
+        Position = 0
     }
 
     public class ProductService : IProductService
     {
         private readonly IRepository<Product> _productRepository;
         private readonly IRepository<ProductVariant> _productVariantRepository;
+        private readonly IRepository<ProductCategory> _productCategoryRepository;
+        private readonly IRepository<ProductManufacturer> _productManufacturerRepository;
+        private readonly IRepository<CustomerContent> _customerContentRepository;
 
-        public ProductService(IRepository<Product> productRepository, IRepository<ProductVariant> productVariantRepository)
+        public ProductService(IRepository<Product> productRepository, IRepository<ProductVariant> productVariantRepository,
+            IRepository<ProductCategory> productCategoryRepository, IRepository<ProductManufacturer> productManufacturerRepository,
+            IRepository<CustomerContent> customerContentRepository)
         {
             _productRepository = productRepository;
             _productVariantRepository = productVariantRepository;
+            _productCategoryRepository = productCategoryRepository;
+            _productManufacturerRepository = productManufacturerRepository;
+            _customerContentRepository = customerContentRepository;
+        }
+
+        /// <summary>
+        /// The products (not deleted; published unless showHidden) of a category and a manufacturer
+        /// (0: any) whose name, or description when searchDescriptions is set, holds the keywords; in
+        /// the order of the category's or manufacturer's mapping, then by id; one page of them.
+        /// </summary>
+        public IPagedList<Product> SearchProducts(int categoryId, int manufacturerId, bool? featuredProducts,
+            decimal? priceMin, decimal? priceMax, int productTagId, string keywords, bool searchDescriptions,
+            int languageId, IList<int> filteredSpecs, ProductSortingEnum orderBy, int pageIndex, int pageSize,
+            bool loadFilterableSpecificationAttributeOptionIds, out IList<int> filterableSpecificationAttributeOptionIds,
+            bool showHidden = false)
+        {
+            filterableSpecificationAttributeOptionIds = new List<int>();
+            var position = new Dictionary<int, int>();
+            var products = _productRepository.Table.Where(p => !p.Deleted && (showHidden || p.Published));
+            if (categoryId > 0)
+            {
+                var mappings = _productCategoryRepository.Table.Where(pc => pc.CategoryId == categoryId).ToList();
+                foreach (var mapping in mappings)
+                    position[mapping.ProductId] = mapping.DisplayOrder;
+                products = products.Where(p => position.ContainsKey(p.Id));
+            }
+            if (manufacturerId > 0)
+            {
+                var ids = _productManufacturerRepository.Table.Where(pm => pm.ManufacturerId == manufacturerId).ToDictionary(pm => pm.ProductId, pm => pm.DisplayOrder);
+                products = products.Where(p => ids.ContainsKey(p.Id));
+                if (categoryId == 0)
+                    position = ids;
+            }
+            if (!string.IsNullOrWhiteSpace(keywords))
+                products = products.Where(p => Contains(p.Name, keywords) || (searchDescriptions && (Contains(p.ShortDescription, keywords) || Contains(p.FullDescription, keywords))));
+            var sorted = products.OrderBy(p => position.ContainsKey(p.Id) ? position[p.Id] : 0).ThenBy(p => p.Id);
+            return new PagedList<Product>(sorted, pageIndex, pageSize);
+        }
+
+        private static bool Contains(string text, string keywords)
+        {
+            return text != null && text.IndexOf(keywords.Trim(), System.StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        /// <summary>
+        /// The sums and counts of the product's approved and not approved reviews.
+        /// </summary>
+        public void UpdateProductReviewTotals(Product product)
+        {
+            var reviews = _customerContentRepository.Table.OfType<ProductReview>().Where(r => r.ProductId == product.Id).ToList();
+            product.ApprovedRatingSum = reviews.Where(r => r.IsApproved).Sum(r => r.Rating);
+            product.ApprovedTotalReviews = reviews.Count(r => r.IsApproved);
+            product.NotApprovedRatingSum = reviews.Where(r => !r.IsApproved).Sum(r => r.Rating);
+            product.NotApprovedTotalReviews = reviews.Count(r => !r.IsApproved);
+            _productRepository.Update(product);
         }
 
         public Product GetProductById(int productId)
@@ -154,6 +246,34 @@ namespace Nop.Services.Catalog
         {
             return _productVariantRepository.Table.Where(pv => pv.ProductId == productId && !pv.Deleted && (showHidden || pv.Published))
                 .OrderBy(pv => pv.DisplayOrder).ToList();
+        }
+    }
+}
+
+namespace Nop.Services.Catalog
+{
+    public static class CategoryExtensions
+    {
+        /// <summary>
+        /// The names of the category and its parents, the top one first, joined by " >> ".
+        /// </summary>
+        public static string GetCategoryBreadCrumb(this Category category, ICategoryService categoryService)
+        {
+            var names = new List<string>();
+            for (var current = category; current != null && names.Count < 100; current = categoryService.GetCategoryById(current.ParentCategoryId))
+                names.Insert(0, current.Name);
+            return string.Join(" >> ", names);
+        }
+
+        /// <summary>
+        /// The category's name after "--" for each of its parents.
+        /// </summary>
+        public static string GetCategoryNameWithPrefix(this Category category, ICategoryService categoryService)
+        {
+            var depth = 0;
+            for (var parent = categoryService.GetCategoryById(category.ParentCategoryId); parent != null && depth < 100; parent = categoryService.GetCategoryById(parent.ParentCategoryId))
+                depth++;
+            return string.Concat(Enumerable.Repeat("--", depth)) + category.Name;
         }
     }
 }

@@ -138,12 +138,46 @@ namespace Nop.Web.Framework.Mvc
     public class BaseNopModel
     {
     }
+
+    public class BaseNopEntityModel : BaseNopModel
+    {
+        public int Id { get; set; }
+    }
+}
+
+namespace Nop.Web.Framework.Localization
+{
+    public interface ILocalizedModelLocal
+    {
+        int LanguageId { get; set; }
+    }
+
+    public interface ILocalizedModel<TLocalizedModel> where TLocalizedModel : ILocalizedModelLocal
+    {
+        IList<TLocalizedModel> Locales { get; set; }
+    }
+}
+
+namespace Nop.Web.Framework.UI.Captcha
+{
+    public class CaptchaSettings : ISettings
+    {
+    }
 }
 
 namespace Nop.Web.Framework.Controllers
 {
     public abstract class BaseController : Controller
     {
+        /// <summary>
+        /// Mono checks a request's whole form when it is first read, so the values of [AllowHtml]
+        /// properties would be refused too: the stand-in leaves requests unchecked.
+        /// </summary>
+        protected BaseController()
+        {
+            ValidateRequest = false;
+        }
+
         /// <summary>
         /// Shown on this page, or on the next one when persisted.
         /// </summary>
@@ -169,6 +203,52 @@ namespace Nop.Web.Framework.Controllers
     }
 }
 
+namespace Nop.Web.Framework.Controllers
+{
+    /// <summary>
+    /// The action answers a post that holds one of the form values (the submit buttons' names).
+    /// </summary>
+    public class FormValueRequiredAttribute : ActionMethodSelectorAttribute
+    {
+        private readonly string[] _submitButtonNames;
+
+        public FormValueRequiredAttribute(params string[] submitButtonNames)
+        {
+            _submitButtonNames = submitButtonNames;
+        }
+
+        public override bool IsValidForRequest(ControllerContext controllerContext, MethodInfo methodInfo)
+        {
+            var form = controllerContext.HttpContext.Request.Form;
+            return _submitButtonNames.Any(name => form[name] != null);
+        }
+    }
+
+    /// <summary>
+    /// Sets the action's parameter: whether the form value of the name is the given value (which
+    /// submit button was used).
+    /// </summary>
+    public class FormValueExistsAttribute : ActionFilterAttribute
+    {
+        private readonly string _name;
+        private readonly string _value;
+        private readonly string _actionParameterName;
+
+        public FormValueExistsAttribute(string name, string value, string actionParameterName)
+        {
+            _name = name;
+            _value = value;
+            _actionParameterName = actionParameterName;
+        }
+
+        public override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            var formValue = filterContext.HttpContext.Request.Form[_name];
+            filterContext.ActionParameters[_actionParameterName] = string.Equals(formValue, _value, StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}
+
 namespace Nop.Web.Controllers
 {
     public abstract class BaseNopController : Nop.Web.Framework.Controllers.BaseController
@@ -178,8 +258,30 @@ namespace Nop.Web.Controllers
 
 namespace Nop.Admin.Controllers
 {
+    using Nop.Services.Localization;
+    using Nop.Web.Framework.Localization;
+
     public abstract class BaseNopController : Nop.Web.Framework.Controllers.BaseController
     {
+        protected ActionResult AccessDeniedView()
+        {
+            return new HttpUnauthorizedResult();
+        }
+
+        /// <summary>
+        /// One locale of the model for each language, set up by configure (given its language).
+        /// </summary>
+        protected virtual void AddLocales<TLocalizedModelLocal>(ILanguageService languageService, IList<TLocalizedModelLocal> locales,
+            Action<TLocalizedModelLocal, int> configure = null) where TLocalizedModelLocal : ILocalizedModelLocal, new()
+        {
+            foreach (var language in languageService.GetAllLanguages(true))
+            {
+                var locale = new TLocalizedModelLocal { LanguageId = language.Id };
+                if (configure != null)
+                    configure(locale, language.Id);
+                locales.Add(locale);
+            }
+        }
     }
 }
 

@@ -33,7 +33,7 @@ namespace Nop.Web.Framework.Themes
     /// <summary>
     /// The Razor view engine; a view (or master) it doesn't find is then looked for in the plugin
     /// folder of the controller's assembly: ~/Plugins/{folder}/Views/{controller}/, Views/Shared/
-    /// and Views/.
+    /// and Views/ (a view named "{assembly}.Views.{folder}.{name}" in Views/{folder}/).
     /// </summary>
     public class ThemeableRazorViewEngine : RazorViewEngine
     {
@@ -65,8 +65,13 @@ namespace Nop.Web.Framework.Themes
                 return null;
             var folder = "~/Plugins/" + descriptor.FolderName + "/Views/";
             var controller = controllerContext.RouteData.GetRequiredString("controller");
-            return new[] { folder + controller + "/" + name + ".cshtml", folder + "Shared/" + name + ".cshtml", folder + name + ".cshtml" }
-                .FirstOrDefault(path => FileExists(controllerContext, path));
+            var paths = new[] { folder + controller + "/" + name + ".cshtml", folder + "Shared/" + name + ".cshtml", folder + name + ".cshtml" };
+            // A view named by its resource, "{assembly}.Views.{folder}.{name}": Views/{folder}/{name}.cshtml of the plugin.
+            var resource = name.LastIndexOf(".Views.", StringComparison.Ordinal);
+            var dot = resource < 0 ? -1 : name.IndexOf('.', resource + 7);
+            if (dot > 0)
+                paths = new[] { folder + name.Substring(resource + 7, dot - resource - 7) + "/" + name.Substring(dot + 1) + ".cshtml" };
+            return paths.FirstOrDefault(path => FileExists(controllerContext, path));
         }
 
         private string FindMaster(ControllerContext controllerContext, string masterName)
