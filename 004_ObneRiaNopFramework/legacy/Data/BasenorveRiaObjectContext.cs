@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 
@@ -6,13 +8,30 @@ namespace ObneRia.Nop.Framework.Data
 {
     /// <summary>
     /// An EF6 context of a plugin's own tables: the plugin's mappings make its model, its tables
-    /// are made on install and the tables it names dropped on uninstall.
+    /// are made on install and the tables it names dropped on uninstall, where the host has its
+    /// database.
     /// </summary>
     public abstract class BasenorveRiaObjectContext : DbContext
     {
+        private readonly string _nameOrConnectionString;
+
         protected BasenorveRiaObjectContext(string nameOrConnectionString)
             : base(nameOrConnectionString)
         {
+            _nameOrConnectionString = nameOrConnectionString;
+        }
+
+        /// <summary>
+        /// Whether the host has the context's database: one of the application's connection strings
+        /// (by name or value). The stand-in host has none; its rows are kept in memory.
+        /// </summary>
+        public bool HostHasDatabase
+        {
+            get
+            {
+                return ConfigurationManager.ConnectionStrings.Cast<ConnectionStringSettings>()
+                    .Any(c => c.Name == _nameOrConnectionString || c.ConnectionString == _nameOrConnectionString);
+            }
         }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
@@ -35,6 +54,11 @@ namespace ObneRia.Nop.Framework.Data
 
         public void Install()
         {
+            if (!HostHasDatabase)
+            {
+                return;
+            }
+
             SetDatabaseInitializerToNull();
 
             var script = ((IObjectContextAdapter)this).ObjectContext.CreateDatabaseScript();
@@ -44,6 +68,11 @@ namespace ObneRia.Nop.Framework.Data
 
         public void Uninstall()
         {
+            if (!HostHasDatabase)
+            {
+                return;
+            }
+
             foreach (var table in GetTablesToDrop())
             {
                 Database.ExecuteSqlCommand("DROP TABLE [" + table + "]");

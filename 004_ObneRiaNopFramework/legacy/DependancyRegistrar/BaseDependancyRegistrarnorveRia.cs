@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using AutoMapper;
 using Autofac;
+using Autofac.Integration.Mvc;
 using Nop.Core;
-using Nop.Core.Data;
-using Nop.Data;
-using ObneRia.Nop.Framework.Data;
 using Nop.Core.Caching;
+using Nop.Core.Data;
 using Nop.Core.Infrastructure;
 using Nop.Core.Infrastructure.DependencyManagement;
+using Nop.Data;
+using ObneRia.Nop.Framework.Data;
 
 namespace ObneRia.Nop.Framework.DependancyRegistrar
 {
@@ -71,20 +72,23 @@ namespace ObneRia.Nop.Framework.DependancyRegistrar
         }
 
         /// <summary>
-        /// The repository of a plugin's entity (the host's: rows in memory in the stand-in).
+        /// The plugin's object context, one per request, made over the connection string of the
+        /// registrar's context name; also resolved by that name.
         /// </summary>
-        protected void RegisterPluginRepository<TEntity>(ContainerBuilder builder) where TEntity : BaseEntity
+        protected void RegisterPluginObjectContext<TContext>(ContainerBuilder builder, Func<string, TContext> createContext)
+            where TContext : BasenorveRiaObjectContext
         {
-            builder.RegisterType<MemoryRepository<TEntity>>().As<IRepository<TEntity>>().InstancePerLifetimeScope();
+            builder.Register(c => createContext(ObjectContextName)).As<TContext>()
+                .Named<BasenorveRiaObjectContext>(ObjectContextName).InstancePerHttpRequest();
         }
 
         /// <summary>
-        /// The plugin's object context, made by its constructor with the name of its connection.
+        /// The repository of the plugin's entity: its rows are kept with the host's (in memory, the
+        /// stand-in host has no database).
         /// </summary>
-        protected void RegisterPluginObjectContext<TContext>(ContainerBuilder builder, Func<string, TContext> constructor)
-            where TContext : BasenorveRiaObjectContext
+        protected void RegisterPluginRepository<TEntity>(ContainerBuilder builder) where TEntity : BaseEntity
         {
-            builder.Register(c => constructor(ObjectContextName)).AsSelf().Named<BasenorveRiaObjectContext>(ObjectContextName).InstancePerLifetimeScope();
+            builder.RegisterType<MemoryRepository<TEntity>>().As<IRepository<TEntity>>().InstancePerHttpRequest();
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Nop.Core.Infrastructure;
-using Nop.Data;
 using Nop.Services.Localization;
 using Nop.Web.Framework.Menu;
 using ObneRia.Nop.Framework.Data;
@@ -10,8 +9,7 @@ namespace ObneRia.Nop.Framework.Plugin
 {
     /// <summary>
     /// A plugin with admin pages (its menu items under its own node of the admin menu) and, when it
-    /// has one, its own object context, whose tables are made on install and dropped on uninstall
-    /// where the host has a database.
+    /// has one, its own object context, whose tables are made on install and dropped on uninstall.
     /// </summary>
     public abstract class BaseAdminPluginnorveRia : BasePluginnorveRia, IAdminMenuPlugin
     {
@@ -34,7 +32,7 @@ namespace ObneRia.Nop.Framework.Plugin
 
         public override void Install()
         {
-            if (_dbContext != null && DataSettingsHelper.DatabaseIsInstalled())
+            if (_dbContext != null)
             {
                 _dbContext.Install();
             }
@@ -46,7 +44,7 @@ namespace ObneRia.Nop.Framework.Plugin
         {
             base.Uninstall();
 
-            if (_dbContext != null && DataSettingsHelper.DatabaseIsInstalled())
+            if (_dbContext != null)
             {
                 _dbContext.Uninstall();
             }

@@ -30,17 +30,6 @@ namespace Nop.Core.Data
 
 namespace Nop.Data
 {
-    public static class DataSettingsHelper
-    {
-        /// <summary>
-        /// Whether the host has a database: the stand-in keeps its rows in memory, it has none.
-        /// </summary>
-        public static bool DatabaseIsInstalled()
-        {
-            return false;
-        }
-    }
-
     public static class MemoryStore
     {
         internal static readonly object Lock = new object();

@@ -1,28 +1,15 @@
-// Stand-in for the grid types of Telerik's MVC extensions, which no registry serves: the data of a
-// grid (a page of rows and the count of all), the command of its ajax request (the page wanted)
-// and the attribute of its actions.
+// Stand-in for the Telerik MVC grid types the older callers name (no registry serves them): the
+// grid's posted page and page size, the rows and total it is given, the grid action marker.
 using System.Collections;
 using System.Collections.Generic;
 using System.Web.Mvc;
 
 namespace Telerik.Web.Mvc
 {
-    public class GridModel
-    {
-        public IEnumerable Data { get; set; }
-        public int Total { get; set; }
-    }
-
-    public class GridModel<T>
-    {
-        public IEnumerable<T> Data { get; set; }
-        public int Total { get; set; }
-    }
-
     /// <summary>
-    /// The page (from 1) and page size a grid asks for, bound from the request's "Page" and
-    /// "PageSize".
+    /// The grid's request: the page (from 1) and the page size it posts as "page" and "size".
     /// </summary>
+    [ModelBinder(typeof(GridCommandModelBinder))]
     public class GridCommand
     {
         public GridCommand()
@@ -35,10 +22,35 @@ namespace Telerik.Web.Mvc
         public int PageSize { get; set; }
     }
 
-    /// <summary>
-    /// Marks a grid's ajax action; with custom binding the action pages its data itself.
-    /// </summary>
-    public class GridActionAttribute : ActionFilterAttribute
+    public class GridCommandModelBinder : IModelBinder
+    {
+        public object BindModel(ControllerContext controllerContext, ModelBindingContext bindingContext)
+        {
+            var command = new GridCommand();
+            int value;
+            var page = bindingContext.ValueProvider.GetValue("page");
+            if (page != null && int.TryParse(page.AttemptedValue, out value) && value > 0)
+                command.Page = value;
+            var size = bindingContext.ValueProvider.GetValue("size");
+            if (size != null && int.TryParse(size.AttemptedValue, out value) && value > 0)
+                command.PageSize = value;
+            return command;
+        }
+    }
+
+    public class GridModel
+    {
+        public IEnumerable Data { get; set; }
+        public int Total { get; set; }
+    }
+
+    public class GridModel<T>
+    {
+        public IEnumerable<T> Data { get; set; }
+        public int Total { get; set; }
+    }
+
+    public class GridActionAttribute : FilterAttribute
     {
         public bool EnableCustomBinding { get; set; }
     }

@@ -1,15 +1,16 @@
-// Stand-in for FluentValidation's MVC integration of the older host, which FluentValidation 9.5.4
-// no longer holds: the attribute that names a model's validator and the model validator provider
-// that runs it (the validator made with its constructor's services) when the model is bound.
+// Stand-in for FluentValidation's MVC integration of the older host (its [Validator] attribute and
+// MVC validator provider are served by no registry for FluentValidation 9.5.4): a bound model whose
+// type names a validator is checked by it, the validator made with its constructor's services.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web.Mvc;
-using FluentValidation;
+using FluentValidation.Attributes;
 using Nop.Core.Infrastructure;
 
 namespace FluentValidation.Attributes
 {
-    [AttributeUsage(AttributeTargets.Class)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
     public class ValidatorAttribute : Attribute
     {
         public ValidatorAttribute(Type validatorType)
@@ -23,37 +24,36 @@ namespace FluentValidation.Attributes
 
 namespace FluentValidation.Mvc
 {
-    using FluentValidation.Attributes;
-
     public class FluentValidationModelValidatorProvider : ModelValidatorProvider
     {
         public override IEnumerable<ModelValidator> GetValidators(ModelMetadata metadata, ControllerContext context)
         {
-            var attribute = metadata.PropertyName == null
-                ? (ValidatorAttribute)Attribute.GetCustomAttribute(metadata.ModelType, typeof(ValidatorAttribute))
-                : null;
+            var attribute = (ValidatorAttribute)Attribute.GetCustomAttribute(metadata.ModelType, typeof(ValidatorAttribute));
             if (attribute != null)
                 yield return new FluentValidationModelValidator(metadata, context, attribute.ValidatorType);
         }
+    }
 
-        private class FluentValidationModelValidator : ModelValidator
+    /// <summary>
+    /// The validator's errors, each under the name of its property.
+    /// </summary>
+    public class FluentValidationModelValidator : ModelValidator
+    {
+        private readonly Type _validatorType;
+
+        public FluentValidationModelValidator(ModelMetadata metadata, ControllerContext controllerContext, Type validatorType)
+            : base(metadata, controllerContext)
         {
-            private readonly Type _validatorType;
+            _validatorType = validatorType;
+        }
 
-            public FluentValidationModelValidator(ModelMetadata metadata, ControllerContext context, Type validatorType)
-                : base(metadata, context)
-            {
-                _validatorType = validatorType;
-            }
-
-            public override IEnumerable<ModelValidationResult> Validate(object container)
-            {
-                if (Metadata.Model == null)
-                    yield break;
-                var validator = (IValidator)EngineContext.Current.ContainerManager.ResolveUnregistered(_validatorType);
-                foreach (var error in validator.Validate(new ValidationContext<object>(Metadata.Model)).Errors)
-                    yield return new ModelValidationResult { MemberName = error.PropertyName, Message = error.ErrorMessage };
-            }
+        public override IEnumerable<ModelValidationResult> Validate(object container)
+        {
+            if (Metadata.Model == null)
+                return Enumerable.Empty<ModelValidationResult>();
+            var validator = (IValidator)EngineContext.Current.ContainerManager.ResolveUnregistered(_validatorType);
+            return validator.Validate(new ValidationContext<object>(Metadata.Model)).Errors
+                .Select(e => new ModelValidationResult { MemberName = e.PropertyName, Message = e.ErrorMessage }).ToList();
         }
     }
 }
