@@ -22,7 +22,7 @@ namespace ObneRia.Legacy.Tests
             var option = new SpecificationAttributeOption { SpecificationAttributeId = attribute.Id, Name = value };
             EngineContext.Current.Resolve<IRepository<SpecificationAttributeOption>>().Insert(option);
             EngineContext.Current.Resolve<IRepository<ProductSpecificationAttribute>>().Insert(
-                new ProductSpecificationAttribute { ProductId = productId, SpecificationAttributeOptionId = option.Id, ShowOnProductPage = true });
+                new ProductSpecificationAttribute { ProductId = productId, SpecificationAttributeOptionId = option.Id });
         }
 
         /// <summary>The customer every request acts as is made a guest (or not), anonymous reviews allowed (or not).</summary>

@@ -11,6 +11,13 @@ using Nop.Services.Cms;
 
 namespace Nop.Web.Controllers
 {
+    public class PageModel<T>
+    {
+        public T Entity { get; set; }
+        public IList<Category> SubCategories { get; set; }
+        public IList<Product> Products { get; set; }
+    }
+
     public class HomeController : BaseNopController
     {
         private readonly ICategoryService _categoryService;

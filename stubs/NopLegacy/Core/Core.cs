@@ -17,7 +17,7 @@ namespace Nop.Core
         public int Id { get; set; }
     }
 
-    public interface IWorkContext
+    public partial interface IWorkContext
     {
         Customer CurrentCustomer { get; }
         Language WorkingLanguage { get; }
@@ -68,73 +68,5 @@ namespace Nop.Core.Configuration
 {
     public interface ISettings
     {
-    }
-}
-
-// The paged list of a search, the request's helper and the settings of a type through the
-// setting service.
-namespace Nop.Core
-{
-    public interface IPagedList<T> : IList<T>
-    {
-        int PageIndex { get; }
-        int PageSize { get; }
-        int TotalCount { get; }
-        int TotalPages { get; }
-    }
-
-    public class PagedList<T> : List<T>, IPagedList<T>
-    {
-        public PagedList(IEnumerable<T> source, int pageIndex, int pageSize)
-        {
-            var all = source.ToList();
-            TotalCount = all.Count;
-            PageIndex = pageIndex;
-            PageSize = pageSize;
-            TotalPages = pageSize > 0 && TotalCount > 0 ? (TotalCount - 1) / pageSize + 1 : 0;
-            AddRange(all.Skip(pageIndex * pageSize).Take(pageSize));
-        }
-
-        public int PageIndex { get; private set; }
-        public int PageSize { get; private set; }
-        public int TotalCount { get; private set; }
-        public int TotalPages { get; private set; }
-    }
-
-    public interface IWebHelper
-    {
-        string GetCurrentIpAddress();
-    }
-
-    public class WebHelper : IWebHelper
-    {
-        public string GetCurrentIpAddress()
-        {
-            var context = System.Web.HttpContext.Current;
-            return context == null ? string.Empty : context.Request.UserHostAddress ?? string.Empty;
-        }
-    }
-}
-
-namespace Nop.Core.Configuration
-{
-    public interface IConfigurationProvider<TSettings> where TSettings : ISettings, new()
-    {
-        TSettings Settings { get; }
-    }
-
-    public class ConfigurationProvider<TSettings> : IConfigurationProvider<TSettings> where TSettings : ISettings, new()
-    {
-        private readonly Nop.Services.Configuration.ISettingService _settingService;
-
-        public ConfigurationProvider(Nop.Services.Configuration.ISettingService settingService)
-        {
-            _settingService = settingService;
-        }
-
-        public TSettings Settings
-        {
-            get { return _settingService.LoadSetting<TSettings>(); }
-        }
     }
 }

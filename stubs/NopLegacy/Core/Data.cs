@@ -134,6 +134,8 @@ namespace Nop.Data
             }
 
             var language = Insert(data["Language"].ToObject<Language>());
+            if (data["Currency"] != null)
+                Insert(data["Currency"].ToObject<Nop.Core.Domain.Directory.Currency>());
             var admin = data["Admin"].ToObject<Customer>();
             admin.CustomerGuid = Guid.NewGuid();
             admin.CreatedOnUtc = DateTime.UtcNow;
@@ -155,7 +157,8 @@ namespace Nop.Data
                     var category = Insert(new Category
                     {
                         Name = (string)item["Name"], Description = (string)item["Description"], ParentCategoryId = parentId,
-                        ShowOnHomePage = (bool?)item["ShowOnHomePage"] ?? false, Published = true, DisplayOrder = order++
+                        ShowOnHomePage = (bool?)item["ShowOnHomePage"] ?? false, Published = true, DisplayOrder = order++,
+                        PageSize = 4, PriceRanges = (string)item["PriceRanges"]
                     });
                     Slug(category, category.Name);
                     categories[category.Name] = category;
@@ -180,13 +183,45 @@ namespace Nop.Data
                     ShowOnHomePage = (bool?)item["ShowOnHomepage"] ?? false, Published = true, CreatedOnUtc = DateTime.UtcNow, AllowCustomerReviews = true
                 });
                 Slug(product, product.Name);
-                Insert(new ProductVariant { ProductId = product.Id, Sku = (string)item["Sku"], Price = (decimal?)item["Price"] ?? 0, OldPrice = (decimal?)item["OldPrice"] ?? 0, Published = true });
+                var variant = Insert(new ProductVariant { ProductId = product.Id, Sku = (string)item["Sku"], Price = (decimal?)item["Price"] ?? 0, OldPrice = (decimal?)item["OldPrice"] ?? 0, SpecialPrice = (decimal?)item["SpecialPrice"], Published = true });
+                AddSpecificationsAndAttributes(product, variant, item);
                 var category = (string)item["Category"];
                 if (category != null)
                     Insert(new ProductCategory { ProductId = product.Id, CategoryId = categories[category].Id, IsFeaturedProduct = (bool?)item["IsFeatured"] ?? false });
                 var manufacturer = (string)item["Manufacturer"];
                 if (manufacturer != null)
                     Insert(new ProductManufacturer { ProductId = product.Id, ManufacturerId = manufacturers[manufacturer].Id });
+            }
+        }
+
+        /// <summary>
+        /// A product's "Specifications" ({attribute: option}) and its variant's "Attributes"
+        /// ({attribute: [values]}); attributes and options are made once by name.
+        /// </summary>
+        private static void AddSpecificationsAndAttributes(Product product, ProductVariant variant, JToken item)
+        {
+            T Find<T>(Func<T, bool> match, Func<T> make) where T : BaseEntity
+            {
+                var repository = new MemoryRepository<T>();
+                var found = repository.Table.FirstOrDefault(match);
+                if (found == null)
+                    repository.Insert(found = make());
+                return found;
+            }
+            foreach (var specification in (item["Specifications"] as JObject) ?? new JObject())
+            {
+                var attribute = Find(a => a.Name == specification.Key, () => new SpecificationAttribute { Name = specification.Key });
+                var name = (string)specification.Value;
+                var option = Find(o => o.SpecificationAttributeId == attribute.Id && o.Name == name, () => new SpecificationAttributeOption { SpecificationAttributeId = attribute.Id, Name = name, Filterable = true });
+                new MemoryRepository<ProductSpecificationAttribute>().Insert(new ProductSpecificationAttribute { ProductId = product.Id, SpecificationAttributeOptionId = option.Id });
+            }
+            foreach (var attributeValues in (item["Attributes"] as JObject) ?? new JObject())
+            {
+                var attribute = Find(a => a.Name == attributeValues.Key, () => new ProductAttribute { Name = attributeValues.Key });
+                var variantAttribute = new ProductVariantAttribute { ProductVariantId = variant.Id, ProductAttributeId = attribute.Id };
+                new MemoryRepository<ProductVariantAttribute>().Insert(variantAttribute);
+                foreach (var value in attributeValues.Value)
+                    new MemoryRepository<ProductVariantAttributeValue>().Insert(new ProductVariantAttributeValue { ProductVariantAttributeId = variantAttribute.Id, Name = (string)value });
             }
         }
     }

@@ -98,10 +98,6 @@ namespace Nop.Core.Domain.Customers
             return customer.CustomerRoles.Any(r => r.Active && r.SystemName == "Guests");
         }
     }
-
-    public class CustomerSettings : ISettings
-    {
-    }
 }
 
 namespace Nop.Core.Domain.Cms
@@ -131,7 +127,7 @@ namespace Nop.Core.Domain.Catalog
     using Nop.Core.Domain.Localization;
     using Nop.Core.Domain.Seo;
 
-    public class Category : BaseEntity, ILocalizedEntity, ISlugSupported
+    public partial class Category : BaseEntity, ILocalizedEntity, ISlugSupported
     {
         public string Name { get; set; }
         public string Description { get; set; }
@@ -151,7 +147,7 @@ namespace Nop.Core.Domain.Catalog
         public int DisplayOrder { get; set; }
     }
 
-    public class Product : BaseEntity, ILocalizedEntity, ISlugSupported
+    public partial class Product : BaseEntity, ILocalizedEntity, ISlugSupported
     {
         public string Name { get; set; }
         public string ShortDescription { get; set; }
@@ -165,22 +161,9 @@ namespace Nop.Core.Domain.Catalog
         public int NotApprovedRatingSum { get; set; }
         public int ApprovedTotalReviews { get; set; }
         public int NotApprovedTotalReviews { get; set; }
-
-        /// <summary>
-        /// The product's rows of the category and manufacturer mappings (read from their tables).
-        /// </summary>
-        public ICollection<ProductCategory> ProductCategories
-        {
-            get { return new Nop.Data.MemoryRepository<ProductCategory>().Table.Where(pc => pc.ProductId == Id).ToList(); }
-        }
-
-        public ICollection<ProductManufacturer> ProductManufacturers
-        {
-            get { return new Nop.Data.MemoryRepository<ProductManufacturer>().Table.Where(pm => pm.ProductId == Id).ToList(); }
-        }
     }
 
-    public class ProductVariant : BaseEntity
+    public partial class ProductVariant : BaseEntity
     {
         public int ProductId { get; set; }
         public string Name { get; set; }
@@ -214,8 +197,8 @@ namespace Nop.Core.Domain.Catalog
     }
 }
 
-// The entities and settings of the product page's reviews, topics, messages, activity log and
-// specifications, and the settings the catalog pages take.
+// The entities and settings of the product page's reviews, topics, messages and activity log, and
+// the admin area's settings.
 namespace Nop.Core.Domain.Catalog
 {
     public class CustomerContent : BaseEntity
@@ -237,38 +220,6 @@ namespace Nop.Core.Domain.Catalog
         public int HelpfulNoTotal { get; set; }
     }
 
-    public class CatalogSettings : ISettings
-    {
-        public CatalogSettings()
-        {
-            DefaultProductRatingValue = 5;
-        }
-
-        public bool AllowAnonymousUsersToReviewProduct { get; set; }
-        public int DefaultProductRatingValue { get; set; }
-        public bool ProductReviewsMustBeApproved { get; set; }
-        public bool NotifyStoreOwnerAboutNewProductReviews { get; set; }
-    }
-
-    public class SpecificationAttribute : BaseEntity
-    {
-        public string Name { get; set; }
-        public int DisplayOrder { get; set; }
-    }
-
-    public class SpecificationAttributeOption : BaseEntity
-    {
-        public int SpecificationAttributeId { get; set; }
-        public string Name { get; set; }
-    }
-
-    public class ProductSpecificationAttribute : BaseEntity
-    {
-        public int ProductId { get; set; }
-        public int SpecificationAttributeOptionId { get; set; }
-        public bool ShowOnProductPage { get; set; }
-        public int DisplayOrder { get; set; }
-    }
 }
 
 namespace Nop.Core.Domain.Topics
@@ -302,28 +253,6 @@ namespace Nop.Core.Domain.Logging
         public int CustomerId { get; set; }
         public string Comment { get; set; }
         public DateTime CreatedOnUtc { get; set; }
-    }
-}
-
-namespace Nop.Core.Domain.Localization
-{
-    public class LocalizationSettings : ISettings
-    {
-        public int DefaultAdminLanguageId { get; set; }
-    }
-}
-
-namespace Nop.Core.Domain.Media
-{
-    public class MediaSettings : ISettings
-    {
-    }
-}
-
-namespace Nop.Core.Domain.Orders
-{
-    public class ShoppingCartSettings : ISettings
-    {
     }
 }
 

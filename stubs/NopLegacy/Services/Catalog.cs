@@ -15,6 +15,7 @@ namespace Nop.Services.Catalog
         IList<Category> GetAllCategories(bool showHidden = false);
         IList<Category> GetAllCategoriesByParentCategoryId(int parentCategoryId, bool showHidden = false);
         IList<ProductCategory> GetProductCategoriesByProductId(int productId, bool showHidden = false);
+        IList<ProductCategory> GetProductCategoriesByCategoryId(int categoryId);
         void InsertCategory(Category category);
         void UpdateCategory(Category category);
         void DeleteCategory(Category category);
@@ -72,6 +73,11 @@ namespace Nop.Services.Catalog
             return productCategories.Where(pc => pc.Category != null && !pc.Category.Deleted && (showHidden || pc.Category.Published)).ToList();
         }
 
+        public IList<ProductCategory> GetProductCategoriesByCategoryId(int categoryId)
+        {
+            return _productCategoryRepository.Table.Where(pc => pc.CategoryId == categoryId).OrderBy(pc => pc.DisplayOrder).ToList();
+        }
+
         public void InsertCategory(Category category)
         {
             _categoryRepository.Insert(category);
@@ -97,6 +103,7 @@ namespace Nop.Services.Catalog
         Manufacturer GetManufacturerById(int manufacturerId);
         IList<Manufacturer> GetAllManufacturers(bool showHidden = false);
         IList<ProductManufacturer> GetProductManufacturersByProductId(int productId);
+        IList<ProductManufacturer> GetProductManufacturersByManufacturerId(int manufacturerId);
         void InsertProductManufacturer(ProductManufacturer productManufacturer);
         void UpdateProductManufacturer(ProductManufacturer productManufacturer);
         void DeleteProductManufacturer(ProductManufacturer productManufacturer);
@@ -130,6 +137,11 @@ namespace Nop.Services.Catalog
             return _productManufacturerRepository.Table.Where(pm => pm.ProductId == productId).OrderBy(pm => pm.DisplayOrder).ToList();
         }
 
+        public IList<ProductManufacturer> GetProductManufacturersByManufacturerId(int manufacturerId)
+        {
+            return _productManufacturerRepository.Table.Where(pm => pm.ManufacturerId == manufacturerId).OrderBy(pm => pm.DisplayOrder).ToList();
+        }
+
         public void InsertProductManufacturer(ProductManufacturer productManufacturer)
         {
             _productManufacturerRepository.Insert(productManufacturer);
@@ -159,11 +171,6 @@ namespace Nop.Services.Catalog
             bool loadFilterableSpecificationAttributeOptionIds, out IList<int> filterableSpecificationAttributeOptionIds,
             bool showHidden = false);
         void UpdateProductReviewTotals(Product product);
-    }
-
-    public enum ProductSortingEnum
-    {
-        Position = 0
     }
 
     public class ProductService : IProductService
@@ -216,7 +223,7 @@ namespace Nop.Services.Catalog
             if (!string.IsNullOrWhiteSpace(keywords))
                 products = products.Where(p => Contains(p.Name, keywords) || (searchDescriptions && (Contains(p.ShortDescription, keywords) || Contains(p.FullDescription, keywords))));
             var sorted = products.OrderBy(p => position.ContainsKey(p.Id) ? position[p.Id] : 0).ThenBy(p => p.Id);
-            return new PagedList<Product>(sorted, pageIndex, pageSize);
+            return new PagedList<Product>(sorted.AsQueryable(), pageIndex, pageSize);
         }
 
         private static bool Contains(string text, string keywords)

@@ -1,6 +1,6 @@
-// Stand-in for the older host platform: the services the catalog controller of the store takes
-// (those its callers never call are contracts without members), reviews, topics, localized values,
-// messages, the activity log and permissions, and their registration.
+// Stand-in for the older host platform: the services of the product page: specifications,
+// reviews, topics, localized values, the review message, the activity log and permissions (those
+// the catalog controller takes are registered with it), and the registration of the others.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,108 +22,28 @@ using Nop.Core.Infrastructure.DependencyManagement;
 
 namespace Nop.Services.Catalog
 {
-    public interface IProductTemplateService { }
-    public interface ICategoryTemplateService { }
-    public interface IManufacturerTemplateService { }
-    public interface IProductAttributeService { }
-    public interface IProductAttributeParser { }
-    public interface IPriceCalculationService { }
-    public interface IPriceFormatter { }
-    public interface IRecentlyViewedProductsService { }
-    public interface ICompareProductsService { }
-    public interface IProductTagService { }
-    public interface IBackInStockSubscriptionService { }
-    public class ProductTemplateService : IProductTemplateService { }
-    public class CategoryTemplateService : ICategoryTemplateService { }
-    public class ManufacturerTemplateService : IManufacturerTemplateService { }
-    public class ProductAttributeService : IProductAttributeService { }
-    public class ProductAttributeParser : IProductAttributeParser { }
-    public class PriceCalculationService : IPriceCalculationService { }
-    public class PriceFormatter : IPriceFormatter { }
-    public class RecentlyViewedProductsService : IRecentlyViewedProductsService { }
-    public class CompareProductsService : ICompareProductsService { }
-    public class ProductTagService : IProductTagService { }
-    public class BackInStockSubscriptionService : IBackInStockSubscriptionService { }
-
     public interface ISpecificationAttributeService
     {
         /// <summary>
-        /// The product's specification attributes shown on its page, in their display order.
+        /// The product's specification attributes in their display order.
         /// </summary>
         IList<ProductSpecificationAttribute> GetProductSpecificationAttributesByProductId(int productId);
-        SpecificationAttributeOption GetSpecificationAttributeOptionById(int specificationAttributeOptionId);
-        SpecificationAttribute GetSpecificationAttributeById(int specificationAttributeId);
     }
 
     public class SpecificationAttributeService : ISpecificationAttributeService
     {
         private readonly IRepository<ProductSpecificationAttribute> _productSpecificationAttributeRepository;
-        private readonly IRepository<SpecificationAttributeOption> _optionRepository;
-        private readonly IRepository<SpecificationAttribute> _attributeRepository;
 
-        public SpecificationAttributeService(IRepository<ProductSpecificationAttribute> productSpecificationAttributeRepository,
-            IRepository<SpecificationAttributeOption> optionRepository, IRepository<SpecificationAttribute> attributeRepository)
+        public SpecificationAttributeService(IRepository<ProductSpecificationAttribute> productSpecificationAttributeRepository)
         {
             _productSpecificationAttributeRepository = productSpecificationAttributeRepository;
-            _optionRepository = optionRepository;
-            _attributeRepository = attributeRepository;
         }
 
         public IList<ProductSpecificationAttribute> GetProductSpecificationAttributesByProductId(int productId)
         {
-            return _productSpecificationAttributeRepository.Table.Where(a => a.ProductId == productId && a.ShowOnProductPage).OrderBy(a => a.DisplayOrder).ToList();
-        }
-
-        public SpecificationAttributeOption GetSpecificationAttributeOptionById(int specificationAttributeOptionId)
-        {
-            return _optionRepository.GetById(specificationAttributeOptionId);
-        }
-
-        public SpecificationAttribute GetSpecificationAttributeById(int specificationAttributeId)
-        {
-            return _attributeRepository.GetById(specificationAttributeId);
+            return _productSpecificationAttributeRepository.Table.Where(a => a.ProductId == productId).OrderBy(a => a.DisplayOrder).ThenBy(a => a.Id).ToList();
         }
     }
-}
-
-namespace Nop.Services.Tax
-{
-    public interface ITaxService { }
-    public class TaxService : ITaxService { }
-}
-
-namespace Nop.Services.Directory
-{
-    public interface ICurrencyService { }
-    public class CurrencyService : ICurrencyService { }
-}
-
-namespace Nop.Services.Media
-{
-    public interface IPictureService { }
-    public interface IDownloadService { }
-    public class PictureService : IPictureService { }
-    public class DownloadService : IDownloadService { }
-}
-
-namespace Nop.Services.Orders
-{
-    public interface IShoppingCartService { }
-    public interface IOrderReportService { }
-    public class ShoppingCartService : IShoppingCartService { }
-    public class OrderReportService : IOrderReportService { }
-}
-
-namespace Nop.Services.Common
-{
-    public interface IGenericAttributeService { }
-    public class GenericAttributeService : IGenericAttributeService { }
-}
-
-namespace Nop.Services.Helpers
-{
-    public interface IDateTimeHelper { }
-    public class DateTimeHelper : IDateTimeHelper { }
 }
 
 namespace Nop.Services.Customers
@@ -351,43 +271,15 @@ namespace Nop.Services.Security
 
 namespace Nop.Web.Framework
 {
-    using Nop.Services.Catalog;
-    using Nop.Services.Common;
-    using Nop.Services.Customers;
-    using Nop.Services.Directory;
-    using Nop.Services.Helpers;
     using Nop.Services.Localization;
-    using Nop.Services.Logging;
-    using Nop.Services.Media;
-    using Nop.Services.Messages;
-    using Nop.Services.Orders;
-    using Nop.Services.Security;
-    using Nop.Services.Tax;
     using Nop.Services.Topics;
 
     public class ProductPageDependencyRegistrar : IDependencyRegistrar
     {
         public void Register(ContainerBuilder builder, ITypeFinder typeFinder)
         {
-            foreach (var pair in new[]
-            {
-                Tuple.Create(typeof(ProductTemplateService), typeof(IProductTemplateService)), Tuple.Create(typeof(CategoryTemplateService), typeof(ICategoryTemplateService)),
-                Tuple.Create(typeof(ManufacturerTemplateService), typeof(IManufacturerTemplateService)), Tuple.Create(typeof(ProductAttributeService), typeof(IProductAttributeService)),
-                Tuple.Create(typeof(ProductAttributeParser), typeof(IProductAttributeParser)), Tuple.Create(typeof(PriceCalculationService), typeof(IPriceCalculationService)),
-                Tuple.Create(typeof(PriceFormatter), typeof(IPriceFormatter)), Tuple.Create(typeof(RecentlyViewedProductsService), typeof(IRecentlyViewedProductsService)),
-                Tuple.Create(typeof(CompareProductsService), typeof(ICompareProductsService)), Tuple.Create(typeof(ProductTagService), typeof(IProductTagService)),
-                Tuple.Create(typeof(BackInStockSubscriptionService), typeof(IBackInStockSubscriptionService)), Tuple.Create(typeof(SpecificationAttributeService), typeof(ISpecificationAttributeService)),
-                Tuple.Create(typeof(TaxService), typeof(ITaxService)), Tuple.Create(typeof(CurrencyService), typeof(ICurrencyService)),
-                Tuple.Create(typeof(PictureService), typeof(IPictureService)), Tuple.Create(typeof(DownloadService), typeof(IDownloadService)),
-                Tuple.Create(typeof(ShoppingCartService), typeof(IShoppingCartService)), Tuple.Create(typeof(OrderReportService), typeof(IOrderReportService)),
-                Tuple.Create(typeof(GenericAttributeService), typeof(IGenericAttributeService)), Tuple.Create(typeof(DateTimeHelper), typeof(IDateTimeHelper)),
-                Tuple.Create(typeof(CustomerContentService), typeof(ICustomerContentService)), Tuple.Create(typeof(TopicService), typeof(ITopicService)),
-                Tuple.Create(typeof(LocalizedEntityService), typeof(ILocalizedEntityService)), Tuple.Create(typeof(WorkflowMessageService), typeof(IWorkflowMessageService)),
-                Tuple.Create(typeof(CustomerActivityService), typeof(ICustomerActivityService)), Tuple.Create(typeof(PermissionService), typeof(IPermissionService)),
-                Tuple.Create(typeof(WebHelper), typeof(IWebHelper))
-            })
-                builder.RegisterType(pair.Item1).As(pair.Item2).InstancePerHttpRequest();
-            builder.RegisterGeneric(typeof(ConfigurationProvider<>)).As(typeof(IConfigurationProvider<>)).InstancePerLifetimeScope();
+            builder.RegisterType<TopicService>().As<ITopicService>().InstancePerHttpRequest();
+            builder.RegisterType<LocalizedEntityService>().As<ILocalizedEntityService>().InstancePerHttpRequest();
         }
 
         public int Order

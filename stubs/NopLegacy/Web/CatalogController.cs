@@ -1,6 +1,6 @@
 // Stand-in for the older host platform: the store's catalog controller (category and manufacturer
-// pages, a product's specifications, the product reviews model its subclasses prepare), the
-// public models of reviews, specifications and topics and the topic's model mapping.
+// pages) in the shape the plugins derive from (its constructor's 38 arguments), its product boxes,
+// and the models of these pages with the category's own price range and specification filters.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,6 @@ using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Media;
 using Nop.Core.Domain.Orders;
-using Nop.Core.Domain.Topics;
 using Nop.Services.Catalog;
 using Nop.Services.Common;
 using Nop.Services.Customers;
@@ -28,100 +27,121 @@ using Nop.Services.Security;
 using Nop.Services.Seo;
 using Nop.Services.Tax;
 using Nop.Web.Framework.UI.Captcha;
+using Nop.Web.Framework.UI.Paging;
 using Nop.Web.Models.Catalog;
 
 namespace Nop.Web.Models.Catalog
 {
-    public class ProductReviewsModel
+    public partial class CategoryModel
     {
-        public ProductReviewsModel()
+        public CategoryModel()
         {
-            Items = new List<ProductReviewModel>();
-            AddProductReview = new AddProductReviewModel();
+            SubCategories = new List<CategoryModel>();
+            Products = new List<ProductOverviewModel>();
+            PagingFilteringContext = new CatalogPagingFilteringModel();
         }
 
-        public int ProductId { get; set; }
-        public string ProductName { get; set; }
-        public string ProductSeName { get; set; }
-        public IList<ProductReviewModel> Items { get; set; }
-        public AddProductReviewModel AddProductReview { get; set; }
+        public IList<CategoryModel> SubCategories { get; set; }
+        public IList<ProductOverviewModel> Products { get; set; }
+        public CatalogPagingFilteringModel PagingFilteringContext { get; set; }
     }
 
-    public class ProductReviewModel
+    public class ManufacturerModel
     {
         public int Id { get; set; }
-        public string Title { get; set; }
-        public string ReviewText { get; set; }
-        public int Rating { get; set; }
-        public string WrittenOnStr { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string SeName { get; set; }
+        public IList<ProductOverviewModel> Products { get; set; }
     }
 
-    public class AddProductReviewModel
+    public class ProductOverviewModel
     {
-        public string Title { get; set; }
-        public string ReviewText { get; set; }
-        public int Rating { get; set; }
-        public bool SuccessfullyAdded { get; set; }
-        public string Result { get; set; }
-    }
-
-    public class ProductSpecificationModel
-    {
-        public string SpecificationAttributeName { get; set; }
-        public string SpecificationAttributeOption { get; set; }
-    }
-}
-
-namespace Nop.Web.Models.Topics
-{
-    public class TopicModel
-    {
-        public int Id { get; set; }
-        public string SystemName { get; set; }
-        public string Title { get; set; }
-        public string Body { get; set; }
-    }
-}
-
-namespace Nop.Web.Extensions
-{
-    using Nop.Web.Models.Topics;
-
-    public static class MappingExtensions
-    {
-        /// <summary>
-        /// The topic with its title and body in the working language.
-        /// </summary>
-        public static TopicModel ToModel(this Topic entity)
+        public ProductOverviewModel()
         {
-            return new TopicModel
+            ProductPrice = new ProductPriceModel();
+        }
+
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string ShortDescription { get; set; }
+        public string SeName { get; set; }
+        public ProductPriceModel ProductPrice { get; set; }
+
+        public class ProductPriceModel
+        {
+            public string Price { get; set; }
+
+            /// <summary>
+            /// Set for a product with no or several variants: the variant is chosen on its page.
+            /// </summary>
+            public bool DisableBuyButton { get; set; }
+        }
+    }
+
+    /// <summary>
+    /// Paging (PageNumber is 1-based), sorting and view mode of a product list, and the category's
+    /// own filters.
+    /// </summary>
+    public class CatalogPagingFilteringModel : IPageableModel
+    {
+        public CatalogPagingFilteringModel()
+        {
+            PriceRangeFilter = new PriceRangeFilterModel();
+            SpecificationFilter = new SpecificationFilterModel();
+        }
+
+        public int OrderBy { get; set; }
+        public int PageNumber { get; set; }
+        public int PageSize { get; set; }
+        public string ViewMode { get; set; }
+        public int PageIndex { get; private set; }
+        public int TotalItems { get; private set; }
+        public int TotalPages { get; private set; }
+        public PriceRangeFilterModel PriceRangeFilter { get; set; }
+        public SpecificationFilterModel SpecificationFilter { get; set; }
+
+        public void LoadPagedList<T>(IPagedList<T> pagedList)
+        {
+            PageIndex = pagedList.PageIndex;
+            PageNumber = pagedList.PageIndex + 1;
+            PageSize = pagedList.PageSize;
+            TotalItems = pagedList.TotalCount;
+            TotalPages = pagedList.TotalPages;
+        }
+
+        public class PriceRangeFilterModel
+        {
+            public PriceRangeFilterModel()
             {
-                Id = entity.Id,
-                SystemName = entity.SystemName,
-                Title = entity.GetLocalized(x => x.Title),
-                Body = entity.GetLocalized(x => x.Body)
-            };
+                Items = new List<string>();
+            }
+
+            public bool Enabled { get; set; }
+            public IList<string> Items { get; set; }
+        }
+
+        public class SpecificationFilterModel
+        {
+            public SpecificationFilterModel()
+            {
+                Items = new List<string>();
+            }
+
+            public bool Enabled { get; set; }
+            public IList<string> Items { get; set; }
         }
     }
 }
 
 namespace Nop.Web.Controllers
 {
-    public class PageModel<T>
-    {
-        public T Entity { get; set; }
-        public IList<Category> SubCategories { get; set; }
-        public IList<Product> Products { get; set; }
-    }
-
     public partial class CatalogController : BaseNopController
     {
         private readonly ICategoryService _categoryService;
         private readonly IManufacturerService _manufacturerService;
         private readonly IProductService _productService;
-        private readonly IWorkContext _workContext;
-        private readonly ISpecificationAttributeService _specificationAttributeService;
-        private readonly ICustomerContentService _customerContentService;
+        private readonly IPriceFormatter _priceFormatter;
 
         public CatalogController(ICategoryService categoryService, IManufacturerService manufacturerService,
             IProductService productService, IProductTemplateService productTemplateService,
@@ -146,68 +166,93 @@ namespace Nop.Web.Controllers
             _categoryService = categoryService;
             _manufacturerService = manufacturerService;
             _productService = productService;
-            _workContext = workContext;
+            _priceFormatter = priceFormatter;
             _specificationAttributeService = specificationAttributeService;
             _customerContentService = customerContentService;
         }
 
-        private IList<Product> Products(int categoryId, int manufacturerId)
+        /// <summary>
+        /// The price of a variant now: its special price while that is open, else its price.
+        /// </summary>
+        private static decimal CurrentPrice(ProductVariant variant)
         {
-            IList<int> filterableSpecificationAttributeOptionIds;
-            return _productService.SearchProducts(categoryId, manufacturerId, null, null, null, 0, null, false, _workContext.WorkingLanguage.Id,
-                new List<int>(), ProductSortingEnum.Position, 0, int.MaxValue, false, out filterableSpecificationAttributeOptionIds);
+            var now = DateTime.UtcNow;
+            return variant.SpecialPrice.HasValue && (!variant.SpecialPriceStartDateTimeUtc.HasValue || variant.SpecialPriceStartDateTimeUtc < now) &&
+                   (!variant.SpecialPriceEndDateTimeUtc.HasValue || variant.SpecialPriceEndDateTimeUtc > now) ? variant.SpecialPrice.Value : variant.Price;
         }
 
-        public ActionResult Category(int categoryId)
+        /// <summary>
+        /// The product boxes: name, short description, slug and, when asked, the lowest price of
+        /// the variants (the store has no pictures or box specifications).
+        /// </summary>
+        protected IEnumerable<ProductOverviewModel> PrepareProductOverviewModels(IEnumerable<Product> products,
+            bool preparePriceModel = true, bool preparePictureModel = true, int? productThumbPictureSize = null,
+            bool prepareSpecificationAttributes = false, bool forceRedirectionAfterAddingToCart = false)
+        {
+            var models = new List<ProductOverviewModel>();
+            foreach (var product in products)
+            {
+                var model = new ProductOverviewModel { Id = product.Id, Name = product.Name, ShortDescription = product.ShortDescription, SeName = product.GetSeName() };
+                if (preparePriceModel)
+                {
+                    var variants = _productService.GetProductVariantsByProductId(product.Id);
+                    model.ProductPrice.DisableBuyButton = variants.Count != 1;
+                    if (variants.Count > 0)
+                        model.ProductPrice.Price = _priceFormatter.FormatPrice(variants.Min(v => CurrentPrice(v)));
+                }
+                models.Add(model);
+            }
+            return models;
+        }
+
+        private IList<Product> VisibleProducts(IEnumerable<int> productIds)
+        {
+            return productIds.Select(id => _productService.GetProductById(id)).Where(p => p != null && p.Published && !p.Deleted).ToList();
+        }
+
+        public virtual ActionResult Category(int categoryId, CatalogPagingFilteringModel command)
         {
             var category = _categoryService.GetCategoryById(categoryId);
             if (category == null || !category.Published || category.Deleted)
                 return HttpNotFound();
-            return View(new PageModel<Category>
+
+            var products = VisibleProducts(_categoryService.GetProductCategoriesByCategoryId(categoryId).Select(pc => pc.ProductId));
+            var model = new CategoryModel { Id = category.Id, Name = category.Name, Description = category.Description, SeName = category.GetSeName() };
+            model.SubCategories = _categoryService.GetAllCategoriesByParentCategoryId(categoryId)
+                .Select(c => new CategoryModel { Id = c.Id, Name = c.Name, SeName = c.GetSeName() }).ToList();
+            model.Products = PrepareProductOverviewModels(products).ToList();
+
+            // the category's price ranges ("from-to;…", either end may be empty) and the
+            // specifications of its products
+            var priceFilter = model.PagingFilteringContext.PriceRangeFilter;
+            foreach (var range in (category.PriceRanges ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                Entity = category,
-                SubCategories = _categoryService.GetAllCategoriesByParentCategoryId(categoryId),
-                Products = Products(categoryId, 0)
-            });
+                var ends = range.Split('-');
+                priceFilter.Items.Add(ends[0].Trim() + " - " + (ends.Length > 1 ? ends[1].Trim() : string.Empty));
+            }
+            priceFilter.Enabled = priceFilter.Items.Count > 0;
+            var specificationFilter = model.PagingFilteringContext.SpecificationFilter;
+            specificationFilter.Items = products.SelectMany(p => p.ProductSpecificationAttributes)
+                .Select(psa => psa.SpecificationAttributeOption).Where(o => o != null)
+                .Select(o => o.SpecificationAttribute.Name + ": " + o.Name).Distinct().OrderBy(s => s).ToList();
+            specificationFilter.Enabled = specificationFilter.Items.Count > 0;
+            return View(model);
         }
 
-        public ActionResult Manufacturer(int manufacturerId)
+        public virtual ActionResult Manufacturer(int manufacturerId, CatalogPagingFilteringModel command)
         {
             var manufacturer = _manufacturerService.GetManufacturerById(manufacturerId);
             if (manufacturer == null || !manufacturer.Published || manufacturer.Deleted)
                 return HttpNotFound();
-            return View(new PageModel<Manufacturer> { Entity = manufacturer, Products = Products(0, manufacturerId) });
-        }
 
-        /// <summary>
-        /// The names and values of the product's specification attributes shown on its page.
-        /// </summary>
-        [ChildActionOnly]
-        public ActionResult ProductSpecifications(int productId)
-        {
-            var model = new List<ProductSpecificationModel>();
-            foreach (var attribute in _specificationAttributeService.GetProductSpecificationAttributesByProductId(productId))
+            return View(new ManufacturerModel
             {
-                var option = _specificationAttributeService.GetSpecificationAttributeOptionById(attribute.SpecificationAttributeOptionId);
-                var specification = option == null ? null : _specificationAttributeService.GetSpecificationAttributeById(option.SpecificationAttributeId);
-                if (specification != null)
-                    model.Add(new ProductSpecificationModel { SpecificationAttributeName = specification.Name, SpecificationAttributeOption = option.Name });
-            }
-            return PartialView(model);
-        }
-
-        /// <summary>
-        /// The product's name and slug and its approved reviews, the oldest first.
-        /// </summary>
-        [NonAction]
-        protected void PrepareProductReviewsModel(ProductReviewsModel model, Product product)
-        {
-            model.ProductId = product.Id;
-            model.ProductName = product.GetLocalized(x => x.Name);
-            model.ProductSeName = product.GetSeName();
-            model.Items = _customerContentService.GetAllProductReviews(product.Id, true)
-                .Select(r => new ProductReviewModel { Id = r.Id, Title = r.Title, ReviewText = r.ReviewText, Rating = r.Rating, WrittenOnStr = r.CreatedOnUtc.ToString("yyyy-MM-dd HH:mm") })
-                .ToList();
+                Id = manufacturer.Id,
+                Name = manufacturer.Name,
+                Description = manufacturer.Description,
+                SeName = manufacturer.GetSeName(),
+                Products = PrepareProductOverviewModels(VisibleProducts(_manufacturerService.GetProductManufacturersByManufacturerId(manufacturerId).Select(pm => pm.ProductId))).ToList()
+            });
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Nop.Web.Framework
         }
     }
 
-    public class WorkContext : IWorkContext
+    public partial class WorkContext : IWorkContext
     {
         private readonly ICustomerService _customerService;
         private readonly ILanguageService _languageService;
@@ -158,12 +158,6 @@ namespace Nop.Web.Framework.Localization
     }
 }
 
-namespace Nop.Web.Framework.UI.Captcha
-{
-    public class CaptchaSettings : ISettings
-    {
-    }
-}
 
 namespace Nop.Web.Framework.Controllers
 {
@@ -287,7 +281,7 @@ namespace Nop.Admin.Controllers
 
 namespace Nop.Web.Models.Catalog
 {
-    public class CategoryModel
+    public partial class CategoryModel
     {
         public int Id { get; set; }
         public string Name { get; set; }
