@@ -223,6 +223,16 @@ namespace Nop.Core.Domain.Catalog
 
     public class CatalogSettings : ISettings
     {
+        public CatalogSettings()
+        {
+            DefaultProductRatingValue = 5;
+        }
+
+        public bool AllowAnonymousUsersToReviewProduct { get; set; }
+        public int DefaultProductRatingValue { get; set; }
+        public bool ProductReviewsMustBeApproved { get; set; }
+        public bool NotifyStoreOwnerAboutNewProductReviews { get; set; }
+
         /// <summary>
         /// "grid" or "list".
         /// </summary>
@@ -305,6 +315,7 @@ namespace Nop.Core.Domain.Localization
 {
     public class LocalizationSettings : ISettings
     {
+        public int DefaultAdminLanguageId { get; set; }
     }
 }
 

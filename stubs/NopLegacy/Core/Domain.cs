@@ -2,6 +2,7 @@
 // (one product variant per product).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Nop.Core.Configuration;
 
 namespace Nop.Core.Domain.Localization
@@ -81,6 +82,32 @@ namespace Nop.Core.Domain.Customers
         public string Email { get; set; }
         public bool Active { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+
+        private ICollection<CustomerRole> _customerRoles;
+
+        public ICollection<CustomerRole> CustomerRoles
+        {
+            get { return _customerRoles ?? (_customerRoles = new List<CustomerRole>()); }
+            set { _customerRoles = value; }
+        }
+    }
+
+    public class CustomerRole : BaseEntity
+    {
+        public string Name { get; set; }
+        public string SystemName { get; set; }
+        public bool Active { get; set; }
+    }
+
+    public static class CustomerExtensions
+    {
+        /// <summary>
+        /// Whether the customer is in the active role "Guests".
+        /// </summary>
+        public static bool IsGuest(this Customer customer)
+        {
+            return customer.CustomerRoles.Any(r => r.Active && r.SystemName == "Guests");
+        }
     }
 }
 
@@ -168,6 +195,11 @@ namespace Nop.Core.Domain.Catalog
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+        public bool AllowCustomerReviews { get; set; }
+        public int ApprovedRatingSum { get; set; }
+        public int NotApprovedRatingSum { get; set; }
+        public int ApprovedTotalReviews { get; set; }
+        public int NotApprovedTotalReviews { get; set; }
     }
 
     public partial class ProductVariant : BaseEntity
@@ -207,5 +239,66 @@ namespace Nop.Core.Domain.Catalog
         /// Filled by the manufacturer service and the product's ProductManufacturers when they return the row.
         /// </summary>
         public Manufacturer Manufacturer { get; set; }
+    }
+}
+
+// The entities and settings of the product page's reviews, topics and messages, and the admin
+// area's settings.
+namespace Nop.Core.Domain.Catalog
+{
+    public class CustomerContent : BaseEntity
+    {
+        public int CustomerId { get; set; }
+        public string IpAddress { get; set; }
+        public bool IsApproved { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+        public DateTime UpdatedOnUtc { get; set; }
+    }
+
+    public class ProductReview : CustomerContent
+    {
+        public int ProductId { get; set; }
+        public string Title { get; set; }
+        public string ReviewText { get; set; }
+        public int Rating { get; set; }
+        public int HelpfulYesTotal { get; set; }
+        public int HelpfulNoTotal { get; set; }
+    }
+
+}
+
+namespace Nop.Core.Domain.Topics
+{
+    using Nop.Core.Domain.Localization;
+
+    public class Topic : BaseEntity, ILocalizedEntity
+    {
+        public string SystemName { get; set; }
+        public string Title { get; set; }
+        public string Body { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Messages
+{
+    public class QueuedEmail : BaseEntity
+    {
+        public string To { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+        public DateTime CreatedOnUtc { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Common
+{
+    public class AdminAreaSettings : ISettings
+    {
+        public AdminAreaSettings()
+        {
+            GridPageSize = 15;
+        }
+
+        public int GridPageSize { get; set; }
     }
 }

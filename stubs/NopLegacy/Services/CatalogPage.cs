@@ -1,8 +1,9 @@
 // Stand-in for the older host platform: what the catalog controller's constructor takes and what
-// its pages call: paged lists, category templates, the working currency and its conversion and
-// format, tax rates, and the services it only passes on (no members). Registered by the registrar
-// at the end (the configuration provider, pictures, customer activities and recently viewed
-// products are the host services' own, registered with them).
+// its pages call: paged lists, the visitor's address, category templates, the working currency and
+// its conversion and format, tax rates, and the services it only passes on (no members). Registered
+// by the registrar at the end, with the product page's services it takes (ProductPage.cs); the
+// configuration provider, pictures, customer activities and recently viewed products are the host
+// services' own, registered with them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,9 +61,19 @@ namespace Nop.Core
         public int TotalPages { get; private set; }
     }
 
-    public interface IWebHelper { }
+    public interface IWebHelper
+    {
+        string GetCurrentIpAddress();
+    }
 
-    public class WebHelper : IWebHelper { }
+    public class WebHelper : IWebHelper
+    {
+        public string GetCurrentIpAddress()
+        {
+            var context = System.Web.HttpContext.Current;
+            return context == null ? string.Empty : context.Request.UserHostAddress ?? string.Empty;
+        }
+    }
 }
 
 namespace Nop.Services.Catalog
@@ -116,7 +127,6 @@ namespace Nop.Services.Catalog
     public interface IProductAttributeService { }
     public interface IProductAttributeParser { }
     public interface IPriceCalculationService { }
-    public interface ISpecificationAttributeService { }
     public interface ICompareProductsService { }
     public interface IProductTagService { }
     public interface IBackInStockSubscriptionService { }
@@ -125,7 +135,6 @@ namespace Nop.Services.Catalog
     public class ProductAttributeService : IProductAttributeService { }
     public class ProductAttributeParser : IProductAttributeParser { }
     public class PriceCalculationService : IPriceCalculationService { }
-    public class SpecificationAttributeService : ISpecificationAttributeService { }
     public class CompareProductsService : ICompareProductsService { }
     public class ProductTagService : IProductTagService { }
     public class BackInStockSubscriptionService : IBackInStockSubscriptionService { }
@@ -179,12 +188,6 @@ namespace Nop.Services.Common
     public class GenericAttributeService : IGenericAttributeService { }
 }
 
-namespace Nop.Services.Customers
-{
-    public interface ICustomerContentService { }
-    public class CustomerContentService : ICustomerContentService { }
-}
-
 namespace Nop.Services.Helpers
 {
     public interface IDateTimeHelper { }
@@ -197,24 +200,12 @@ namespace Nop.Services.Media
     public class DownloadService : IDownloadService { }
 }
 
-namespace Nop.Services.Messages
-{
-    public interface IWorkflowMessageService { }
-    public class WorkflowMessageService : IWorkflowMessageService { }
-}
-
 namespace Nop.Services.Orders
 {
     public interface IShoppingCartService { }
     public interface IOrderReportService { }
     public class ShoppingCartService : IShoppingCartService { }
     public class OrderReportService : IOrderReportService { }
-}
-
-namespace Nop.Services.Security
-{
-    public interface IPermissionService { }
-    public class PermissionService : IPermissionService { }
 }
 
 namespace Nop.Web.Framework.UI.Captcha

@@ -1,7 +1,7 @@
 // Stand-in for the older host platform: the store's catalog controller (category and manufacturer
 // pages with their meta data) in the shape the plugins derive from (its constructor's 38 arguments),
 // its product boxes, and the category page's paging with the category's own price range and
-// specification filters; its other pages are in Catalog.cs.
+// specification filters; its other parts are in Catalog.cs and ProductPage.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -135,6 +135,8 @@ namespace Nop.Web.Controllers
             _productService = productService;
             _priceFormatter = priceFormatter;
             _recentlyViewedProductsService = recentlyViewedProductsService;
+            _specificationAttributeService = specificationAttributeService;
+            _customerContentService = customerContentService;
         }
 
         /// <summary>

@@ -172,6 +172,15 @@ namespace Nop.Web.Framework.Controllers
     public abstract class BaseController : Controller
     {
         /// <summary>
+        /// Mono checks a request's whole form when it is first read, so the values of [AllowHtml]
+        /// properties would be refused too: the stand-in leaves requests unchecked.
+        /// </summary>
+        protected BaseController()
+        {
+            ValidateRequest = false;
+        }
+
+        /// <summary>
         /// Shown on this page, or on the next one when persisted.
         /// </summary>
         protected virtual void SuccessNotification(string message, bool persistForTheNextRequest = true)
@@ -192,6 +201,52 @@ namespace Nop.Web.Framework.Controllers
             if (!store.TryGetValue(key, out messages))
                 store[key] = messages = new List<string>();
             ((List<string>)messages).Add(message);
+        }
+    }
+}
+
+namespace Nop.Web.Framework.Controllers
+{
+    /// <summary>
+    /// The action answers a post that holds one of the form values (the submit buttons' names).
+    /// </summary>
+    public class FormValueRequiredAttribute : ActionMethodSelectorAttribute
+    {
+        private readonly string[] _submitButtonNames;
+
+        public FormValueRequiredAttribute(params string[] submitButtonNames)
+        {
+            _submitButtonNames = submitButtonNames;
+        }
+
+        public override bool IsValidForRequest(ControllerContext controllerContext, MethodInfo methodInfo)
+        {
+            var form = controllerContext.HttpContext.Request.Form;
+            return _submitButtonNames.Any(name => form[name] != null);
+        }
+    }
+
+    /// <summary>
+    /// Sets the action's parameter: whether the form value of the name is the given value (which
+    /// submit button was used).
+    /// </summary>
+    public class FormValueExistsAttribute : ActionFilterAttribute
+    {
+        private readonly string _name;
+        private readonly string _value;
+        private readonly string _actionParameterName;
+
+        public FormValueExistsAttribute(string name, string value, string actionParameterName)
+        {
+            _name = name;
+            _value = value;
+            _actionParameterName = actionParameterName;
+        }
+
+        public override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            var formValue = filterContext.HttpContext.Request.Form[_name];
+            filterContext.ActionParameters[_actionParameterName] = string.Equals(formValue, _value, StringComparison.OrdinalIgnoreCase);
         }
     }
 }
@@ -221,13 +276,21 @@ namespace Nop.Web.Framework.Controllers
 
 namespace Nop.Admin.Controllers
 {
+    using Nop.Services.Localization;
+    using Nop.Web.Framework.Localization;
+
     public abstract class BaseNopController : Nop.Web.Framework.Controllers.BaseController
     {
+        protected ActionResult AccessDeniedView()
+        {
+            return new HttpUnauthorizedResult();
+        }
+
         /// <summary>
-        /// One localized model per language, each given to configure with its language's id.
+        /// One locale of the model for each language, set up by configure (given its language).
         /// </summary>
         protected virtual void AddLocales<TLocalizedModelLocal>(ILanguageService languageService, IList<TLocalizedModelLocal> locales,
-            Action<TLocalizedModelLocal, int> configure) where TLocalizedModelLocal : Nop.Web.Framework.Localization.ILocalizedModelLocal, new()
+            Action<TLocalizedModelLocal, int> configure = null) where TLocalizedModelLocal : ILocalizedModelLocal, new()
         {
             foreach (var language in languageService.GetAllLanguages(true))
             {
