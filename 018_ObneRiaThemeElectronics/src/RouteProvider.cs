@@ -2,7 +2,7 @@ namespace ObneRia.Theme.Electronics
 {
     using System.Web.Mvc;
     using System.Web.Routing;
-    using Nop.Web.Framework.Localization;
+    using global::Nop.Web.Framework.Localization;
     using ObneRia.Nop.Framework.Constants;
     using ObneRia.Nop.Framework.Domain;
     using ObneRia.Nop.Framework.Routing;

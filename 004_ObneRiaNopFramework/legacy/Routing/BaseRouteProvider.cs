@@ -2,7 +2,11 @@ using System;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Routing;
+using Nop.Core.Infrastructure;
+using Nop.Core.Plugins;
+using Nop.Services.Configuration;
 using Nop.Web.Framework.Mvc.Routes;
+using ObneRia.Nop.Framework.Domain;
 using ObneRia.Nop.Framework.MVCExtensions;
 using ObneRia.Nop.Framework.ViewEngines;
 
@@ -56,6 +60,31 @@ namespace ObneRia.Nop.Framework.Routing
 
         protected virtual void CheckThemePluginIntegrationSettings()
         {
+        }
+
+        /// <summary>
+        /// When the theme's plugin (by its system name) is there and its integration settings
+        /// (TSettings) are not stored yet, stores them: made by the factory from the integration
+        /// settings shared by the themes, integrated with the ajax cart as the theme says.
+        /// </summary>
+        protected void CheckThemePluginIntegrationSettingsByPluginName<TSettings>(Func<ThemePluginsIntegrationSettings, TSettings> createSettings)
+            where TSettings : ThemePluginsIntegrationSettings, new()
+        {
+            if (EngineContext.Current.Resolve<IPluginFinder>().GetPluginDescriptorBySystemName(PluginSystemName, false) == null)
+            {
+                return;
+            }
+
+            var settingService = EngineContext.Current.Resolve<ISettingService>();
+            var prefix = typeof(TSettings).Name + ".";
+            if (settingService.GetAllSettings().Any(s => s.Name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)))
+            {
+                return;
+            }
+
+            var settings = createSettings(settingService.LoadSetting<ThemePluginsIntegrationSettings>());
+            settings.IntegrateNopAjaxCart = ThemeIntegratedWithAjaxCart;
+            settingService.SaveSetting(settings);
         }
 
         /// <summary>

@@ -1,14 +1,13 @@
 namespace ObneRia.Theme.Electronics.Controllers
 {
     using System.Web.Mvc;
-    using Nop.Admin.Controllers;
-    using Nop.Core;
-    using Nop.Core.Caching;
-    using Nop.Services.Configuration;
-    using Nop.Services.Localization;
-    using Nop.Services.Security;
-    using Nop.Web.Framework.Controllers;
-    using Nop.Web.Framework.Kendoui;
+    using global::Nop.Admin.Controllers;
+    using global::Nop.Core;
+    using global::Nop.Core.Caching;
+    using global::Nop.Services.Configuration;
+    using global::Nop.Services.Localization;
+    using global::Nop.Services.Security;
+    using global::Nop.Web.Framework.Controllers;
     using ObneRia.Nop.Framework.Mappings;
     using ObneRia.Nop.Framework.Model;
     using ObneRia.Theme.Electronics.Domain;

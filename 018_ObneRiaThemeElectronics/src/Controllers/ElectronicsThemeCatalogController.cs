@@ -4,11 +4,10 @@ namespace ObneRia.Theme.Electronics.Controllers
     using System.Collections.Generic;
     using System.Linq;
     using System.Web.Mvc;
-    using Nop.Core.Domain.Catalog;
-    using Nop.Services.Catalog;
-    using Nop.Services.Localization;
-    using Nop.Services.Seo;
-    using ObneRia.Nop.Framework.Controllers;
+    using global::Nop.Core.Domain.Catalog;
+    using global::Nop.Services.Catalog;
+    using global::Nop.Services.Localization;
+    using global::Nop.Services.Seo;
     using ObneRia.Theme.Electronics.Models.Catalog;
     using ObneRia.Theme.Electronics.Models.Common;
 
@@ -115,7 +114,7 @@ namespace ObneRia.Theme.Electronics.Controllers
                     model.Product = new CompareProductsProductModel { DisplayName = product.GetLocalized(x => x.Name)};
                 }
 
-                return View(model);
+                return PartialView(model);
             }
 
             // No valid start category, so the view gets a model with breadcrumbs turned off.
@@ -124,7 +123,7 @@ namespace ObneRia.Theme.Electronics.Controllers
                 DisplayCategoryBreadcrumb = false
             };
 
-            return View(emptyModel);
+            return PartialView(emptyModel);
         }
         #endregion
     }

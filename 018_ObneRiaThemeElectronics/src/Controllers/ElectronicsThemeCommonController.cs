@@ -2,13 +2,12 @@ namespace ObneRia.Theme.Electronics.Controllers
 {
     using System.Linq;
     using System.Web.Mvc;
-    using Nop.Core;
-    using Nop.Core.Domain.Catalog;
-    using Nop.Core.Domain.Common;
-    using Nop.Core.Domain.Orders;
-    using Nop.Services.Catalog;
-    using Nop.Services.Localization;
-    using ObneRia.Nop.Framework.Controllers;
+    using global::Nop.Core;
+    using global::Nop.Core.Domain.Catalog;
+    using global::Nop.Core.Domain.Common;
+    using global::Nop.Core.Domain.Orders;
+    using global::Nop.Services.Catalog;
+    using global::Nop.Services.Localization;
     using ObneRia.Theme.Electronics.Models.Common;
 
     /// <summary>

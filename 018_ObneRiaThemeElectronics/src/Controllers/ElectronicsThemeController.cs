@@ -2,11 +2,10 @@ namespace ObneRia.Theme.Electronics.Controllers
 {
     using System;
     using System.Web.Mvc;
-    using ObneRia.Nop.Framework.Controllers;
     using ObneRia.Theme.Electronics.Models.Common;
-    using Nop.Web.Framework.Localization;
-    using Nop.Core.Domain;
-    using Nop.Services.Localization;
+    using global::Nop.Web.Framework.Localization;
+    using global::Nop.Core.Domain;
+    using global::Nop.Services.Localization;
     using ObneRia.Theme.Electronics.Domain;
 
     public class ElectronicsThemeController : Controller
@@ -50,7 +49,7 @@ namespace ObneRia.Theme.Electronics.Controllers
         [ChildActionOnly]
         public ActionResult ContentCopyrightNotice()
         {
-            string copyrightNoticeString = this.localizationService.GetResource("norveRia.Theme.Electronics.Common.FooterCopyright");
+            string copyrightNoticeString = this.localizationService.GetResource("ObneRia.Themes.Electronics.Common.FooterCopyright");
             // The resource string takes {0} as the current year and {1} as the store name, for
             // example 2024 and the store name.
             copyrightNoticeString = String.Format(copyrightNoticeString, DateTime.Now.Year, this.storeInformationSettings.StoreName);

@@ -1,6 +1,6 @@
 namespace ObneRia.Theme.Electronics.Domain
 {
-    using Nop.Core.Configuration;
+    using global::Nop.Core.Configuration;
 
     /// <summary>
     /// Stored through ISettings, so each property is persisted as its own setting keyed by class

@@ -51,7 +51,7 @@ namespace ObneRia.Theme.Electronics.Plugin
 
             // Stores the default as false; the third argument asks the setting service to clear
             // its cache after saving.
-            settingService.SetSetting<bool>("DefaultCategoryNavigationEnabled", false, true);
+            settingService.SetSetting<bool>("ElectronicsThemeSettings.DefaultCategoryNavigationEnabled", false, true);
         }
 
         #endregion

@@ -1,10 +1,14 @@
 // Stand-in for the older host's web application: the admin area's home page, menu (the installed
-// plugins' menu items), plugin list with install and uninstall, and the widgets page with each
-// widget's configuration.
+// plugins' menu items), plugin list with install and uninstall, the widgets page with each
+// widget's configuration, and the store's name and theme (the folders of ~/Themes).
+using System.IO;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Routing;
+using Nop.Core;
+using Nop.Core.Domain;
 using Nop.Core.Plugins;
+using Nop.Services.Configuration;
 using Nop.Services.Cms;
 using Nop.Web.Framework.Menu;
 
@@ -128,6 +132,37 @@ namespace Nop.Admin.Controllers
             if (widget == null)
                 return RedirectToAction("List");
             return View(Prepare(widget));
+        }
+    }
+
+    public class SettingController : BaseNopController
+    {
+        private readonly ISettingService _settingService;
+        private readonly StoreInformationSettings _storeInformationSettings;
+
+        public SettingController(ISettingService settingService, StoreInformationSettings storeInformationSettings)
+        {
+            _settingService = settingService;
+            _storeInformationSettings = storeInformationSettings;
+        }
+
+        /// <summary>
+        /// The store's name and theme: "DefaultClean" (the host's own views) or a theme of ~/Themes.
+        /// </summary>
+        public ActionResult GeneralCommon()
+        {
+            var folder = CommonHelper.MapPath("~/Themes");
+            ViewBag.Themes = new[] { "DefaultClean" }
+                .Concat(Directory.Exists(folder) ? Directory.GetDirectories(folder).Select(Path.GetFileName) : new string[0]).ToList();
+            return View(_storeInformationSettings);
+        }
+
+        [HttpPost]
+        public ActionResult GeneralCommon(StoreInformationSettings model)
+        {
+            _settingService.SaveSetting(model);
+            SuccessNotification("The configuration has been updated.");
+            return RedirectToAction("GeneralCommon");
         }
     }
 }

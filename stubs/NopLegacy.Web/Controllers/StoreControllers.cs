@@ -1,13 +1,17 @@
 // Stand-in for the older host's web application: the store pages (home, category, manufacturer,
-// product, cart) and the widgets of a zone.
+// product, cart) and the widgets of a zone; a product added to the cart (of the current customer) or
+// to the compare list.
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Routing;
+using Nop.Core;
 using Nop.Core.Data;
 using Nop.Core.Domain.Catalog;
+using Nop.Core.Domain.Orders;
 using Nop.Services.Catalog;
 using Nop.Services.Cms;
+using Nop.Services.Seo;
 
 namespace Nop.Web.Controllers
 {
@@ -46,10 +50,13 @@ namespace Nop.Web.Controllers
         private readonly IRepository<Product> _productRepository;
         private readonly IRepository<ProductCategory> _productCategoryRepository;
         private readonly IRepository<ProductManufacturer> _productManufacturerRepository;
+        private readonly ICompareProductsService _compareProductsService;
 
         public CatalogController(ICategoryService categoryService, IManufacturerService manufacturerService, IRepository<Product> productRepository,
-            IRepository<ProductCategory> productCategoryRepository, IRepository<ProductManufacturer> productManufacturerRepository)
+            IRepository<ProductCategory> productCategoryRepository, IRepository<ProductManufacturer> productManufacturerRepository,
+            ICompareProductsService compareProductsService)
         {
+            _compareProductsService = compareProductsService;
             _categoryService = categoryService;
             _manufacturerService = manufacturerService;
             _productRepository = productRepository;
@@ -87,6 +94,16 @@ namespace Nop.Web.Controllers
                 Products = Products(_productManufacturerRepository.Table.Where(pm => pm.ManufacturerId == manufacturerId).OrderBy(pm => pm.DisplayOrder).Select(pm => pm.ProductId))
             });
         }
+
+        [HttpPost]
+        public ActionResult AddProductToCompareList(int productId)
+        {
+            var product = _productRepository.GetById(productId);
+            if (product == null || !product.Published || product.Deleted)
+                return HttpNotFound();
+            _compareProductsService.AddProductToCompareList(productId);
+            return RedirectToRoute("Product", new { SeName = product.GetSeName() });
+        }
     }
 
     public class ProductController : BaseNopController
@@ -110,9 +127,45 @@ namespace Nop.Web.Controllers
 
     public class ShoppingCartController : BaseNopController
     {
+        private readonly IWorkContext _workContext;
+        private readonly IRepository<ShoppingCartItem> _shoppingCartItemRepository;
+
+        public ShoppingCartController(IWorkContext workContext, IRepository<ShoppingCartItem> shoppingCartItemRepository)
+        {
+            _workContext = workContext;
+            _shoppingCartItemRepository = shoppingCartItemRepository;
+        }
+
+        private IList<ShoppingCartItem> CartItems()
+        {
+            return _workContext.CurrentCustomer.ShoppingCartItems.Where(i => i.ShoppingCartType == ShoppingCartType.ShoppingCart).ToList();
+        }
+
         public ActionResult Cart()
         {
-            return View();
+            return View(CartItems());
+        }
+
+        /// <summary>
+        /// A variant already in the cart gets the quantity added to its line.
+        /// </summary>
+        [HttpPost]
+        public ActionResult AddProductToCart(int productVariantId, int quantity = 1)
+        {
+            var item = CartItems().FirstOrDefault(i => i.ProductVariantId == productVariantId);
+            if (item == null)
+            {
+                _shoppingCartItemRepository.Insert(new ShoppingCartItem
+                {
+                    CustomerId = _workContext.CurrentCustomer.Id, ProductVariantId = productVariantId, ShoppingCartType = ShoppingCartType.ShoppingCart, Quantity = quantity
+                });
+            }
+            else
+            {
+                item.Quantity += quantity;
+                _shoppingCartItemRepository.Update(item);
+            }
+            return RedirectToRoute("ShoppingCart");
         }
     }
 

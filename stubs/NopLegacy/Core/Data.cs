@@ -173,7 +173,8 @@ namespace Nop.Data
                 var product = Insert(new Product
                 {
                     Name = (string)item["Name"], ShortDescription = (string)item["ShortDescription"], FullDescription = (string)item["FullDescription"],
-                    ShowOnHomePage = (bool?)item["ShowOnHomepage"] ?? false, Published = true, CreatedOnUtc = DateTime.UtcNow
+                    ShowOnHomePage = (bool?)item["ShowOnHomepage"] ?? false, Published = true, CreatedOnUtc = DateTime.UtcNow,
+                    SeName = SeoExtensions.GetSeName((string)item["Name"])
                 });
                 Slug(product, product.Name);
                 Insert(new ProductVariant { ProductId = product.Id, Sku = (string)item["Sku"], Price = (decimal?)item["Price"] ?? 0, OldPrice = (decimal?)item["OldPrice"] ?? 0, Published = true });

@@ -1,8 +1,10 @@
 // Stand-in for the older host platform: the entities and settings classes the older callers use
-// (one product variant per product).
+// (one product variant per product; a navigation property reads its rows from the in-memory store).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Nop.Core.Configuration;
+using Nop.Data;
 
 namespace Nop.Core.Domain.Localization
 {
@@ -70,6 +72,14 @@ namespace Nop.Core.Domain.Customers
         public string Email { get; set; }
         public bool Active { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+
+        /// <summary>
+        /// The customer's cart and wishlist items (read from the store, as a lazy-loaded navigation).
+        /// </summary>
+        public virtual ICollection<Nop.Core.Domain.Orders.ShoppingCartItem> ShoppingCartItems
+        {
+            get { return new MemoryRepository<Nop.Core.Domain.Orders.ShoppingCartItem>().Table.Where(i => i.CustomerId == Id).ToList(); }
+        }
     }
 }
 
@@ -129,6 +139,12 @@ namespace Nop.Core.Domain.Catalog
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public DateTime CreatedOnUtc { get; set; }
+        public string SeName { get; set; }
+
+        public virtual ICollection<ProductCategory> ProductCategories
+        {
+            get { return new MemoryRepository<ProductCategory>().Table.Where(pc => pc.ProductId == Id).OrderBy(pc => pc.DisplayOrder).ToList(); }
+        }
     }
 
     public class ProductVariant : BaseEntity
@@ -141,6 +157,11 @@ namespace Nop.Core.Domain.Catalog
         public bool Published { get; set; }
         public bool Deleted { get; set; }
         public int DisplayOrder { get; set; }
+
+        public virtual Product Product
+        {
+            get { return new MemoryRepository<Product>().GetById(ProductId); }
+        }
     }
 
     public class ProductCategory : BaseEntity
@@ -162,5 +183,60 @@ namespace Nop.Core.Domain.Catalog
         public int ManufacturerId { get; set; }
         public bool IsFeaturedProduct { get; set; }
         public int DisplayOrder { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Catalog
+{
+    public class CatalogSettings : ISettings
+    {
+        public bool CategoryBreadcrumbEnabled { get; set; }
+        public bool CompareProductsEnabled { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Orders
+{
+    using Nop.Core.Domain.Catalog;
+
+    public enum ShoppingCartType
+    {
+        ShoppingCart = 1,
+        Wishlist = 2
+    }
+
+    public class ShoppingCartItem : BaseEntity
+    {
+        public int CustomerId { get; set; }
+        public int ProductVariantId { get; set; }
+        public ShoppingCartType ShoppingCartType { get; set; }
+        public int Quantity { get; set; }
+
+        public virtual ProductVariant ProductVariant
+        {
+            get { return new MemoryRepository<ProductVariant>().GetById(ProductVariantId); }
+        }
+    }
+
+    public class ShoppingCartSettings : ISettings
+    {
+        public bool MiniShoppingCartEnabled { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Security
+{
+    public class PermissionRecord : BaseEntity
+    {
+        public string Name { get; set; }
+        public string SystemName { get; set; }
+    }
+}
+
+namespace Nop.Core.Domain.Common
+{
+    public class AdminAreaSettings : ISettings
+    {
+        public int GridPageSize { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the older host platform: categories, manufacturers and products over the in-memory
-// repositories; changes are published as entity events.
+// repositories; changes are published as entity events. The compared products are kept in a cookie.
 using System.Collections.Generic;
 using System.Linq;
 using Nop.Core.Data;
@@ -154,6 +154,62 @@ namespace Nop.Services.Catalog
         {
             return _productVariantRepository.Table.Where(pv => pv.ProductId == productId && !pv.Deleted && (showHidden || pv.Published))
                 .OrderBy(pv => pv.DisplayOrder).ToList();
+        }
+    }
+}
+
+namespace Nop.Services.Catalog
+{
+    using System;
+    using System.Web;
+
+    public interface ICompareProductsService
+    {
+        IList<Product> GetComparedProducts();
+        void AddProductToCompareList(int productId);
+    }
+
+    /// <summary>
+    /// The ids of the compared products are kept in the cookie "nop.CompareProducts" (comma-separated),
+    /// the one added last first.
+    /// </summary>
+    public class CompareProductsService : ICompareProductsService
+    {
+        private const string CookieName = "nop.CompareProducts";
+        private readonly HttpContextBase _httpContext;
+        private readonly IProductService _productService;
+
+        public CompareProductsService(HttpContextBase httpContext, IProductService productService)
+        {
+            _httpContext = httpContext;
+            _productService = productService;
+        }
+
+        private List<int> GetComparedProductIds()
+        {
+            var cookie = _httpContext.Request.Cookies[CookieName];
+            var ids = new List<int>();
+            foreach (var value in (cookie == null ? string.Empty : cookie.Value).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int id;
+                if (int.TryParse(value, out id) && !ids.Contains(id))
+                    ids.Add(id);
+            }
+            return ids;
+        }
+
+        public IList<Product> GetComparedProducts()
+        {
+            return GetComparedProductIds().Select(_productService.GetProductById)
+                .Where(p => p != null && p.Published && !p.Deleted).ToList();
+        }
+
+        public void AddProductToCompareList(int productId)
+        {
+            var ids = GetComparedProductIds();
+            ids.Remove(productId);
+            ids.Insert(0, productId);
+            _httpContext.Response.Cookies.Set(new HttpCookie(CookieName, string.Join(",", ids)) { Expires = DateTime.Now.AddDays(10) });
         }
     }
 }

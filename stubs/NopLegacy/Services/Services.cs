@@ -1,5 +1,5 @@
 // Stand-in for the older host platform: settings, languages, localization, localized properties,
-// search engine names and customers over the in-memory repositories.
+// search engine names, customers and permissions over the in-memory repositories.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +22,10 @@ namespace Nop.Services.Configuration
     {
         Setting GetSettingByName(string name);
         T GetSettingByKey<T>(string key, T defaultValue = default(T));
-        void SetSetting<T>(string key, T value);
+        /// <summary>
+        /// clearCache: the stand-in keeps no settings cache.
+        /// </summary>
+        void SetSetting<T>(string key, T value, bool clearCache = true);
         IList<Setting> GetAllSettings();
         void DeleteSetting(Setting setting);
         T LoadSetting<T>() where T : ISettings, new();
@@ -55,7 +58,7 @@ namespace Nop.Services.Configuration
             return setting == null ? defaultValue : CommonHelper.To<T>(setting.Value);
         }
 
-        public void SetSetting<T>(string key, T value)
+        public void SetSetting<T>(string key, T value, bool clearCache = true)
         {
             var text = CommonHelper.ToStorage(value);
             var setting = GetSettingByName(key);
@@ -212,6 +215,15 @@ namespace Nop.Services.Localization
                 lp.EntityId == entity.Id && lp.LanguageId == languageId && lp.LocaleKeyGroup == entityName && lp.LocaleKey == property.Name);
             return localized != null && !string.IsNullOrEmpty(localized.LocaleValue) ? localized.LocaleValue : defaultValue;
         }
+
+        /// <summary>
+        /// The entity's value in the working language.
+        /// </summary>
+        public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector) where T : BaseEntity, ILocalizedEntity
+        {
+            var language = EngineContext.Current.Resolve<IWorkContext>().WorkingLanguage;
+            return entity.GetLocalized(keySelector, language == null ? 0 : language.Id);
+        }
     }
 }
 
@@ -287,6 +299,41 @@ namespace Nop.Services.Customers
         public IList<Customer> GetAllCustomers()
         {
             return _customerRepository.Table.OrderBy(c => c.Id).ToList();
+        }
+    }
+}
+
+namespace Nop.Services.Security
+{
+    using Nop.Core.Domain.Security;
+
+    public class StandardPermissionProvider
+    {
+        public static readonly PermissionRecord ManageSettings = new PermissionRecord { Name = "Admin area. Manage Settings", SystemName = "ManageSettings" };
+    }
+
+    public interface IPermissionService
+    {
+        bool Authorize(PermissionRecord permission);
+    }
+
+    /// <summary>
+    /// The stand-in has no customer roles: an active customer (every request acts as the sample
+    /// administrator) has every permission.
+    /// </summary>
+    public class PermissionService : IPermissionService
+    {
+        private readonly IWorkContext _workContext;
+
+        public PermissionService(IWorkContext workContext)
+        {
+            _workContext = workContext;
+        }
+
+        public bool Authorize(PermissionRecord permission)
+        {
+            var customer = _workContext.CurrentCustomer;
+            return permission != null && customer != null && customer.Active;
         }
     }
 }

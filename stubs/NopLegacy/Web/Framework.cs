@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Autofac;
@@ -28,6 +29,7 @@ using Nop.Services.Configuration;
 using Nop.Services.Customers;
 using Nop.Services.Events;
 using Nop.Services.Localization;
+using Nop.Services.Security;
 using Nop.Services.Seo;
 using Nop.Web.Framework.Mvc.Routes;
 using Nop.Web.Framework.Themes;
@@ -119,6 +121,9 @@ namespace Nop.Web.Framework
             builder.RegisterType<ThemeContext>().As<IThemeContext>().InstancePerHttpRequest();
             builder.RegisterType<EventPublisher>().As<IEventPublisher>().SingleInstance();
             builder.RegisterType<RoutePublisher>().As<IRoutePublisher>().SingleInstance();
+            builder.Register(c => (HttpContextBase)new HttpContextWrapper(HttpContext.Current)).As<HttpContextBase>().InstancePerHttpRequest();
+            builder.RegisterType<CompareProductsService>().As<ICompareProductsService>().InstancePerHttpRequest();
+            builder.RegisterType<PermissionService>().As<IPermissionService>().InstancePerHttpRequest();
 
             foreach (var consumer in typeFinder.FindClassesOfType(typeof(IConsumer<>)))
                 builder.RegisterType(consumer)
@@ -136,6 +141,18 @@ namespace Nop.Web.Framework
 namespace Nop.Web.Framework.Mvc
 {
     public class BaseNopModel
+    {
+    }
+
+    public class BaseNopEntityModel : BaseNopModel
+    {
+        public virtual int Id { get; set; }
+    }
+}
+
+namespace Nop.Web.Framework.Localization
+{
+    public interface ILocalizedModelLocal
     {
     }
 }
@@ -180,6 +197,10 @@ namespace Nop.Admin.Controllers
 {
     public abstract class BaseNopController : Nop.Web.Framework.Controllers.BaseController
     {
+        protected virtual ActionResult AccessDeniedView()
+        {
+            return new HttpUnauthorizedResult();
+        }
     }
 }
 

@@ -1,11 +1,13 @@
-// Stand-in for the older host platform: the theme of the store, the Razor view engine that also
-// finds a plugin controller's views in its plugin folder, and the pager.
+// Stand-in for the older host platform: the theme of the store, the Razor view engine that finds
+// the views of the store's theme (~/Themes/{theme}/) and a plugin controller's views in its plugin
+// folder, and the pager.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Nop.Core.Domain;
+using Nop.Core.Infrastructure;
 using Nop.Core.Plugins;
 
 namespace Nop.Web.Framework.Themes
@@ -31,14 +33,24 @@ namespace Nop.Web.Framework.Themes
     }
 
     /// <summary>
-    /// The Razor view engine; a view (or master) it doesn't find is then looked for in the plugin
-    /// folder of the controller's assembly: ~/Plugins/{folder}/Views/{controller}/, Views/Shared/
-    /// and Views/.
+    /// The Razor view engine; on the store's pages the views of the store's theme come first, and
+    /// a page takes the theme's layout (Shared/_Layout) when it has one. A view (or master) it
+    /// doesn't find is then looked for in the plugin folder of the controller's assembly:
+    /// ~/Plugins/{folder}/Views/{controller}/, Views/Shared/ and Views/.
     /// </summary>
     public class ThemeableRazorViewEngine : RazorViewEngine
     {
         public override ViewEngineResult FindView(ControllerContext controllerContext, string viewName, string masterName, bool useCache)
         {
+            var themeView = FindInTheme(controllerContext, viewName);
+            var themeLayout = string.IsNullOrEmpty(masterName) ? FindInTheme(controllerContext, "_Layout") : null;
+            if (themeView != null || themeLayout != null)
+            {
+                var found = base.FindView(controllerContext, viewName, masterName, useCache).View as RazorView;
+                var path = themeView ?? (found != null ? found.ViewPath : FindInPluginFolder(controllerContext, viewName));
+                if (path != null)
+                    return new ViewEngineResult(CreateView(controllerContext, path, themeLayout ?? string.Empty), this);
+            }
             var result = base.FindView(controllerContext, viewName, masterName, useCache);
             var viewPath = result.View == null ? FindInPluginFolder(controllerContext, viewName) : null;
             if (viewPath == null)
@@ -50,9 +62,27 @@ namespace Nop.Web.Framework.Themes
 
         public override ViewEngineResult FindPartialView(ControllerContext controllerContext, string partialViewName, bool useCache)
         {
+            var themePartial = FindInTheme(controllerContext, partialViewName);
+            if (themePartial != null)
+                return new ViewEngineResult(CreatePartialView(controllerContext, themePartial), this);
             var result = base.FindPartialView(controllerContext, partialViewName, useCache);
             var path = result.View == null ? FindInPluginFolder(controllerContext, partialViewName) : null;
             return path == null ? result : new ViewEngineResult(CreatePartialView(controllerContext, path), this);
+        }
+
+        /// <summary>
+        /// A view of the store's theme (~/Themes/{theme}/Views/{controller}/ or Shared/) for a request
+        /// outside an area (the store's pages).
+        /// </summary>
+        private string FindInTheme(ControllerContext controllerContext, string name)
+        {
+            object area;
+            if (name.StartsWith("~", StringComparison.Ordinal) || (controllerContext.RouteData.DataTokens.TryGetValue("area", out area) && !string.IsNullOrEmpty(area as string)))
+                return null;
+            var folder = "~/Themes/" + EngineContext.Current.Resolve<IThemeContext>().WorkingDesktopTheme + "/Views/";
+            var controller = controllerContext.RouteData.GetRequiredString("controller");
+            return new[] { folder + controller + "/" + name + ".cshtml", folder + "Shared/" + name + ".cshtml" }
+                .FirstOrDefault(path => FileExists(controllerContext, path));
         }
 
         private string FindInPluginFolder(ControllerContext controllerContext, string name)

@@ -1,7 +1,7 @@
 namespace ObneRia.Theme.Electronics.Models.Admin
 {
-    using Nop.Web.Framework;
-    using Nop.Web.Framework.Mvc;
+    using global::Nop.Web.Framework;
+    using global::Nop.Web.Framework.Mvc;
     
     /// <summary>
     /// Admin form model; property names must match ElectronicsThemeSettings for AutoMapper to copy

@@ -1,7 +1,7 @@
 namespace ObneRia.Theme.Electronics.Models.Admin
 {
     using ObneRia.Nop.Framework.Model;
-    using Nop.Web.Framework.Mvc;
+    using global::Nop.Web.Framework.Mvc;
     
     /// <summary>
     /// Posted back as one form; both nested models must be bound or the POST's mapping calls fail.
