@@ -46,7 +46,7 @@ namespace Nop.Web.Framework.Themes
             var themeLayout = string.IsNullOrEmpty(masterName) ? FindInTheme(controllerContext, "_Layout") : null;
             if (themeView != null || themeLayout != null)
             {
-                var found = base.FindView(controllerContext, viewName, masterName, useCache).View as RazorView;
+                var found = themeView == null ? base.FindView(controllerContext, viewName, masterName, useCache).View as RazorView : null;
                 var path = themeView ?? (found != null ? found.ViewPath : FindInPluginFolder(controllerContext, viewName));
                 if (path != null)
                     return new ViewEngineResult(CreateView(controllerContext, path, themeLayout ?? string.Empty), this);
