@@ -1,11 +1,14 @@
 // Stand-in for the older host's web application: the store pages (home, cart; the catalog's pages,
-// the product's included, are the library's CatalogController), the pictures and the widgets of a zone.
+// the product's included, are the library's CatalogController), a product added to the cart (of the
+// current customer), the pictures and the widgets of a zone.
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Routing;
+using Nop.Core;
 using Nop.Core.Data;
 using Nop.Core.Domain.Catalog;
+using Nop.Core.Domain.Orders;
 using Nop.Services.Catalog;
 using Nop.Services.Cms;
 
@@ -41,9 +44,45 @@ namespace Nop.Web.Controllers
 
     public class ShoppingCartController : BaseNopController
     {
+        private readonly IWorkContext _workContext;
+        private readonly IRepository<ShoppingCartItem> _shoppingCartItemRepository;
+
+        public ShoppingCartController(IWorkContext workContext, IRepository<ShoppingCartItem> shoppingCartItemRepository)
+        {
+            _workContext = workContext;
+            _shoppingCartItemRepository = shoppingCartItemRepository;
+        }
+
+        private IList<ShoppingCartItem> CartItems()
+        {
+            return _workContext.CurrentCustomer.ShoppingCartItems.Where(i => i.ShoppingCartType == ShoppingCartType.ShoppingCart).ToList();
+        }
+
         public ActionResult Cart()
         {
-            return View();
+            return View(CartItems());
+        }
+
+        /// <summary>
+        /// A variant already in the cart gets the quantity added to its line.
+        /// </summary>
+        [HttpPost]
+        public ActionResult AddProductToCart(int productVariantId, int quantity = 1)
+        {
+            var item = CartItems().FirstOrDefault(i => i.ProductVariantId == productVariantId);
+            if (item == null)
+            {
+                _shoppingCartItemRepository.Insert(new ShoppingCartItem
+                {
+                    CustomerId = _workContext.CurrentCustomer.Id, ProductVariantId = productVariantId, ShoppingCartType = ShoppingCartType.ShoppingCart, Quantity = quantity
+                });
+            }
+            else
+            {
+                item.Quantity += quantity;
+                _shoppingCartItemRepository.Update(item);
+            }
+            return RedirectToRoute("ShoppingCart");
         }
     }
 

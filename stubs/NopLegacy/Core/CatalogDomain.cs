@@ -232,6 +232,8 @@ namespace Nop.Core.Domain.Catalog
         public int DefaultProductRatingValue { get; set; }
         public bool ProductReviewsMustBeApproved { get; set; }
         public bool NotifyStoreOwnerAboutNewProductReviews { get; set; }
+        public bool CategoryBreadcrumbEnabled { get; set; }
+        public bool CompareProductsEnabled { get; set; }
 
         /// <summary>
         /// "grid" or "list".

@@ -1,9 +1,10 @@
 // Stand-in for the older host platform: the entities and settings classes the older callers use
-// (one product variant per product).
+// (one product variant per product; a navigation property reads its rows from the in-memory store).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Nop.Core.Configuration;
+using Nop.Data;
 
 namespace Nop.Core.Domain.Localization
 {
@@ -90,6 +91,14 @@ namespace Nop.Core.Domain.Customers
             get { return _customerRoles ?? (_customerRoles = new List<CustomerRole>()); }
             set { _customerRoles = value; }
         }
+
+        /// <summary>
+        /// The customer's cart and wishlist items (read from the store, as a lazy-loaded navigation).
+        /// </summary>
+        public virtual ICollection<Nop.Core.Domain.Orders.ShoppingCartItem> ShoppingCartItems
+        {
+            get { return MemoryRelations.Rows<Nop.Core.Domain.Orders.ShoppingCartItem>(i => i.CustomerId == Id); }
+        }
     }
 
     public class CustomerRole : BaseEntity
@@ -137,9 +146,31 @@ namespace Nop.Core.Domain.Cms
 
 namespace Nop.Core.Domain.Orders
 {
+    using Nop.Core.Domain.Catalog;
+
+    public enum ShoppingCartType
+    {
+        ShoppingCart = 1,
+        Wishlist = 2
+    }
+
+    public class ShoppingCartItem : BaseEntity
+    {
+        public int CustomerId { get; set; }
+        public int ProductVariantId { get; set; }
+        public ShoppingCartType ShoppingCartType { get; set; }
+        public int Quantity { get; set; }
+
+        public virtual ProductVariant ProductVariant
+        {
+            get { return MemoryRelations.Rows<ProductVariant>(pv => pv.Id == ProductVariantId).FirstOrDefault(); }
+        }
+    }
+
     public class ShoppingCartSettings : ISettings
     {
         public bool DisplayCartAfterAddingProduct { get; set; }
+        public bool MiniShoppingCartEnabled { get; set; }
     }
 }
 
@@ -200,6 +231,7 @@ namespace Nop.Core.Domain.Catalog
         public int NotApprovedRatingSum { get; set; }
         public int ApprovedTotalReviews { get; set; }
         public int NotApprovedTotalReviews { get; set; }
+        public string SeName { get; set; }
     }
 
     public partial class ProductVariant : BaseEntity

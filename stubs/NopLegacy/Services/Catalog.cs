@@ -1,5 +1,6 @@
 // Stand-in for the older host platform: categories, manufacturers and products over the in-memory
-// repositories; changes are published as entity events. The visitor's recently viewed products.
+// repositories; changes are published as entity events. The visitor's recently viewed products and
+// compared products are kept in cookies.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -329,6 +330,59 @@ namespace Nop.Services.Catalog
             for (var parent = categoryService.GetCategoryById(category.ParentCategoryId); parent != null && depth < 100; parent = categoryService.GetCategoryById(parent.ParentCategoryId))
                 depth++;
             return string.Concat(Enumerable.Repeat("--", depth)) + category.Name;
+        }
+    }
+}
+
+namespace Nop.Services.Catalog
+{
+    public interface ICompareProductsService
+    {
+        IList<Product> GetComparedProducts();
+        void AddProductToCompareList(int productId);
+    }
+
+    /// <summary>
+    /// The ids of the compared products are kept in the cookie "nop.CompareProducts" (comma-separated),
+    /// the one added last first.
+    /// </summary>
+    public class CompareProductsService : ICompareProductsService
+    {
+        private const string CookieName = "nop.CompareProducts";
+        private readonly HttpContextBase _httpContext;
+        private readonly IProductService _productService;
+
+        public CompareProductsService(HttpContextBase httpContext, IProductService productService)
+        {
+            _httpContext = httpContext;
+            _productService = productService;
+        }
+
+        private List<int> GetComparedProductIds()
+        {
+            var cookie = _httpContext.Request.Cookies[CookieName];
+            var ids = new List<int>();
+            foreach (var value in (cookie == null ? string.Empty : cookie.Value).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int id;
+                if (int.TryParse(value, out id) && !ids.Contains(id))
+                    ids.Add(id);
+            }
+            return ids;
+        }
+
+        public IList<Product> GetComparedProducts()
+        {
+            return GetComparedProductIds().Select(_productService.GetProductById)
+                .Where(p => p != null && p.Published && !p.Deleted).ToList();
+        }
+
+        public void AddProductToCompareList(int productId)
+        {
+            var ids = GetComparedProductIds();
+            ids.Remove(productId);
+            ids.Insert(0, productId);
+            _httpContext.Response.Cookies.Set(new HttpCookie(CookieName, string.Join(",", ids)) { Expires = DateTime.Now.AddDays(10) });
         }
     }
 }

@@ -127,7 +127,6 @@ namespace Nop.Services.Catalog
     public interface IProductAttributeService { }
     public interface IProductAttributeParser { }
     public interface IPriceCalculationService { }
-    public interface ICompareProductsService { }
     public interface IProductTagService { }
     public interface IBackInStockSubscriptionService { }
     public class ProductTemplateService : IProductTemplateService { }
@@ -135,7 +134,6 @@ namespace Nop.Services.Catalog
     public class ProductAttributeService : IProductAttributeService { }
     public class ProductAttributeParser : IProductAttributeParser { }
     public class PriceCalculationService : IPriceCalculationService { }
-    public class CompareProductsService : ICompareProductsService { }
     public class ProductTagService : IProductTagService { }
     public class BackInStockSubscriptionService : IBackInStockSubscriptionService { }
 }

@@ -22,7 +22,10 @@ namespace Nop.Services.Configuration
     {
         Setting GetSettingByName(string name);
         T GetSettingByKey<T>(string key, T defaultValue = default(T));
-        void SetSetting<T>(string key, T value);
+        /// <summary>
+        /// clearCache: the stand-in keeps no settings cache.
+        /// </summary>
+        void SetSetting<T>(string key, T value, bool clearCache = true);
         IList<Setting> GetAllSettings();
         void DeleteSetting(Setting setting);
         T LoadSetting<T>() where T : ISettings, new();
@@ -55,7 +58,7 @@ namespace Nop.Services.Configuration
             return setting == null ? defaultValue : CommonHelper.To<T>(setting.Value);
         }
 
-        public void SetSetting<T>(string key, T value)
+        public void SetSetting<T>(string key, T value, bool clearCache = true)
         {
             var text = CommonHelper.ToStorage(value);
             var setting = GetSettingByName(key);
@@ -243,7 +246,8 @@ namespace Nop.Services.Localization
         /// </summary>
         public static string GetLocalized<T>(this T entity, Expression<Func<T, string>> keySelector) where T : BaseEntity, ILocalizedEntity
         {
-            return GetLocalized(entity, keySelector, EngineContext.Current.Resolve<IWorkContext>().WorkingLanguage.Id);
+            var language = EngineContext.Current.Resolve<IWorkContext>().WorkingLanguage;
+            return entity.GetLocalized(keySelector, language == null ? 0 : language.Id);
         }
     }
 

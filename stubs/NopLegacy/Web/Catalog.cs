@@ -1,7 +1,7 @@
 // Stand-in for the older host platform: the store's catalog controller's product page with its meta
-// data and its lists of the recently added and the recently viewed products (its constructor, product
-// boxes, category and manufacturer pages are in CatalogController.cs); the suite's catalog action
-// filters name this controller and its actions.
+// data, its lists of the recently added and the recently viewed products and a product added to the
+// compare list (its constructor, product boxes, category and manufacturer pages are in
+// CatalogController.cs); the suite's catalog action filters name this controller and its actions.
 using System.Globalization;
 using System.Linq;
 using System.Web.Mvc;
@@ -65,6 +65,16 @@ namespace Nop.Web.Controllers
         public ActionResult RecentlyViewedProducts()
         {
             return View(PrepareProductOverviewModels(_recentlyViewedProductsService.GetRecentlyViewedProducts(ListSize)));
+        }
+
+        [HttpPost]
+        public ActionResult AddProductToCompareList(int productId)
+        {
+            var product = _productService.GetProductById(productId);
+            if (product == null || !product.Published || product.Deleted)
+                return HttpNotFound();
+            _compareProductsService.AddProductToCompareList(productId);
+            return RedirectToRoute("Product", new { SeName = product.GetSeName() });
         }
     }
 }

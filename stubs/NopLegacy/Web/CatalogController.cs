@@ -109,6 +109,7 @@ namespace Nop.Web.Controllers
         private readonly IProductService _productService;
         private readonly IPriceFormatter _priceFormatter;
         private readonly IRecentlyViewedProductsService _recentlyViewedProductsService;
+        private readonly ICompareProductsService _compareProductsService;
 
         public CatalogController(ICategoryService categoryService, IManufacturerService manufacturerService,
             IProductService productService, IProductTemplateService productTemplateService,
@@ -135,6 +136,7 @@ namespace Nop.Web.Controllers
             _productService = productService;
             _priceFormatter = priceFormatter;
             _recentlyViewedProductsService = recentlyViewedProductsService;
+            _compareProductsService = compareProductsService;
             _specificationAttributeService = specificationAttributeService;
             _customerContentService = customerContentService;
         }

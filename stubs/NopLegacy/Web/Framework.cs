@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Autofac;
@@ -125,6 +126,7 @@ namespace Nop.Web.Framework
             builder.RegisterType<EventPublisher>().As<IEventPublisher>().SingleInstance();
             builder.RegisterType<RoutePublisher>().As<IRoutePublisher>().SingleInstance();
             builder.RegisterType<Nop.Services.Logging.CustomerActivityService>().As<Nop.Services.Logging.ICustomerActivityService>().InstancePerHttpRequest();
+            builder.Register(c => (HttpContextBase)new HttpContextWrapper(HttpContext.Current)).As<HttpContextBase>().InstancePerHttpRequest();
 
             foreach (var consumer in typeFinder.FindClassesOfType(typeof(IConsumer<>)))
                 builder.RegisterType(consumer)
