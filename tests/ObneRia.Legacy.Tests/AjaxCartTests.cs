@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Web.Mvc;
 using Nop.Core.Configuration;
@@ -24,31 +26,10 @@ namespace ObneRia.Legacy.Tests
             return EngineContext.Current.Resolve<T>();
         }
 
-        public void SetDisplayCartAfterAddingProduct(bool value)
-        {
-            var provider = Resolve<IConfigurationProvider<ShoppingCartSettings>>();
-            provider.Settings.DisplayCartAfterAddingProduct = value;
-            provider.SaveSettings(provider.Settings);
-        }
-
         /// <summary>The shop's setting and the plugin's copy of it.</summary>
         public string CartSettings()
         {
             return Resolve<ShoppingCartSettings>().DisplayCartAfterAddingProduct + " " + Resolve<NopSettingsCache>().DisplayCartAfterAddingProduct;
-        }
-
-        public int AddVariant(string productName)
-        {
-            var product = Resolve<IRepository<Product>>().Table.Single(p => p.Name == productName);
-            var variant = new ProductVariant { ProductId = product.Id, Name = "Second", Price = 1, Published = true, DisplayOrder = 1 };
-            Resolve<IRepository<ProductVariant>>().Insert(variant);
-            return variant.Id;
-        }
-
-        public void RemoveVariant(int id)
-        {
-            var repository = Resolve<IRepository<ProductVariant>>();
-            repository.Delete(repository.GetById(id));
         }
 
         public void DisableBuyButton(string productName, bool disable)
@@ -128,18 +109,30 @@ namespace ObneRia.Legacy.Tests
             return page.Contains("<button type=\"button\" class=\"add-to-cart\" data-productid=\"" + productId + "\">");
         }
 
+        /// <summary>Adds a product from the category page: where the store goes then.</summary>
+        private string AddToCart()
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "ShoppingCart/AddProductToCart") { Content = new StringContent("productVariantId=5", Encoding.ASCII, "application/x-www-form-urlencoded") };
+            request.Headers.Referrer = new Uri(host.Address, "cameras");
+            return host.Send(request).Headers.Location.ToString();
+        }
+
         [Fact]
         public void InstallKeepsTheCartSettingAndSwitchesItOffUninstallPutsItBack()
         {
-            host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
-            changes.SetDisplayCartAfterAddingProduct(true);
+            try
+            {
+                Assert.Equal("False True", changes.CartSettings());
+                Assert.Equal(host.Address + "cameras", AddToCart());
 
-            host.Post("Admin/Plugin/Install", "systemName", SystemName);
-            Assert.Equal("False True", changes.CartSettings());
-
-            host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
-            Assert.Equal("True True", changes.CartSettings());
-            changes.SetDisplayCartAfterAddingProduct(false);
+                host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
+                Assert.Equal("True True", changes.CartSettings());
+                Assert.Equal("/cart", AddToCart());
+            }
+            finally
+            {
+                host.InApp<ThemeData>().ClearCart();
+            }
         }
 
         [Fact]
@@ -154,43 +147,33 @@ namespace ObneRia.Legacy.Tests
         }
 
         [Fact]
-        public void CatalogPagesShowTheBuyButtonOfAProductWithSeveralVariants()
+        public void CatalogPagesShowTheBuyButtonOfTheSampleProductWithTwoVariants()
         {
-            var variant = changes.AddVariant("Contoso Notebook 16");
-            try
+            host.Get("fabrikam-camera-x");
+            foreach (var page in new[] { "cameras", "fabrikam", "Catalog/RecentlyAddedProducts", "Catalog/RecentlyViewedProducts" })
             {
-                host.Get("contoso-notebook-16");
-                foreach (var page in new[] { "notebooks", "contoso", "Catalog/RecentlyAddedProducts", "Catalog/RecentlyViewedProducts" })
-                {
-                    Assert.True(BuyButton(host.Get(page), 2), page);
-                }
-            }
-            finally
-            {
-                changes.RemoveVariant(variant);
+                Assert.True(BuyButton(host.Get(page), 4), page);
             }
         }
 
         [Fact]
         public void BuyButtonComesBackOnlyForSeveralVariantsWithBothSettingsOn()
         {
-            var variant = changes.AddVariant("Contoso Notebook 16");
-            changes.DisableBuyButton("Contoso Notebook 14", true);
+            changes.DisableBuyButton("Fabrikam Camera Mini", true);
             try
             {
-                var page = host.Get("notebooks");
-                Assert.True(BuyButton(page, 2));
-                Assert.False(BuyButton(page, 1));
+                var page = host.Get("cameras");
+                Assert.True(BuyButton(page, 4));
+                Assert.False(BuyButton(page, 5));
 
                 Save(true, false);
-                Assert.False(BuyButton(host.Get("notebooks"), 2));
+                Assert.False(BuyButton(host.Get("cameras"), 4));
                 Save(false, true);
-                Assert.False(BuyButton(host.Get("notebooks"), 2));
+                Assert.False(BuyButton(host.Get("cameras"), 4));
             }
             finally
             {
-                changes.RemoveVariant(variant);
-                changes.DisableBuyButton("Contoso Notebook 14", false);
+                changes.DisableBuyButton("Fabrikam Camera Mini", false);
             }
         }
 

@@ -42,10 +42,6 @@ namespace ObneRia.Legacy.Tests
 
         public void Dispose()
         {
-            foreach (Match row in Regex.Matches(host.Get(Admin + "List"), "<tr data-id=\"(\\d+)\""))
-            {
-                host.Post(Admin + "Delete/" + row.Groups[1].Value);
-            }
             host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
         }
 
@@ -88,6 +84,7 @@ namespace ObneRia.Legacy.Tests
             Assert.Contains("<td class=\"installed\">False</td>", Regex.Match(host.Get("Admin/Plugin/List"), "<tr data-systemname=\"" + SystemName + "\".*?</tr>", RegexOptions.Singleline).Value);
             Assert.DoesNotContain(Admin + "List", host.Get("Admin"));
             Assert.Empty(Sliders(host.Get("")));
+            Assert.Empty(Sliders(host.Get("AnywhereSliders/Slider?systemName=top")));
         }
 
         [Fact]

@@ -164,14 +164,16 @@ namespace ObneRia.Legacy.Tests
         }
 
         [Fact]
-        public void UninstallRemovesTheSettingsSoReinstallStartsFromTheDefaults()
+        public void UninstallRemovesTheSettingsSoReinstallStartsFromTheDefaultsAndAnEmptiedCache()
         {
             Save(true, true, false);
+            Assert.DoesNotContain("title=\"Fabrikam\"", Menu(host.Get("computers")));
             host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
             host.Post("Admin/Plugin/Install", "systemName", SystemName);
 
             var page = host.Get(SettingsPage);
             Assert.True(!Checked(page, "ShowHomePageTopLevelCategoriesOnly") && Checked(page, "ShowManufacturers"));
+            Assert.Contains("title=\"Fabrikam\"", Menu(host.Get("computers")));
         }
     }
 }

@@ -110,6 +110,21 @@ namespace ObneRia.Legacy.Tests
         }
 
         [Fact]
+        public void LayoutRendersThePageMetaData()
+        {
+            var meta = host.InApp<SmartSEOData>();
+            meta.SetCategoryMeta("Notebooks", null, "portable");
+            try
+            {
+                Assert.Contains("<meta name=\"keywords\" content=\"portable\" />", host.Get("notebooks"));
+            }
+            finally
+            {
+                meta.SetCategoryMeta("Notebooks", null, null);
+            }
+        }
+
+        [Fact]
         public void SettingsPageSavesTheThemeAndIntegrationSettings()
         {
             Assert.Equal(HttpStatusCode.Found, host.Post(SettingsPage, "ThemeSettings.RemoveCopyright", "true", "PluginsIntegrationSettings.IntegrateNopQuickTabs", "true").StatusCode);

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using NopLegacy.Web.Server;
 using Xunit;
 
@@ -19,19 +22,30 @@ namespace ObneRia.Legacy.Tests
 
         public LegacyHostFixture()
         {
+            var url = "http://127.0.0.1:" + FreePort() + "/";
+            server = new LegacyServer(url, Path.Combine(Root(), "stubs", "NopLegacy.Web"));
+            server.Start();
+            client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(url) };
+        }
+
+        /// <summary>The repository's folder (that of ObneRia.sln).</summary>
+        public static string Root()
+        {
             var dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "ObneRia.sln")))
             {
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
             }
+            return dir;
+        }
+
+        public static int FreePort()
+        {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            var url = "http://127.0.0.1:" + port + "/";
-            server = new LegacyServer(url, Path.Combine(dir, "stubs", "NopLegacy.Web"));
-            server.Start();
-            client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri(url) };
+            return port;
         }
 
         public string Get(string path)
@@ -65,6 +79,16 @@ namespace ObneRia.Legacy.Tests
             return client.PostAsync(path, content).Result;
         }
 
+        public Uri Address
+        {
+            get { return client.BaseAddress; }
+        }
+
+        public HttpResponseMessage Send(HttpRequestMessage request)
+        {
+            return client.SendAsync(request).Result;
+        }
+
         /// <summary>An object of the test assembly made in the web application's domain.</summary>
         public T InApp<T>() where T : MarshalByRefObject
         {
@@ -75,6 +99,41 @@ namespace ObneRia.Legacy.Tests
         {
             client.Dispose();
             server.Dispose();
+        }
+    }
+
+    /// <summary>The older start (the console server) as its own process.</summary>
+    public class LegacyServerTests
+    {
+        private static string Send(int port, string request)
+        {
+            using (var tcp = new TcpClient("127.0.0.1", port))
+            {
+                var bytes = Encoding.ASCII.GetBytes(request);
+                tcp.GetStream().Write(bytes, 0, bytes.Length);
+                return new StreamReader(tcp.GetStream()).ReadLine();
+            }
+        }
+
+        [Fact]
+        public void StartGoesOnServingAfterAPostWithoutContentLength()
+        {
+            var port = LegacyHostFixture.FreePort();
+            var exe = Path.Combine(LegacyHostFixture.Root(), "stubs", "NopLegacy.Web", "bin", "NopLegacy.Web.exe");
+            using (var server = Process.Start(new ProcessStartInfo("mono", exe + " --urls http://127.0.0.1:" + port) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                try
+                {
+                    server.StandardOutput.ReadLine();
+                    Assert.StartsWith("HTTP/1.1 411", Send(port, "POST / HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n"));
+                    Thread.Sleep(1000);
+                    Assert.StartsWith("HTTP/1.1 200", Send(port, "GET / HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n"));
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
         }
     }
 

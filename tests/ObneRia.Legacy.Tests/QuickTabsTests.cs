@@ -47,7 +47,6 @@ namespace ObneRia.Legacy.Tests
         {
             this.host = host;
             host.Post("Admin/Plugin/Install", "systemName", SystemName);
-            Settings(true, true, true, true, false);
         }
 
         public void Dispose()
@@ -56,7 +55,6 @@ namespace ObneRia.Legacy.Tests
             {
                 host.Post("Admin/TabAdmin/Delete/" + id);
             }
-            Settings(true, true, true, false, false);
             host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
         }
 
@@ -98,10 +96,13 @@ namespace ObneRia.Legacy.Tests
             Assert.Contains("<h1>Tabs in products</h1>", host.Get("admin/obneriaquicktabs/ProductTabs/List"));
             Assert.Contains("name=\"EnableAjax\"", host.Get("admin/ObneRiaQuickTabs/Setting"));
             Assert.Contains("<a href=\"/Admin/ObneRiaQuickTabs/List\">Tabs</a>", admin);
+            Assert.Equal("Overview,Specifications,Reviews", Headers(host.Get(Product)));
 
             host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
             Assert.Contains("<td class=\"installed\">False</td>", Regex.Match(host.Get("Admin/Plugin/List"), "<tr data-systemname=\"" + SystemName + "\".*?</tr>", RegexOptions.Singleline).Value);
             Assert.DoesNotContain("ObneRiaQuickTabs", host.Get("Admin"));
+            var page = host.Get(Product);
+            Assert.True(!page.Contains("quick-tabs") && page.Contains("<div class=\"full-description\">"));
         }
 
         [Fact]

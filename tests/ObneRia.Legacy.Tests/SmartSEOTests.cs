@@ -15,15 +15,6 @@ namespace ObneRia.Legacy.Tests
     /// <summary>SmartSEO's templates and the catalog's meta data in the web application's domain.</summary>
     public class SmartSEOData : MarshalByRefObject
     {
-        public void DeleteTemplates()
-        {
-            var service = EngineContext.Current.Resolve<ISEOTemplateService>();
-            foreach (var template in service.GetAllSEOTempaltes())
-            {
-                service.DeleteSEOTemplate(template);
-            }
-        }
-
         public string[] Templates()
         {
             return EngineContext.Current.Resolve<ISEOTemplateService>().GetAllSEOTempaltes()
@@ -58,7 +49,6 @@ namespace ObneRia.Legacy.Tests
             this.host = host;
             host.Get("Admin/Plugin/List");
             data = host.InApp<SmartSEOData>();
-            data.DeleteTemplates();
             host.Post("Admin/Plugin/Install", "systemName", SystemName);
         }
 
@@ -89,7 +79,7 @@ namespace ObneRia.Legacy.Tests
         }
 
         [Fact]
-        public void PluginListInstallsWithTheDefaultTemplateAndUninstalls()
+        public void PluginListInstallsWithTheDefaultTemplateAndUninstallsWithTheTemplates()
         {
             Assert.Equal(new[] { "True True %Product.Name%: %Product.ShortDescription%" }, data.Templates());
             Assert.Contains("<a href=\"/" + ConfigurePage + "\">SEO templates</a>", host.Get("Admin"));
@@ -100,6 +90,12 @@ namespace ObneRia.Legacy.Tests
             Assert.Contains("<td class=\"installed\">False</td>", Regex.Match(host.Get("Admin/Plugin/List"), "<tr data-systemname=\"" + SystemName + "\".*?</tr>", RegexOptions.Singleline).Value);
             Assert.DoesNotContain(ConfigurePage, host.Get("Admin"));
             Assert.Equal(new[] { "Contoso Notebook 14", "", "" }, Meta("contoso-notebook-14"));
+
+            host.Post("Admin/Plugin/Install", "systemName", SystemName);
+            Save("ProductDescriptionSEOTemplate", "edited");
+            host.Post("Admin/Plugin/Uninstall", "systemName", SystemName);
+            host.Post("Admin/Plugin/Install", "systemName", SystemName);
+            Assert.Equal(new[] { "True True %Product.Name%: %Product.ShortDescription%" }, data.Templates());
         }
 
         [Fact]
@@ -147,7 +143,7 @@ namespace ObneRia.Legacy.Tests
         {
             Save("EnableSmartSEO", "true", "ProductTitleSEOTemplate", "%Product.Name% by %Product.Manufacturer% at %Product.Price%",
                 "ProductDescriptionSEOTemplate", "%Product.ShortDescription%", "ProductKeywordsSEOTemplate", "%Product.PermaLink%");
-            Assert.Equal(new[] { "Fabrikam Camera X by Fabrikam at 649.00", "A mirrorless camera.", "fabrikam-camera-x" }, Meta("fabrikam-camera-x"));
+            Assert.Equal(new[] { "Contoso Notebook 14 by Contoso at $849.00", "A light 14 inch notebook.", "contoso-notebook-14" }, Meta("contoso-notebook-14"));
         }
 
         [Fact]

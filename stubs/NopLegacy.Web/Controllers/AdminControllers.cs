@@ -1,6 +1,7 @@
 // Stand-in for the older host's web application: the admin area's home page, menu (the installed
-// plugins' menu items), plugin list with install and uninstall, the widgets page with each
-// widget's configuration, and the store's name and theme (the folders of ~/Themes).
+// plugins' menu items), plugin list with install and uninstall (each followed by the host's
+// restart), the widgets page with each widget's configuration, and the store's name and theme (the
+// folders of ~/Themes).
 using System.IO;
 using System.Linq;
 using System.Web.Mvc;
@@ -66,6 +67,7 @@ namespace Nop.Admin.Controllers
             {
                 descriptor.Instance().Install();
                 SuccessNotification("The plugin " + descriptor.FriendlyName + " has been installed.");
+                NopLegacy.Web.MvcApplication.Restart();
             }
             return RedirectToAction("List");
         }
@@ -80,6 +82,7 @@ namespace Nop.Admin.Controllers
             {
                 descriptor.Instance().Uninstall();
                 SuccessNotification("The plugin " + descriptor.FriendlyName + " has been uninstalled.");
+                NopLegacy.Web.MvcApplication.Restart();
             }
             return RedirectToAction("List");
         }

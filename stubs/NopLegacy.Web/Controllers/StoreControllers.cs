@@ -46,11 +46,13 @@ namespace Nop.Web.Controllers
     {
         private readonly IWorkContext _workContext;
         private readonly IRepository<ShoppingCartItem> _shoppingCartItemRepository;
+        private readonly ShoppingCartSettings _shoppingCartSettings;
 
-        public ShoppingCartController(IWorkContext workContext, IRepository<ShoppingCartItem> shoppingCartItemRepository)
+        public ShoppingCartController(IWorkContext workContext, IRepository<ShoppingCartItem> shoppingCartItemRepository, ShoppingCartSettings shoppingCartSettings)
         {
             _workContext = workContext;
             _shoppingCartItemRepository = shoppingCartItemRepository;
+            _shoppingCartSettings = shoppingCartSettings;
         }
 
         private IList<ShoppingCartItem> CartItems()
@@ -64,7 +66,8 @@ namespace Nop.Web.Controllers
         }
 
         /// <summary>
-        /// A variant already in the cart gets the quantity added to its line.
+        /// A variant already in the cart gets the quantity added to its line. Then to the cart when
+        /// the store displays it after adding a product, else back to the page the form was sent from.
         /// </summary>
         [HttpPost]
         public ActionResult AddProductToCart(int productVariantId, int quantity = 1)
@@ -82,7 +85,9 @@ namespace Nop.Web.Controllers
                 item.Quantity += quantity;
                 _shoppingCartItemRepository.Update(item);
             }
-            return RedirectToRoute("ShoppingCart");
+            if (_shoppingCartSettings.DisplayCartAfterAddingProduct || Request.UrlReferrer == null)
+                return RedirectToRoute("ShoppingCart");
+            return Redirect(Request.UrlReferrer.ToString());
         }
     }
 

@@ -245,9 +245,16 @@ namespace NopLegacy.Web.Server
             catch (Exception ex)
             {
                 Console.Error.WriteLine(ex);
-                res.StatusCode = 500;
-                var text = System.Text.Encoding.UTF8.GetBytes(ex.ToString());
-                res.OutputStream.Write(text, 0, text.Length);
+                try
+                {
+                    res.StatusCode = 500;
+                    var text = System.Text.Encoding.UTF8.GetBytes(ex.ToString());
+                    res.OutputStream.Write(text, 0, text.Length);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // the listener has answered the request already (411 to a POST without a Content-Length)
+                }
             }
             finally
             {

@@ -113,7 +113,8 @@ namespace Nop.Data
 
     /// <summary>
     /// The sample store of a JSON file (language, administrator, settings, resources, category
-    /// tree, manufacturers, products with one variant each, topics), loaded when there is no language yet.
+    /// tree, manufacturers, products with their variants: the first of the product's SKU and prices,
+    /// the further ones of its "Variants"; topics), loaded when there is no language yet.
     /// </summary>
     public static class SampleData
     {
@@ -186,6 +187,9 @@ namespace Nop.Data
                 Slug(product, product.Name);
                 var variant = Insert(new ProductVariant { ProductId = product.Id, Sku = (string)item["Sku"], Price = (decimal?)item["Price"] ?? 0, OldPrice = (decimal?)item["OldPrice"] ?? 0, SpecialPrice = (decimal?)item["SpecialPrice"], Published = true });
                 AddSpecificationsAndAttributes(product, variant, item);
+                var order = 1;
+                foreach (var further in item["Variants"] ?? new JArray())
+                    Insert(new ProductVariant { ProductId = product.Id, Name = (string)further["Name"], Sku = (string)further["Sku"], Price = (decimal?)further["Price"] ?? 0, Published = true, DisplayOrder = order++ });
                 var category = (string)item["Category"];
                 if (category != null)
                     Insert(new ProductCategory { ProductId = product.Id, CategoryId = categories[category].Id, IsFeaturedProduct = (bool?)item["IsFeatured"] ?? false });

@@ -1,6 +1,7 @@
 // Stand-in for the older host platform: categories, manufacturers and products over the in-memory
 // repositories; changes are published as entity events. The visitor's recently viewed products and
-// compared products are kept in cookies.
+// compared products are kept in cookies (their ids joined by "|": a comma ends a cookie for clients
+// that read several cookies from one header).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -286,7 +287,7 @@ namespace Nop.Services.Catalog
         {
             var cookie = HttpContext.Current == null ? null : HttpContext.Current.Request.Cookies[CookieName];
             int id;
-            return (cookie == null ? string.Empty : cookie.Value).Split(',')
+            return (cookie == null ? string.Empty : cookie.Value).Split('|')
                 .Where(s => int.TryParse(s, out id)).Select(int.Parse).ToList();
         }
 
@@ -301,7 +302,7 @@ namespace Nop.Services.Catalog
             var ids = ProductIds();
             ids.Remove(productId);
             ids.Insert(0, productId);
-            HttpContext.Current.Response.Cookies.Set(new HttpCookie(CookieName, string.Join(",", ids.Take(MaxProducts))) { Expires = DateTime.Now.AddDays(10) });
+            HttpContext.Current.Response.Cookies.Set(new HttpCookie(CookieName, string.Join("|", ids.Take(MaxProducts))) { Expires = DateTime.Now.AddDays(10) });
         }
     }
 }
@@ -362,7 +363,7 @@ namespace Nop.Services.Catalog
         {
             var cookie = _httpContext.Request.Cookies[CookieName];
             var ids = new List<int>();
-            foreach (var value in (cookie == null ? string.Empty : cookie.Value).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (var value in (cookie == null ? string.Empty : cookie.Value).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 int id;
                 if (int.TryParse(value, out id) && !ids.Contains(id))
@@ -382,7 +383,7 @@ namespace Nop.Services.Catalog
             var ids = GetComparedProductIds();
             ids.Remove(productId);
             ids.Insert(0, productId);
-            _httpContext.Response.Cookies.Set(new HttpCookie(CookieName, string.Join(",", ids)) { Expires = DateTime.Now.AddDays(10) });
+            _httpContext.Response.Cookies.Set(new HttpCookie(CookieName, string.Join("|", ids)) { Expires = DateTime.Now.AddDays(10) });
         }
     }
 }

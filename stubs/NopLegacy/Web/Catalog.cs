@@ -2,7 +2,6 @@
 // data, its lists of the recently added and the recently viewed products and a product added to the
 // compare list (its constructor, product boxes, category and manufacturer pages are in
 // CatalogController.cs); the suite's catalog action filters name this controller and its actions.
-using System.Globalization;
 using System.Linq;
 using System.Web.Mvc;
 using Nop.Core.Data;
@@ -18,8 +17,8 @@ namespace Nop.Web.Controllers
         private const int ListSize = 10;
 
         /// <summary>
-        /// The product's page (its variants with their prices); the product becomes the visitor's
-        /// last viewed.
+        /// The product's page (its variants with their prices now, as the product boxes show them);
+        /// the product becomes the visitor's last viewed.
         /// </summary>
         public ActionResult Product(int productId)
         {
@@ -43,7 +42,7 @@ namespace Nop.Web.Controllers
                     Id = variant.Id,
                     Name = variant.Name,
                     Sku = variant.Sku,
-                    ProductVariantPrice = new ProductDetailsModel.ProductVariantModel.ProductVariantPriceModel { Price = variant.Price.ToString("0.00", CultureInfo.InvariantCulture) }
+                    ProductVariantPrice = new ProductDetailsModel.ProductVariantModel.ProductVariantPriceModel { Price = _priceFormatter.FormatPrice(CurrentPrice(variant)) }
                 });
             _recentlyViewedProductsService.AddProductToRecentlyViewedList(productId);
             return View(model);
