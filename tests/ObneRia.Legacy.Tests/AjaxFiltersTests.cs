@@ -73,7 +73,7 @@ namespace ObneRia.Legacy.Tests
                 }
             }
             var finish = Insert(new ProductAttribute { Name = "Finish" });
-            var makers = new[] { "Lensmaker", "Glassworks" }.ToDictionary(n => n, n => Insert(new Manufacturer { Name = n, Published = true }));
+            var makers = new[] { "Lensmaker", "Glassworks", "Zoomworks" }.ToDictionary(n => n, n => Insert(new Manufacturer { Name = n, Published = true }));
             Action<string, Category, decimal, decimal?, DateTime?, string, string, string> product = (name, category, price, special, specialEnd, maker, options, finishes) =>
             {
                 var p = Insert(new Product { Name = name, Published = true, CreatedOnUtc = DateTime.UtcNow });
@@ -93,7 +93,7 @@ namespace ObneRia.Legacy.Tests
             product("Lens A", lenses, 100, 50, null, "Lensmaker", "M-A,Light", "Black");
             product("Lens B", lenses, 80, 30, DateTime.UtcNow.AddDays(-1), "Glassworks", "M-B,Light", "Silver");
             product("Lens C", lenses, 200, null, null, "Glassworks", "M-A,Heavy", "Black,Silver");
-            product("Lens D", zoom, 150, null, null, "Lensmaker", "M-B", "Black");
+            product("Lens D", zoom, 150, null, null, "Zoomworks", "M-B", "Black");
             return categoryIds = new[] { lenses.Id, zoom.Id };
         }
 
@@ -222,6 +222,14 @@ namespace ObneRia.Legacy.Tests
             html = host.Get("CatalognorveRia/GetFilteredProducts?" + Query(form, "40", "250") + "&pagingFilteringModel.OrderBy=4&pagingFilteringModel.PageNumber=2");
             Assert.Equal("Lens B", Products(html));
             Assert.Contains("data-totalitems=\"3\"", html);
+        }
+
+        [Fact]
+        public void SavingSubcategoriesOnListsTheirManufacturersAtOnce()
+        {
+            Assert.DoesNotContain("Zoomworks", Form(host.Get("lenses")));
+            host.PostText(SettingsPage, "Widget.WidgetZone", "categorydetails_before_product_list", "EnableManufacturersFilter", "true", "IncludeProductsFromSubcategories", "true");
+            Assert.Contains(">Zoomworks</label>", Form(host.Get("lenses")));
         }
 
         [Fact]

@@ -15,6 +15,7 @@ using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Localization;
 using Nop.Core.Domain.Seo;
 using Nop.Core.Infrastructure;
+using Nop.Services.Events;
 
 namespace Nop.Services.Configuration
 {
@@ -40,10 +41,12 @@ namespace Nop.Services.Configuration
     public class SettingService : ISettingService
     {
         private readonly IRepository<Setting> _settingRepository;
+        private readonly IEventPublisher _eventPublisher;
 
-        public SettingService(IRepository<Setting> settingRepository)
+        public SettingService(IRepository<Setting> settingRepository, IEventPublisher eventPublisher)
         {
             _settingRepository = settingRepository;
+            _eventPublisher = eventPublisher;
         }
 
         public Setting GetSettingByName(string name)
@@ -64,12 +67,15 @@ namespace Nop.Services.Configuration
             var setting = GetSettingByName(key);
             if (setting == null)
             {
-                _settingRepository.Insert(new Setting { Name = key.Trim().ToLowerInvariant(), Value = text });
+                setting = new Setting { Name = key.Trim().ToLowerInvariant(), Value = text };
+                _settingRepository.Insert(setting);
+                _eventPublisher.EntityInserted(setting);
             }
             else
             {
                 setting.Value = text;
                 _settingRepository.Update(setting);
+                _eventPublisher.EntityUpdated(setting);
             }
         }
 
@@ -81,6 +87,7 @@ namespace Nop.Services.Configuration
         public void DeleteSetting(Setting setting)
         {
             _settingRepository.Delete(setting);
+            _eventPublisher.EntityDeleted(setting);
         }
 
         public T LoadSetting<T>() where T : ISettings, new()
