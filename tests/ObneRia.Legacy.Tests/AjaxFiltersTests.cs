@@ -225,6 +225,22 @@ namespace ObneRia.Legacy.Tests
         }
 
         [Fact]
+        public void WidgetPutsTheFilteredProductsAndPagerInPlaceOfThePages()
+        {
+            var page = host.Get("lenses");
+            var widget = Regex.Match(page, "data-products=\"\\.([^\"]+)\" data-pager=\"\\.([^\"]+)\">.*?</form>\\s*<script>(.*?)</script>", RegexOptions.Singleline).Groups;
+            Assert.Contains("form.addEventListener(\"submit\"", widget[3].Value);
+            var html = host.Get("CatalognorveRia/GetFilteredProducts?" + Query(Form(page), "0", "1000"));
+            foreach (var name in new[] { widget[1].Value, widget[2].Value })
+            {
+                Assert.Contains("class=\"" + name + "\"", page.Substring(page.IndexOf("</script>", page.IndexOf("</form>"))));
+                Assert.Contains("class=\"" + name + "\"", html);
+            }
+            var link = Regex.Match(html, "<div class=\"pager\".*?<a href=\"\\?([^\"]+)\">2</a>", RegexOptions.Singleline).Groups[1].Value;
+            Assert.Equal("Lens C", Products(host.Get("CatalognorveRia/GetFilteredProducts?" + WebUtility.HtmlDecode(link))));
+        }
+
+        [Fact]
         public void SavingSubcategoriesOnListsTheirManufacturersAtOnce()
         {
             Assert.DoesNotContain("Zoomworks", Form(host.Get("lenses")));
