@@ -241,6 +241,20 @@ namespace ObneRia.Legacy.Tests
         }
 
         [Fact]
+        public void DropDownsShownAsSetFilterAsTheCheckboxes()
+        {
+            host.PostText(SettingsPage, "Widget.WidgetZone", "categorydetails_before_product_list", "FiltersUIMode", "UseDropdowns",
+                "EnableSpecificationsFilter", "true", "EnableAttributesFilter", "true", "EnableManufacturersFilter", "true");
+            var form = Form(host.Get("lenses"));
+            Assert.DoesNotContain("type=\"checkbox\"", form);
+            var selects = Regex.Matches(form, "<select name=\"([^\"]+)\"><option value=\"all\">All</option>(.*?)</select>").Cast<Match>()
+                .Select(m => new[] { m.Groups[1].Value, Regex.Match(m.Groups[2].Value, "value=\"(\\d+)\">(?:M-A|Glassworks)<").Groups[1].Value })
+                .Select(p => Uri.EscapeDataString(p[0]) + "=" + (p[1] == string.Empty ? "all" : p[1])).ToList();
+            Assert.Equal(4, selects.Count);
+            Assert.Equal("Lens C", Products(host.Get("CatalognorveRia/GetFilteredProducts?" + Query(form, "0", "1000") + "&" + string.Join("&", selects))));
+        }
+
+        [Fact]
         public void SavingSubcategoriesOnListsTheirManufacturersAtOnce()
         {
             Assert.DoesNotContain("Zoomworks", Form(host.Get("lenses")));
