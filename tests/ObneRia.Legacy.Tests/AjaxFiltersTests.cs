@@ -73,7 +73,7 @@ namespace ObneRia.Legacy.Tests
                 }
             }
             var finish = Insert(new ProductAttribute { Name = "Finish" });
-            var makers = new[] { "Lensmaker", "Glassworks" }.ToDictionary(n => n, n => Insert(new Manufacturer { Name = n, Published = true }));
+            var makers = new[] { "Lensmaker", "Glassworks", "Zoomworks" }.ToDictionary(n => n, n => Insert(new Manufacturer { Name = n, Published = true }));
             Action<string, Category, decimal, decimal?, DateTime?, string, string, string> product = (name, category, price, special, specialEnd, maker, options, finishes) =>
             {
                 var p = Insert(new Product { Name = name, Published = true, CreatedOnUtc = DateTime.UtcNow });
@@ -93,7 +93,7 @@ namespace ObneRia.Legacy.Tests
             product("Lens A", lenses, 100, 50, null, "Lensmaker", "M-A,Light", "Black");
             product("Lens B", lenses, 80, 30, DateTime.UtcNow.AddDays(-1), "Glassworks", "M-B,Light", "Silver");
             product("Lens C", lenses, 200, null, null, "Glassworks", "M-A,Heavy", "Black,Silver");
-            product("Lens D", zoom, 150, null, null, "Lensmaker", "M-B", "Black");
+            product("Lens D", zoom, 150, null, null, "Zoomworks", "M-B", "Black");
             return categoryIds = new[] { lenses.Id, zoom.Id };
         }
 
@@ -222,6 +222,44 @@ namespace ObneRia.Legacy.Tests
             html = host.Get("CatalognorveRia/GetFilteredProducts?" + Query(form, "40", "250") + "&pagingFilteringModel.OrderBy=4&pagingFilteringModel.PageNumber=2");
             Assert.Equal("Lens B", Products(html));
             Assert.Contains("data-totalitems=\"3\"", html);
+        }
+
+        [Fact]
+        public void WidgetPutsTheFilteredProductsAndPagerInPlaceOfThePages()
+        {
+            var page = host.Get("lenses");
+            var widget = Regex.Match(page, "data-products=\"\\.([^\"]+)\" data-pager=\"\\.([^\"]+)\">.*?</form>\\s*<script>(.*?)</script>", RegexOptions.Singleline).Groups;
+            Assert.Contains("form.addEventListener(\"submit\"", widget[3].Value);
+            var html = host.Get("CatalognorveRia/GetFilteredProducts?" + Query(Form(page), "0", "1000"));
+            foreach (var name in new[] { widget[1].Value, widget[2].Value })
+            {
+                Assert.Contains("class=\"" + name + "\"", page.Substring(page.IndexOf("</script>", page.IndexOf("</form>"))));
+                Assert.Contains("class=\"" + name + "\"", html);
+            }
+            var link = Regex.Match(html, "<div class=\"pager\".*?<a href=\"\\?([^\"]+)\">2</a>", RegexOptions.Singleline).Groups[1].Value;
+            Assert.Equal("Lens C", Products(host.Get("CatalognorveRia/GetFilteredProducts?" + WebUtility.HtmlDecode(link))));
+        }
+
+        [Fact]
+        public void DropDownsShownAsSetFilterAsTheCheckboxes()
+        {
+            host.PostText(SettingsPage, "Widget.WidgetZone", "categorydetails_before_product_list", "FiltersUIMode", "UseDropdowns",
+                "EnableSpecificationsFilter", "true", "EnableAttributesFilter", "true", "EnableManufacturersFilter", "true");
+            var form = Form(host.Get("lenses"));
+            Assert.DoesNotContain("type=\"checkbox\"", form);
+            var selects = Regex.Matches(form, "<select name=\"([^\"]+)\"><option value=\"all\">All</option>(.*?)</select>").Cast<Match>()
+                .Select(m => new[] { m.Groups[1].Value, Regex.Match(m.Groups[2].Value, "value=\"(\\d+)\">(?:M-A|Glassworks)<").Groups[1].Value })
+                .Select(p => Uri.EscapeDataString(p[0]) + "=" + (p[1] == string.Empty ? "all" : p[1])).ToList();
+            Assert.Equal(4, selects.Count);
+            Assert.Equal("Lens C", Products(host.Get("CatalognorveRia/GetFilteredProducts?" + Query(form, "0", "1000") + "&" + string.Join("&", selects))));
+        }
+
+        [Fact]
+        public void SavingSubcategoriesOnListsTheirManufacturersAtOnce()
+        {
+            Assert.DoesNotContain("Zoomworks", Form(host.Get("lenses")));
+            host.PostText(SettingsPage, "Widget.WidgetZone", "categorydetails_before_product_list", "EnableManufacturersFilter", "true", "IncludeProductsFromSubcategories", "true");
+            Assert.Contains(">Zoomworks</label>", Form(host.Get("lenses")));
         }
 
         [Fact]
