@@ -101,10 +101,10 @@ namespace ObneRia.Nop.Services.Catalog
                          where !p.LimitedToStores || storeId == sm.StoreId
                          select p;
             }
-            // Counts rows, not distinct ids, so products that stay duplicated after the ACL join
-            // are counted more than once, for example a product allowed to two of the customer's
-            // roles counts 2.
-            return await query.Select(p => p.Id).CountAsync();
+            // Counts distinct ids, so products that stay duplicated after the ACL or store joins
+            // are counted once, for example a product allowed to two of the customer's
+            // roles counts 1.
+            return await query.Select(p => p.Id).Distinct().CountAsync();
         }
 
         public async Task<int> GetVendorProductNumberAsync(int vendorId, int storeId = 0)
@@ -145,7 +145,7 @@ namespace ObneRia.Nop.Services.Catalog
                          where !p.LimitedToStores || storeId == sm.StoreId
                          select p;
             }
-            return await query.Select(p => p.Id).CountAsync();
+            return await query.Select(p => p.Id).Distinct().CountAsync();
         }
 
         #endregion
