@@ -198,7 +198,7 @@ namespace ObneRia.Nop.Services.Catalog
 
 				// The query executes here, inside the factory, so the cache holds a materialized
 				// list and not a deferred query.
-				return joinTypeQuery.ToList();
+				return joinTypeQuery.Distinct().ToList();
 			});
 		}
 
@@ -294,7 +294,7 @@ namespace ObneRia.Nop.Services.Catalog
 					y => y.Id,
 					(x, y) => y);
 
-				return joinTypeQuery.ToList();
+				return joinTypeQuery.Distinct().ToList();
 			});
 		}
 
