@@ -46,13 +46,13 @@ namespace ObneRia.Nop.Services.Configuration
             }
 
             // The shared key is read when no language is given. It is also read when the language
-            // value is blank and the fallback flag is set. Otherwise the language value is
+            // value is blank and the fallback flag is set. Otherwise a stored language value is
             // converted as is.
             if (language == null || (string.IsNullOrWhiteSpace(value) && loadSharedValueIfNotFound))
             {
                 settingValue = await this.SettingService.GetSettingByKeyAsync(key, defaultValue);
             }
-            else
+            else if (value != null)
             {
                 settingValue = CommonHelper.To<T>(value);
             }
