@@ -34,6 +34,10 @@ namespace ObneRia.Nop.Services.Helpers
                 // The parent is new and the child exists, so the new parent takes the child's
                 // place under its old parent, or under the root if it had none. The child then
                 // moves beneath it.
+                if (ReferenceEquals(childNode, _root))
+                {
+                    return;
+                }
                 var parentTreeNode = new TreeNode<T>(parentValue);
 
                 parentTreeNode.ParentNode = childNode.ParentNode;
@@ -56,6 +60,10 @@ namespace ObneRia.Nop.Services.Helpers
             {
                 // Both exist, so the child is detached from wherever it sits and moved under the
                 // found parent.
+                if (IsDescendantOrSelf(parentNode, childNode))
+                {
+                    return;
+                }
                 _root.ChildNodes.Remove(childNode);
 
                 if (childNode.ParentNode != null)
@@ -112,6 +120,18 @@ namespace ObneRia.Nop.Services.Helpers
         public TreeNode<T> GetRoot()
         {
             return _root;
+        }
+
+        private static bool IsDescendantOrSelf(TreeNode<T> node, TreeNode<T> ancestor)
+        {
+            for (var current = node; current != null; current = current.ParentNode)
+            {
+                if (ReferenceEquals(current, ancestor))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
     }
 }
