@@ -62,7 +62,9 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
         {
             var condition = await this.GetConditionFromEntityConditionAsync(entityType, entityId);
 
-            IList<CustomerOverride> customerOverrides = await this._conditionService.GetCustomerOverridesByConditionIdAsync(condition.Id);
+            IList<CustomerOverride> customerOverrides = condition == null
+                ? new List<CustomerOverride>()
+                : await this._conditionService.GetCustomerOverridesByConditionIdAsync(condition.Id);
 
             var customerIdsArray = customerOverrides.Select(x => x.CustomerId).ToArray();
 
@@ -137,6 +139,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
         /// <summary>
         /// Id 0 marks an unsaved row and is answered with an empty result instead of a delete.
         /// </summary>
+        [HttpPost]
         public async Task<ActionResult> CustomerOverridesDelete(int id)
         {
             if (id == 0)
@@ -160,6 +163,10 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
             defaultRoleIds.Add((await this._customerService.GetCustomerRoleBySystemNameAsync(NopCustomerDefaults.RegisteredRoleName)).Id);
 
             Condition condition = await this._conditionService.GetConditionByEntityTypeAndEntityIdAsync(entityType, entityId, false);
+            if (condition == null)
+            {
+                return EmptyJson;
+            }
 
             var model = new CustomerOverridesSearchModel
             {
