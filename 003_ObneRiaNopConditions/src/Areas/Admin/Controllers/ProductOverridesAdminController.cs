@@ -78,6 +78,17 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
             // Throws ArgumentException for entityId of 0 or less, so the grid request fails
             // instead of returning an empty list.
             var condition = await this.GetConditionFromEntityCondition(entityType, entityId);
+            if (condition == null)
+            {
+                var emptyPagedList = new PagedList<OverridedProductModel>(
+                    new List<OverridedProductModel>(),
+                    searchModel.Page - 1,
+                    searchModel.PageSize);
+                return Json(new OverridedProductListModel().PrepareToGrid(
+                    searchModel,
+                    emptyPagedList,
+                    () => emptyPagedList));
+            }
 
             var productOverrides = await this._conditionService
                 .GetProductOverridesByConditionIdAsync(condition.Id);
@@ -161,6 +172,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
             return Json(null);
         }
 
+        [HttpPost]
         public async Task<ActionResult> ProductOverridesDelete(int id)
         {
             // Id 0 is answered without calling the service.
@@ -181,9 +193,13 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
 
         public async Task<ActionResult> ProductOverridesPopup(EntityType entityType, int entityId)
         {
-            // Unlike the list action, no entityId check is made here; condition.Id is read
-            // directly from the lookup result.
+            // Unlike the list action, no entityId check is made here; an entity without a
+            // condition is answered with an empty result.
             var condition = await _conditionService.GetConditionByEntityTypeAndEntityIdAsync(entityType, entityId);
+            if (condition == null)
+            {
+                return this.EmptyJson;
+            }
             var overridesModel = new ProductOverridesModel
             {
                 ConditionId = condition.Id
