@@ -269,8 +269,8 @@ namespace ObneRia.Nop.Conditions.Helpers
             // The configured value is treated as an amount in the primary store currency and
             // converted into the customer's working currency before comparing. For example, 100
             // with a working-currency rate of 1.2 is compared as 120. decimal.Parse uses the
-            // current culture and throws on non-numeric text.
-            var productPriceInPrimaryStoreCurrency = await CurrencyService.ConvertFromPrimaryStoreCurrencyAsync(decimal.Parse(value), await WorkContext.GetWorkingCurrencyAsync());
+            // invariant culture and throws on non-numeric text.
+            var productPriceInPrimaryStoreCurrency = await CurrencyService.ConvertFromPrimaryStoreCurrencyAsync(decimal.Parse(value, CultureInfo.InvariantCulture), await WorkContext.GetWorkingCurrencyAsync());
 
             return _operator.Match(productPrice.ToString(CultureInfo.InvariantCulture), productPriceInPrimaryStoreCurrency.ToString(CultureInfo.InvariantCulture));
         }
