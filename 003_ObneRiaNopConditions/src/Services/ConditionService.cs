@@ -313,8 +313,6 @@ namespace ObneRia.Nop.Conditions.Services
             var conditionGroup = await GetConditionGroupByIdAsync(conditionGroupId);
 
             await DeleteConditionGroupAsync(conditionGroup);
-
-            await this._eventPublisher.EntityDeletedAsync(conditionGroup);
         }
 
         private async Task<IList<ConditionGroup>> GetAllConditionGroupsAsync()
