@@ -304,19 +304,21 @@ namespace ObneRia.Nop.Conditions.Services
                 var finalPriceTuple2 = await _priceCalculationService.GetFinalPriceAsync(product, await _workContext.GetCurrentCustomerAsync(), currentStore,
                     decimal.Zero, true, int.MaxValue);
                 decimal minimumPriceWithoutDiscount = finalPriceTuple2.Item1;
+                var (minimumPriceWithoutDiscountBase, _) = await _taxService.GetProductPriceAsync(product, minimumPriceWithoutDiscount);
 
-                // This amount is converted without going through the tax service first, unlike the
-                // old price and the final price.
+                // This amount goes through the tax service before conversion, like the old price
+                // and the final price.
                 var minPossiblePriceWithoutDiscount = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(
-                    minimumPriceWithoutDiscount, await _workContext.GetWorkingCurrencyAsync());
+                    minimumPriceWithoutDiscountBase, await _workContext.GetWorkingCurrencyAsync());
 
                 newPrice = Math.Min(newPrice, minPossiblePriceWithoutDiscount);
             }
 
             // Convert product price
+            var (finalPriceWithDiscountBase, _) = await _taxService.GetProductPriceAsync(product, finalPriceTuple.Item2);
             var finalPriceWithDiscount = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(
-                finalPriceTuple.Item2, await _workContext.GetWorkingCurrencyAsync());
-            // The discounted amount from the first final-price call is also converted without tax,
+                finalPriceWithDiscountBase, await _workContext.GetWorkingCurrencyAsync());
+            // The discounted amount from the first final-price call is also taxed before conversion,
             // and it caps the new price.
             newPrice = Math.Min(newPrice, finalPriceWithDiscount);
 
@@ -436,16 +438,17 @@ namespace ObneRia.Nop.Conditions.Services
             if (product.HasTierPrices && await _permissionService.AuthorizeAsync(StandardPermissionProvider.DisplayPrices))
             {
                 // With tier prices, the "with discount" side becomes the lower of the base
-                // discounted price and the tier price at the largest quantity. The tax-adjusted
-                // discounted price worked out above is then replaced.
+                // discounted price and the tier price at the largest quantity. Both are
+                // tax-adjusted before conversion.
                 var (_, tierPriceWithDiscount, _, _) = await _priceCalculationService.GetFinalPriceAsync(product, await _workContext.GetCurrentCustomerAsync(), currentStore,
                         decimal.Zero, true, int.MaxValue);
+                var (tierPriceWithDiscountBase, _) = await _taxService.GetProductPriceAsync(product, tierPriceWithDiscount);
 
                 var minPossiblePriceWithDiscount = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(
-                    minimumPriceWithDiscount, await _workContext.GetWorkingCurrencyAsync());
+                    finalPriceWithDiscountBase, await _workContext.GetWorkingCurrencyAsync());
 
                 var minPossibleTierPriceWithDiscount = await _currencyService.ConvertFromPrimaryStoreCurrencyAsync(
-                    tierPriceWithDiscount, await _workContext.GetWorkingCurrencyAsync());
+                    tierPriceWithDiscountBase, await _workContext.GetWorkingCurrencyAsync());
 
                 minPossiblePriceWithDiscount = Math.Min(minPossiblePriceWithDiscount, minPossibleTierPriceWithDiscount);
                 finalPriceWithDiscount = minPossiblePriceWithDiscount;
