@@ -191,11 +191,11 @@ public abstract class BaseProductOverviewModelConsumer :
             // Products are read through dynamic, so a member that does not exist fails only at run
             // time.
             dynamic categoryModel = model;
-            var productModels = categoryModel.Product as List<ProductOverviewModel>;
+            var productModels = categoryModel.CatalogProductsModel.Products as List<ProductOverviewModel>;
 
             foreach (var productModel in productModels)
             {
-                await PrepareRollOverPicturesFromBasenorveRiaProductsModelAsync(productModel);
+                await PrepareProductModelAsync(productModel);
             }
         }
     }
