@@ -158,11 +158,10 @@ namespace ObneRia.Nop.Framework.Consumers
             {
                 if (ShouldExecuteRollOver())
                 {
-                    // This path reads a member named Product and passes each item to a method that
-                    // returns early unless the item is BasenorveRiaProductsModel.
-                    foreach (var item in ((dynamic)model).Product as List<ProductOverviewModel>)
+                    // This path reads the Products member and prepares pictures for each product.
+                    foreach (var item in ((dynamic)model).Products as List<ProductOverviewModel>)
                     {
-                        PrepareRollOverPicturesFromBasenorveRiaProductsModel(item);
+                        RollOverService.PrepareProductPictures(item);
                     }
                 }
             }
