@@ -106,7 +106,7 @@ namespace ObneRia.Nop.Framework.Plugin
             TThemeSettings themeSettings = EngineContext.Current.Resolve<TThemeSettings>();
             string imagesPath = this.NopFileProvider.MapPath(this.ThemeDefaultLogoImageLocation);
 
-            if (imagesPath == null)
+            if (imagesPath == null || !Directory.Exists(imagesPath))
             {
                 return;
             }
