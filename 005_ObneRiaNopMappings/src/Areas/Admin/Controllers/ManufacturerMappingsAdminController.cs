@@ -208,7 +208,7 @@ namespace ObneRia.Nop.Mappings.Areas.Admin.Controllers
             searchModel.Length = pageSize;
             searchModel.Start = pageIndex;
 
-            var data = manufacturers.Data.ToList();
+            var data = manufacturers.Data.Skip(pageIndex).Take(pageSize).ToList();
             foreach (var manufacturerModel in data)
             {
                 // One lookup per manufacturer, so this popup makes as many mapping queries as
