@@ -198,11 +198,16 @@ namespace ObneRia.Nop.Plugins.JCarousel.Areas.Admin.Controllers
         }
 
         /// <summary>
-        /// A missing id is not checked here, so ToModel receives whatever the service returns.
+        /// A missing id yields a not-found response.
         /// </summary>
         public async Task<IActionResult> Edit(int id)
         {
             var carousel = await this._jCarouselService.GetCarouselByIdAsync(id);
+
+            if (carousel is null)
+            {
+                return this.NotFound();
+            }
 
             var model = carousel.ToModel();
             model.AvailableDataSourceTypes = await this.GetAvailableDataSourceTypesAsync();
