@@ -98,6 +98,11 @@ namespace ObneRia.Nop.Plugins.JCarousel.Controllers
         [HttpPost, FormValueExists("save", "save-continue", "continueEditing")]
         public ActionResult Create(JCarouselSettingsModel model, bool continueEditing)
         {
+            if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+            {
+                return this.AccessDeniedView();
+            }
+
             if (this.ModelState.IsValid)
             {
                 var jCarousel = model.ToEntity();
@@ -115,7 +120,10 @@ namespace ObneRia.Nop.Plugins.JCarousel.Controllers
                 return RedirectToAction("Edit", new { id = jCarousel.Id });
             }
 
-            return RedirectToAction("List");
+            model.AvailableDataSourceTypes = this.GetAvailableDataSourceTypes();
+            model.AddCarouselToWidget.SupportedWidgetZones = new SelectList(this.SupportedWidgetZones);
+
+            return View(Constants.ViewAdminJCarouselCreate, model);
         }
 
         public ActionResult Edit(int id)
@@ -139,6 +147,11 @@ namespace ObneRia.Nop.Plugins.JCarousel.Controllers
         [HttpPost, FormValueExists("save", "save-continue", "continueEditing")]
         public ActionResult Edit(JCarouselSettingsModel model, bool continueEditing)
         {
+            if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+            {
+                return this.AccessDeniedView();
+            }
+
             var carousel = this._jCarouselService.GetCarouselById(model.Id);
             if (carousel == null)
             {
@@ -182,6 +195,11 @@ namespace ObneRia.Nop.Plugins.JCarousel.Controllers
         [ActionName("Delete"), HttpPost]
         public ActionResult DeleteConfirmed(int id)
         {
+            if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+            {
+                return this.AccessDeniedView();
+            }
+
             var carousel = this._jCarouselService.GetCarouselById(id);
             this._jCarouselService.DeleteCarousel(carousel);
 
@@ -195,6 +213,11 @@ namespace ObneRia.Nop.Plugins.JCarousel.Controllers
         [GridAction(EnableCustomBinding = true)]
         public ActionResult CarouselDelete(int id, GridCommand command)
         {
+            if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+            {
+                return this.AccessDeniedView();
+            }
+
             var carousel = this._jCarouselService.GetCarouselById(id);
 
             this._jCarouselService.DeleteCarousel(carousel);
