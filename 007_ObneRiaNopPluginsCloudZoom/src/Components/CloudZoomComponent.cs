@@ -116,6 +116,10 @@ public class CloudZoomComponent : ViewComponent
             }
 
             var product = await _productService.GetProductByIdAsync(productId);
+            if (product == null)
+            {
+                return Content(string.Empty);
+            }
             // Only the id and localized name are filled, so the default picture model here is the
             // one the constructor creates.
             productModel = new ProductDetailsModel
