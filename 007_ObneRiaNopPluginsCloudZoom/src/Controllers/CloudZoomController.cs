@@ -122,13 +122,15 @@ namespace ObneRia.Nop.Plugins.CloudZoom.Controllers
                 return PartialView("~/Plugins/ObneRia.Nop.Plugins.CloudZoom/Views/CloudZoomComponent.cshtml", productModel);
             }
 
-            // Pictures are fetched again by product id, and pictures[0] assumes this list is not
-            // empty. That is checked only for productModel.PictureModels, not for this list.
+            // Pictures are fetched again by product id. When this list is empty, the store's
+            // default picture is used as the default picture.
             IList<Picture> pictures = this.pictureService.GetPicturesByProductId(productModel.Id);
 
             // The default picture is also the first gallery entry, so the first picture is built
             // twice.
-            model.DefaultPicture = this.PreparePicture(productModel, this.mediaSettings, pictures[0]);
+            model.DefaultPicture = pictures.Count > 0
+                ? this.PreparePicture(productModel, this.mediaSettings, pictures[0])
+                : this.PrepareAlternatePictures(this.mediaSettings, productModel);
 
             const string defaultThemeName = "Black-Orange";
 
