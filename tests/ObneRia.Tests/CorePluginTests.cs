@@ -135,7 +135,7 @@ namespace ObneRia.Tests
             Assert.Equal("Changed settings", await _host.Resolve<ILocalizationService>().GetResourceAsync(key, _host.Language.Id));
             Assert.Contains("\"currentValue\":\"Changed settings\"", Read());
 
-            await _host.Client.GetAsync($"/Admin/ManageResourcesAdmin/ManageResourcesDelete?key={key}&languageId={_host.Language.Id}");
+            _host.Post("/Admin/ManageResourcesAdmin/ManageResourcesDelete", ("key", key), ("languageId", _host.Language.Id.ToString()));
             Assert.Null(await _host.Resolve<ILocalizationService>().GetLocaleStringResourceByNameAsync(key, _host.Language.Id));
             Assert.Contains($"{{\"key\":\"{key}\",\"currentValue\":\"\"", Read());
         }

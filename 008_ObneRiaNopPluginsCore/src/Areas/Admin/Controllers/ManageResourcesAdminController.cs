@@ -75,6 +75,7 @@ namespace ObneRia.Nop.Plugins.Core.Areas.Admin.Controllers
             return new NullJsonResult();
         }
 
+        [HttpPost]
         public async Task<ActionResult> ManageResourcesDelete(DataSourceRequest command, string key, int languageId)
         {
             var lsr = await this._localizationService.GetLocaleStringResourceByNameAsync(key, languageId, false);
