@@ -145,10 +145,9 @@ namespace ObneRia.Nop.AjaxFilters.Services
 
 
 
-                // There is no Distinct here, but each value row is reached through its single
-                // variant attribute and product. A product placed in both the category and a
-                // subcategory matches once per category row, so such a value can appear more than
-                // once. Results are ordered by value name.
+                // Each value row is reached through its single variant attribute and product. A
+                // product placed in both the category and a subcategory matches once per category
+                // row; Distinct below removes those repeats. Results are ordered by value name.
                 var query = from productVariantAttributeValue in _productVariantAttributeValueRepository.Table
                             join pav in _productVariantAttributeRepository.Table on productVariantAttributeValue.ProductVariantAttributeId equals pav.Id
                             join product in _productRepository.Table on pav.ProductVariant.ProductId equals product.Id
@@ -163,7 +162,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
 
                 // The cast makes the factory return IList so the cached entry has the interface
                 // type.
-                return (IList<ProductVariantAttributeValue>)query.ToList();
+                return (IList<ProductVariantAttributeValue>)query.Distinct().OrderBy(v => v.Name).ToList();
             });
             // The cached list itself is returned without a copy, so changes made by a caller would
             // alter what later calls receive.
@@ -181,9 +180,9 @@ namespace ObneRia.Nop.AjaxFilters.Services
             // A zero product identifier returns null.
             if (productId == 0)
                 return null;
-            // The key holds only the product id, not showHiddenProducts, so whichever flag value
-            // fills the entry first is served to calls with either value.
-            var key = string.Format("Nop.8587.norveria.ajaxfilters.services.productattributeservicenorveria.getallproductvariantattributesbyproductid-{0}",productId);
+            // The key holds the product id and showHiddenProducts, so each flag value has its own
+            // entry.
+            var key = string.Format("Nop.8587.norveria.ajaxfilters.services.productattributeservicenorveria.getallproductvariantattributesbyproductid-{0}-{1}",productId, showHiddenProducts);
 
             var productVariantAttributeList = _cacheManager.Get(key, () =>
             { 
@@ -218,9 +217,9 @@ namespace ObneRia.Nop.AjaxFilters.Services
             if (productId == 0)
                 return null;
 
-            // As above, showHiddenProducts is not in the key, so both flag values share one cached
+            // As above, showHiddenProducts is in the key, so each flag value has its own cached
             // entry.
-            var key = string.Format("Nop.8587.norveria.ajaxfilters.services.productattributeservicenorveria.getallproductvariantattributeswhichhavevaluesbyproductid-{0}", productId);
+            var key = string.Format("Nop.8587.norveria.ajaxfilters.services.productattributeservicenorveria.getallproductvariantattributeswhichhavevaluesbyproductid-{0}-{1}", productId, showHiddenProducts);
 
             var productVariantAttributeList = _cacheManager.Get(key, () =>
             {
@@ -254,9 +253,9 @@ namespace ObneRia.Nop.AjaxFilters.Services
             if (productIds == null || productIds.Count == 0)
                 return null;
 
-            // The key holds the ids in the order given and leaves out showHiddenProducts; a
-            // different order gives a separate entry, while both flag values share one.
-            var key = string.Format("Nop.8587.norveria.ajaxfilters.services.productattributeservicenorveria.getallproductvariantattributeswhichhavevaluesbyproductids-{0}", string.Join(",", productIds));
+            // The key holds the ids in the order given and showHiddenProducts; a different order
+            // or flag value gives a separate entry.
+            var key = string.Format("Nop.8587.norveria.ajaxfilters.services.productattributeservicenorveria.getallproductvariantattributeswhichhavevaluesbyproductids-{0}-{1}", string.Join(",", productIds), showHiddenProducts);
 
             var productVariantAttributeList = _cacheManager.Get(key, () =>
             {
