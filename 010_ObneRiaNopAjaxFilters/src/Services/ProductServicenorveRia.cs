@@ -411,7 +411,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
             else if (orderBy == ProductSortingEnum.Position && manufactureId > 0)
             {
                 //manufacturer position
-                prevBuiltQuery = prevBuiltQuery.OrderBy(p => p.ProductManufacturers.FirstOrDefault(pm => pm.ManufacturerId == manufactureId).DisplayOrder);
+                prevBuiltQuery = prevBuiltQuery.OrderBy(p => p.ProductManufacturers.Where(pm => pm.ManufacturerId == manufactureId).Select(pm => (int?)pm.DisplayOrder).FirstOrDefault());
             }
             else if (orderBy == ProductSortingEnum.Position)
             {
