@@ -169,7 +169,7 @@ namespace ObneRia.Nop.Plugins.CategoriesHeaderMenu.Controllers
                 menuBuilder.Append("<li class=\"has-sub\">");
             }
 
-            menuBuilder.AppendFormat("<a href=\"{0}\" title=\"{1}\"><span>{1}</span></a>", categoryUrl, name);
+            menuBuilder.AppendFormat("<a href=\"{0}\" title=\"{1}\"><span>{1}</span></a>", categoryUrl, System.Web.HttpUtility.HtmlEncode(name));
 
             var subcategories = this.categoryService.GetAllCategoriesByParentCategoryId(category.Id);
             if (subcategories != null && subcategories.Count > 0)
@@ -197,7 +197,7 @@ namespace ObneRia.Nop.Plugins.CategoriesHeaderMenu.Controllers
             {
                 menuBuilder.Append("<li class=\"has-sub\">");
             }
-            menuBuilder.AppendFormat("<a href=\"{0}\" title=\"{1}\"><span>{1}</span></a>", categoryUrl, name);
+            menuBuilder.AppendFormat("<a href=\"{0}\" title=\"{1}\"><span>{1}</span></a>", categoryUrl, System.Web.HttpUtility.HtmlEncode(name));
 
             menuBuilder.Append("</li>");
         }
@@ -208,7 +208,7 @@ namespace ObneRia.Nop.Plugins.CategoriesHeaderMenu.Controllers
             var manufacturerUrl = this.Url.RouteUrl("Manufacturer", new { SeName = manufacturer.GetSeName() });
 
             menuBuilder.Append("<li class=\"has-sub\">");
-            menuBuilder.AppendFormat("<a href=\"{0}\" title=\"{1}\"><span>{1}</span></a>", manufacturerUrl, name);
+            menuBuilder.AppendFormat("<a href=\"{0}\" title=\"{1}\"><span>{1}</span></a>", manufacturerUrl, System.Web.HttpUtility.HtmlEncode(name));
 
             menuBuilder.Append("</li>");
         }
