@@ -100,6 +100,9 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 
 		public ActionResult Create()
 		{
+			if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+				return AccessDeniedView();
+
 			var model = new TabModel();
 			
 			AddLocales(_languageService, model.Locales);
@@ -110,6 +113,9 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 		[HttpPost, FormValueExists("save", "save-continue", "continueEditing")]
 		public ActionResult Create(TabModel model, bool continueEditing)
 		{
+			if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+				return AccessDeniedView();
+
 			model.Description = HttpUtility.HtmlDecode(model.Description);
 			foreach (var local in model.Locales)
 			{
@@ -140,6 +146,9 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 		[HttpPost, FormValueExists("save", "save-continue", "continueEditing")]
 		public ActionResult Edit(TabModel model, bool continueEditing)
 		{
+			if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+				return AccessDeniedView();
+
 			var productTab = this._tabService.GetTabById(model.Id);
 			if (productTab == null)
 				throw new ArgumentException("No tab found with the specified id");
@@ -174,6 +183,9 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 
 		public ActionResult Edit(int id)
 		{
+			if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+				return AccessDeniedView();
+
 			var tab = this._tabService.GetTabById(id);
 
 			if (tab == null)
@@ -193,6 +205,8 @@ namespace ObneRia.Nop.Plugins.NopQuickTabs.Controllers
 		[HttpPost]
 		public ActionResult Delete(int id)
 		{
+			if (!this._permissionService.Authorize(StandardPermissionProvider.ManageSettings))
+				return AccessDeniedView();
 
 			var tab = this._tabService.GetTabById(id);
 			if (tab == null)
