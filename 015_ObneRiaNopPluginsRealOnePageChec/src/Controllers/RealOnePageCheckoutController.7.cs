@@ -125,7 +125,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
                 var customer = _workContext.GetCurrentCustomerAsync().Result;
                 var store = _storeContext.GetCurrentStoreAsync().Result;
 
-                var address = _customerService.GetCustomerShippingAddressAsync(customer).Result;
+                var address = _customerService.GetCustomerShippingAddressAsync(customer).Result ?? new Address();
 
                 // Zero means no country chosen, so CountryId is set to null rather than to an id
                 // of 0.
