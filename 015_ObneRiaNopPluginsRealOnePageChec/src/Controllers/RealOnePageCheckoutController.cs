@@ -305,7 +305,8 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
                 int? storeId = _storeContext.GetCurrentStore()?.Id;
                 // Adds a single unit with no attributes, custom price or rental dates. The final
                 // true also adds any products the chosen one requires.
-                await _shoppingCartService.AddToCartAsync(customer, product, _shoppingCartType, storeId.Value, null, 0, null, null, 1, true);
+                if (product != null)
+                    await _shoppingCartService.AddToCartAsync(customer, product, _shoppingCartType, storeId.Value, null, 0, null, null, 1, true);
             }
             // The marker lasts for one visit only. After it is cleared, a later visit with the
             // same productId can add the product again.
