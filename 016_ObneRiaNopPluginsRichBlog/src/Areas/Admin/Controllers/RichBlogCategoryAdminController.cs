@@ -179,6 +179,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Controllers
         /// Grid-side delete: returns empty JSON for AJAX callers, while Delete below redirects for
         /// form posts.
         /// </summary>
+        [HttpPost]
         public async Task<IActionResult> DeleteBlogCategory(int id)
         {
             await DeleteConfirmed(id);
@@ -198,6 +199,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Controllers
         /// Post-category mappings are deleted first so no mapping still points at the category once
         /// it is removed.
         /// </summary>
+        [NonAction]
         public async Task DeleteConfirmed(int categoryId)
         {
             var category = await this._richBlogCategoryService.GetCategoryByIdAsync(categoryId);
