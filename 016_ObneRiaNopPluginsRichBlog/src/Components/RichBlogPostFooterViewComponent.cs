@@ -58,10 +58,10 @@ namespace ObneRia.Nop.Plugins.RichBlog.Components
                 return this.Content(string.Empty);
             }
 
-            // The key combines the post id with whether the current connection is secured, so
-            // secured and unsecured requests get separate cached models.
-            var cacheKey = this.StaticCacheManager.PrepareKeyForDefaultCache(CacheKeys.RichBlogFooterModelCacheKey, blogPost.Id, this._webHelper.IsCurrentConnectionSecured());
+            // The key combines the post id with whether the current connection is secured and the
+            // working language, so each such combination gets a separate cached model.
             var workingLanguage = await this._workContext.GetWorkingLanguageAsync();
+            var cacheKey = this.StaticCacheManager.PrepareKeyForDefaultCache(CacheKeys.RichBlogFooterModelCacheKey, blogPost.Id, $"{this._webHelper.IsCurrentConnectionSecured()}-{workingLanguage.Id}");
             // The factory runs only when the key is missing, and everything built inside it is
             // reused by later requests that share the key.
             var model = await this._staticCacheManager.GetAsync(cacheKey, async () =>
