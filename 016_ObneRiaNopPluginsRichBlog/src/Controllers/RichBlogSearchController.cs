@@ -68,11 +68,11 @@ namespace ObneRia.Nop.Plugins.RichBlog.Controllers
         {
             if (command == null) throw new ArgumentNullException(nameof(command));
 
-            // The phrase is HTML-encoded before it is searched and echoed, so the page and the
-            // search both see the encoded text.
+            // The phrase is searched and echoed as entered, so the page and the search both see
+            // the raw text.
             var model = new RichBlogSearchModel
             {
-                Phrase = WebUtility.HtmlEncode(phrase)
+                Phrase = phrase
             };
 
             //pageSize
@@ -89,7 +89,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Controllers
 
             // Up to 1000 hits are fetched and then paged in memory. Pages beyond those hits come
             // back empty.
-            var items = await GetItemsAsync(model.Phrase, "", 1000, true, command);
+            var items = await GetItemsAsync(phrase, "", 1000, true, command);
             model.Items = items;
 
             model.PagingFilteringContext.LoadPagedList(items);
