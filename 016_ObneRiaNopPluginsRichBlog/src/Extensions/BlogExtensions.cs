@@ -17,9 +17,9 @@ namespace ObneRia.Nop.Plugins.RichBlog.Extensions
         /// <returns>Blog posts.</returns>
         public static async Task<IPagedList<BlogPost>> SearchBlogPostsAsync(this IBlogService blogService, string title, int storeId, int languageId, int pageIndex, int pageSize)
         {
-            // The title filter runs after paging, on this one page only. The result is a subset of
-            // that page, and its total count covers only the matches on it.
-            var blogPosts = await blogService.GetAllBlogPostsAsync(storeId, languageId, pageIndex: pageIndex, pageSize: pageSize);
+            // With a title, all posts are loaded and filtered first, then the matches are paged, so
+            // the total count covers every match.
+            var blogPosts = await blogService.GetAllBlogPostsAsync(storeId, languageId, pageIndex: String.IsNullOrEmpty(title) ? pageIndex : 0, pageSize: String.IsNullOrEmpty(title) ? pageSize : int.MaxValue);
 
             if (String.IsNullOrEmpty(title))
             {
