@@ -174,11 +174,11 @@ namespace ObneRia.Nop.Plugins.RichBlog.Helpers
         }
 
         /// <summary>
-        /// Any '/' counts, including one inside an attribute value.
+        /// A tag counts as closing when it starts with "&lt;/".
         /// </summary>
         private bool IsClosingTag(string currentTag)
         {
-            return currentTag.Contains('/');
+            return currentTag.StartsWith("</");
         }
 
         /// <summary>
