@@ -52,8 +52,8 @@ namespace ObneRia.Nop.Plugins.RichBlog.Helpers
         }
 
         /// <summary>
-        /// The cache key covers post id, image size and whether the connection is secure, since the
-        /// picture URL and scheme can differ by each.
+        /// The cache key covers post id, image size, whether the connection is secure and the working
+        /// language, since the picture URL, scheme and post URL can differ by each.
         /// </summary>
         public async Task<RichBlogImageModel> PrepareRichBlogImageModelAsync(int blogPostId)
         {
@@ -61,9 +61,10 @@ namespace ObneRia.Nop.Plugins.RichBlog.Helpers
 
             // Caching.
             var isSecured = this._webHelper.IsCurrentConnectionSecured();
+            var language = await this._workContext.GetWorkingLanguageAsync();
 
             var cacheKey =
-                this._staticCacheManager.PrepareKeyForDefaultCache(CacheKeys.RichBlogImageModelCacheKey, blogPostId, imageSize, isSecured);
+                this._staticCacheManager.PrepareKeyForDefaultCache(CacheKeys.RichBlogImageModelCacheKey, blogPostId, imageSize, $"{isSecured}-{language.Id}");
 
             return await this._staticCacheManager.GetAsync(cacheKey, async () =>
             {
