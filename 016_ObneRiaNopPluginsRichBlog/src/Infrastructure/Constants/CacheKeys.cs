@@ -30,11 +30,11 @@ namespace ObneRia.Nop.Plugins.RichBlog.Infrastructure.Constants
         }
 
         /// <summary>
-        /// Has the same "-{0}-{1}" shape as the footer key, so identical arguments produce the same
-        /// cache entry for both.
+        /// Carries its own segment, so identical arguments never produce the footer key's cache
+        /// entry.
         /// </summary>
         public static CacheKey RichBlogPostsCountForEachCategoryCacheKey
-            = new CacheKey(RichBlogCacheKeyPattern + "-{0}-{1}", RichBlogCacheKeyPattern);
+            = new CacheKey(RichBlogCacheKeyPattern + "-posts-count-for-each-category-{0}-{1}", RichBlogCacheKeyPattern);
 
         public static CacheKey RichBlogImageModelCacheKey
             = new CacheKey(RichBlogCacheKeyPattern + "-cached-image-for-blog-post-{0}-{1}-{2}", RichBlogCacheKeyPattern);
