@@ -94,8 +94,18 @@ namespace ObneRia.Nop.Plugins.RichBlog.Services
 
             var blogPostsByCategoryId = _blogPostRepository.Table.Where(x => x.LanguageId == languageId && categoryMappingsBlogPostIds.Contains(x.Id));
 
-            // Posts outside their start or end window are hidden here. storeId is not applied in
-            // this search.
+            if (storeId > 0)
+            {
+                blogPostsByCategoryId = (from bp in blogPostsByCategoryId
+                                         join sm in _storeMappingRepository.Table
+                                             on new { c1 = bp.Id, c2 = nameof(BlogPost) } equals new { c1 = sm.EntityId, c2 = sm.EntityName } into bpSm
+                                         from sm in bpSm.DefaultIfEmpty()
+                                         where !bp.LimitedToStores || storeId == sm.StoreId
+                                         select bp).Distinct();
+            }
+
+            // Posts outside their start or end window are hidden here. storeId limits the search
+            // when it is greater than 0.
             return await FilterBlogPostsByStartAndEndDates(blogPostsByCategoryId).ToListAsync();
         }
 
