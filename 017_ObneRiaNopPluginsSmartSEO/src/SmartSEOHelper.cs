@@ -273,7 +273,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
         /// <summary>
         /// Builds the keyword list. With no pattern, the template is returned as filled in, less
         /// trailing separators. With a pattern, the pattern is matched against the page's title or
-        /// name, and each separator-delimited template entry is used as a format string, once per
+        /// name, and each separator-delimited template entry has {0} replaced by a group value, once per
         /// non-blank group. Example: entries "{0} shoes" and "buy {0}", with one group "Acme", give
         /// "acme shoes,buy acme". If the pattern does not match, the result is an empty string.
         /// </summary>
@@ -313,7 +313,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
                                 // Create the final keyword value - insert the regex identified result instead of {0}
                                 // so in the keywordsTemplate we currently have....,{0},.... The {0} will be substituted by the identified 
                                 // by the regex value
-                                var keywordValue = string.Format(keyWord, matchedGroup.Value);
+                                var keywordValue = keyWord.Replace("{0}", matchedGroup.Value);
 
                                 // Append the value to the final keywords
                                 result.Append(keywordValue.ToLower());
