@@ -73,7 +73,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
                 },
                 {
                     "%Product.Price%",
-                    x => x.ProductVariantModels[0].ProductVariantPrice.Price
+                    x => x.ProductVariantModels.Any() ? x.ProductVariantModels[0].ProductVariantPrice.Price : string.Empty
                 },
                 {
                     "%Product.Manufacturer%",
