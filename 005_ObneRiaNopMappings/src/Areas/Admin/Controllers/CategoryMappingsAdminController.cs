@@ -220,7 +220,7 @@ namespace ObneRia.Nop.Mappings.Areas.Admin.Controllers
             searchModel.Length = searchPageSize;
             searchModel.Start = searchStartPosition;
 
-            var result = categoryList.Data.ToList();
+            var result = categoryList.Data.Skip(searchStartPosition).Take(searchPageSize).ToList();
             // This makes one mapping lookup per returned category to flag the ones already linked
             // to this entity.
             foreach (var item in result)

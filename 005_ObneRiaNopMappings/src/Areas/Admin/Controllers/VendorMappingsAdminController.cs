@@ -218,7 +218,7 @@ namespace ObneRia.Nop.Mappings.Areas.Admin.Controllers
             searchModel.Length = backupPageSize;
             searchModel.Start = backupPageIndex;
 
-            var vendorsListModel = vendors.Data.ToList();
+            var vendorsListModel = vendors.Data.Skip(backupPageIndex).Take(backupPageSize).ToList();
 
             foreach (var vendor in vendorsListModel)
             {
