@@ -309,6 +309,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
             await _conditionService.DeleteConditionGroupAsync(conditionGroup);
         }
 
+        [HttpPost]
         public async Task DeleteConditionStatement(int conditionStatementId)
         {
             // 0 means no statement was chosen, so nothing is deleted.
