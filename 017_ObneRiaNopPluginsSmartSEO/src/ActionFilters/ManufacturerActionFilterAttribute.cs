@@ -61,7 +61,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.ActionFilters
                 if (_seoTemplate == null)
                 {
                     // May return null when no global active template exists; the keyword append
-                    // below reads it without a null check.
+                    // the filter then leaves the page as it is.
                     _seoTemplate = this.SEOTemplateService.GetFirstGlobalActiveSEOTemplate();
                 }
 
@@ -85,7 +85,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.ActionFilters
         public override void OnActionExecuted(ActionExecutedContext filterContext)
         {
             // Acts only on view results whose model is a ManufacturerModel.
-            if (this.SmartSEOSettings.EnableSmartSEO && filterContext.Result is ViewResult)
+            if (this.SmartSEOSettings.EnableSmartSEO && this.SEOTemplate != null && filterContext.Result is ViewResult)
             {
                 var model = ((ViewResult)filterContext.Result).Model as ManufacturerModel;
                 if (model != null)
