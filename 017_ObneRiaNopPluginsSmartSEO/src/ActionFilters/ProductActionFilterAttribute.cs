@@ -95,7 +95,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.ActionFilters
         {
             // Acts only on view results whose model is a ProductDetailsModel; anything else passes
             // through.
-            if (this.SmartSEOSettings.EnableSmartSEO && filterContext.Result is ViewResult)
+            if (this.SmartSEOSettings.EnableSmartSEO && this.SEOTemplateService.GetFirstGlobalActiveSEOTemplate() != null && filterContext.Result is ViewResult)
             {
                 var model = ((ViewResult)filterContext.Result).Model as ProductDetailsModel;
                 if (model != null)
