@@ -146,6 +146,15 @@ namespace ObneRia.Legacy.Tests
                 Assert.Contains("title=\"Fabrikam\"", Menu(host.Get("computers")));
                 changes.MapProductToManufacturer("Northwind");
                 Assert.Contains("title=\"Northwind\"", Menu(host.Get("computers")));
+                changes.RenameCategory("Towers", "Desks & towers");
+                try
+                {
+                    Assert.Contains("title=\"Desks &amp; towers\"><span>Desks &amp; towers</span>", Menu(host.Get("computers")));
+                }
+                finally
+                {
+                    changes.RenameCategory("Desks & towers", "Towers");
+                }
             }
             finally
             {

@@ -113,6 +113,10 @@ namespace ObneRia.Legacy.Tests
             Assert.Contains("<input checked=\"checked\" id=\"SmartSEOSettingsModel_DontOverrideDefaultMetaData\"", page);
             Assert.Contains("<input id=\"SmartSEOSettingsModel_EnableSmartSEO\"", page);
             Assert.Equal("Notebooks", Meta("notebooks")[0]);
+
+            var id = Regex.Match(page, "name=\"SEOTemplateModel.Id\" type=\"hidden\" value=\"(\\d+)\"").Groups[1].Value;
+            host.PostText(ConfigurePage, "SEOTemplateModel.Id", id, "SEOTemplateModel.Global", "true", "SEOTemplateModel.Active", "false", "SEOTemplateModel.Locales[0].LanguageId", "1", "SmartSEOSettingsModel.EnableSmartSEO", "true");
+            Assert.Equal(new[] { "Notebooks", "Contoso", "Contoso Notebook 14" }, new[] { "notebooks", "contoso", "contoso-notebook-14" }.Select(path => Meta(path)[0]));
         }
 
         [Fact]
@@ -159,6 +163,10 @@ namespace ObneRia.Legacy.Tests
 
                 Save(template);
                 Assert.Equal(new[] { "Notebooks from Own title", "D", "k,contoso notebook 14,contoso notebook 16" }, Meta("notebooks"));
+
+                data.SetCategoryMeta("Notebooks", "Sale {now}", null);
+                Save("EnableSmartSEO", "true", "CategoryKeywordsSEOTemplate", "%Category.MetaTitle% {0}", "CategoryKeywordsSEOTemplateRegex", "^(\\w+)");
+                Assert.Equal("sale {now} sale", Meta("notebooks")[2]);
             }
             finally
             {

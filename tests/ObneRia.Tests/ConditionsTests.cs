@@ -278,6 +278,7 @@ namespace ObneRia.Tests
             Assert.Equal(OverrideState.Exclude, (await Conditions.GetProductOverrideByIdAsync(int.Parse(overrideId))).ProductState);
             PostText("/Admin/ProductOverridesAdmin/ProductOverridesDelete", ("id", overrideId));
             Assert.Contains("\"recordsTotal\":0", PostText("/Admin/ProductOverridesAdmin/ProductOverridesList", entity));
+            Assert.Contains("\"recordsTotal\":0", PostText("/Admin/ProductOverridesAdmin/ProductOverridesList", ("entityType", Carousel.ToString()), ("entityId", "9722")));
         }
 
         [Fact]
@@ -300,6 +301,7 @@ namespace ObneRia.Tests
             Assert.Equal(OverrideState.Exclude, (await Conditions.GetCustomerOverrideByIdAsync(int.Parse(overrideId))).OverrideState);
             PostText("/Admin/CustomerOverridesAdmin/CustomerOverridesDelete", ("id", overrideId));
             Assert.Empty(await Conditions.GetCustomerOverridesByConditionIdAsync(condition.Id));
+            Assert.Contains("\"recordsTotal\":0", PostText("/Admin/CustomerOverridesAdmin/CustomerOverridesList", ("entityType", Carousel.ToString()), ("entityId", "9732")));
         }
     }
 }

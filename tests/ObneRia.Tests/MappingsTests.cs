@@ -75,6 +75,8 @@ namespace ObneRia.Tests
             var popupList = _host.Post($"/Admin/{name}MappingsAdmin/{name}AddPopupList", entity, type, ("length", "1000")).Content.ReadAsStringAsync().Result;
             Assert.Contains($"\"id\":{ids[0]},", popupList);
             Assert.Contains("\"Selected\":true", popupList);
+            var secondPage = _host.Post($"/Admin/{name}MappingsAdmin/{name}AddPopupList", entity, type, ("start", "1"), ("length", "1")).Content.ReadAsStringAsync().Result;
+            Assert.Equal(1, System.Text.Json.JsonDocument.Parse(secondPage).RootElement.GetProperty("data").GetArrayLength());
 
             var mappings = _host.Resolve<IEntityMappingService>().GetAllEntityMappingsByEntityTypeAndEntityId(Carousel, entityId);
             Assert.Equal(ids, mappings.Select(m => m.MappedEntityId));

@@ -274,6 +274,8 @@ namespace ObneRia.Tests
             Assert.Contains("Kayak here", dropdown);
             Assert.DoesNotContain("abroad", dropdown);
             Assert.DoesNotContain("elsewhere", dropdown);
+            AddPost("Rock & roll nights");
+            Assert.Contains("nights", _host.Get("/RichBlogSearch/ListResults?phrase=" + Uri.EscapeDataString("rock & roll")));
 
             var results = _host.Get("/RichBlogSearch/ListResults?phrase=paddled");
             Assert.Contains("... We <B>paddled</B> the kayak down the river. ...", results);
@@ -309,6 +311,7 @@ namespace ObneRia.Tests
             var helper = _host.Resolve<IHtmlHelper>();
             var preview = helper.GetBlogPostPreviewAsync(8, "<div><p>Hello <img src=\"x.png\"><b>world wide</b></p></div>", helper.GetTagsToBeExcluded("img, iframe")).Result;
             Assert.Equal("<div><p>Hello <b>wo ...</b></p></div>", preview);
+            Assert.Equal("<p><a href=\"/blog/x\">Read ...</a></p>", helper.GetBlogPostPreviewAsync(4, "<p><a href=\"/blog/x\">Read more</a></p>", helper.GetTagsToBeExcluded("img")).Result);
         }
     }
 }

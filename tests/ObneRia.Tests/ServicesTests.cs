@@ -89,8 +89,9 @@ namespace ObneRia.Tests
             var p1 = _host.InsertProduct("v1", p => p.VendorId = seen.Id);
             var p2 = _host.InsertProduct("v2", p => p.VendorId = ofFeatured.Id);
             var p3 = _host.InsertProduct("v3", p => { p.VendorId = ofAclProduct.Id; p.SubjectToAcl = true; });
+            var p4 = _host.InsertProduct("v4", p => p.VendorId = seen.Id);
             _host.Insert(new AclRecord { EntityName = nameof(Product), EntityId = p3.Id, CustomerRoleId = _host.AdminRole.Id + 100 });
-            foreach (var (product, isFeatured) in new[] { (p1, false), (p2, true), (p3, false) })
+            foreach (var (product, isFeatured) in new[] { (p1, false), (p2, true), (p3, false), (p4, false) })
             {
                 _host.Insert(new ProductCategory { ProductId = product.Id, CategoryId = category.Id, IsFeaturedProduct = isFeatured });
                 _host.Insert(new ProductManufacturer { ProductId = product.Id, ManufacturerId = manufacturer.Id, IsFeaturedProduct = isFeatured });
@@ -109,6 +110,8 @@ namespace ObneRia.Tests
             var manufacturer = Manufacturer("Counted");
             var allowed = _host.InsertProduct("allowed", p => { p.VendorId = vendor.Id; p.SubjectToAcl = true; });
             _host.Insert(new AclRecord { EntityName = nameof(Product), EntityId = allowed.Id, CustomerRoleId = _host.AdminRole.Id });
+            foreach (var store in new[] { _host.Store, _host.OtherStore })
+                _host.Insert(new StoreMapping { EntityName = nameof(Product), EntityId = allowed.Id, StoreId = store.Id });
             var denied = _host.InsertProduct("denied", p => { p.VendorId = vendor.Id; p.SubjectToAcl = true; });
             var otherStore = _host.InsertProduct("other store", p => { p.VendorId = vendor.Id; p.LimitedToStores = true; });
             _host.InsertProduct("expired", p => { p.VendorId = vendor.Id; p.AvailableEndDateTimeUtc = DateTime.UtcNow.AddDays(-1); });
@@ -135,6 +138,7 @@ namespace ObneRia.Tests
             var french = new Language { Id = 999 };
             Assert.Equal("Hi", await settings.GetSettingByKeyAsync<string>("test.greeting", french, loadSharedValueIfNotFound: true));
             Assert.Null(await settings.GetSettingByKeyAsync<string>("test.greeting", french));
+            Assert.Equal(5, await settings.GetSettingByKeyAsync("test.greeting.count", french, 5));
 
             var provider = _host.Resolve<ILocalizedConfigurationProvider<LocalizedTestSettings>>();
             provider.SaveSettings(new LocalizedTestSettings { Title = "English title", Count = 1 }, _host.Language.Id);
@@ -170,11 +174,15 @@ namespace ObneRia.Tests
             tree.Add("c", "b");
             tree.Add("x", "c");
             tree.Add("c", "a");
+            tree.Add("a", "x");
 
             Assert.Equal("a", tree.Search("c").ParentNode.Value);
             Assert.Equal("x", tree.Search("c").ChildNodes.Single().Value);
             Assert.Equal("x", tree.Search("x").Value);
+            Assert.Equal("root", tree.Search("a").ParentNode.Value);
             Assert.Null(tree.Search("missing"));
+            tree.Add("root", "new");
+            Assert.Null(tree.Search("root").ParentNode);
         }
     }
 }
