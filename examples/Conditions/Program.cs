@@ -1,4 +1,4 @@
-// An example caller of the conditions library (003), doing the part of a plugin that puts a condition
+// An example caller of the conditions library (ObneRia.Nop.Conditions), doing the part of a plugin that puts a condition
 // on its entities. Against the start's database (ObneRia.Core installed), through the library's
 // services as the host registers them, it installs the conditions of an entity type, gives one entity
 // the condition "product in the category Notebooks", prints the condition editor's URL on the store,

@@ -1,4 +1,4 @@
-// Stand-in for the host platform: what the conditions library (003) calls beyond the rest of the
+// Stand-in for the host platform: what the conditions library (ObneRia.Nop.Conditions) calls beyond the rest of the
 // stand-in: product types and stock, specification attributes, tier and final prices, the async
 // catalog, customer and vendor look-ups, entity cache consumers and the "save and continue" filter.
 using System;
