@@ -60,8 +60,8 @@ namespace ObneRia.Nop.Plugins.SmartSEO.ActionFilters
             {
                 if (_seoTemplate == null)
                 {
-                    // May return null when no global active template exists; the keyword append
-                    // the filter then leaves the page as it is.
+                    // May return null when no global active template exists; the filter then
+                    // leaves the page as it is.
                     _seoTemplate = this.SEOTemplateService.GetFirstGlobalActiveSEOTemplate();
                 }
 
