@@ -124,9 +124,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
             // splits into extra entries.
             categoryKeywordsTemplate = this.GetSmartSEOTokenManager().GetCategoryMetaDataString(categoryModel, categoryKeywordsTemplate);
 
-            var metaKeywordsString = ProcessKeywords(categoryKeywordsTemplate, categoryKeywordsTemplateRegex, productDefaultManufacturerName);
-
-            return metaKeywordsString;
+            return ProcessKeywords(categoryKeywordsTemplate, categoryKeywordsTemplateRegex, productDefaultManufacturerName);
         }
 
         #endregion
@@ -188,9 +186,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
 
             productKeywordsTemplate = this.GetSmartSEOTokenManager().GetProductMetaDataString(productModel, productKeywordsTemplate);
 
-            var metaKeywordsString = ProcessKeywords(productKeywordsTemplate, productKeywordsTemplateRegex, productDefaultManufacturerName);
-
-            return metaKeywordsString;
+            return ProcessKeywords(productKeywordsTemplate, productKeywordsTemplateRegex, productDefaultManufacturerName);
         }
 
         #endregion 
@@ -252,9 +248,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
 
             manufacturerKeywordsTemplate = this.GetSmartSEOTokenManager().GetManufacturerMetaDataString(manufacturerModel, manufacturerKeywordsTemplate);
 
-            var metaKeywordsString = ProcessKeywords(manufacturerKeywordsTemplate, manufacturerKeywordsTemplateRegex, manufacturerDefaultManufacturerName);
-
-            return metaKeywordsString;
+            return ProcessKeywords(manufacturerKeywordsTemplate, manufacturerKeywordsTemplateRegex, manufacturerDefaultManufacturerName);
         }
 
         #endregion
@@ -335,8 +329,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
 
             // Exclude the last "," addded. This is important because all keywords processing respects the fact that there isn't
             // additional separator at the end of the string
-            var r = result.ToString().TrimEnd(new char[] { KeywordsSeparator });
-            return r;
+            return result.ToString().TrimEnd(new char[] { KeywordsSeparator });
         }
 
         private static string GetDefaultManufacturerName(CategoryModel categoryModel)

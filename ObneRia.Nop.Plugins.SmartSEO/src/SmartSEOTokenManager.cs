@@ -227,9 +227,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO
 
             var propertyDelegate = propertyExpression.Compile();
 
-            var result = propertyDelegate(src);
-
-            return result;
+            return propertyDelegate(src);
         }
 	}
 }

@@ -126,8 +126,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
 
             // A new list is returned on each call, so callers can change it without altering the
             // cached copy.
-            var list = new List<Manufacturer>(manufacturerList);
-            return list;
+            return new List<Manufacturer>(manufacturerList);
         }
 
       
@@ -163,9 +162,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
             });
 
             // The cached list is copied so callers cannot modify it.
-            var list = new List<Manufacturer>(manufacturerList);
-
-            return list;
+            return new List<Manufacturer>(manufacturerList);
         }
 
         #endregion

@@ -108,9 +108,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
                         });
 
             // Returns a copy so the cached list is not changed by callers.
-            var list = new List<ProductAttribute>(productAttributeList);
-
-            return list;
+            return new List<ProductAttribute>(productAttributeList);
 
         
         }
@@ -201,9 +199,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
             });
 
             // Callers get a copy, leaving the cached list unchanged.
-            var list = new List<ProductVariantAttribute>(productVariantAttributeList);
-
-            return list;
+            return new List<ProductVariantAttribute>(productVariantAttributeList);
         }
 
         /// <summary>
@@ -237,9 +233,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
                 return query.ToList();
             });
 
-            var list = new List<ProductVariantAttribute>(productVariantAttributeList);
-
-            return list;
+            return new List<ProductVariantAttribute>(productVariantAttributeList);
         }
 
         /// <summary>

@@ -667,8 +667,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
             query = GetOrderdResultsBySortingType(query, firstProductInSearchedCategoryId, 0, orderBy);
 
             // The query is passed to PagedList unmaterialised.
-            var cachedProducts = new PagedList<Product>(query, pageIndex, pageSize);
-            return cachedProducts;
+            return new PagedList<Product>(query, pageIndex, pageSize);
         }
 
         /// <summary>

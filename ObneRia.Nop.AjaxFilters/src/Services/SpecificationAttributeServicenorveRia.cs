@@ -235,13 +235,10 @@ namespace ObneRia.Nop.AjaxFilters.Services
                 var specificationAttributeOptionIds = query.Select(product => product.Key).ToArray();
                 // The cache receives this query rather than a list; it is turned into a list only
                 // after the cache returns it.
-                var specificationAttributeOptionsReturned = this.SpecificationAttributeOptionRepository.Table.Where(x => specificationAttributeOptionIds.Contains(x.Id));
-
-                return specificationAttributeOptionsReturned;
+                return this.SpecificationAttributeOptionRepository.Table.Where(x => specificationAttributeOptionIds.Contains(x.Id));
             });
 
-            var result = specificationAttributeOptions.ToList();
-            return result;
+            return specificationAttributeOptions.ToList();
         }
 
         /// <summary>
@@ -278,9 +275,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
 
             // Copied into a new list so callers can change the result without touching the cached
             // one.
-            var result = new List<SpecificationAttributeOption>(specificationAttributeOptions);
-            
-            return result;
+            return new List<SpecificationAttributeOption>(specificationAttributeOptions);
         }
 
         public virtual IList<SpecificationAttributeOption> GetAllSpecificationAttributeOptions(bool includeNotAllowFilteringOptions = false)
@@ -289,16 +284,12 @@ namespace ObneRia.Nop.AjaxFilters.Services
             // passed first decides the filter that later calls get.
             var specificationAttributeOptions = this.CacheManager.Get("Nop.sao.all", () =>
             {
-                var specificationAttributeOptionsReturned = from specificationAttributeOption in this.SpecificationAttributeOptionRepository.Table
-                                                            where includeNotAllowFilteringOptions || specificationAttributeOption.Filterable == true
-                                                            select specificationAttributeOption;
-
-                return specificationAttributeOptionsReturned;
+                return from specificationAttributeOption in this.SpecificationAttributeOptionRepository.Table
+                       where includeNotAllowFilteringOptions || specificationAttributeOption.Filterable == true
+                       select specificationAttributeOption;
             });
 
-            var result = new List<SpecificationAttributeOption>(specificationAttributeOptions);
-           
-            return result;
+            return new List<SpecificationAttributeOption>(specificationAttributeOptions);
         }
 
         /// <summary>
@@ -316,18 +307,14 @@ namespace ObneRia.Nop.AjaxFilters.Services
             var cacheKey = string.Format("sao.byproduct-{0}", productId);
             var specificationAttributeOptions = this.CacheManager.Get(cacheKey, () =>
             {
-                var query = from specificationAttributeOption in this.SpecificationAttributeOptionRepository.Table
-                            from productSpecificationAttribute in specificationAttributeOption.ProductSpecificationAttributes
-                            where productSpecificationAttribute.ProductId == productId
-                            where includeNotAllowFilteringOptions || specificationAttributeOption.Filterable == true
-                            select specificationAttributeOption;
-
-                return query;
+                return from specificationAttributeOption in this.SpecificationAttributeOptionRepository.Table
+                       from productSpecificationAttribute in specificationAttributeOption.ProductSpecificationAttributes
+                       where productSpecificationAttribute.ProductId == productId
+                       where includeNotAllowFilteringOptions || specificationAttributeOption.Filterable == true
+                       select specificationAttributeOption;
             });
 
-            var result = new List<SpecificationAttributeOption>(specificationAttributeOptions);
-            
-            return result;
+            return new List<SpecificationAttributeOption>(specificationAttributeOptions);
         }
 
         /// <summary>

@@ -330,9 +330,7 @@ namespace ObneRia.Nop.Conditions.Helpers
             // manufacturers 3 and 5 does not match "not 5". Other operators need only one linked
             // manufacturer to satisfy them. With no manufacturers, All gives true and Any gives
             // false.
-            var productManufacturersMatchedWithManufacturerId = operatorType == OperatorType.NotEqualTo ? productManufacturers.All(x => _operator.Match(x.ManufacturerId.ToString(CultureInfo.InvariantCulture), manufacturerId)) : productManufacturers.Any(x => _operator.Match(x.ManufacturerId.ToString(CultureInfo.InvariantCulture), manufacturerId));
-
-            return productManufacturersMatchedWithManufacturerId;
+            return operatorType == OperatorType.NotEqualTo ? productManufacturers.All(x => _operator.Match(x.ManufacturerId.ToString(CultureInfo.InvariantCulture), manufacturerId)) : productManufacturers.Any(x => _operator.Match(x.ManufacturerId.ToString(CultureInfo.InvariantCulture), manufacturerId));
         }
 
         private async Task<bool> CheckCategoryAsync(Product product, string categoryId, OperatorType operatorType)
@@ -340,9 +338,7 @@ namespace ObneRia.Nop.Conditions.Helpers
             var productCategories = await CategoryService.GetProductCategoriesByProductIdAsync(product.Id, true);
             // Same all/any rule as manufacturers. The second argument includes hidden category
             // mappings, so they count too.
-            var productCategoriesMatchedWithCategoryId = operatorType == OperatorType.NotEqualTo ? productCategories.All(x => _operator.Match(x.CategoryId.ToString(CultureInfo.InvariantCulture), categoryId)) : productCategories.Any(x => _operator.Match(x.CategoryId.ToString(CultureInfo.InvariantCulture), categoryId));
-
-            return productCategoriesMatchedWithCategoryId;
+            return operatorType == OperatorType.NotEqualTo ? productCategories.All(x => _operator.Match(x.CategoryId.ToString(CultureInfo.InvariantCulture), categoryId)) : productCategories.Any(x => _operator.Match(x.CategoryId.ToString(CultureInfo.InvariantCulture), categoryId));
         }
 
         private bool CheckAge(Product product, string value)

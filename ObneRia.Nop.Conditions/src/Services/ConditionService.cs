@@ -110,9 +110,7 @@ namespace ObneRia.Nop.Conditions.Services
                 throw new System.ArgumentNullException(nameof(conditionId));
             }
 
-            var condition = (await GetAllConditionsAsync()).FirstOrDefault(condition => condition.Id == conditionId);
-
-            return condition;
+            return (await GetAllConditionsAsync()).FirstOrDefault(condition => condition.Id == conditionId);
         }
 
         /// <summary>
@@ -206,9 +204,7 @@ namespace ObneRia.Nop.Conditions.Services
                 throw new System.ArgumentNullException(nameof(conditionGroupId));
             }
 
-            var conditionGroup = (await GetAllConditionGroupsAsync()).FirstOrDefault(cg => cg.Id == conditionGroupId);
-
-            return conditionGroup;
+            return (await GetAllConditionGroupsAsync()).FirstOrDefault(cg => cg.Id == conditionGroupId);
         }
 
         /// <summary>
@@ -241,9 +237,7 @@ namespace ObneRia.Nop.Conditions.Services
         {
             var allConditionGroups = await GetAllConditionGroupsAsync();
 
-            var conditionGroups = allConditionGroups.Where(cg => cg.ConditionId == conditionId).ToList();
-
-            return conditionGroups;
+            return allConditionGroups.Where(cg => cg.ConditionId == conditionId).ToList();
         }
 
         /// <summary>
@@ -336,9 +330,7 @@ namespace ObneRia.Nop.Conditions.Services
                 throw new System.ArgumentNullException(nameof(conditionStatementId));
             }
 
-            var conditionStatement = await _conditionStatementRepository.GetByIdAsync(conditionStatementId, null);
-
-            return conditionStatement;
+            return await _conditionStatementRepository.GetByIdAsync(conditionStatementId, null);
         }
 
         /// <summary>
@@ -346,10 +338,8 @@ namespace ObneRia.Nop.Conditions.Services
         /// </summary>
         public async Task<IList<ConditionStatement>> GetConditionStatementsByConditionGroupAsync(int conditionCroupId)
         {
-            var conditionStatements = (await GetConditionStatementsAsync())
+            return (await GetConditionStatementsAsync())
                 .Where(cs => cs.ConditionGroupId == conditionCroupId).ToList();
-
-            return conditionStatements;
         }
 
         /// <summary>
@@ -428,16 +418,12 @@ namespace ObneRia.Nop.Conditions.Services
 
         public async Task<IList<ProductOverride>> GetProductOverridesByConditionIdAsync(int conditionId)
         {
-            var productOverrides = (await GetProductOverridesAsync()).Where(x => x.ConditionId == conditionId).ToList();
-
-            return productOverrides;
+            return (await GetProductOverridesAsync()).Where(x => x.ConditionId == conditionId).ToList();
         }
 
         public async Task<ProductOverride> GetProductOverrideByIdAsync(int id)
         {
-            var productOverride = (await GetProductOverridesAsync()).FirstOrDefault(x => x.Id == id);
-
-            return productOverride;
+            return (await GetProductOverridesAsync()).FirstOrDefault(x => x.Id == id);
         }
 
         /// <summary>
@@ -445,10 +431,8 @@ namespace ObneRia.Nop.Conditions.Services
         /// </summary>
         public async Task<ProductOverride> GetProductOverrideByConditionAndProductIdsAsync(int conditionId, int productId)
         {
-            var productOverride = (await GetProductOverridesAsync())
+            return (await GetProductOverridesAsync())
                 .FirstOrDefault(po => po.ConditionId == conditionId && po.ProductId == productId);
-
-            return productOverride;
         }
 
         public async Task InsertProductOverrideAsync(ProductOverride productOverride)
@@ -535,16 +519,12 @@ namespace ObneRia.Nop.Conditions.Services
 
         public async Task<IList<CustomerOverride>> GetCustomerOverridesByConditionIdAsync(int conditionId)
         {
-            var customerOverrides = (await GetCustomerOverridesAsync()).Where(co => co.ConditionId == conditionId).ToList();
-
-            return customerOverrides;
+            return (await GetCustomerOverridesAsync()).Where(co => co.ConditionId == conditionId).ToList();
         }
 
         public async Task<CustomerOverride> GetCustomerOverrideByIdAsync(int id)
         {
-            var customerOverride = (await GetCustomerOverridesAsync()).FirstOrDefault(x => x.Id == id);
-
-            return customerOverride;
+            return (await GetCustomerOverridesAsync()).FirstOrDefault(x => x.Id == id);
         }
 
         /// <summary>
@@ -554,10 +534,8 @@ namespace ObneRia.Nop.Conditions.Services
             int conditionId,
             int customerId)
         {
-            var productOverride = (await GetCustomerOverridesAsync())
+            return (await GetCustomerOverridesAsync())
                 .FirstOrDefault(co => co.ConditionId == conditionId && co.CustomerId == customerId);
-
-            return productOverride;
         }
 
         public async Task InsertCustomerOverrideAsync(CustomerOverride customerOverride)

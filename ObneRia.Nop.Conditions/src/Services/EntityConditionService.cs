@@ -43,19 +43,16 @@ namespace ObneRia.Nop.Conditions.Services
 		{
 			// This loads every link and filters in memory, so the cost grows with the whole table,
 			// not just the one row.
-			var entityCondition = (await GetAllEntityConditionsAsync()).FirstOrDefault(x => x.Id == id);
-			return entityCondition;
+			return (await GetAllEntityConditionsAsync()).FirstOrDefault(x => x.Id == id);
 		}
 
 		public async Task<IList<Domain.Condition>> GetAllConditionsByEntityTypeAsync(EntityType entityType)
 		{
 			// A condition linked to this entity type more than once comes back once per link.
-			var conditions = await (from condition in _conditionRepository.Table
+			return await (from condition in _conditionRepository.Table
 							  join entityCondition in _entityConditionRepository.Table on condition.Id equals entityCondition.ConditionId
 							  where entityCondition.EntityType == entityType
 							  select condition).ToListAsync();
-
-			return conditions;
 		}
 
 		public async Task InsertEntityConditionAsync(EntityCondition entityCondition)

@@ -72,7 +72,7 @@ namespace ObneRia.Nop.Framework.Plugin
         private static List<MenuItemnorveRia> GetThemeMenuItems(string theme)
         {
             //settings
-            var menuItems = new List<MenuItemnorveRia> 
+            return new List<MenuItemnorveRia> 
             {
                 new MenuItemnorveRia 
                 {
@@ -87,8 +87,6 @@ namespace ObneRia.Nop.Framework.Plugin
                     SubMenuRelativePath = theme + "ThemeAdmin/ManageResources"
                 }
             };
-
-            return menuItems;
         }
 
         /// <summary>

@@ -40,12 +40,10 @@ namespace ObneRia.Nop.Framework.RollOver
 			// The store's value is read first, then the shared all-stores value. A missing setting
 			// gives false.
 			var settingKey = $"{themeName}themesettings.productboxesimagescarouselenabled";
-			var isEnabled = await _settingService.GetSettingByKeyAsync<bool>(
+			return await _settingService.GetSettingByKeyAsync<bool>(
 				settingKey,
 				storeId: storeId,
 				loadSharedValueIfNotFound: true);
-
-			return isEnabled;
 		}
 
 		public async Task PrepareProductPicturesAsync(ProductOverviewModel model)

@@ -38,12 +38,10 @@ namespace ObneRia.Nop.Framework.RollOver
 			// For working theme X the key is "Xthemesettings.rolloverenabled". The store's value
 			// wins over the shared value, and a missing setting gives false.
 			var settingKey = $"{themeName}themesettings.rolloverenabled";
-			var isEnabled = await _settingService.GetSettingByKeyAsync<bool>(
+			return await _settingService.GetSettingByKeyAsync<bool>(
 				settingKey,
 				storeId: storeId,
 				loadSharedValueIfNotFound: true);
-
-			return isEnabled;
 		}
 
 		public async Task PrepareProductPicturesAsync(ProductOverviewModel model)

@@ -252,13 +252,11 @@ namespace ObneRia.Nop.Plugins.JCarousel.Controllers
                 allModels.Add(model);
             }
 
-            var gridModel = new GridModel<JCarouselSettingsModel>
+            return new GridModel<JCarouselSettingsModel>
             {
                 Data = allModels,
                 Total = allModels.Count()
             };
-
-            return gridModel;
         }
 
         #region Locales
@@ -383,15 +381,13 @@ namespace ObneRia.Nop.Plugins.JCarousel.Controllers
 
         private JCarouselToWidgetModel PrepareJCarouselToWidgetModel(CarouselWidget carouselToWidget)
         {
-            var model = new JCarouselToWidgetModel()
+            return new JCarouselToWidgetModel()
             {                
                 Id = carouselToWidget.Id,                
                 WidgetZone = carouselToWidget.WidgetZone,                
                 DisplayOrder = carouselToWidget.DisplayOrder,
                 SupportedWidgetZones = new SelectList(this.SupportedWidgetZones)
             };
-
-            return model;
         }        
     }
 }

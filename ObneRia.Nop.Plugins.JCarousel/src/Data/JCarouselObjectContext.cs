@@ -34,12 +34,10 @@ namespace ObneRia.Nop.Plugins.JCarousel.Data
 
         protected override List<string> GetTablesToDrop()
         {
-            var tablesToDrop = new List<string>()
+            return new List<string>()
             {
                 "JCarouselWidget", "JCarousel"
             };
-
-            return tablesToDrop;
         }
 
         protected override void SetDatabaseInitializerToNull()

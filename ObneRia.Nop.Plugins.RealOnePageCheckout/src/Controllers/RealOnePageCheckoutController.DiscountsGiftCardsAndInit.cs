@@ -60,9 +60,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
             // The model is built after the coupon is removed, so the returned DiscountBox reflects
             // the updated state.
             await PrepareShoppingCartModelAsync(shoppingCartModel, shoppingCart, true, false, false);
-            var result = CamelCaseJson(shoppingCartModel.DiscountBox);
-
-            return result;
+            return CamelCaseJson(shoppingCartModel.DiscountBox);
         }
 
         [HttpPost]
@@ -125,9 +123,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
             // part of the prepared model is returned.
             await PrepareShoppingCartModelAsync(shoppingCartModel, cart, true, false, false);
 
-            var result = CamelCaseJson(shoppingCartModel.GiftCardBox);
-
-            return result;
+            return CamelCaseJson(shoppingCartModel.GiftCardBox);
         }
 
         [HttpPost]
@@ -149,9 +145,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
 
             await PrepareShoppingCartModelAsync(shoppingCartModel, cart, true, false, false);
 
-            var result = CamelCaseJson(shoppingCartModel.GiftCardBox);
-
-            return result;
+            return CamelCaseJson(shoppingCartModel.GiftCardBox);
         }
 
         [HttpGet]
@@ -159,8 +153,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
         {
             // Returns order totals for the current cart. The isEditable parameter is not passed
             // on, so totals are always prepared with the editable flag set to true.
-            var result = CamelCaseJson(await PrepareOrderTotalsModelAsync(null, true));
-            return result;
+            return CamelCaseJson(await PrepareOrderTotalsModelAsync(null, true));
         }
 
         [NonAction]

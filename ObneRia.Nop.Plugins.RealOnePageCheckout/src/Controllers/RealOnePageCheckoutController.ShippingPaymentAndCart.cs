@@ -243,9 +243,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
                         model.CartItemQuantity, false);
             }
 
-            var jsonResult = CamelCaseJson(warnings);
-
-            return jsonResult;
+            return CamelCaseJson(warnings);
         }
 
         #endregion
@@ -338,9 +336,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
 
             await PrepareShoppingCartModelAsync(shoppingCartModel, cart, true, false, false);
 
-            var jsonResult = CamelCaseJson(shoppingCartModel.DiscountBox);
-
-            return jsonResult;
+            return CamelCaseJson(shoppingCartModel.DiscountBox);
         }
 
         #endregion

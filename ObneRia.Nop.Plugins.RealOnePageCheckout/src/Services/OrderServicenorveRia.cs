@@ -34,12 +34,10 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Services
         {
             var currentCustomer = await _workContext.GetCurrentCustomerAsync();
 
-            var customerOrder = await _orderRepository.Table
+            return await _orderRepository.Table
                 .Where(order => order.CustomerId == currentCustomer.Id)
                 .OrderByDescending(order => order.CreatedOnUtc)
                 .FirstOrDefaultAsync();
-
-            return customerOrder;
         }
 
         /// <summary>
@@ -48,11 +46,9 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Services
         /// </summary>
         public async Task<Order> GetOrderByAddressIdAsync(int addressId)
         {
-            var orderByAddressId = await _orderRepository.Table
+            return await _orderRepository.Table
                 .Where(order => order.BillingAddressId == addressId || order.ShippingAddressId == addressId)
                 .FirstOrDefaultAsync();
-
-            return orderByAddressId;
         }
         #endregion
     }

@@ -93,7 +93,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Services
             // Same pairing as the admin list, then drops posts the current store may not show. The
             // store check runs per post after the whole list is built, so it sees every candidate
             // in display order.
-            var result = await (await allRelatedBlogPosts.SelectMany(rbp => allBlogPosts, (rbp, bp) => new
+            return await (await allRelatedBlogPosts.SelectMany(rbp => allBlogPosts, (rbp, bp) => new
             {
                 // If both Ids are equal this means that there is a related blog post defined for the same blog post
                 // This means that we should set it as RelatedBlogPost, not the blog post we are in.
@@ -108,8 +108,6 @@ namespace ObneRia.Nop.Plugins.RichBlog.Services
                 .ToListAsync())
                 .WhereAwait(async bp => await _storeMappingService.AuthorizeAsync(bp))
                 .ToListAsync();
-
-            return result;
         }
 
         /// <summary>
@@ -120,9 +118,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Services
         public async Task<RichBlogRelatedBlog> GetRelatedBlogPostMappingAsync(int id)
         {
             // Looks up the mapping row by its own id, not by a blog post id.
-            var relatedBlogPostMapping = await _richBlogRelatedBlogPostRepository.GetByIdAsync(id);
-
-            return relatedBlogPostMapping;
+            return await _richBlogRelatedBlogPostRepository.GetByIdAsync(id);
         }
 
         /// <summary>
@@ -184,9 +180,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Services
         {
             // Checks both directions, so a link 5→9 also blocks adding 9→5; callers rely on this
             // to avoid duplicate pairs.
-            var exist = await _richBlogRelatedBlogPostRepository.Table.Where(bp => (bp.BlogPostId == blogPostId && bp.RelatedBlogPostId == relatedBlogPostId) || (bp.RelatedBlogPostId == blogPostId && bp.BlogPostId == relatedBlogPostId)).AnyAsync();
-
-            return exist;
+            return await _richBlogRelatedBlogPostRepository.Table.Where(bp => (bp.BlogPostId == blogPostId && bp.RelatedBlogPostId == relatedBlogPostId) || (bp.RelatedBlogPostId == blogPostId && bp.BlogPostId == relatedBlogPostId)).AnyAsync();
         }
     }
 }

@@ -174,9 +174,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.ActionFilters
 
             // Removes the trailing separator left by the loop; an empty product list yields an
             // empty string.
-            var result = productKeywords.ToString().TrimEnd(this.SmartSEOHelper.GetKeyWordsSeparator()).ToLower();
-
-            return result;
+            return productKeywords.ToString().TrimEnd(this.SmartSEOHelper.GetKeyWordsSeparator()).ToLower();
         }
     }
 }

@@ -169,9 +169,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.ActionFilters
 
             // Drops the last separator and lower-cases the text. With no products the result is
             // empty, and nothing is appended.
-            var result = productKeywords.ToString().TrimEnd(this.SmartSEOHelper.GetKeyWordsSeparator()).ToLower();
-
-            return result;
+            return productKeywords.ToString().TrimEnd(this.SmartSEOHelper.GetKeyWordsSeparator()).ToLower();
         }
     }
 }

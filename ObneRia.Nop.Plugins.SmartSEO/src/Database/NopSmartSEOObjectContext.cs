@@ -24,12 +24,10 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Database
         /// </summary>
         protected override List<string> GetTablesToDrop()
         {
-            var tablesToDrop = new List<string>
-                                   {
-                                       "SEOTemplate"
-                                   };
-
-            return tablesToDrop;
+            return new List<string>
+                       {
+                           "SEOTemplate"
+                       };
         }
 
         protected override void AddEntityFrameworkMappings(DbModelBuilder modelBuilder)

@@ -66,9 +66,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Services
             var query = from bt in this.SEOTemplateRepository.Table
                         select bt;
 
-            var templates = query.ToList();
-
-            return templates;
+            return query.ToList();
         }
 
         /// <summary>
@@ -81,9 +79,7 @@ namespace ObneRia.Nop.Plugins.SmartSEO.Services
                         where bt.Global == true && bt.Active == true
                         select bt;
 
-            var globalActiveTemplate = query.FirstOrDefault();
-
-            return globalActiveTemplate;
+            return query.FirstOrDefault();
         }
 
         /// <summary>

@@ -265,8 +265,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
 
             // The whole group is returned so the client grid can reload every statement in it, not
             // just the edited one.
-            var json = await this.GetConditionGroup(model.ConditionGroupId);
-            return json;
+            return await this.GetConditionGroup(model.ConditionGroupId);
         }
 
 
@@ -348,8 +347,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
             await this._conditionService.CreateConditionStatementAsync(model.ConditionGroupId, statement);
 
             // Returns the refreshed group, including the new statement, for the grid.
-            var json = await this.GetConditionGroup(model.ConditionGroupId);
-            return json;
+            return await this.GetConditionGroup(model.ConditionGroupId);
         }
 
         public async Task<ActionResult> GetConditionGroup(int conditionGroupId)

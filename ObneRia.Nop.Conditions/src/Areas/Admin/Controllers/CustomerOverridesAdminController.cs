@@ -85,7 +85,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
             var listModel = customerOverrides.Select(async x => {
                 var customer = customers.FirstOrDefault(c => c.Id == x.CustomerId);
 
-                var customerState = new OverridedCustomerModel
+                return new OverridedCustomerModel
                 {
                     // General
                     Id = x.Id,
@@ -96,8 +96,6 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
                     OverrideState = x.OverrideState.ToString(),
                     Included = (x.OverrideState == OverrideState.Include) ? true : false,
                 };
-
-                return customerState;
             })
             .Select(x => x.Result)
             .ToList();

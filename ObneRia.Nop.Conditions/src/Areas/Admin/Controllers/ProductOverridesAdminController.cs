@@ -61,8 +61,7 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
                 throw new ArgumentException("entityId");
             }
 
-            var condition = await this._conditionService.GetConditionByEntityTypeAndEntityIdAsync(entityType, entityId);
-            return condition;
+            return await this._conditionService.GetConditionByEntityTypeAndEntityIdAsync(entityType, entityId);
         }
 
         #endregion

@@ -45,14 +45,12 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Helpers
                 // showHidden includes vendors hidden from the storefront, so conditions can still
                 // target or show them. The search term passes straight through to the vendor
                 // search.
-                var vendors = (await VendorService.GetAllVendorsAsync(searchTerm, showHidden: true))
+                return (await VendorService.GetAllVendorsAsync(searchTerm, showHidden: true))
                     .Select(x => new ConditionValueModel
                     {
                         Text = x.Name,
                         Value = x.Id.ToString()
                     }).ToList();
-
-                return vendors;
             });
         }
     }

@@ -70,7 +70,7 @@ namespace ObneRia.Nop.Plugins.JCarousel.Areas.Admin.Models
             };
 
             // Text and Value match, so the posted value is the speed name itself.
-            var availableAnimationSpeedsAsSelectListItem = availableAnimationSpeeds
+            return availableAnimationSpeeds
                 .Select(animationSpeed =>
                     new SelectListItem
                     {
@@ -78,8 +78,6 @@ namespace ObneRia.Nop.Plugins.JCarousel.Areas.Admin.Models
                         Value = animationSpeed
                     })
                 .ToList();
-
-            return availableAnimationSpeedsAsSelectListItem;
         }
 
         public IList<SelectListItem> AvailableEasings => GetAvailableEasings();
@@ -94,7 +92,7 @@ namespace ObneRia.Nop.Plugins.JCarousel.Areas.Admin.Models
             };
 
             // As with speeds, "linear" is both the shown text and the posted value.
-            var availableEasingsAsSelectListItem = availableEasings
+            return availableEasings
                 .Select(easing =>
                     new SelectListItem
                     {
@@ -102,8 +100,6 @@ namespace ObneRia.Nop.Plugins.JCarousel.Areas.Admin.Models
                         Value = easing
                     })
                 .ToList();
-
-            return availableEasingsAsSelectListItem;
         }
 
         /// <summary>

@@ -174,10 +174,8 @@ namespace ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Controllers
 
             // The factory returns the list that is already paged, so the grid does no further
             // paging.
-            var gridModel = new RichBlogPostListModel().PrepareToGrid(searchModel, postModelsList,
+            return new RichBlogPostListModel().PrepareToGrid(searchModel, postModelsList,
                 () => postModelsList);
-
-            return gridModel;
         }
     }
 }

@@ -271,9 +271,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Areas.Admin.Controllers
 
             // The same paged list is passed both as the data source and as the factory, so the
             // total count comes from the full category list.
-            var listModel = new BlogPostListModel().PrepareToGrid(searchModel, pagedList, () => pagedList);
-
-            return listModel;
+            return new BlogPostListModel().PrepareToGrid(searchModel, pagedList, () => pagedList);
         }
 
         #region Supported widget zones
