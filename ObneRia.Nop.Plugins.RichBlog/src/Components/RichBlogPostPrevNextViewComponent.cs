@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
+using Nop.Core;
 using Nop.Core.Caching;
 using Nop.Core.Domain.Blogs;
 using Nop.Services.Blogs;
@@ -28,6 +29,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Components
         private readonly IBlogService _blogService;
         private readonly IRichBlogPostService _richBlogPostService;
         private readonly RichBlogSettings _richBlogSettings;
+        private readonly IWorkContext _workContext;
 
         #endregion Fields
 
@@ -38,13 +40,15 @@ namespace ObneRia.Nop.Plugins.RichBlog.Components
             IStaticCacheManager staticCacheManager,
             IBlogService blogService,
             IRichBlogPostService richBlogPostService,
-            RichBlogSettings richBlogSettings)
+            RichBlogSettings richBlogSettings,
+            IWorkContext workContext)
         {
             this._staticCacheManager = staticCacheManager;
             this._blogService = blogService;
             this._richBlogPostService = richBlogPostService;
             this._richBlogSettings = richBlogSettings;
             this._dateTimeHelper = dateTimeHelper;
+            this._workContext = workContext;
         }
 
         #endregion Ctor
@@ -68,7 +72,7 @@ namespace ObneRia.Nop.Plugins.RichBlog.Components
 
             //try to get the previous and next blog post model from cache
             var cacheKey = this.StaticCacheManager
-                .PrepareKeyForDefaultCache(CacheKeys.RichBlogPrevNextModelCacheKey, blogPostId, showPrevNextNavigation);
+                .PrepareKeyForDefaultCache(CacheKeys.RichBlogPrevNextModelCacheKey, blogPostId, $"{showPrevNextNavigation}-{(await this._workContext.GetWorkingLanguageAsync()).Id}");
 
             // The whole lookup runs only on a cache miss. A missing post is cached as an empty
             // model, like any other result.
