@@ -1,6 +1,7 @@
 using System.Web.Mvc;
 using Nop.Admin.Controllers;
 using Nop.Core.Configuration;
+using Nop.Web.Framework.Controllers;
 using ObneRia.Nop.Plugins.AjaxCart.Domain;
 using ObneRia.Nop.Plugins.AjaxCart.ModelMapping;
 using ObneRia.Nop.Plugins.AjaxCart.Models;
@@ -11,6 +12,7 @@ namespace ObneRia.Nop.Plugins.AjaxCart.Controllers
     /// <summary>
     /// The settings page of the admin menu's entry "Ajax Cart Settings".
     /// </summary>
+    [AdminAuthorize]
     public class NopAjaxCartAdminController : BaseNopController
     {
         private readonly IConfigurationProvider<NopAjaxCartSettings> nopAjaxCartSettingsProvider;

@@ -7,6 +7,7 @@ using Nop.Core.Domain.Catalog;
 using Nop.Services.Catalog;
 using Nop.Services.Localization;
 using Nop.Services.Media;
+using Nop.Web.Framework.Controllers;
 using ObneRia.Nop.Framework;
 using ObneRia.Nop.Plugins.AnywhereSliders.Domain.Settings;
 using ObneRia.Nop.Plugins.AnywhereSliders.Domain.Sliders;
@@ -63,7 +64,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.View(PluginNames.ViewAdminSlidersCreate, new SliderModel());
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult Create(SliderModel model)
         {
             if (!this.ModelState.IsValid)
@@ -89,7 +90,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.EditView(new SliderModel { Id = slider.Id, SystemName = slider.SystemName, SliderType = slider.SliderType });
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult Edit(SliderModel model)
         {
             var slider = this.sliderService.GetSliderById(model.Id);
@@ -142,7 +143,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
                 .SelectMany(c => new[] { c }.Concat(this.AllCategories(c.Id)));
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult Delete(int id)
         {
             var slider = this.sliderService.GetSliderById(id);
@@ -209,7 +210,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.View(PluginNames.ViewAdminSlidersSettings, model);
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult SliderSettings(int id, SliderSettingsModel model)
         {
             var slider = this.sliderService.GetSliderById(id);
@@ -249,7 +250,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.View(PluginNames.ViewAdminSliderImageCreate, model);
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult CreateSliderImage(SliderImageModel model, HttpPostedFileBase picture)
         {
             if (this.sliderService.GetSliderById(model.SliderId) == null)
@@ -281,7 +282,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.View(PluginNames.ViewAdminSliderImageEdit, this.CreateAdminSliderImageModel(sliderImage));
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult EditSliderImage(SliderImageModel model, HttpPostedFileBase picture)
         {
             var sliderImage = this.sliderService.GetSliderImageById(model.Id);
@@ -306,7 +307,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.RedirectToAction("Edit", new { id = sliderId });
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult DeleteSliderImage(int id)
         {
             var sliderImage = this.sliderService.GetSliderImageById(id);
@@ -372,7 +373,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.pictureService.InsertPicture(binary, picture.ContentType, Path.GetFileNameWithoutExtension(picture.FileName), true).Id;
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult AddSliderWidget(int sliderId, SliderToWidgetModel model)
         {
             if (this.sliderService.GetSliderById(sliderId) != null && !string.IsNullOrEmpty(model.WidgetZone))
@@ -383,7 +384,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.RedirectToAction("Edit", new { id = sliderId });
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult DeleteSliderWidget(int id)
         {
             var sliderWidget = this.sliderService.GetSliderWidgetById(id);
@@ -397,7 +398,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.RedirectToAction("Edit", new { id = sliderWidget.SliderId });
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult AddSliderCategory(SliderCategoryModel model)
         {
             if (this.sliderService.GetSliderById(model.SliderId) != null && this.categoryService.GetCategoryById(model.CategoryId) != null)
@@ -408,7 +409,7 @@ namespace ObneRia.Nop.Plugins.AnywhereSliders.Controllers
             return this.RedirectToAction("Edit", new { id = model.SliderId });
         }
 
-        [HttpPost]
+        [HttpPost, AdminAuthorize]
         public ActionResult DeleteSliderCategory(int id)
         {
             var sliderCategory = this.sliderService.GetSliderCategoryById(id);

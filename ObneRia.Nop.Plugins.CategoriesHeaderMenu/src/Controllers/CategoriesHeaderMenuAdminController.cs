@@ -20,6 +20,7 @@ using Nop.Web.Models.Catalog;
 using ObneRia.Nop.Framework;
 namespace ObneRia.Nop.Plugins.CategoriesHeaderMenu.Controllers
 {
+    [AdminAuthorize]
     public class CategoriesHeaderMenuAdminController : BaseNopController
     {
         private readonly ILocalizationService localizationService;
