@@ -77,20 +77,9 @@ namespace ObneRia.Nop.Conditions.Areas.Admin.Controllers
             // Throws ArgumentException for entityId of 0 or less, so the grid request fails
             // instead of returning an empty list.
             var condition = await this.GetConditionFromEntityCondition(entityType, entityId);
-            if (condition == null)
-            {
-                var emptyPagedList = new PagedList<OverridedProductModel>(
-                    new List<OverridedProductModel>(),
-                    searchModel.Page - 1,
-                    searchModel.PageSize);
-                return Json(new OverridedProductListModel().PrepareToGrid(
-                    searchModel,
-                    emptyPagedList,
-                    () => emptyPagedList));
-            }
-
-            var productOverrides = await this._conditionService
-                .GetProductOverridesByConditionIdAsync(condition.Id);
+            var productOverrides = condition == null
+                ? new List<ProductOverride>()
+                : await this._conditionService.GetProductOverridesByConditionIdAsync(condition.Id);
 
             var productOverrideProductIds = productOverrides
                 .Select(x => x.ProductId)
