@@ -56,7 +56,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
             }
 
             var order = await this._orderService.GetOrderByIdAsync(orderId);
-            if (order == null)
+            if (order == null || order.CustomerId != (await this._workContext.GetCurrentCustomerAsync()).Id)
             {
                 return RedirectToRoute("HomePage");
             }
