@@ -76,6 +76,22 @@ namespace ObneRia.Tests
 
             Assert.Equal(new[] { "Shown" }, (await service.GetManufacturersByVendorIdAsync(vendor.Id)).Select(m => m.Name));
             Assert.Equal(new[] { "Shown" }, (await service.GetManufacturersByProductIdsAsync(new[] { p1.Id, p2.Id })).Select(m => m.Name));
+
+            // The other store, made the current one, gets its own lists and not the first store's.
+            var stores = _host.Resolve<IRepository<Store>>();
+            _host.OtherStore.DisplayOrder = -1;
+            stores.Update(_host.OtherStore);
+            try
+            {
+                service = _host.Resolve<IManufacturerServicenorveRia>();
+                Assert.Equal(2, (await service.GetManufacturersByVendorIdAsync(vendor.Id)).Count);
+                Assert.Equal(2, (await service.GetManufacturersByProductIdsAsync(new[] { p1.Id, p2.Id })).Count);
+            }
+            finally
+            {
+                _host.OtherStore.DisplayOrder = 1;
+                stores.Update(_host.OtherStore);
+            }
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Vendors;
 using Nop.Data;
 using Nop.Services.Configuration;
+using Nop.Services.Customers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -14,7 +15,7 @@ namespace ObneRia.Nop.Services.Catalog
     /// <summary>
     /// Lists the published, undeleted manufacturers that have at least one visible product in a
     /// category, from a vendor or among given products, and caches each list under a key built from
-    /// its arguments.
+    /// its arguments, the customer's roles and the store.
     /// </summary>
     public class ManufacturerServicenorveRia : IManufacturerServicenorveRia
     {
@@ -22,6 +23,9 @@ namespace ObneRia.Nop.Services.Catalog
 
         private readonly IAclHelper _aclHelper;
         private readonly IStoreHelper _storeHelper;
+        private readonly IStoreContext _storeContext;
+        private readonly IWorkContext _workContext;
+        private readonly ICustomerService _customerService;
 
         #endregion
 
@@ -36,7 +40,7 @@ namespace ObneRia.Nop.Services.Catalog
         {
             get
             {
-                return new CacheKey("Nop.manufacturers.categoryid-{0}.includeproductsinsubcategories-{1}.showhidden-{2}");
+                return new CacheKey("Nop.manufacturers.categoryid-{0}.includeproductsinsubcategories-{1}.showhidden-{2}.roles-{3}.store-{4}");
             }
         }
 
@@ -44,7 +48,7 @@ namespace ObneRia.Nop.Services.Catalog
         {
             get
             {
-                return new CacheKey("Nop.manufacturers.vendorid-{0}.showhidden-{1}");
+                return new CacheKey("Nop.manufacturers.vendorid-{0}.showhidden-{1}.roles-{2}.store-{3}");
             }
         }
 
@@ -52,7 +56,7 @@ namespace ObneRia.Nop.Services.Catalog
         {
             get
             {
-                return new CacheKey("Nop.manufacturers.productids-{0}");
+                return new CacheKey("Nop.manufacturers.productids-{0}.roles-{1}.store-{2}");
             }
         }
 
@@ -100,10 +104,15 @@ namespace ObneRia.Nop.Services.Catalog
             IStaticCacheManager cacheManager,
             IAclHelper aclHelper,
             IStoreHelper storeHelper,
-            IStoreContext storeContext)
+            IStoreContext storeContext,
+            IWorkContext workContext,
+            ICustomerService customerService)
         {
             _aclHelper = aclHelper;
             _storeHelper = storeHelper;
+            _storeContext = storeContext;
+            _workContext = workContext;
+            _customerService = customerService;
 
             this.ProductRepository = productRepository;
             this.CategoryRepository = categoryRepository;
@@ -146,7 +155,7 @@ namespace ObneRia.Nop.Services.Catalog
             }
 
             var cacheKey = this.CacheManager.PrepareKeyForDefaultCache(MANUFACTURERS_BY_CATEGORYID_KEY, categoryId,
-                includeProductsInSubcategories, showHiddenProducts);
+                includeProductsInSubcategories, showHiddenProducts, string.Join(",", await _customerService.GetCustomerRoleIdsAsync(await _workContext.GetCurrentCustomerAsync())), (await _storeContext.GetCurrentStoreAsync()).Id);
 
             // The cached list is copied before returning, so a caller that changes the result does
             // not change the cached entry.
@@ -222,7 +231,7 @@ namespace ObneRia.Nop.Services.Catalog
             }
 
             var cacheKey = this.CacheManager.PrepareKeyForDefaultCache(MANUFACTURERS_BY_VENDORID_KEY, vendorId,
-                showHiddenProducts);
+                showHiddenProducts, string.Join(",", await _customerService.GetCustomerRoleIdsAsync(await _workContext.GetCurrentCustomerAsync())), (await _storeContext.GetCurrentStoreAsync()).Id);
 
             // Unlike the other lookups, this returns the cached list itself, so callers must not
             // change it.
@@ -274,7 +283,7 @@ namespace ObneRia.Nop.Services.Catalog
             // The key uses the ids in the order given, so [1,2] and [2,1] are cached as separate
             // entries with the same content.
             var cacheKey = this.CacheManager.PrepareKeyForDefaultCache(MANUFACTURERS_BY_PRODUCTIDS_KEY,
-                string.Join(",", productIds));
+                string.Join(",", productIds), string.Join(",", await _customerService.GetCustomerRoleIdsAsync(await _workContext.GetCurrentCustomerAsync())), (await _storeContext.GetCurrentStoreAsync()).Id);
 
             var manufacturers = await this.CacheManager.GetAsync(cacheKey, async () =>
             {

@@ -7,6 +7,7 @@ using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Customers;
 using Nop.Data;
 using Nop.Services.Configuration;
+using Nop.Services.Customers;
 using Nop.Services.Vendors;
 using ObneRia.Nop.Services.Helpers;
 using ObneRia.Nop.Services.Catalog.DTO;
@@ -20,26 +21,27 @@ namespace ObneRia.Nop.Services.Catalog
 		#region Constants
 
 		/// <summary>
-		/// Template for the category lookup: the category id, the subcategory flag and the
-		/// show-hidden flag each get a slot. Every combination is cached under its own key.
+		/// Template for the category lookup: the category id, the subcategory flag, the
+		/// show-hidden flag, the customer's roles and the store each get a slot. Every combination
+		/// is cached under its own key.
 		/// </summary>
 		private static CacheKey VENDORS_BY_CATEGORYID_KEY
 		{
 			get
 			{
-				return new CacheKey("Nop.vendors.categoryid-{0}.includeproductsinsubcategories-{1}.showhidden-{2}");
+				return new CacheKey("Nop.vendors.categoryid-{0}.includeproductsinsubcategories-{1}.showhidden-{2}.roles-{3}.store-{4}");
 			}
 		}
 		
 		/// <summary>
-		/// Template for the manufacturer lookup: one slot for the manufacturer id and one for the
-		/// show-hidden flag.
+		/// Template for the manufacturer lookup: one slot each for the manufacturer id, the
+		/// show-hidden flag, the customer's roles and the store.
 		/// </summary>
 		private static CacheKey VENDORS_BY_MANUFACTURERID_KEY
 		{
 			get
 			{
-				return new CacheKey("Nop.vendors.manufacturerid-{0}.showhidden-{1}");
+				return new CacheKey("Nop.vendors.manufacturerid-{0}.showhidden-{1}.roles-{2}.store-{3}");
 			}
 		}
 		
@@ -49,6 +51,9 @@ namespace ObneRia.Nop.Services.Catalog
 
 		private readonly IStoreHelper _storeHelper;
 		private readonly IAclHelper _aclHelper;
+		private readonly IStoreContext _storeContext;
+		private readonly IWorkContext _workContext;
+		private readonly ICustomerService _customerService;
 		
 		#endregion
 
@@ -69,7 +74,10 @@ namespace ObneRia.Nop.Services.Catalog
 			ISettingService settingService,
 			IStaticCacheManager cacheManager,
 			IStoreHelper storeHelper,
-			IAclHelper aclHelper)
+			IAclHelper aclHelper,
+			IStoreContext storeContext,
+			IWorkContext workContext,
+			ICustomerService customerService)
 		{
 			this._storeHelper = storeHelper;
 			this.ProductRepository = productRepository;
@@ -82,6 +90,9 @@ namespace ObneRia.Nop.Services.Catalog
 			this.ProductCategoryRepository = productCategoryRepository;
 			this.ProductManufacturerRepository = productManufacturerRepository;
 			this._aclHelper = aclHelper;
+			this._storeContext = storeContext;
+			this._workContext = workContext;
+			this._customerService = customerService;
 		}
 		#endregion
 
@@ -130,8 +141,10 @@ namespace ObneRia.Nop.Services.Catalog
 				return null;
 			}
 
-			// The key takes the manufacturer id and the flag in the template's order.
-			var key = this.CacheManager.PrepareKeyForDefaultCache(VENDORS_BY_MANUFACTURERID_KEY, manufacturerId, showHiddenProducts);
+			// The key takes the manufacturer id, the flag, the roles and the store in the template's
+			// order.
+			var key = this.CacheManager.PrepareKeyForDefaultCache(VENDORS_BY_MANUFACTURERID_KEY, manufacturerId, showHiddenProducts,
+				string.Join(",", await this._customerService.GetCustomerRoleIdsAsync(await this._workContext.GetCurrentCustomerAsync())), (await this._storeContext.GetCurrentStoreAsync()).Id);
 
 			// The factory runs only on a cache miss. The list it returns is what later calls get
 			// back.
@@ -214,12 +227,14 @@ namespace ObneRia.Nop.Services.Catalog
 			}
 
 			// The argument order must match the template: category id, subcategory flag,
-			// show-hidden flag.
+			// show-hidden flag, roles, store.
 			var key = this.CacheManager.PrepareKeyForDefaultCache(
 				VENDORS_BY_CATEGORYID_KEY, 
 				categoryId, 
 				includeProductsInSubcategories, 
-				showHiddenProducts);
+				showHiddenProducts,
+				string.Join(",", await this._customerService.GetCustomerRoleIdsAsync(await this._workContext.GetCurrentCustomerAsync())),
+				(await this._storeContext.GetCurrentStoreAsync()).Id);
 
 			return await this.CacheManager.GetAsync(key, async () =>
 			{
