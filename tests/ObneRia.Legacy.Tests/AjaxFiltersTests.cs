@@ -38,6 +38,18 @@ namespace ObneRia.Legacy.Tests
         {
             return EngineContext.Current.Resolve<ISettingService>().GetSettingByKey<string>(name);
         }
+
+        /// <summary>
+        /// Marks the product as featured in its category, or not.
+        /// </summary>
+        public void Feature(string name, bool featured)
+        {
+            var productId = EngineContext.Current.Resolve<IRepository<Product>>().Table.Single(p => p.Name == name).Id;
+            var repository = EngineContext.Current.Resolve<IRepository<ProductCategory>>();
+            var mapping = repository.Table.Single(pc => pc.ProductId == productId);
+            mapping.IsFeaturedProduct = featured;
+            repository.Update(mapping);
+        }
     }
 
     internal static class LensCatalogData
@@ -222,6 +234,27 @@ namespace ObneRia.Legacy.Tests
             html = host.Get("CatalognorveRia/GetFilteredProducts?" + Query(form, "40", "250") + "&pagingFilteringModel.OrderBy=4&pagingFilteringModel.PageNumber=2");
             Assert.Equal("Lens B", Products(html));
             Assert.Contains("data-totalitems=\"3\"", html);
+        }
+
+        [Fact]
+        public void FeaturedProductsAreFilteredOnlyWhenTheCatalogIncludesThemInNormalLists()
+        {
+            var query = "CatalognorveRia/GetFilteredProducts?" + Query(Form(host.Get("lenses")), "0", "1000", "Heavy");
+            var settings = host.InApp<ThemeData>();
+            catalog.Feature("Lens C", true);
+            try
+            {
+                settings.SetSetting("catalogsettings.showonsubcategories", "true");
+                Assert.Equal(string.Empty, Products(host.Get(query)));
+                settings.SetSetting("catalogsettings.includefeaturedproductsinnormallists", "true");
+                Assert.Equal("Lens C", Products(host.Get(query)));
+            }
+            finally
+            {
+                catalog.Feature("Lens C", false);
+                settings.SetSetting("catalogsettings.showonsubcategories", "false");
+                settings.SetSetting("catalogsettings.includefeaturedproductsinnormallists", "false");
+            }
         }
 
         [Fact]

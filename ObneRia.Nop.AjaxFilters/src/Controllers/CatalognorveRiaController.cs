@@ -683,10 +683,10 @@ namespace ObneRia.Nop.AjaxFilters.Controllers
 
             bool? displayProductsMarkedAsNew = null;
 
-            // The value read under this key decides whether products marked as new are excluded:
-            // false gives displayProductsMarkedAsNew = false, true leaves it null, so the search
-            // does not filter on the flag.
-            bool displayIfMarkedAsNew = this.SettingService.GetSettingByKey("catalogsettings.showonsubcategories", false);
+            // The setting decides whether featured products are also listed: false gives
+            // displayProductsMarkedAsNew = false, so featured products are left out; true leaves it
+            // null, so the search does not filter on the flag.
+            bool displayIfMarkedAsNew = this.SettingService.GetSettingByKey("catalogsettings.includefeaturedproductsinnormallists", false);
 
             if (!displayIfMarkedAsNew)
             {
