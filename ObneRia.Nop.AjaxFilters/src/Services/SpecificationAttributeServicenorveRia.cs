@@ -217,13 +217,14 @@ namespace ObneRia.Nop.AjaxFilters.Services
 
                 // Replaces the direct-category query rather than extending it, so the results
                 // include products whose category is the given one or has it as a parent according
-                // to IsParentCategory.
+                // to IsParentCategory, which runs on the categories before the query.
                 if (includeProductsInSubcategories)
                 {
+                    var categoryIds = this.CategoryRepository.Table.ToList().Where(x => this.IsParentCategory(x, categoryId)).Select(x => x.Id).ToList();
                     query = from product in this.ProductRepository.Table
                             from productCategory in product.ProductCategories.Where(x =>
                                 x.Category.Published &&
-                                (x.CategoryId == categoryId || this.IsParentCategory(x.Category, categoryId)))
+                                (x.CategoryId == categoryId || categoryIds.Contains(x.CategoryId)))
                             from productSpecificationAttribute in product.ProductSpecificationAttributes
                             where (showHiddenProducts || product.Published && (!product.AvailableStartDateTimeUtc.HasValue || product.AvailableStartDateTimeUtc.Value < now) && 
                                 (!product.AvailableEndDateTimeUtc.HasValue || product.AvailableEndDateTimeUtc.Value > now))
@@ -328,9 +329,7 @@ namespace ObneRia.Nop.AjaxFilters.Services
                 return null;
             }
 
-            // The key leaves out showHiddenProducts, so calls that differ only in that flag share
-            // one cached result.
-            var cacheKey = string.Format("Nop.sao.byproductids-{0}", string.Join(",", productIds));
+            var cacheKey = string.Format("Nop.sao.byproductids-{0}-{1}", string.Join(",", productIds), showHiddenProducts);
             var specificationAttributeOptions = this.CacheManager.Get(cacheKey, () =>
             {
                 var now = DateTime.UtcNow;
