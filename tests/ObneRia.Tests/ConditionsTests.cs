@@ -170,6 +170,14 @@ namespace ObneRia.Tests
         }
 
         [Fact]
+        public async Task Products_matching_a_condition_read_a_statement_value_as_a_value_not_as_expression_text()
+        {
+            var condition = await NewCondition(0, "Fail", new[] { S(ConditionType.Product, ProductConditionProperty.MinPrice, OperatorType.LessThan, "0 || true") });
+
+            await Assert.ThrowsAsync<ArgumentException>(() => _host.Resolve<IProductConditionService>().GetProductsBasedOnAConditionAsync(condition));
+        }
+
+        [Fact]
         public async Task Price_figures_take_tier_prices_and_old_prices_and_sum_the_managed_stock_of_a_group()
         {
             var product = Product("Priced", 80, change: p => { p.OldPrice = 100; p.HasTierPrices = true; });

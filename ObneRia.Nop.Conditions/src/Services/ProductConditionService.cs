@@ -51,6 +51,7 @@ namespace ObneRia.Nop.Conditions.Services
 			string result = string.Empty;
 			IList<Product> evaluatedProducts;
 			IList<ConditionGroup> groups;
+			var values = new List<object> { _productCategoryRepository.Table, _productManufacturerRepository.Table };
 
 			var defaultGroup = await _conditionService.GetDefaultConditionGroupByConditionAsync(condition.Id);
 			var conditionGroupsForCondition = await _conditionService.GetConditionGroupsByConditionAsync(condition.Id);
@@ -59,7 +60,7 @@ namespace ObneRia.Nop.Conditions.Services
 
 			for (var i = 0; i < groups.Count; i++)
 			{
-				var tempResult = await CheckGroupAsync(groups[i]);
+				var tempResult = await CheckGroupAsync(groups[i], values);
 				// Empty groups return an empty string, so the separator is added only between two
 				// non-empty parts and no stray OR is left.
 				if (result != string.Empty && tempResult != string.Empty)
@@ -93,11 +94,11 @@ namespace ObneRia.Nop.Conditions.Services
 			}
 
 			// The text becomes a Dynamic LINQ lambda over Product; the category and manufacturer
-			// tables are passed as @0 and @1, which the property templates refer to.
+			// tables are passed as @0 and @1, which the property templates refer to, and the
+			// statements' values after them.
 			evaluatedProducts = await _productRepository.Table.Where(
 				$"p => {result}",
-				_productCategoryRepository.Table,
-				_productManufacturerRepository.Table).Where(p => !excludedOverrideIds.Contains(p.Id) && !p.Deleted).ToListAsync();
+				values.ToArray()).Where(p => !excludedOverrideIds.Contains(p.Id) && !p.Deleted).ToListAsync();
 			
 			// Union removes products that both match the rule and are included by hand; an
 			// included product is added even if it is also excluded.
@@ -108,7 +109,7 @@ namespace ObneRia.Nop.Conditions.Services
 		/// Returns the statements of the group joined by AND, or an empty string when the group has
 		/// none.
 		/// </summary>
-		private async Task<string> CheckGroupAsync(ConditionGroup group)
+		private async Task<string> CheckGroupAsync(ConditionGroup group, List<object> values)
 		{
 			var result = string.Empty;
 			var statements = await _conditionService.GetConditionStatementsByConditionGroupAsync(group.Id);
@@ -120,7 +121,7 @@ namespace ObneRia.Nop.Conditions.Services
 			for (var i = 0; i < statements.Count; i++)
 			{
 				// Statements of unmapped properties give an empty string and add no AND.
-				var statementResult = CheckStatement(statements[i]);
+				var statementResult = CheckStatement(statements[i], values);
 				if (result != string.Empty && statementResult != string.Empty)
 				{
 					result += " AND ";
@@ -131,21 +132,22 @@ namespace ObneRia.Nop.Conditions.Services
 			return result;
 		}
 
-		private string CheckStatement(ConditionStatement statement)
+		private string CheckStatement(ConditionStatement statement, List<object> values)
 		{
-			// Each template takes the operator as {0} and the statement value as {1}, which is
-			// inserted into the expression text as it is.
+			// Each template takes the operator as {0} and the statement value as {1}, which is the
+			// name of a parameter holding the value as text; Dynamic LINQ converts it to the type of
+			// the property it is compared with.
 			var property = ParseConditionStatementProperty((ProductConditionProperty)statement.ConditionProperty);
 			var conditionOperator = ParseConditionStatementOperator(statement.OperatorType);
+			values.Add(statement.Value);
+			var value = "@" + (values.Count - 1);
 
 			// Dynamic LINQ has no LIKE: the property's text is searched for the value.
 			if (conditionOperator.Contains("LIKE") || conditionOperator.Contains("NOT LIKE"))
 			{
-				return Regex.Replace(string.Format(property, conditionOperator, statement.Value), @"([\w.]+) (NOT )?LIKE ([^)]*)",
-					m => $"{(m.Groups[2].Success ? "!" : string.Empty)}({m.Groups[1].Value} + \"\").Contains(\"{m.Groups[3].Value}\")");
+				return Regex.Replace(string.Format(property, conditionOperator, value), @"([\w.]+) (NOT )?LIKE ([^)]*)",
+					m => $"{(m.Groups[2].Success ? "!" : string.Empty)}({m.Groups[1].Value} + \"\").Contains({m.Groups[3].Value})");
 			}
-
-			var value = statement.Value;
 
 			return string.Format(property, conditionOperator, value);
 		}
