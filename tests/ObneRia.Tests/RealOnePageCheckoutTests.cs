@@ -55,7 +55,8 @@ namespace ObneRia.Tests
         {
             ClearCart();
             _host.Resolve<ISecurityRequestManager>().ResetAttemptsAsync().GetAwaiter().GetResult();
-            foreach (var key in new[] { "ordersettings.minimumorderplacementinterval", "shippingsettings.allowpickupinstore", "realonepagecheckoutsettings.ajaxupdateshippingmethodsoncountyupdate" })
+            foreach (var key in new[] { "ordersettings.minimumorderplacementinterval", "shippingsettings.allowpickupinstore", "shippingsettings.activeshippingratecomputationmethodsystemnames",
+                "shippingsettings.activepickuppointprovidersystemnames", "realonepagecheckoutsettings.ajaxupdateshippingmethodsoncountyupdate" })
                 DeleteSetting(key);
             _host.UninstallPlugin(SystemName);
         }
@@ -225,9 +226,9 @@ namespace ObneRia.Tests
             Assert.Equal(2, PostJson("/RealOnePageCheckout/CalculateEstimateShipping", new { ZipPostalCode = "" }).GetProperty("errors").GetArrayLength());
 
             SetSetting("shippingsettings.allowpickupinstore", "True");
-            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = true, PickUpPoint = _host.Store.Id + "___Shipping.StandIn" });
+            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = true, PickUpPoint = _host.Store.Id + "___Pickup.StandIn" });
             Assert.Equal("Pickup point: " + _host.Store.Name, Totals().GetProperty("selectedShippingMethod").GetString());
-            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = false, PickUpPoint = "0___Shipping.StandIn" });
+            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = false, PickUpPoint = "0___Pickup.StandIn" });
             Assert.Equal("Ground", Totals().GetProperty("selectedShippingMethod").GetString());
 
             GetJson("/RealOnePageCheckout/GetCheckoutData");
@@ -243,10 +244,21 @@ namespace ObneRia.Tests
             AddToCart(5m, ship: true);
             OpenCheckout();
             SetSetting("shippingsettings.allowpickupinstore", "True");
-            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = true, PickUpPoint = _host.Store.Id + "___Shipping.StandIn" });
+            // the pickup points come from the active pickup point providers, whatever shipping rate methods are active
+            JsonElement PickupModel() => JsonDocument.Parse(GetJson("/RealOnePageCheckout/GetCheckoutData").GetProperty("configuration").GetProperty("pickUpInStoreModel").GetString()).RootElement;
+            SetSetting("shippingsettings.activeshippingratecomputationmethodsystemnames", "");
+            var point = PickupModel().GetProperty("pickupPoints").EnumerateArray().Single();
+            Assert.Equal((_host.Store.Id.ToString(), "Pickup.StandIn"), (point.GetProperty("Id").GetString(), point.GetProperty("ProviderSystemName").GetString()));
+            DeleteSetting("shippingsettings.activeshippingratecomputationmethodsystemnames");
+            SetSetting("shippingsettings.activepickuppointprovidersystemnames", "");
+            var none = PickupModel();
+            Assert.Equal((0, 0), (none.GetProperty("pickupPoints").GetArrayLength(), none.GetProperty("warnings").GetArrayLength()));
+            DeleteSetting("shippingsettings.activepickuppointprovidersystemnames");
+            PostJson("/RealOnePageCheckout/SetPickupInStoreAsShippingMethod", new { PickUpInStore = true, PickUpPoint = _host.Store.Id + "___Pickup.StandIn" });
             AssertPlaced(ConfirmOrder(BillingForm().Append(("PickupInStore", "true")).ToArray()));
             var order = _host.Resolve<IRepository<Order>>().Table.OrderByDescending(o => o.Id).First();
-            Assert.Equal((true, null, "Pickup point: " + _host.Store.Name, 5m), (order.PickupInStore, order.ShippingAddressId, order.ShippingMethod, order.OrderTotal));
+            Assert.Equal((true, null, "Pickup point: " + _host.Store.Name, "Pickup.StandIn", 5m),
+                (order.PickupInStore, order.ShippingAddressId, order.ShippingMethod, order.ShippingRateComputationMethodSystemName, order.OrderTotal));
         }
 
         [Fact]

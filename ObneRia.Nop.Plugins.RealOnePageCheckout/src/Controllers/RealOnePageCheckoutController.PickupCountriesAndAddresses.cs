@@ -113,7 +113,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
                     return model;
                 }
 
-                var pickupPointProviders = await this._shippingPluginManager.LoadActivePluginsAsync(await this._workContext.GetCurrentCustomerAsync(), (await this._storeContext.GetCurrentStoreAsync()).Id);
+                var pickupPointProviders = await this._pickupPluginManager.LoadActivePluginsAsync(await this._workContext.GetCurrentCustomerAsync(), (await this._storeContext.GetCurrentStoreAsync()).Id);
                 if (pickupPointProviders.Any())
                 {
                     var getPickupPointsResponse = await this._shippingService.GetPickupPointsAsync((await this._workContext.GetCurrentCustomerAsync()).BillingAddressId.GetValueOrDefault(), await this._workContext.GetCurrentCustomerAsync(), storeId: (await this._storeContext.GetCurrentStoreAsync()).Id);

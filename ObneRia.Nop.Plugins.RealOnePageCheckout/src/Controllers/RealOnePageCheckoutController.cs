@@ -86,6 +86,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
         private readonly IOrderTotalCalculationService _orderTotalCalculationService;
         private readonly IPaymentPluginManager _paymentPluginManager;
         private readonly IPaymentService _paymentService;
+        private readonly IPickupPluginManager _pickupPluginManager;
         private readonly IPriceFormatter _priceFormatter;
         private readonly IProductService _productService;
         private readonly ISecurityRequestManager _securityRequestManager;
@@ -136,6 +137,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
             IAddressService addressService,
             IPaymentPluginManager paymentPluginManager,
             IShippingPluginManager shippingPluginManager,
+            IPickupPluginManager pickupPluginManager,
             CaptchaSettings captchaSettings,
             CustomerSettings customerSettings,
             ICheckoutAttributeParser checkoutAttributeParser,
@@ -251,6 +253,7 @@ namespace ObneRia.Nop.Plugins.RealOnePageCheckout.Controllers
             _addressService = addressService;
             _paymentPluginManager = paymentPluginManager;
             _shippingPluginManager = shippingPluginManager;
+            _pickupPluginManager = pickupPluginManager;
         }
 
         #endregion

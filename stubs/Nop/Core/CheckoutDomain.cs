@@ -281,6 +281,7 @@ namespace Nop.Core.Domain.Shipping
     public class ShippingSettings : ISettings
     {
         public List<string> ActiveShippingRateComputationMethodSystemNames { get; set; } = new() { "Shipping.StandIn" };
+        public List<string> ActivePickupPointProviderSystemNames { get; set; } = new() { "Pickup.StandIn" };
         public bool AllowPickupInStore { get; set; }
         public bool DisplayPickupPointsOnMap { get; set; }
         public string GoogleMapsApiKey { get; set; }

@@ -1,7 +1,8 @@
 // Stand-in for the host platform: the services of the checkout. Addresses, countries and states,
 // generic attributes, the cart's totals (no tax), discounts, gift cards, reward points, checkout
-// attributes, one shipping method and one payment method of the stand-in's own (the payment
-// answers unpaid), and the placing of orders. All answers are computed from the database.
+// attributes, one shipping method, one pickup point provider (the store) and one payment method
+// of the stand-in's own (the payment answers unpaid), and the placing of orders. All answers are
+// computed from the database.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -1179,6 +1180,51 @@ namespace Nop.Services.Shipping
         Task<IList<IShippingRateComputationMethod>> LoadActivePluginsAsync(Customer customer = null, int storeId = 0, string systemName = null);
     }
 
+    public interface IPickupPointProvider : IPlugin
+    {
+        Task<GetPickupPointsResponse> GetPickupPointsAsync(int storeId);
+    }
+
+    /// <summary>The stand-in's own pickup point provider: the store is the pickup point.</summary>
+    public class StandInPickupPointProvider : BasePlugin, IPickupPointProvider
+    {
+        private readonly Nop.Services.Stores.IStoreService _storeService;
+
+        public StandInPickupPointProvider(Nop.Services.Stores.IStoreService storeService) => _storeService = storeService;
+
+        public override PluginDescriptor PluginDescriptor { get; set; } = new() { SystemName = "Pickup.StandIn", FriendlyName = "Pickup in store", Installed = true };
+
+        public async Task<GetPickupPointsResponse> GetPickupPointsAsync(int storeId)
+        {
+            var response = new GetPickupPointsResponse();
+            if (await _storeService.GetStoreByIdAsync(storeId) is { } store)
+                response.PickupPoints.Add(new PickupPoint { Id = store.Id.ToString(), Name = store.Name, ProviderSystemName = PluginDescriptor.SystemName });
+            return response;
+        }
+    }
+
+    public interface IPickupPluginManager
+    {
+        Task<IList<IPickupPointProvider>> LoadActivePluginsAsync(Customer customer = null, int storeId = 0, string systemName = null);
+    }
+
+    /// <summary>The pickup point providers named in ShippingSettings.ActivePickupPointProviderSystemNames.</summary>
+    public class PickupPluginManager : IPickupPluginManager
+    {
+        private readonly ShippingSettings _shippingSettings;
+        private readonly IEnumerable<IPickupPointProvider> _providers;
+
+        public PickupPluginManager(ShippingSettings shippingSettings, IEnumerable<IPickupPointProvider> providers)
+        {
+            _shippingSettings = shippingSettings;
+            _providers = providers;
+        }
+
+        public Task<IList<IPickupPointProvider>> LoadActivePluginsAsync(Customer customer = null, int storeId = 0, string systemName = null) =>
+            Task.FromResult<IList<IPickupPointProvider>>(_providers.Where(p => _shippingSettings.ActivePickupPointProviderSystemNames.Contains(p.PluginDescriptor.SystemName)
+                && (string.IsNullOrEmpty(systemName) || p.PluginDescriptor.SystemName == systemName)).ToList());
+    }
+
     public interface IShippingService
     {
         Task<GetShippingOptionResponse> GetShippingOptionsAsync(IList<ShoppingCartItem> cart, Address shippingAddress, Customer customer = null,
@@ -1186,18 +1232,18 @@ namespace Nop.Services.Shipping
         Task<GetPickupPointsResponse> GetPickupPointsAsync(int addressId, Customer customer = null, string providerSystemName = null, int storeId = 0);
     }
 
-    /// <summary>Shipping options and pickup points from the active shipping methods.</summary>
+    /// <summary>Shipping options from the active shipping methods, pickup points from the active pickup point providers.</summary>
     public class ShippingService : IShippingService, IShippingPluginManager
     {
         private readonly ShippingSettings _shippingSettings;
         private readonly IEnumerable<IShippingRateComputationMethod> _methods;
-        private readonly Nop.Services.Stores.IStoreService _storeService;
+        private readonly IPickupPluginManager _pickupPluginManager;
 
-        public ShippingService(ShippingSettings shippingSettings, IEnumerable<IShippingRateComputationMethod> methods, Nop.Services.Stores.IStoreService storeService)
+        public ShippingService(ShippingSettings shippingSettings, IEnumerable<IShippingRateComputationMethod> methods, IPickupPluginManager pickupPluginManager)
         {
             _shippingSettings = shippingSettings;
             _methods = methods;
-            _storeService = storeService;
+            _pickupPluginManager = pickupPluginManager;
         }
 
         public Task<IList<IShippingRateComputationMethod>> LoadActivePluginsAsync(Customer customer = null, int storeId = 0, string systemName = null) =>
@@ -1223,14 +1269,13 @@ namespace Nop.Services.Shipping
             return result;
         }
 
-        /// <summary>The store itself is the one pickup point, offered by each active shipping method.</summary>
+        /// <summary>The pickup points of the active pickup point providers (of the one named, if any).</summary>
         public async Task<GetPickupPointsResponse> GetPickupPointsAsync(int addressId, Customer customer = null, string providerSystemName = null, int storeId = 0)
         {
             var response = new GetPickupPointsResponse();
-            var store = await _storeService.GetStoreByIdAsync(storeId);
-            foreach (var method in await LoadActivePluginsAsync(customer, storeId, providerSystemName))
-                if (store != null)
-                    response.PickupPoints.Add(new PickupPoint { Id = store.Id.ToString(), Name = store.Name, ProviderSystemName = method.PluginDescriptor.SystemName });
+            foreach (var provider in await _pickupPluginManager.LoadActivePluginsAsync(customer, storeId, providerSystemName))
+                foreach (var point in (await provider.GetPickupPointsAsync(storeId)).PickupPoints)
+                    response.PickupPoints.Add(point);
             if (!response.PickupPoints.Any())
                 response.Errors.Add("No pickup points are available");
             return response;
@@ -1268,6 +1313,8 @@ namespace Nop.Services
             services.AddScoped<IPaymentPluginManager, PaymentPluginManager>();
             services.AddScoped<IPaymentService, PaymentService>();
             services.AddScoped<IShippingRateComputationMethod, StandInShippingMethod>();
+            services.AddScoped<IPickupPointProvider, StandInPickupPointProvider>();
+            services.AddScoped<IPickupPluginManager, PickupPluginManager>();
             services.AddScoped<ShippingService>();
             services.AddScoped<IShippingService>(sp => sp.GetRequiredService<ShippingService>());
             services.AddScoped<IShippingPluginManager>(sp => sp.GetRequiredService<ShippingService>());
